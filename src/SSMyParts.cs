@@ -1,0 +1,2699 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Screen for one car's parts. It works in two stages: EQUIP shows the whole parts inventory beside
+/// the car's four slots, and UPGRADE shows only parts that can be merged into a chosen target part.
+/// As a UI callback owner it gets every item and slot event from the InvenItem and InvenSlot
+/// objects it creates.
+/// </summary>
+public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
+{
+	public enum STAGE
+	{
+		NONE,
+		EQUIP,
+		UPGRADE,
+		COUNT
+	}
+
+	public enum SORTTYPE
+	{
+		NONE,
+		PERFORMANCE,
+		GRADE,
+		LEVEL,
+		CATEGORY,
+		COUNT
+	}
+
+	public enum SELLTYPE
+	{
+		ONLYONE,
+		MULTI
+	}
+
+	[SerializeField]
+	private UIScrollView scrollView;
+
+	[SerializeField]
+	private UIButtonToggleGroup toggleGroup;
+
+	[SerializeField]
+	private UIPanel onDragPanel;
+
+	[SerializeField]
+	private UIPanel touchBlockPanel;
+
+	[SerializeField]
+	private GameObject equipObject;
+
+	[SerializeField]
+	private UITexture partsInfoPartsTexture;
+
+	[SerializeField]
+	private UILabel partsInfoNameLabel;
+
+	[SerializeField]
+	private StarBar partsInfoGradeBar;
+
+	[SerializeField]
+	private UILabel partsInfoLevelLabel;
+
+	[SerializeField]
+	private UILabel partsInfoMaxLevelLabel;
+
+	[SerializeField]
+	private UILabel partsInfoExpPercentLabel;
+
+	[SerializeField]
+	private UISprite partsInfoExpGaugeSprite;
+
+	[SerializeField]
+	private UILabel partsInfoPerformanceLabel;
+
+	[SerializeField]
+	private UILabel partsInfoAccelerationTagLabel;
+
+	[SerializeField]
+	private UILabel partsInfoDriftTagLabel;
+
+	[SerializeField]
+	private UILabel partsInfoMaxSpeedTagLabel;
+
+	[SerializeField]
+	private UILabel partsInfoStabilityTagLabel;
+
+	[SerializeField]
+	private UILabel partsInfoAccelerationLabel;
+
+	[SerializeField]
+	private UILabel partsInfoDriftLabel;
+
+	[SerializeField]
+	private UILabel partsInfoMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel partsInfoStabilityLabel;
+
+	[SerializeField]
+	private UILabel effectLabel;
+
+	[SerializeField]
+	private UILabel restrictLabel;
+
+	[SerializeField]
+	private UISprite restrictSprite;
+
+	[SerializeField]
+	private GameObject upgradeButton;
+
+	[SerializeField]
+	private GameObject sellButton;
+
+	[SerializeField]
+	private GameObject effectInfoObject;
+
+	[SerializeField]
+	private GameObject setEffectViewer;
+
+	[SerializeField]
+	private UILabel sellPriceLabel;
+
+	[SerializeField]
+	private UITexture carTexture;
+
+	[SerializeField]
+	private StarBar carGradeBar;
+
+	[SerializeField]
+	private StarBar carGradeBarInfo;
+
+	[SerializeField]
+	private UILabel carInfoPerformanceLabel;
+
+	[SerializeField]
+	private UILabel inUseLabel;
+
+	[SerializeField]
+	private UILabel exhibitLabel;
+
+	[SerializeField]
+	private InvenSlot[] slotArray;
+
+	[SerializeField]
+	private Align partsAlign;
+
+	[SerializeField]
+	private UILabel carInfoMaxSpeedTagLabel;
+
+	[SerializeField]
+	private UILabel carInfoAccelerationTagLabel;
+
+	[SerializeField]
+	private UILabel carInfoStabilityTagLabel;
+
+	[SerializeField]
+	private UILabel carInfoDriftTagLabel;
+
+	[SerializeField]
+	private UILabel carInfoLevelLabel;
+
+	[SerializeField]
+	private UILabel carInfoNameLabel;
+
+	[SerializeField]
+	private UILabel carInfoCarPerformanceLabel;
+
+	[SerializeField]
+	private UILabel carInfoCarMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel carInfoCarAccelerationLabel;
+
+	[SerializeField]
+	private UILabel carInfoCarStabilityLabel;
+
+	[SerializeField]
+	private UILabel carInfoCarDriftLabel;
+
+	[SerializeField]
+	private UILabel carInfoPartsPerformanceLabel;
+
+	[SerializeField]
+	private UILabel carInfoPartsMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel carInfoPartsAccelerationLabel;
+
+	[SerializeField]
+	private UILabel carInfoPartsStabilityLabel;
+
+	[SerializeField]
+	private UILabel carInfoPartsDriftLabel;
+
+	[SerializeField]
+	private UILabel carInfoTotalPerformanceLabel;
+
+	[SerializeField]
+	private UILabel carInfoTotalMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel carInfoTotalAccelerationLabel;
+
+	[SerializeField]
+	private UILabel carInfoTotalStabilityLabel;
+
+	[SerializeField]
+	private UILabel carInfoTotalDriftLabel;
+
+	[SerializeField]
+	private CarEffectDesc carEffectDescObject;
+
+	[SerializeField]
+	private GameObject upgradeObject;
+
+	[SerializeField]
+	private GameObject upgradeNotice;
+
+	[SerializeField]
+	private GameObject overNotice;
+
+	[SerializeField]
+	private UITexture targetPartsTexture;
+
+	[SerializeField]
+	private UILabel targetNameLabel;
+
+	[SerializeField]
+	private StarBar targetGradeBar;
+
+	[SerializeField]
+	private UILabel targetAccelerationTagLabel;
+
+	[SerializeField]
+	private UILabel targetDriftTagLabel;
+
+	[SerializeField]
+	private UILabel targetMaxSpeedTagLabel;
+
+	[SerializeField]
+	private UILabel targetStabilityTagLabel;
+
+	[SerializeField]
+	private UILabel targetPerformanceLabel;
+
+	[SerializeField]
+	private UILabel targetAccelerationLabel;
+
+	[SerializeField]
+	private UILabel targetDriftLabel;
+
+	[SerializeField]
+	private UILabel targetMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel targetStabilityLabel;
+
+	[SerializeField]
+	private UILabel targetEffectLabel;
+
+	[SerializeField]
+	private UILabel targetRestrictLabel;
+
+	[SerializeField]
+	private UISprite targetRestrictSprite;
+
+	[SerializeField]
+	private UILabel targetBeforeLevelLabel;
+
+	[SerializeField]
+	private UILabel targetLevelMaxLabel;
+
+	[SerializeField]
+	private UILabel targetAfterLevelLabel;
+
+	[SerializeField]
+	private UISprite targetGauge1Sprite;
+
+	[SerializeField]
+	private UISprite targetGauge2Sprite;
+
+	[SerializeField]
+	private GameObject upgradeStartButton;
+
+	[SerializeField]
+	private UILabel upgradeCostLabel;
+
+	[SerializeField]
+	private UITexture sourcePartsTexture;
+
+	[SerializeField]
+	private UILabel sourceNameLabel;
+
+	[SerializeField]
+	private StarBar sourceGradeBar;
+
+	[SerializeField]
+	private UILabel sourceLevelLabel;
+
+	[SerializeField]
+	private UILabel sourceMaxLevelLabel;
+
+	[SerializeField]
+	private UILabel sourceExpPercentLabel;
+
+	[SerializeField]
+	private UISprite sourceExpGaugeSprite;
+
+	[SerializeField]
+	private UILabel sourceAccelerationTagLabel;
+
+	[SerializeField]
+	private UILabel sourceDriftTagLabel;
+
+	[SerializeField]
+	private UILabel sourceMaxSpeedTagLabel;
+
+	[SerializeField]
+	private UILabel sourceStabilityTagLabel;
+
+	[SerializeField]
+	private UILabel sourcePerformanceLabel;
+
+	[SerializeField]
+	private UILabel sourceAccelerationLabel;
+
+	[SerializeField]
+	private UILabel sourceDriftLabel;
+
+	[SerializeField]
+	private UILabel sourceMaxSpeedLabel;
+
+	[SerializeField]
+	private UILabel sourceStabilityLabel;
+
+	[SerializeField]
+	private UILabel sourceEffectLabel;
+
+	[SerializeField]
+	private UILabel sourceRestrictLabel;
+
+	[SerializeField]
+	private UISprite sourceRestrictSprite;
+
+	[SerializeField]
+	private GameObject multiSellButton;
+
+	[SerializeField]
+	private UILabel sellInfoLabel;
+
+	[SerializeField]
+	private UISprite sellBackSprite;
+
+	[SerializeField]
+	private GameObject setEffectButton;
+
+	private List<InvenItem> itemList = new List<InvenItem>();
+
+	private List<InvenSlot> slotList = new List<InvenSlot>();
+
+	private List<InvenItem> currentItemList = new List<InvenItem>();
+
+	private List<InvenSlot> currentSlotList = new List<InvenSlot>();
+
+	private List<InvenItem> combineSelectList = new List<InvenItem>();
+
+	private UIButtonListGroup buttonGroup;
+
+	private long selectedItemID = -1L;
+
+	private int selectedItemListIndex = -1;
+
+	private SORTTYPE sortType;
+
+	private SELLTYPE sellType;
+
+	private int currentCarID = -1;
+
+	private int currentCarGrade;
+
+	private long targetItemID = -1L;
+
+	private STAGE stage;
+
+	private int currentTotalExp = -1;
+
+	private int endTotalExp = -1;
+
+	private int targetPartExpectedLevel = -1;
+
+	private float constantPartsValue1;
+
+	private float constantPartsValue2;
+
+	private bool partsUpgradeScriptPlayed;
+
+	private int upgradeCost;
+
+	private CarAttributes beforeUpgradeAttr;
+
+	private Popup newPopup;
+
+	private long unequipCost;
+
+	private bool bRecv;
+
+	private bool bTimeout;
+
+	public void OnPressItem(InvenItem item, bool isPressed)
+	{
+	}
+
+	public void OnClickItem(InvenItem item)
+	{
+		UXAudio.OnItemSelect();
+		SetSlotSelect(item.GetItemInfo().Itemid);
+		// In multi-sell mode the sell button changes to its active style once at least one
+		// checkbox is ticked. The count is taken from all items, not only the visible ones.
+		if (sellType == SELLTYPE.MULTI)
+		{
+			int num = 0;
+			foreach (InvenItem item2 in itemList)
+			{
+				if (item2.IsMultiSellCheckedSlot())
+				{
+					num++;
+				}
+			}
+			if (num > 0)
+			{
+				sellBackSprite.spriteName = "btn4_blue";
+				sellInfoLabel.text = GameData.Instance.GetGameText("popup_itemsell_sellbtn");
+			}
+			else
+			{
+				sellBackSprite.spriteName = "btn5_orange";
+				sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
+			}
+		}
+		// Outside UPGRADE a click only selects the item. The numbering is still refreshed in case
+		// leftover merge picks remain.
+		if (stage != STAGE.UPGRADE)
+		{
+			ResetPartsCombineCheckIndex();
+			return;
+		}
+		// Tutorial step 262144 moves through states 3, 4 and 5 as the player taps materials. It
+		// uses fixed items at indexes 1 and 2, so the tutorial inventory must hold at least three
+		// materials.
+		if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 3)
+		{
+			GameData.Instance.tutorialState = 4;
+			GameObject gameObject = currentItemList[1].gameObject.transform.parent.gameObject;
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			TextTutorialManager.GetInstance().SetButton(gameObject);
+			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_3"), new Vector3(-320f, 0f, 0f));
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+			TextTutorialManager.GetInstance().PlayTutorial();
+		}
+		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 4)
+		{
+			GameData.Instance.tutorialState = 5;
+			GameObject gameObject2 = currentItemList[2].gameObject.transform.parent.gameObject;
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			TextTutorialManager.GetInstance().SetButton(gameObject2);
+			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_4"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_4"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_4"), new Vector3(-320f, 0f, 0f));
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject2.transform.localPosition);
+			TextTutorialManager.GetInstance().PlayTutorial();
+		}
+		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 5)
+		{
+			GameData.Instance.tutorialState = 6;
+			GameObject gameObject3 = GameObject.Find("UpgradeStartButton");
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			TextTutorialManager.GetInstance().SetButton(gameObject3);
+			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_5"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_5"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_5"), new Vector3(320f, 0f, 0f));
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject3.transform.localPosition);
+			TextTutorialManager.GetInstance().PlayTutorial();
+		}
+		bool flag = !GetPartsCombineCheck(item);
+		if (flag)
+		{
+			bool flag2 = false;
+			InvenItem item3 = GetItem(targetItemID);
+			if (item3 != null)
+			{
+				ItemInfo itemInfo = item3.GetItemInfo();
+				if (itemInfo != null)
+				{
+					S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+					// New materials are refused once the preview has already reached the max
+					// level. Deselecting an item further down is always allowed.
+					if (parts != null && targetPartExpectedLevel >= parts.LevelMax)
+					{
+						flag2 = true;
+					}
+				}
+			}
+			if (flag2)
+			{
+				PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("parts_upgrade_fail_maxlevel"), 1f);
+			}
+			else
+			{
+				SetPartsCombineCheck(item, flag);
+				CheckUpgradeInfo();
+			}
+		}
+		else
+		{
+			SetPartsCombineCheck(item, flag);
+			CheckUpgradeInfo();
+		}
+		// Picks are numbered 1..n in the order they were selected. Removing one renumbers the
+		// rest.
+		ResetPartsCombineCheckIndex();
+	}
+
+	public void OnDoubleClickItem(InvenItem item)
+	{
+	}
+
+	public void OnDragStartItem(InvenItem item)
+	{
+		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(item.GetItemInfo());
+		if (partsWithItemInfo != null)
+		{
+			SetCarSlotSettableCheck(partsWithItemInfo);
+		}
+	}
+
+	public void OnDragMoveItem(InvenItem item, Vector3 delta)
+	{
+	}
+
+	public void OnDragReleaseItem(InvenItem item, InvenSlot startSlot, InvenSlot endSlot)
+	{
+		if ((int)GameData.Instance.tutorialStep == 524288)
+		{
+			// In tutorial step 524288 only a drag from the inventory onto car slot 1 counts. That
+			// equip is applied locally and is never sent to the server; the completion message
+			// inside the callback is what finishes the tutorial.
+			if (startSlot != null && startSlot.GetType() == InvenSlot.TYPE.PARTS_INVEN_SLOT && endSlot != null && endSlot.GetType() == InvenSlot.TYPE.CAR_SLOT && endSlot.GetSettable() && endSlot == slotArray[1])
+			{
+				TextTutorialManager.GetInstance().ReleaseTutorial();
+				TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+				int indexOfSlot = GetIndexOfSlot(endSlot);
+				IList<ItemInfo> list = new List<ItemInfo>();
+				// Equip indexes are 1-based on the wire, so slot i is sent as i + 1. The value 0
+				// means not equipped.
+				list.Add(item.GetItemInfo().ToBuilder().SetEquipindex(indexOfSlot + 1)
+					.SetEquipcarid(GameData.Instance.carIDInPartsSubScene)
+					.Build());
+				GameData.Instance.ApplyItemInfo(list);
+				GameData.Instance.RehashItemInfo();
+				GameEvent.Instance.onUserdataChange();
+				TextTutorialManager.GetInstance().TutorialScriptPlay("Parts_Upgrade_Tutorial_05", 1, delegate
+				{
+					TextTutorialManager.GetInstance().ReleaseTutorial();
+					GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON;
+					GameData.Instance.tutorialState = 0;
+					scrollView.enabled = true;
+					GameData.Instance.PopTutorialItemSetting();
+					GameData.Instance.PopTutorialCarSetting();
+					GameData.Instance.RehashItemInfo();
+					Session.Instance._.Send(MsgUpdateCompletionReq.CreateBuilder().SetUserInfo(UserInfo.CreateBuilder().SetCompletion(917504L)).Build());
+					GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE--Enum_Tutorial_ReinforceParts--Enum_Tutorial_AddParts", EnumCompletion.TUTORIAL_COMPLETION_UI_MINIGAMEPARTS);
+					LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+					{
+						GameData.Instance.NetworkTimeout();
+					});
+					ScriptManager.Instance.Reset();
+				});
+			}
+			UnsetCarSlotSettableCheck();
+		}
+		else
+		{
+			// Dragging a part out of the car needs a free inventory slot. Without one the drop is
+			// ignored, with no message.
+			if (startSlot != null && startSlot.GetType() == InvenSlot.TYPE.CAR_SLOT && endSlot != null && endSlot.GetType() == InvenSlot.TYPE.PARTS_INVEN_SLOT && 0 < GameData.Instance.GetNumPartsInventoryEmptySlot())
+			{
+				bool bChange = false;
+				// An equip index of 0 and a car id of 0 unequip the part. The dragged item is also
+				// passed as the one being removed, so the price request is made for it.
+				StartCoroutine(UnequipParts(currentCarID, 0, 0, item, startSlot.GetCurrentItem(), bChange));
+			}
+			else if (startSlot != null && startSlot.GetType() == InvenSlot.TYPE.PARTS_INVEN_SLOT && endSlot != null && endSlot.GetType() == InvenSlot.TYPE.CAR_SLOT && endSlot.GetSettable())
+			{
+				int indexOfSlot2 = GetIndexOfSlot(endSlot);
+				// The change flag is set only when both ends hold an item.
+				// startSlot.GetCurrentItem() is the dragged item itself, so in practice this tests
+				// whether the target car slot is occupied.
+				bool bChange2 = startSlot.GetCurrentItem() && endSlot.GetCurrentItem();
+				StartCoroutine(UnequipParts(currentCarID, indexOfSlot2 + 1, GameData.Instance.carIDInPartsSubScene, item, endSlot.GetCurrentItem(), bChange2));
+			}
+			UnsetCarSlotSettableCheck();
+		}
+	}
+
+	public void OnClickSlot(InvenSlot slot)
+	{
+		UXAudio.OnItemSelect();
+		switch (slot.GetType())
+		{
+		case InvenSlot.TYPE.ADD_SLOT:
+		{
+			int inventorySlotExpandCash = (int)GameData.Instance.GetVConst("partsSlotExpandCash");
+			int num = (int)GameData.Instance.GetVConst("stepPartsSlot");
+			string text = string.Format(GameData.Instance.GetGameText("popup_slot_expand_text"), num.ToString());
+			newPopup = PopupManager.GetInstance().AddMoneyUseConfirmPopup(text, EnumCost.CASH, inventorySlotExpandCash, delegate(bool bRet)
+			{
+				if (bRet)
+				{
+					// The cash is checked again after confirmation because the popup can stay open
+					// while the balance changes. If it falls short, the player is sent to the
+					// store instead.
+					if (GameData.Instance.user.UserInfo.Cash < inventorySlotExpandCash)
+					{
+						PopupManager.GetInstance().AddCommonPopup(string.Empty, CommonPopup.ICONTYPE.NONE, GameData.Instance.GetGameText("buy_cash"), GameData.Instance.GetGameText("popup_common_move"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool b)
+						{
+							if (b)
+							{
+								PopupManager.GetInstance().AddStorePopup(6);
+							}
+						});
+					}
+					else
+					{
+						newPopup.Close();
+						// Slot type 1 is the parts inventory. The reply arrives through
+						// onUserdataChange, which ends the loading dialog and rebuilds the grid.
+						Session.Instance._.Send(MsgExpandSlotReq.CreateBuilder().SetSlotType(1).Build());
+						LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+						{
+							GameData.Instance.NetworkTimeout();
+						});
+					}
+				}
+			});
+			break;
+		}
+		case InvenSlot.TYPE.LOCK_SLOT:
+		{
+			CarInfo carInfo = GameData.Instance.GetCarInfo(GameData.Instance.carIDInPartsSubScene);
+			int num2 = carInfo.SlotNum;
+			// Asks the server for the price of the next slot, SlotNum + 1. The reply is handled
+			// outside this class.
+			Session.Instance._.Send(MsgCarSlotCostReq.CreateBuilder().SetCarInfo(CarInfo.CreateBuilder().SetCarid(carInfo.Carid).SetSlotNum(num2 + 1)).Build());
+			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+			{
+				GameData.Instance.NetworkTimeout();
+			});
+			break;
+		}
+		}
+	}
+
+	public void OnClickEquip(InvenSlot slot)
+	{
+		if ((int)GameData.Instance.tutorialStep == 524288 || stage != STAGE.EQUIP || !(slot != null))
+		{
+			return;
+		}
+		InvenItem currentItem = slot.GetCurrentItem();
+		if (!(currentItem != null))
+		{
+			return;
+		}
+		UXAudio.OnItemSelect();
+		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+		if (partsWithItemInfo != null)
+		{
+			// A part whose grade is above the car's grade is ignored without any message.
+			if (currentCarGrade < partsWithItemInfo.Grade)
+			{
+				return;
+			}
+			bool bChange = false;
+			// An occupied slot of the same category is replaced first, so a car never holds two
+			// parts of one category this way. Otherwise the first empty active car slot is used.
+			int equipSlotWithSamePartsCategory = GetEquipSlotWithSamePartsCategory(partsWithItemInfo.Category);
+			if (equipSlotWithSamePartsCategory < 0)
+			{
+				equipSlotWithSamePartsCategory = -1;
+				for (int i = 0; i < slotArray.Length; i++)
+				{
+					if (slotArray[i].gameObject.activeSelf && slotArray[i].GetType() == InvenSlot.TYPE.CAR_SLOT && !slotArray[i].GetCurrentItem())
+					{
+						equipSlotWithSamePartsCategory = i;
+						break;
+					}
+				}
+				// When every slot is full and none shares the category, slot 0 is replaced.
+				if (equipSlotWithSamePartsCategory < 0)
+				{
+					equipSlotWithSamePartsCategory = 0;
+					bChange = true;
+				}
+			}
+			else
+			{
+				bChange = true;
+			}
+			StartCoroutine(UnequipParts(currentCarID, equipSlotWithSamePartsCategory + 1, GameData.Instance.carIDInPartsSubScene, currentItem, slotArray[equipSlotWithSamePartsCategory].GetCurrentItem(), bChange));
+		}
+	}
+
+	public void OnClickUnequip(InvenSlot slot)
+	{
+		if (stage != STAGE.EQUIP || !(slot != null))
+		{
+			return;
+		}
+		// Unequipping needs somewhere to put the part. This is checked before the item, so the
+		// message appears even on an empty slot.
+		if (GameData.Instance.GetNumPartsInventoryEmptySlot() <= 0)
+		{
+			PopupManager.GetInstance().AddOneButtonCommonMPopup(OneButtonCommonPopup.TITLE_TYPE.ICON, "ico_alert", GameData.Instance.GetGameText("popup_unavailable_unequip_parts"), GameData.Instance.GetGameText("popup_common_ok"));
+			return;
+		}
+		InvenItem currentItem = slot.GetCurrentItem();
+		if (!(currentItem != null))
+		{
+			return;
+		}
+		UXAudio.OnItemSelect();
+		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+		if (partsWithItemInfo != null)
+		{
+			// Index 0 and car 0 mean unequip. The part is passed as the target too, so its unequip
+			// price is fetched and confirmed.
+			StartCoroutine(UnequipParts(currentCarID, 0, 0, currentItem, currentItem, false));
+		}
+	}
+
+	public void OnClickChecker(InvenSlot slot)
+	{
+	}
+
+	public override void OnClickAndroidBackButton()
+	{
+		if (ScriptManager.Instance.IsProcessing)
+		{
+			ScriptManager.Instance.Reset();
+		}
+		else
+		{
+			OnClickBack();
+		}
+	}
+
+	public override IEnumerator Enter(SubSceneParameter param = null)
+	{
+		// Touch is turned on for the tutorial overlay only while a tutorial is still running.
+		if (GameData.Instance.tutorialStep != EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON)
+		{
+			TextTutorialManager.GetInstance().SetActiveTouch(value: true);
+		}
+		MainsceneUIManager.GetInstance().Set3DBackgroundType(MainsceneUIManager.BGTYPE.SHOWROOM);
+		MainsceneUIManager.GetInstance().fuelCreditGoldPanel.gameObject.SetActive(value: true);
+		MainsceneUIManager.GetInstance().fuelCreditGoldPanel.SetBarStylePrevButton(base.gameObject, "OnClickBack");
+		GameEvent.Instance.onUserdataChange += OnUserdataChange;
+		// A negative id means no car was chosen before entering, so the current car is used.
+		if (GameData.Instance.carIDInPartsSubScene < 0)
+		{
+			GameData.Instance.carIDInPartsSubScene = GameData.Instance.user.UserInfo.Currentcar;
+		}
+		touchBlockPanel.gameObject.SetActive(value: false);
+		CarInfo carInfo = GameData.Instance.GetCarInfo(GameData.Instance.carIDInPartsSubScene);
+		if (carInfo != null)
+		{
+			StartCoroutine(CarImageManager.Instance.IRenderCarToTexture(carInfo, delegate(Texture tex)
+			{
+				if (null != tex)
+				{
+					carTexture.mainTexture = tex;
+				}
+			}, carTexture.width, carTexture.height, 0.08235294f, 0.3372549f));
+		}
+		onDragPanel.gameObject.SetActive(value: true);
+		stage = STAGE.EQUIP;
+		// The sort choice is kept in PlayerPrefs as a string. It defaults to "1" (PERFORMANCE) and
+		// is written back by Exit.
+		if (!PlayerPrefs.HasKey("PARTS_SORT_TYPE"))
+		{
+			PlayerPrefs.SetString("PARTS_SORT_TYPE", "1");
+		}
+		int type = int.Parse(PlayerPrefs.GetString("PARTS_SORT_TYPE"));
+		sortType = (SORTTYPE)type;
+		buttonGroup = GetComponentInChildren<UIButtonListGroup>();
+		buttonGroup.OnButton(type);
+		SetData();
+		GameObject singletoneAudioGO = GameObject.Find("InstanceOf_SingletonAudio");
+		if (null != singletoneAudioGO)
+		{
+			BGMMain componentInChildren = singletoneAudioGO.GetComponentInChildren<BGMMain>();
+			if (null != componentInChildren)
+			{
+				componentInChildren.EnterModal(value: true);
+			}
+		}
+		// Reset on each entry, so the upgrade script plays once per visit.
+		partsUpgradeScriptPlayed = false;
+		yield return null;
+	}
+
+	public override IEnumerator OnFinishSceneTransition()
+	{
+		if ((int)GameData.Instance.tutorialStep == 131072)
+		{
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			scrollView.enabled = false;
+			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			TextTutorialManager.GetInstance().TutorialScriptPlay("Parts_Upgrade_Tutorial_02", 1, delegate
+			{
+				TextTutorialManager.GetInstance().ReleaseTutorial();
+				GameData.Instance.tutorialState = 2;
+				GameObject gameObject = GameObject.Find("InvenSlot2");
+				TextTutorialManager.GetInstance().SetButton(gameObject);
+				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+				TextTutorialManager.GetInstance().PlayTutorial(0f);
+				ScriptManager.Instance.Reset();
+			});
+		}
+		else if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			scrollView.enabled = false;
+			GameData.Instance.tutorialState = 2;
+			GameObject gameObject2 = GameObject.Find("PartsInfoWindow/UpgradeButton");
+			TextTutorialManager.GetInstance().SetButton(gameObject2);
+			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_1"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_1"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_1"), new Vector3(0f, 0f, 0f));
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject2.transform.localPosition);
+			TextTutorialManager.GetInstance().PlayTutorial();
+		}
+		else
+		{
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+		}
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.SCENE_PARTSUGRADE);
+		yield return null;
+	}
+
+	public override void Exit()
+	{
+		GameData.Instance.SaveSortType("PARTS_SORT_TYPE", (int)sortType);
+		GameObject gameObject = GameObject.Find("InstanceOf_SingletonAudio");
+		if (null != gameObject)
+		{
+			BGMMain componentInChildren = gameObject.GetComponentInChildren<BGMMain>();
+			if (null != componentInChildren)
+			{
+				componentInChildren.EnterModal(value: false);
+			}
+		}
+		// Unsubscribes here to mirror the subscription in Enter. Otherwise a later data change
+		// would call SetData on a screen that has been torn down.
+		GameEvent.Instance.onUserdataChange -= OnUserdataChange;
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.SCENE_NONE);
+		// The inventory slots, items, car-slot items and any item still being dragged on the drag
+		// panel are destroyed, so the next Enter starts from nothing.
+		DestroySlot();
+		DestroyItem();
+		DestroyCarSlotItem();
+		DestoryOnDragItem();
+		onDragPanel.gameObject.SetActive(value: false);
+	}
+
+	private void SetLabels()
+	{
+		string gameText = GameData.Instance.GetGameText("attribMaxSpd");
+		string gameText2 = GameData.Instance.GetGameText("attribAcc");
+		string gameText3 = GameData.Instance.GetGameText("attribStability");
+		string gameText4 = GameData.Instance.GetGameText("attribDrift");
+		partsInfoAccelerationTagLabel.text = gameText2;
+		partsInfoDriftTagLabel.text = gameText4;
+		partsInfoMaxSpeedTagLabel.text = gameText;
+		partsInfoStabilityTagLabel.text = gameText3;
+		carInfoAccelerationTagLabel.text = gameText2;
+		carInfoDriftTagLabel.text = gameText4;
+		carInfoMaxSpeedTagLabel.text = gameText;
+		carInfoStabilityTagLabel.text = gameText3;
+		targetAccelerationTagLabel.text = gameText2;
+		targetDriftTagLabel.text = gameText4;
+		targetMaxSpeedTagLabel.text = gameText;
+		targetStabilityTagLabel.text = gameText3;
+		sourceAccelerationTagLabel.text = gameText2;
+		sourceDriftTagLabel.text = gameText4;
+		sourceMaxSpeedTagLabel.text = gameText;
+		sourceStabilityTagLabel.text = gameText3;
+	}
+
+	private void Start()
+	{
+		SetLabels();
+		constantPartsValue1 = (float)GameData.Instance.GetVConstNumber("constantPartsValue1", 0.13);
+		constantPartsValue2 = (float)GameData.Instance.GetVConstNumber("constantPartsValue2", 0.172);
+	}
+
+	private void DestroySlot()
+	{
+		if (slotList == null || slotList.Count == 0)
+		{
+			return;
+		}
+		foreach (InvenSlot slot in slotList)
+		{
+			if (slot != null && slot.gameObject != null)
+			{
+				Object.Destroy(slot.gameObject);
+			}
+		}
+		slotList.Clear();
+	}
+
+	private void DestroyItem()
+	{
+		if (itemList == null || itemList.Count == 0)
+		{
+			return;
+		}
+		foreach (InvenItem item in itemList)
+		{
+			if (item != null && item.gameObject != null)
+			{
+				Object.Destroy(item.gameObject);
+			}
+		}
+		itemList.Clear();
+	}
+
+	private void DestroyCarSlotItem()
+	{
+		InvenSlot[] array = slotArray;
+		foreach (InvenSlot invenSlot in array)
+		{
+			InvenItem currentItem = invenSlot.GetCurrentItem();
+			if (currentItem != null)
+			{
+				Object.Destroy(currentItem.gameObject);
+				invenSlot.SetItem(null);
+			}
+		}
+	}
+
+	private void DestoryOnDragItem()
+	{
+		if (null == onDragPanel.transform)
+		{
+			return;
+		}
+		for (int i = 0; i < onDragPanel.transform.childCount; i++)
+		{
+			if (null != onDragPanel.transform.GetChild(i))
+			{
+				Object.Destroy(onDragPanel.transform.GetChild(i).gameObject);
+			}
+		}
+	}
+
+	private void OnUserdataChange()
+	{
+		// Every server reply that changes user data ends up here. Ending the loading dialog first
+		// closes the spinner opened by the request.
+		LoadingDialog.Instance.EndLoad();
+		SetData();
+	}
+
+	private void SetData()
+	{
+		DestoryOnDragItem();
+		SetCarInfoWindow(GameData.Instance.carIDInPartsSubScene);
+		int num = GameData.Instance.user.UserInfo.PartsSlotNum;
+		int overPartsCount = GetOverPartsCount();
+		int num2 = (int)GameData.Instance.GetVConst("partsSlotMax");
+		// One extra slot is counted for the add-slot while the inventory is below partsSlotMax.
+		// This has to match the layout in SetSlotList, or else the count compared below would
+		// differ on every refresh and the slots would be rebuilt each time.
+		if (num < num2)
+		{
+			num++;
+		}
+		int num3 = num + overPartsCount;
+		sellType = SELLTYPE.ONLYONE;
+		sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
+		sellBackSprite.spriteName = "btn5_orange_dark";
+		foreach (InvenItem item in itemList)
+		{
+			item.ShowChecker(show: false);
+		}
+		// The slot objects are rebuilt only when their number changes, for example after an
+		// expansion or when the over-capacity count changes. Otherwise only the items are rebuilt.
+		// The selection is cleared first so that it does not point at a destroyed slot.
+		if (slotList.Count != num3)
+		{
+			SetSlotSelect(-1L);
+			SetSlotList();
+			SetItemList();
+		}
+		else
+		{
+			SetItemList();
+		}
+		// Reapplying the current stage rebuilds the visible lists, the positions and the sort
+		// after every change to user data.
+		SetStage(stage);
+	}
+
+	private void SetSlotList()
+	{
+		DestroySlot();
+		int num = GameData.Instance.user.UserInfo.PartsSlotNum;
+		int overPartsCount = GetOverPartsCount();
+		int num2 = (int)GameData.Instance.GetVConst("partsSlotMax");
+		for (int i = 0; i < num; i++)
+		{
+			GameObject gameObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			gameObject.transform.parent = scrollView.transform;
+			gameObject.transform.localScale = Vector3.one;
+			InvenSlot component = gameObject.GetComponent<InvenSlot>();
+			component.SetSize(128, 128);
+			component.SetData(this, InvenSlot.TYPE.PARTS_INVEN_SLOT);
+			slotList.Add(component);
+		}
+		if (num < num2)
+		{
+			GameObject gameObject2 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			gameObject2.transform.parent = scrollView.transform;
+			gameObject2.transform.localScale = Vector3.one;
+			InvenSlot component2 = gameObject2.GetComponent<InvenSlot>();
+			component2.SetSize(128, 128);
+			component2.SetData(this, InvenSlot.TYPE.ADD_SLOT);
+			slotList.Add(component2);
+		}
+		for (int j = 0; j < overPartsCount; j++)
+		{
+			GameObject gameObject3 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			gameObject3.transform.parent = scrollView.transform;
+			gameObject3.transform.localScale = Vector3.one;
+			gameObject3.name = "OverSlot_" + j;
+			InvenSlot component3 = gameObject3.GetComponent<InvenSlot>();
+			component3.SetSize(128, 128);
+			component3.SetData(this, InvenSlot.TYPE.OVER_SLOT);
+			slotList.Add(component3);
+		}
+	}
+
+	private void SetItemList()
+	{
+		DestroyItem();
+		CarInfo carInfo = GameData.Instance.GetCarInfo(currentCarID);
+		if (carInfo == null)
+		{
+			return;
+		}
+		S_Car carType = GameData.Instance.GetCarType(carInfo.Cartype);
+		Color color = new Color(0.75686276f, 0.36862746f, 0.36862746f, 1f);
+		foreach (KeyValuePair<int, ItemInfo> item in GameData.Instance.itemArray)
+		{
+			ItemInfo value = item.Value;
+			S_Part parts = GameData.Instance.GetParts(value.Itemtype);
+			// Only part items that are not equipped (Equipindex of 0 or less) go into the
+			// inventory grid. Equipped parts appear in the car slots instead.
+			if (GameData.Instance.GetParts(value.Itemtype) != null && value.Equipindex <= 0)
+			{
+				GameObject gameObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
+				InvenItem component = gameObject.GetComponent<InvenItem>();
+				component.SetData(this, value);
+				component.SetSize(128, 128);
+				component.SetDragEnable(enable: true);
+				// Parts whose grade is above the car's grade are tinted red. RearrangeItemPosition
+				// later reads this colour to decide whether equipping is allowed.
+				component.SetItemTextureColor((carType.Grade >= parts.Grade) ? Color.white : color);
+				itemList.Add(component);
+			}
+		}
+	}
+
+	private void SetCurrentSlotList(int numSlot)
+	{
+		currentSlotList.Clear();
+		switch (stage)
+		{
+		case STAGE.EQUIP:
+			foreach (InvenSlot slot in slotList)
+			{
+				slot.gameObject.SetActive(value: true);
+				if (slot.GetType() != InvenSlot.TYPE.ADD_SLOT && slot.GetType() != InvenSlot.TYPE.OVER_SLOT)
+				{
+					slot.SetSlotType(InvenSlot.TYPE.PARTS_INVEN_SLOT);
+				}
+				currentSlotList.Add(slot);
+			}
+			break;
+		case STAGE.UPGRADE:
+			{
+				for (int i = 0; i < slotList.Count; i++)
+				{
+					if (slotList[i].GetType() != InvenSlot.TYPE.ADD_SLOT && slotList[i].GetType() != InvenSlot.TYPE.OVER_SLOT)
+					{
+						slotList[i].SetSlotType(InvenSlot.TYPE.NORMAL);
+					}
+					// The number of slots shown in UPGRADE equals the number of materials, so the
+					// grid shrinks to fit. Slots past that count are hidden rather than destroyed.
+					if (i < numSlot)
+					{
+						slotList[i].gameObject.SetActive(value: true);
+						currentSlotList.Add(slotList[i]);
+					}
+					else
+					{
+						slotList[i].gameObject.SetActive(value: false);
+					}
+				}
+				break;
+			}
+		}
+	}
+
+	private int SetCurrentItemList()
+	{
+		currentItemList.Clear();
+		int result = 0;
+		switch (stage)
+		{
+		case STAGE.EQUIP:
+			{
+				ClearPartsCombineList();
+				foreach (InvenItem item in itemList)
+				{
+					item.gameObject.SetActive(value: true);
+					currentItemList.Add(item);
+					result++;
+				}
+				break;
+			}
+		case STAGE.UPGRADE:
+			{
+				ClearPartsCombineList();
+				ItemInfo itemInfo = GameData.Instance.GetItemInfo(targetItemID);
+				if (itemInfo != null)
+				{
+					S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+					foreach (InvenItem item2 in itemList)
+					{
+						S_Part parts2 = GameData.Instance.GetParts(item2.GetItemInfo().Itemtype);
+						// In UPGRADE stage only parts of the target's category are shown as
+						// materials, and the target itself is excluded. Every other item is
+						// hidden.
+						if (targetItemID != item2.GetItemInfo().Itemid && parts2.Category == parts.Category)
+						{
+							item2.gameObject.SetActive(value: true);
+							currentItemList.Add(item2);
+							result++;
+						}
+						else
+						{
+							item2.gameObject.SetActive(value: false);
+						}
+					}
+				}
+				break;
+			}
+		}
+		return result;
+	}
+
+	private void SetStage(STAGE _stage)
+	{
+		STAGE sTAGE = stage;
+		stage = _stage;
+		InvenItem invenItem = null;
+		switch (stage)
+		{
+		case STAGE.EQUIP:
+		{
+			equipObject.SetActive(value: true);
+			upgradeObject.SetActive(value: false);
+			upgradeNotice.SetActive(value: false);
+			overNotice.SetActive(value: false);
+			int numSlot = SetCurrentItemList();
+			SetCurrentSlotList(numSlot);
+			// When returning to EQUIP, the merge target is selected again so that the info window
+			// stays on the same part.
+			if (sTAGE == STAGE.EQUIP)
+			{
+				invenItem = GetItem(selectedItemID);
+			}
+			else if (sTAGE == STAGE.UPGRADE)
+			{
+				invenItem = GetItem(targetItemID);
+			}
+			break;
+		}
+		case STAGE.UPGRADE:
+		{
+			equipObject.SetActive(value: false);
+			upgradeObject.SetActive(value: true);
+			upgradeNotice.SetActive(value: true);
+			overNotice.SetActive(value: false);
+			// Entering UPGRADE from EQUIP turns the current selection into the merge target and
+			// clears the selection, which then refers to the material being inspected.
+			if (sTAGE == STAGE.EQUIP)
+			{
+				targetItemID = selectedItemID;
+				selectedItemID = -1L;
+			}
+			int numSlot2 = SetCurrentItemList();
+			SetCurrentSlotList(numSlot2);
+			SetTargetWindow(GetItem(targetItemID));
+			CheckUpgradeInfo();
+			break;
+		}
+		}
+		RearrangeSlotPosition();
+		RearrangeItemPosition();
+		SetSortType(sortType);
+		// Multi-sell needs at least two loose parts. The button is only ever disabled here;
+		// SetPartsInfoWindow turns it back on.
+		if (itemList.Count < 2)
+		{
+			CommonFunction.SetButtonEnabled(multiSellButton, enabled: false);
+		}
+		if (GameData.Instance.tutorialStep != EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON)
+		{
+			// During a tutorial some item is always selected, because the tutorial steps point at
+			// concrete items. When the tutorial is complete, the selection is left empty instead.
+			if (invenItem == null && currentItemList.Count > 0)
+			{
+				invenItem = currentItemList[0];
+			}
+			if (invenItem != null)
+			{
+				SetSlotSelect(invenItem.GetItemInfo().Itemid);
+			}
+		}
+	}
+
+	private void SetSortType(SORTTYPE _sortType)
+	{
+		sortType = _sortType;
+		buttonGroup.OnButton((int)_sortType);
+		SortItemList(sortType, currentItemList);
+		RearrangeItemPosition();
+		SetSlotSelect(selectedItemID);
+	}
+
+	private void RearrangeSlotPosition()
+	{
+		bool flag = false;
+		float num2 = 0f;
+		int num3 = 0;
+		for (int i = 0; i < currentSlotList.Count; i++)
+		{
+			// Slots are laid out four per row, 153 units apart horizontally and 145 units apart
+			// vertically, starting at y = 200. Index 5 goes to column 1, row 1, at (-73, 55).
+			int num4 = (i + num3) % 4;
+			int num5 = (i + num3) / 4;
+			num2 = (float)num5 * -145f + 200f;
+			if (currentSlotList[i].GetType() == InvenSlot.TYPE.OVER_SLOT)
+			{
+				if (!flag)
+				{
+					flag = true;
+					overNotice.SetActive(value: true);
+					// The first over-capacity slot always starts a new row. num3 pads the running
+					// index up to the next multiple of 4. If six normal slots come first, num3
+					// becomes 2, and the over slot lands at index 8, which is the start of row 2.
+					if (num4 > 0)
+					{
+						num3 = 4 - num4;
+					}
+					num4 = (i + num3) % 4;
+					num5 = (i + num3) / 4;
+					num2 = (float)num5 * -145f + 200f;
+					overNotice.transform.localPosition = new Vector3(0f, num2, 0f);
+				}
+				// Over-capacity slots are shifted a further 150 units down. This leaves room for
+				// the notice placed above them.
+				num2 -= 150f;
+			}
+			currentSlotList[i].gameObject.transform.localPosition = new Vector3((float)num4 * 153f - 226f, num2, 1f);
+		}
+		// The upgrade notice is placed 135 units below whichever row was laid out last. An empty
+		// slot list leaves num2 at 0, so the notice sits at y = -135.
+		upgradeNotice.transform.localPosition = new Vector3(0f, num2 - 135f, 0f);
+		scrollView.ResetPosition();
+	}
+
+	private void RearrangeItemPosition()
+	{
+		bool flag = true;
+		int num = 0;
+		for (int i = 0; i < currentSlotList.Count; i++)
+		{
+			// Items fill the slots in list order and skip the add-slot. Slots beyond the item
+			// count are cleared, so that slots reused from an earlier stage or sort do not keep
+			// old items.
+			if (currentSlotList[i].GetType() != InvenSlot.TYPE.ADD_SLOT)
+			{
+				if (num < currentItemList.Count)
+				{
+					currentSlotList[i].SetItem(currentItemList[num]);
+					// Equipping is enabled only for items drawn in white. SetItemList tints a part
+					// red when its grade is above the car's grade, so this comparison of colours
+					// stands in for the grade check.
+					currentSlotList[i].SetPartsEquipEnable(currentItemList[num].GetItemTextureColor().Equals(Color.white) == flag);
+				}
+				else
+				{
+					currentSlotList[i].SetItem(null);
+				}
+				num++;
+			}
+		}
+	}
+
+	private void SortItemList(SORTTYPE sortType, List<InvenItem> list)
+	{
+		int result = 0;
+		switch (sortType)
+		{
+		case SORTTYPE.PERFORMANCE:
+			list.Sort(delegate(InvenItem a, InvenItem b)
+			{
+				ItemInfo itemInfo = a.GetItemInfo();
+				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+				ItemInfo itemInfo2 = b.GetItemInfo();
+				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
+				result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+				if (result == 0)
+				{
+					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+				}
+				if (result == 0)
+				{
+					result = parts2.Grade.CompareTo(parts.Grade);
+				}
+				if (result == 0)
+				{
+					result = parts2.Category.CompareTo(parts.Category);
+				}
+				return result;
+			});
+			break;
+		case SORTTYPE.GRADE:
+			list.Sort(delegate(InvenItem a, InvenItem b)
+			{
+				ItemInfo itemInfo = a.GetItemInfo();
+				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+				ItemInfo itemInfo2 = b.GetItemInfo();
+				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
+				result = parts2.Grade.CompareTo(parts.Grade);
+				if (result == 0)
+				{
+					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+				}
+				if (result == 0)
+				{
+					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+				}
+				if (result == 0)
+				{
+					result = parts2.Category.CompareTo(parts.Category);
+				}
+				return result;
+			});
+			break;
+		case SORTTYPE.LEVEL:
+			list.Sort(delegate(InvenItem a, InvenItem b)
+			{
+				ItemInfo itemInfo = a.GetItemInfo();
+				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+				ItemInfo itemInfo2 = b.GetItemInfo();
+				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
+				result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+				if (result == 0)
+				{
+					result = parts2.Grade.CompareTo(parts.Grade);
+				}
+				if (result == 0)
+				{
+					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+				}
+				if (result == 0)
+				{
+					result = parts2.Category.CompareTo(parts.Category);
+				}
+				return result;
+			});
+			break;
+		case SORTTYPE.CATEGORY:
+			list.Sort(delegate(InvenItem a, InvenItem b)
+			{
+				ItemInfo itemInfo = a.GetItemInfo();
+				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+				ItemInfo itemInfo2 = b.GetItemInfo();
+				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
+				result = parts2.Category.CompareTo(parts.Category);
+				if (result == 0)
+				{
+					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+				}
+				if (result == 0)
+				{
+					result = parts2.Grade.CompareTo(parts.Grade);
+				}
+				if (result == 0)
+				{
+					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+				}
+				return result;
+			});
+			break;
+		}
+		toggleGroup.SetToggleOn((int)sortType);
+	}
+
+	private void SetCarInfoWindow(int carID)
+	{
+		currentCarID = carID;
+		CarInfo carInfo = GameData.Instance.GetCarInfo(currentCarID);
+		if (carInfo != null)
+		{
+			S_Car carType = GameData.Instance.GetCarType(carInfo.Cartype);
+			currentCarGrade = carType.Grade;
+			// Three totals are built: the car without parts, the parts alone with no girl and no
+			// other bonuses, and the full total. The parts row shows signed deltas, and zero is
+			// drawn as +0.
+			CarAttributes carTotalAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, blueprint: true, parts: false, view: true, upgrade: true, belt: true, likability: true);
+			CarAttributes carTotalAttribute2 = GameData.Instance.GetCarTotalAttribute(currentCarID, -1, blueprint: false, parts: true, view: false, upgrade: false, belt: false, likability: false);
+			CarAttributes carTotalAttribute3 = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, blueprint: true, parts: true, view: true, upgrade: true, belt: true, likability: true);
+			carGradeBar.SetNumStar(currentCarGrade);
+			carGradeBarInfo.SetNumStar(currentCarGrade);
+			carInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();
+			carInfoCarPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute).ToString();
+			carInfoCarMaxSpeedLabel.text = carTotalAttribute.AttribMaxSpd.ToString();
+			carInfoCarAccelerationLabel.text = carTotalAttribute.AttribAcc.ToString();
+			carInfoCarStabilityLabel.text = carTotalAttribute.AttribStability.ToString();
+			carInfoCarDriftLabel.text = carTotalAttribute.AttribDrift.ToString();
+			carInfoLevelLabel.text = $"LV{carInfo.UpgradeLevel}";
+			GameData.Instance.GetCarNameWithPostfix(carInfo, carInfoNameLabel);
+			carInfoPartsPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute2).ToString("+#;-#;+0");
+			carInfoPartsMaxSpeedLabel.text = carTotalAttribute2.AttribMaxSpd.ToString("+#;-#;+0");
+			carInfoPartsAccelerationLabel.text = carTotalAttribute2.AttribAcc.ToString("+#;-#;+0");
+			carInfoPartsStabilityLabel.text = carTotalAttribute2.AttribStability.ToString("+#;-#;+0");
+			carInfoPartsDriftLabel.text = carTotalAttribute2.AttribDrift.ToString("+#;-#;+0");
+			CommonFunction.SetLabelColorByValue(carInfoPartsPerformanceLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsMaxSpeedLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsAccelerationLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsStabilityLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsDriftLabel, typeZeroIsPositive: true);
+			carInfoTotalPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();
+			carInfoTotalMaxSpeedLabel.text = carTotalAttribute3.AttribMaxSpd.ToString();
+			carInfoTotalAccelerationLabel.text = carTotalAttribute3.AttribAcc.ToString();
+			carInfoTotalStabilityLabel.text = carTotalAttribute3.AttribStability.ToString();
+			carInfoTotalDriftLabel.text = carTotalAttribute3.AttribDrift.ToString();
+			inUseLabel.enabled = (GameData.Instance.user.UserInfo.Currentcar == currentCarID);
+			exhibitLabel.enabled = carInfo.IsExhibited;
+			int num2 = carType.Slot;
+			int slotNum = carInfo.SlotNum;
+			DestroyCarSlotItem();
+			// The car UI always has four slots. Slots at or past the car type's Slot count are
+			// CLOSED, slots past the purchased SlotNum are LOCKED and can be bought, and the rest
+			// are usable CAR_SLOTs.
+			for (int i = 0; i < 4; i++)
+			{
+				if (i >= num2)
+				{
+					slotArray[i].SetData(this, InvenSlot.TYPE.CLOSED_SLOT);
+					slotArray[i].gameObject.SetActive(value: true);
+					continue;
+				}
+				slotArray[i].gameObject.SetActive(value: true);
+				if (i >= slotNum)
+				{
+					slotArray[i].SetData(this, InvenSlot.TYPE.LOCK_SLOT);
+					continue;
+				}
+				slotArray[i].SetData(this, InvenSlot.TYPE.CAR_SLOT);
+				// partOfCar is keyed by car id and then by the 1-based equip index.
+				if (GameData.Instance.partOfCar.TryGetValue(carID, out var value) && value.TryGetValue(i + 1, out var value2))
+				{
+					GameObject obj = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
+					InvenItem component = obj.GetComponent<InvenItem>();
+					component.SetData(this, value2);
+					component.SetSize(128, 128);
+					component.restriction = UIDragDropItem.Restriction.None;
+					slotArray[i].SetItem(component);
+				}
+			}
+			return;
+		}
+	}
+
+	private void SetPartsInfoWindow(InvenItem item)
+	{
+		if (item == null)
+		{
+			partsInfoNameLabel.text = string.Empty;
+			partsInfoGradeBar.SetNumStar(0);
+			partsInfoLevelLabel.text = string.Empty;
+			partsInfoMaxLevelLabel.text = string.Empty;
+			partsInfoExpPercentLabel.text = "0%";
+			partsInfoExpGaugeSprite.fillAmount = 0f;
+			partsInfoPerformanceLabel.text = string.Empty;
+			partsInfoAccelerationLabel.text = string.Empty;
+			partsInfoDriftLabel.text = string.Empty;
+			partsInfoMaxSpeedLabel.text = string.Empty;
+			partsInfoStabilityLabel.text = string.Empty;
+			effectLabel.text = string.Empty;
+			restrictLabel.enabled = false;
+			restrictSprite.enabled = false;
+			CommonFunction.SetButtonEnabled(sellButton, enabled: false);
+			sellPriceLabel.text = "0";
+			partsInfoPartsTexture.enabled = false;
+			partsInfoPartsTexture.mainTexture = null;
+			CommonFunction.SetButtonEnabled(upgradeButton, enabled: false);
+			effectInfoObject.SetActive(value: false);
+			setEffectViewer.SetActive(value: false);
+			setEffectButton.SetActive(value: false);
+			return;
+		}
+		setEffectButton.SetActive(value: false);
+		effectInfoObject.SetActive(value: false);
+		ItemInfo itemInfo = item.GetItemInfo();
+		S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+		CarAttributes attributes = itemInfo.Attributes;
+		partsInfoPartsTexture.enabled = true;
+		partsInfoPartsTexture.mainTexture = item.GetItemTexture();
+		CommonFunction.SetButtonEnabled(upgradeButton, enabled: true);
+		SetPartsEffect(parts);
+		partsInfoNameLabel.text = GameData.Instance.GetContentText(parts.Name);
+		partsInfoGradeBar.SetNumStar(parts.Grade);
+		S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
+		// The exp fraction is the exp within the current level divided by that level's
+		// requirement. 30 of 120 shows as 25%.
+		float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+		partsInfoLevelLabel.text = "LV" + itemInfo.ItemLevel;
+		partsInfoMaxLevelLabel.text = "LV" + parts.LevelMax;
+		partsInfoExpPercentLabel.text = ((int)(num * 100f)).ToString() + "%";
+		partsInfoExpGaugeSprite.fillAmount = num;
+		partsInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
+		partsInfoAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
+		partsInfoDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
+		partsInfoMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
+		partsInfoStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
+		CommonFunction.SetLabelColorByValue(partsInfoPerformanceLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(partsInfoAccelerationLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(partsInfoDriftLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(partsInfoMaxSpeedLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(partsInfoStabilityLabel, typeZeroIsPositive: true);
+		// In multi-sell mode single sell and upgrade stay disabled even when a part is selected.
+		if (sellType == SELLTYPE.MULTI)
+		{
+			CommonFunction.SetButtonEnabled(sellButton, enabled: false);
+			CommonFunction.SetButtonEnabled(upgradeButton, enabled: false);
+		}
+		else
+		{
+			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
+			CommonFunction.SetButtonEnabled(upgradeButton, enabled: true);
+		}
+		CommonFunction.SetButtonEnabled(multiSellButton, enabled: true);
+		sellPriceLabel.text = partLevel.SellPrice.ToString("N0");
+		restrictLabel.enabled = true;
+		restrictSprite.enabled = true;
+		restrictLabel.text = string.Format(GameData.Instance.GetGameText("parts_equip_restriction"), parts.Grade);
+	}
+
+	private void SetPartsEffect(S_Part sPart)
+	{
+		if (sPart.HasSetid)
+		{
+			setEffectButton.SetActive(value: true);
+			setEffectViewer.SetActive(value: true);
+			SetEffectViewer component = setEffectViewer.GetComponent<SetEffectViewer>();
+			component.SetData(currentCarID, sPart.Setid, 3);
+		}
+		else
+		{
+			setEffectViewer.SetActive(value: false);
+		}
+		if (sPart.HasFunctionIdx)
+		{
+			effectInfoObject.SetActive(value: true);
+			effectLabel.text = string.Format(GameData.Instance.GetGameText("PartsEffectText_" + sPart.FunctionIdx.ToString("00")), (sPart.FunctionAmount * 100f).ToString());
+			setEffectViewer.transform.localPosition = new Vector3(-140f, 2f, 0f);
+		}
+		else
+		{
+			setEffectViewer.transform.localPosition = new Vector3(-140f, 38f, 0f);
+			effectInfoObject.SetActive(value: false);
+		}
+	}
+
+	private void SetTargetWindow(InvenItem item)
+	{
+		if (item != null)
+		{
+			ItemInfo itemInfo = item.GetItemInfo();
+			S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+			CarAttributes attributes = itemInfo.Attributes;
+			targetPartsTexture.enabled = true;
+			targetPartsTexture.mainTexture = item.GetItemTexture();
+			targetNameLabel.text = GameData.Instance.GetContentText(parts.Name);
+			targetGradeBar.SetNumStar(parts.Grade);
+			S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
+			float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+			targetBeforeLevelLabel.text = "Lv." + itemInfo.ItemLevel;
+			targetLevelMaxLabel.text = "(" + GameData.Instance.GetGameText("max") + "Lv." + parts.LevelMax + ")";
+			targetGauge1Sprite.fillAmount = num;
+			targetGauge2Sprite.fillAmount = num;
+			currentTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts, itemInfo.ItemLevel, itemInfo.ItemExp);
+			targetPerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
+			targetAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
+			targetDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
+			targetMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
+			targetStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
+			CommonFunction.SetLabelColorByValue(targetPerformanceLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(targetAccelerationLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(targetDriftLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(targetMaxSpeedLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(targetStabilityLabel, typeZeroIsPositive: true);
+			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
+			sellPriceLabel.text = parts.SellPrice.ToString("N0");
+			if (parts.HasFunctionIdx)
+			{
+				targetEffectLabel.text = string.Format(GameData.Instance.GetGameText("PartsEffectText_" + parts.FunctionIdx.ToString("00")), (parts.FunctionAmount * 100f).ToString());
+			}
+			else
+			{
+				targetEffectLabel.text = "-";
+			}
+			if (parts.Restriction > 0)
+			{
+				targetRestrictLabel.enabled = true;
+				targetRestrictSprite.enabled = true;
+				targetRestrictLabel.text = string.Format(GameData.Instance.GetGameText("parts_equip_restriction"), parts.Grade);
+			}
+			else
+			{
+				targetRestrictSprite.enabled = false;
+				targetRestrictLabel.enabled = false;
+			}
+		}
+	}
+
+	private void SetSourceWindow(InvenItem item)
+	{
+		if (item == null)
+		{
+			sourceNameLabel.text = string.Empty;
+			sourceGradeBar.SetNumStar(0);
+			sourceLevelLabel.text = string.Empty;
+			sourceMaxLevelLabel.text = string.Empty;
+			sourceExpPercentLabel.text = "0%";
+			sourceExpGaugeSprite.fillAmount = 0f;
+			sourcePerformanceLabel.text = string.Empty;
+			sourceAccelerationLabel.text = string.Empty;
+			sourceDriftLabel.text = string.Empty;
+			sourceMaxSpeedLabel.text = string.Empty;
+			sourceStabilityLabel.text = string.Empty;
+			sourceEffectLabel.text = string.Empty;
+			sourceRestrictLabel.enabled = false;
+			sourceRestrictSprite.enabled = false;
+			sourcePartsTexture.enabled = false;
+			sourcePartsTexture.mainTexture = null;
+			return;
+		}
+		ItemInfo itemInfo = item.GetItemInfo();
+		S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+		CarAttributes attributes = itemInfo.Attributes;
+		sourcePartsTexture.enabled = true;
+		sourcePartsTexture.mainTexture = item.GetItemTexture();
+		sourceNameLabel.text = GameData.Instance.GetContentText(parts.Name);
+		sourceGradeBar.SetNumStar(parts.Grade);
+		S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
+		float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+		sourceLevelLabel.text = "Lv." + itemInfo.ItemLevel;
+		sourceMaxLevelLabel.text = "(" + GameData.Instance.GetGameText("max") + "Lv." + parts.LevelMax + ")";
+		sourceExpPercentLabel.text = ((int)(num * 100f)).ToString() + "%";
+		sourceExpGaugeSprite.fillAmount = num;
+		sourcePerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
+		sourceAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
+		sourceDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
+		sourceMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
+		sourceStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
+		CommonFunction.SetLabelColorByValue(sourcePerformanceLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(sourceAccelerationLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(sourceDriftLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(sourceMaxSpeedLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(sourceStabilityLabel, typeZeroIsPositive: true);
+		CommonFunction.SetButtonEnabled(sellButton, enabled: true);
+		sellPriceLabel.text = parts.SellPrice.ToString("N0");
+		if (parts.HasFunctionIdx)
+		{
+			sourceEffectLabel.text = string.Format(GameData.Instance.GetGameText("PartsEffectText_" + parts.FunctionIdx.ToString("00")), (parts.FunctionAmount * 100f).ToString());
+		}
+		else
+		{
+			sourceEffectLabel.text = "-";
+		}
+		if (parts.Restriction > 0)
+		{
+			sourceRestrictLabel.enabled = true;
+			sourceRestrictSprite.enabled = true;
+			sourceRestrictLabel.text = string.Format(GameData.Instance.GetGameText("parts_equip_restriction"), parts.Grade);
+		}
+		else
+		{
+			sourceRestrictSprite.enabled = false;
+			sourceRestrictLabel.enabled = false;
+		}
+	}
+
+	private void SetSlotSelect(long itemID)
+	{
+		selectedItemID = itemID;
+		// This is -1 when the item is not in the current list, for example when it is an equipped
+		// part or is hidden in UPGRADE stage.
+		selectedItemListIndex = currentItemList.IndexOf(GetItem(selectedItemID));
+		InvenSlot invenSlot = null;
+		bool flag = false;
+		bool checkSelectMultiSell = sellType == SELLTYPE.MULTI;
+		foreach (InvenSlot slot in slotList)
+		{
+			InvenItem currentItem = slot.GetCurrentItem();
+			if (currentItem != null)
+			{
+				if (currentItem.GetItemInfo().Itemid == itemID)
+				{
+					slot.SetSelect(check: true, checkSelectMultiSell);
+					invenSlot = slot;
+					flag = true;
+				}
+				else
+				{
+					slot.SetSelect(check: false, checkSelectMultiSell);
+				}
+			}
+			else
+			{
+				slot.SetSelect(check: false, checkSelectMultiSell);
+			}
+		}
+		InvenSlot[] array = slotArray;
+		foreach (InvenSlot invenSlot2 in array)
+		{
+			InvenItem currentItem2 = invenSlot2.GetCurrentItem();
+			if (currentItem2 != null)
+			{
+				if (currentItem2.GetItemInfo().Itemid == itemID)
+				{
+					invenSlot2.SetSelect(check: true);
+					invenSlot = invenSlot2;
+				}
+				else
+				{
+					invenSlot2.SetSelect(check: false);
+				}
+			}
+		}
+		// The scroll view only scrolls to inventory slots. A selected car slot updates the info
+		// window but does not scroll anything.
+		if (flag)
+		{
+			StartCoroutine(SetSlotSelectCoroutine(invenSlot));
+		}
+		switch (stage)
+		{
+		case STAGE.EQUIP:
+			if (invenSlot != null)
+			{
+				InvenItem currentItem3 = invenSlot.GetCurrentItem();
+				SetPartsInfoWindow(currentItem3);
+			}
+			else
+			{
+				SetPartsInfoWindow(null);
+			}
+			break;
+		case STAGE.UPGRADE:
+			if (invenSlot != null)
+			{
+				InvenItem currentItem4 = invenSlot.GetCurrentItem();
+				SetSourceWindow(currentItem4);
+			}
+			else
+			{
+				SetSourceWindow(null);
+			}
+			break;
+		}
+	}
+
+	private IEnumerator SetSlotSelectCoroutine(InvenSlot slot)
+	{
+		// Waits one frame so that the slot positions set this frame are in place before the bounds
+		// are measured.
+		yield return null;
+		if (!(slot != null) || !slot.gameObject.activeSelf)
+		{
+			yield break;
+		}
+		Bounds bounds = NGUIMath.CalculateRelativeWidgetBounds(slot.transform, slot.transform);
+		bounds.center = new Vector3(bounds.center.x + slot.transform.localPosition.x, bounds.center.y + slot.transform.localPosition.y, bounds.center.z);
+		Vector3 constraintOffset = scrollView.GetComponent<UIPanel>().CalculateConstrainOffset(bounds.min, bounds.max);
+		// Very small offsets are ignored so that the view does not start a spring motion that
+		// cannot be seen.
+		if (constraintOffset.magnitude > 0.001f)
+		{
+			SpringPanel.Begin(scrollView.gameObject, scrollView.transform.localPosition + constraintOffset, 13f);
+		}
+	}
+
+	private InvenItem GetItem(long itemID)
+	{
+		foreach (InvenItem item in itemList)
+		{
+			if (item.GetItemInfo().Itemid == itemID)
+			{
+				return item;
+			}
+		}
+		// Equipped parts are searched after the inventory, so the same id resolves to the
+		// inventory copy first.
+		InvenSlot[] array = slotArray;
+		foreach (InvenSlot invenSlot in array)
+		{
+			InvenItem currentItem = invenSlot.GetCurrentItem();
+			if (currentItem != null && currentItem.GetItemInfo().Itemid == itemID)
+			{
+				return currentItem;
+			}
+		}
+		return null;
+	}
+
+	private int GetEquipSlotWithSamePartsCategory(int category)
+	{
+		for (int i = 0; i < slotArray.Length; i++)
+		{
+			if (slotArray[i].gameObject.activeSelf && slotArray[i].GetType() == InvenSlot.TYPE.CAR_SLOT)
+			{
+				InvenItem currentItem = slotArray[i].GetCurrentItem();
+				if (currentItem != null)
+				{
+					S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+					if (partsWithItemInfo.Category == category)
+					{
+						return i;
+					}
+				}
+			}
+		}
+		return -1;
+	}
+
+	private void SetCarSlotSettableCheck(S_Part sPart)
+	{
+		// The tutorial drag forces slot 1 to accept and slot 0 to refuse, whatever the part is.
+		if ((int)GameData.Instance.tutorialStep == 524288)
+		{
+			for (int i = 0; i < slotArray.Length; i++)
+			{
+				if (i == 1)
+				{
+					slotArray[i].SetSettable(settable: true);
+				}
+				else if (i == 0)
+				{
+					slotArray[i].SetUnsettable(unsettable: true);
+				}
+			}
+			return;
+		}
+		int category = sPart.Category;
+		int equipSlotWithSamePartsCategory = GetEquipSlotWithSamePartsCategory(category);
+		// If a part of the same category is already equipped, only that slot accepts the drop.
+		// Otherwise every usable car slot accepts.
+		if (equipSlotWithSamePartsCategory >= 0)
+		{
+			for (int j = 0; j < slotArray.Length; j++)
+			{
+				if (slotArray[j].gameObject.activeSelf && slotArray[j].GetType() == InvenSlot.TYPE.CAR_SLOT)
+				{
+					InvenItem currentItem = slotArray[j].GetCurrentItem();
+					if (currentItem != null)
+					{
+						S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+						if (partsWithItemInfo.Category == category)
+						{
+							slotArray[j].SetSettable(settable: true);
+						}
+						else
+						{
+							slotArray[j].SetUnsettable(unsettable: true);
+						}
+					}
+					else
+					{
+						slotArray[j].SetUnsettable(unsettable: true);
+					}
+				}
+			}
+		}
+		else
+		{
+			for (int k = 0; k < slotArray.Length; k++)
+			{
+				if (slotArray[k].gameObject.activeSelf && slotArray[k].GetType() == InvenSlot.TYPE.CAR_SLOT)
+				{
+					slotArray[k].SetSettable(settable: true);
+					slotArray[k].SetUnsettable(unsettable: false);
+				}
+			}
+		}
+		// A part whose grade is above the car's grade is refused by every slot, overriding the
+		// marks above.
+		if (currentCarGrade >= sPart.Grade)
+		{
+			return;
+		}
+		for (int l = 0; l < slotArray.Length; l++)
+		{
+			if (slotArray[l].gameObject.activeSelf && slotArray[l].GetType() == InvenSlot.TYPE.CAR_SLOT)
+			{
+				slotArray[l].SetSettable(settable: false);
+				slotArray[l].SetUnsettable(unsettable: true);
+			}
+		}
+	}
+
+	private void UnsetCarSlotSettableCheck()
+	{
+		for (int i = 0; i < slotArray.Length; i++)
+		{
+			if (slotArray[i].gameObject.activeSelf && slotArray[i].GetType() == InvenSlot.TYPE.CAR_SLOT)
+			{
+				slotArray[i].SetSettable(settable: false);
+				slotArray[i].SetUnsettable(unsettable: false);
+			}
+		}
+	}
+
+	private int GetIndexOfSlot(InvenSlot slot)
+	{
+		for (int i = 0; i < slotArray.Length; i++)
+		{
+			if (slot == slotArray[i])
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	private float GetDuration(S_Part sPart, int startTotalExp, int endTotalExp)
+	{
+		int startLevel = 0;
+		float startExpPercent = 0f;
+		int endLevel = 0;
+		float endExpPercent = 0f;
+		int tempExp = 0;
+		GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, startTotalExp, out startLevel, out tempExp, out startExpPercent);
+		GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, endTotalExp, out endLevel, out tempExp, out endExpPercent);
+		// Duration grows with whole levels crossed plus the change in the gauge fraction, halved.
+		// It is then clamped to 0.2..2 seconds, so even a very long jump finishes in two seconds.
+		// Going from level 1 at 0.5 to level 4 at 0.25 gives (3 + 0.25) * 0.5 = 1.625 s.
+		float num = Mathf.Abs(endLevel - startLevel) + Mathf.Abs(endExpPercent - startExpPercent);
+		num *= 0.5f;
+		num = Mathf.Clamp(num, 0.2f, 2f);
+		return num;
+	}
+
+	private IEnumerator ExpBarAnimation()
+	{
+		float startTime = RealTime.time;
+		int startTotalExp = currentTotalExp;
+		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
+		S_Part sPart = GameData.Instance.GetParts(itemInfo.Itemtype);
+		int level = 1;
+		int exp = 0;
+		float expPercent = 0f;
+		float duration = GetDuration(sPart, startTotalExp, endTotalExp);
+		while (RealTime.time - startTime <= duration)
+		{
+			currentTotalExp = (int)Mathf.Lerp(startTotalExp, endTotalExp, (RealTime.time - startTime) / duration);
+			GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, currentTotalExp, out level, out exp, out expPercent);
+			targetAfterLevelLabel.text = "Lv." + level;
+			targetGauge1Sprite.fillAmount = expPercent;
+			// The second gauge is shown only while the preview stays on the current level, so the
+			// old level's fill can be seen beneath the new fill.
+			targetGauge2Sprite.enabled = itemInfo.ItemLevel == level;
+			yield return null;
+		}
+		currentTotalExp = endTotalExp;
+		GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, currentTotalExp, out level, out exp, out expPercent);
+		targetAfterLevelLabel.text = "Lv." + level;
+		targetGauge1Sprite.fillAmount = expPercent;
+		targetGauge2Sprite.enabled = itemInfo.ItemLevel == level;
+		if (itemInfo.ItemLevel != level)
+		{
+			RunPartsAttrAnim();
+		}
+		else
+		{
+			StopPartsAttrAnim();
+		}
+		// The preview stats are computed locally from the base stats using the formula in
+		// GetUpgradedParts. The server's result may differ.
+		CarAttributes attr = GetUpgradedParts(itemInfo, level);
+		targetPerformanceLabel.text = CommonFunction.CalculatePerformance(attr).ToString();
+		targetMaxSpeedLabel.text = attr.AttribMaxSpd.ToString("+#;-#;+0;");
+		targetAccelerationLabel.text = attr.AttribAcc.ToString("+#;-#;+0;");
+		targetStabilityLabel.text = attr.AttribStability.ToString("+#;-#;+0;");
+		targetDriftLabel.text = attr.AttribDrift.ToString("+#;-#;+0;");
+	}
+
+	private CarAttributes GetUpgradedParts(ItemInfo partInfo, int level)
+	{
+		S_Part parts = GameData.Instance.GetParts(partInfo.Itemtype);
+		// Each stat is base + base * constantPartsValue1 * (level - 1) * (1 - (grade - 1) *
+		// constantPartsValue2), then floored. With the defaults 0.13 and 0.172, a grade-2 part
+		// with base 100 at level 3 gives 100 + 100 * 0.13 * 2 * 0.828 = 121.5, so the shown value
+		// is 121. At level 1 the base is returned unchanged.
+		float num = (float)parts.Attributes.AttribMaxSpd + (float)parts.Attributes.AttribMaxSpd * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float num2 = (float)parts.Attributes.AttribAcc + (float)parts.Attributes.AttribAcc * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float num3 = (float)parts.Attributes.AttribStability + (float)parts.Attributes.AttribStability * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float num4 = (float)parts.Attributes.AttribDrift + (float)parts.Attributes.AttribDrift * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		return CarAttributes.CreateBuilder().SetAttribMaxSpd(Mathf.FloorToInt(num)).SetAttribAcc(Mathf.FloorToInt(num2))
+			.SetAttribStability(Mathf.FloorToInt(num3))
+			.SetAttribDrift(Mathf.FloorToInt(num4))
+			.Build();
+	}
+
+	private IEnumerator IUpgradeAnimation(int _prevLevel, int _prevExp)
+	{
+		// Touch is blocked for the whole animation and released only when the coroutine reaches
+		// its end.
+		touchBlockPanel.gameObject.SetActive(value: true);
+		float startTime = RealTime.time;
+		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
+		S_Part sPart = GameData.Instance.GetParts(itemInfo.Itemtype);
+		int upgradeStartTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(sPart, _prevLevel, _prevExp);
+		int upgradeCurrentTotalExp = upgradeStartTotalExp;
+		int upgradeEndTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(sPart, itemInfo.ItemLevel, itemInfo.ItemExp);
+		targetGauge2Sprite.enabled = true;
+		// The old exp fill is shown first, then animated up to the level and exp the server
+		// returned.
+		targetGauge2Sprite.fillAmount = (float)_prevExp / (float)GameData.Instance.GetPartLevel(sPart, _prevLevel).Exp;
+		targetAfterLevelLabel.text = "Lv." + itemInfo.ItemLevel;
+		int level = 1;
+		int exp = 0;
+		float expPercent = 0f;
+		// The post-upgrade animation runs 1.5 times as long as the preview would.
+		float duration = GetDuration(sPart, upgradeStartTotalExp, upgradeEndTotalExp) * 1.5f;
+		while (RealTime.time - startTime <= duration)
+		{
+			upgradeCurrentTotalExp = (int)Mathf.Lerp(upgradeStartTotalExp, upgradeEndTotalExp, (RealTime.time - startTime) / duration);
+			GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, upgradeCurrentTotalExp, out level, out exp, out expPercent);
+			targetBeforeLevelLabel.text = "Lv." + level;
+			targetGauge1Sprite.enabled = _prevLevel == level;
+			targetGauge2Sprite.fillAmount = expPercent;
+			yield return null;
+		}
+		upgradeCurrentTotalExp = upgradeEndTotalExp;
+		GameData.Instance.PartsTotalExpToLevelAndCurrentExp(sPart, upgradeCurrentTotalExp, out level, out exp, out expPercent);
+		targetBeforeLevelLabel.text = "Lv." + level;
+		targetGauge1Sprite.enabled = true;
+		targetGauge2Sprite.fillAmount = expPercent;
+		touchBlockPanel.gameObject.SetActive(value: false);
+	}
+
+	private void CheckUpgradeInfo()
+	{
+		int num = 0;
+		int num2 = 0;
+		upgradeCost = 0;
+		foreach (InvenItem combineSelect in combineSelectList)
+		{
+			num++;
+			ItemInfo itemInfo = combineSelect.GetItemInfo();
+			S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+			S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
+			num2 += partLevel.MixExp;
+			// Each material adds twice its MixExp to the coin cost. This uses the raw MixExp, so
+			// the girl skill bonus applied later to exp does not raise the cost.
+			upgradeCost += partLevel.MixExp * 2;
+		}
+		int num3 = 0;
+		for (int i = 0; i < GameData.Instance.user.MyGirls.MyGirlInfoCount; i++)
+		{
+			MyGirlInfo myGirlInfo = GameData.Instance.user.MyGirls.GetMyGirlInfo(i);
+			if (myGirlInfo == null)
+			{
+				continue;
+			}
+			S_GirlInfo sGirlInfo = GameData.Instance.GetSGirlInfo(myGirlInfo.Girlid);
+			// Only girls with State 7, a special dress slot above zero and skill 21 count toward
+			// the bonus. The strict greater-than keeps the first of any equal factors, and since
+			// only the maximum is kept the result is the same either way.
+			if (sGirlInfo != null && myGirlInfo.State == 7 && myGirlInfo.HasSpecialDressSlot && myGirlInfo.SpecialDressSlot > 0 && sGirlInfo.Skills == 21 && sGirlInfo.SkillFactor > num3)
+			{
+				num3 = sGirlInfo.SkillFactor;
+			}
+		}
+		if (num3 > 0)
+		{
+			// Applies the largest qualifying skill bonus as a percentage, rounding up. 250 exp
+			// with a factor of 20 becomes ceil(250 * 1.2) = 300. Bonuses from several girls do not
+			// stack; only the highest one counts.
+			num2 = (int)Mathf.Ceil(num2 * (1f + (float)num3 / 100f));
+		}
+		InvenItem item = GetItem(targetItemID);
+		if (item != null)
+		{
+			ItemInfo itemInfo2 = item.GetItemInfo();
+			S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
+			if (itemInfo2 != null)
+			{
+				// endTotalExp is the target's current total exp plus the exp from all selected
+				// materials. ExpBarAnimation animates from currentTotalExp up to this value.
+				endTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts2, itemInfo2.ItemLevel, itemInfo2.ItemExp) + num2;
+				int val = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts2, parts2.LevelMax, 0);
+				// Caps the preview at the total exp needed to reach level 0 of LevelMax. Because
+				// of this the expected level can never pass LevelMax, and OnClickItem depends on
+				// that when it refuses to add more material.
+				endTotalExp = ((endTotalExp <= val) ? endTotalExp : val);
+				int tempExp = -1;
+				float endExpPercent = -1f;
+				GameData.Instance.PartsTotalExpToLevelAndCurrentExp(parts2, endTotalExp, out targetPartExpectedLevel, out tempExp, out endExpPercent);
+				// The coroutine is started by its string name so that this call can stop the
+				// previous run. Without the stop, two animations would write to the same gauge at
+				// once. Renaming the method would quietly break both calls.
+				StopCoroutine("ExpBarAnimation");
+				StartCoroutine("ExpBarAnimation");
+			}
+		}
+		// Rounds the cost up to the next multiple of 10. Three parts with MixExp 12 each give 72,
+		// which is shown as 80. A total that is already a multiple of 10 stays the same.
+		upgradeCost = (int)(Mathf.Ceil((float)upgradeCost / 10f) * 10f);
+		upgradeCostLabel.text = upgradeCost.ToString("N0");
+		if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			upgradeCostLabel.text = "0";
+		}
+		// The upgrade button stays disabled until at least one material is selected. The cost
+		// check happens later, in UpgradePart.
+		CommonFunction.SetButtonEnabled(upgradeStartButton, num > 0);
+	}
+
+	private int GetNotEquippedPartsCount()
+	{
+		int num = 0;
+		foreach (KeyValuePair<int, ItemInfo> item in GameData.Instance.itemArray)
+		{
+			ItemInfo value = item.Value;
+			if (GameData.Instance.GetParts(value.Itemtype) != null && value.Equipindex <= 0)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	private int GetOverPartsCount()
+	{
+		int notEquippedPartsCount = GetNotEquippedPartsCount();
+		int partsSlotNum = GameData.Instance.user.UserInfo.PartsSlotNum;
+		// This is the number of unequipped parts above the purchased slot count, and it is never
+		// negative. With 25 loose parts and 20 slots it gives 5 over slots.
+		return Mathf.Max(0, notEquippedPartsCount - partsSlotNum);
+	}
+
+	private void OnClickBack()
+	{
+		UXAudio.OnBack();
+		if (stage == STAGE.UPGRADE)
+		{
+			SetStage(STAGE.EQUIP);
+			// Returning from UPGRADE during the drag tutorial sets up the pointer from the first
+			// inventory item to slot InvenSlot2.
+			if ((int)GameData.Instance.tutorialStep == 524288)
+			{
+				TextTutorialManager.GetInstance().ReleaseTutorial();
+				scrollView.enabled = false;
+				GameData.Instance.tutorialState = 4;
+				GameObject gameObject = currentItemList[0].gameObject.transform.parent.gameObject;
+				GameObject gameObject2 = GameObject.Find("InvenSlot2");
+				TextTutorialManager.GetInstance().SetButton(gameObject);
+				TextTutorialManager.GetInstance().SetButton(gameObject2);
+				TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_8"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_8"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_8"), new Vector3(320f, -180f, 0f));
+				Vector3 endPoss = TextTutorialManager.GetInstance().gameObject.transform.InverseTransformPoint(gameObject2.transform.position);
+				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.MoveTo, gameObject.transform.localPosition, endPoss);
+				TextTutorialManager.GetInstance().PlayTutorial();
+			}
+		}
+		else
+		{
+			MainsceneUIManager.GetInstance().BackToPrevScene(SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
+		}
+	}
+
+	private void OnClickMultiSell()
+	{
+		UXAudio.OnTouchSelect();
+		if (sellType == SELLTYPE.ONLYONE)
+		{
+			sellType = SELLTYPE.MULTI;
+			sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
+			sellBackSprite.spriteName = "btn5_orange";
+			foreach (InvenItem item in itemList)
+			{
+				item.ShowChecker(show: true);
+			}
+			CommonFunction.SetButtonEnabled(sellButton, enabled: false);
+			CommonFunction.SetButtonEnabled(upgradeButton, enabled: false);
+		}
+		else if (sellType == SELLTYPE.MULTI)
+		{
+			// A second press sells the checked parts, after confirmation, and always leaves
+			// multi-sell mode, even if nothing was checked.
+			MultipleSell();
+			sellType = SELLTYPE.ONLYONE;
+			sellBackSprite.spriteName = "btn5_orange_dark";
+			sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
+			foreach (InvenItem item2 in itemList)
+			{
+				item2.ShowChecker(show: false);
+			}
+			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
+			CommonFunction.SetButtonEnabled(upgradeButton, enabled: true);
+		}
+	}
+
+	private void MultipleSell()
+	{
+		if (itemList.Count == 0 || sellType == SELLTYPE.ONLYONE)
+		{
+			return;
+		}
+		MsgSellPartsReq.Builder builder = MsgSellPartsReq.CreateBuilder();
+		int num = 0;
+		foreach (InvenItem item2 in itemList)
+		{
+			if (item2.IsMultiSellCheckedSlot())
+			{
+				ItemInfo itemInfo = item2.GetItemInfo();
+				S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(itemInfo);
+				S_PartLevel partLevel = GameData.Instance.GetPartLevel(partsWithItemInfo, itemInfo.ItemLevel);
+				// The total shown in the confirm popup is built from each part's level sell price.
+				// The server decides the final amount.
+				num += partLevel.SellPrice;
+				builder.AddItemid(itemInfo.Itemid);
+			}
+		}
+		// With nothing checked no popup opens, and the request is dropped.
+		if (builder.ItemidCount > 0)
+		{
+			PopupManager.GetInstance().AddMultiSellPopup(num, GameData.Instance.GetGameText("parts_multisell_warning"), string.Empty, delegate(bool ok)
+			{
+				if (ok)
+				{
+					Session.Instance._.Send(builder.Build());
+					LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+					{
+						GameData.Instance.NetworkTimeout();
+					});
+				}
+			});
+		}
+	}
+
+	private void OnSortToggle(GameObject buttonElem)
+	{
+		UXAudio.OnCheckBox();
+		SORTTYPE index = (SORTTYPE)buttonElem.GetComponent<ButtonElement>().index;
+		SetSortType(index);
+	}
+
+	private void OnClickSell()
+	{
+		UXAudio.OnTouchSelect();
+		ItemInfo itemInfo = GameData.Instance.GetItemInfo(selectedItemID);
+		if (itemInfo != null)
+		{
+			S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+			if (parts == null)
+			{
+				return;
+			}
+			string content = CommonFunction.MakeNGUIColorString(GameData.Instance.GetContentText(parts.Name), Color.yellow);
+			// Picks between two text variants depending on how the part name ends, as the sell
+			// message grammar requires.
+			string text = CommonFunction.HasLastCharacter(GameData.Instance.GetContentText(parts.Name)) ? GameData.Instance.GetGameText("internal_text_1") : GameData.Instance.GetGameText("internal_text_2");
+			string content2 = string.Format(GameData.Instance.GetGameText("popup_itemsell_text"), content, text + " ");
+			PopupManager.GetInstance().AddCommonPopup(null, CommonPopup.ICONTYPE.NONE, content2, GameData.Instance.GetGameText("popup_itemsell_sellbtn"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool bRet)
+			{
+				if (bRet)
+				{
+					Session.Instance._.Send(MsgSellPartsReq.CreateBuilder().AddItemid(selectedItemID).Build());
+					LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+					{
+						GameData.Instance.NetworkTimeout();
+					});
+				}
+			});
+		}
+	}
+
+	private void OnClickUpgrade()
+	{
+		UXAudio.OnTouchSelect();
+		bool flag = false;
+		InvenItem item = GetItem(selectedItemID);
+		if (item != null)
+		{
+			ItemInfo itemInfo = item.GetItemInfo();
+			if (itemInfo != null)
+			{
+				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+				// A part already at max level cannot become a merge target. The tutorial step
+				// skips this check.
+				if (parts != null && itemInfo.ItemLevel >= parts.LevelMax)
+				{
+					flag = true;
+				}
+			}
+		}
+		if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			SetStage(STAGE.UPGRADE);
+		}
+		else if (flag)
+		{
+			PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("parts_upgrade_fail_maxlevel"), 1f);
+		}
+		else
+		{
+			if (!partsUpgradeScriptPlayed)
+			{
+				partsUpgradeScriptPlayed = true;
+				MainsceneUIManager.GetInstance().fuelCreditGoldPanel.SetBlockTouch(block: true);
+				ScriptManagerPlay(20503, "Parts_Upgrade");
+			}
+			SetStage(STAGE.UPGRADE);
+		}
+		if (GameData.Instance.tutorialStep != EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON)
+		{
+			TextTutorialManager.GetInstance().SetActiveTouch(value: true);
+		}
+		StartCoroutine(FirstItemFocus());
+	}
+
+	private IEnumerator FirstItemFocus()
+	{
+		// Waits for the UPGRADE layout to settle before pointing the tutorial at the first
+		// material.
+		yield return new WaitForSeconds(0.5f);
+		if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			GameData.Instance.tutorialState = 3;
+			GameObject gameObject = currentItemList[0].gameObject.transform.parent.gameObject;
+			TextTutorialManager.GetInstance().ReleaseTutorial();
+			TextTutorialManager.GetInstance().SetButton(gameObject);
+			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_2"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_2"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_2"), new Vector3(-320f, 0f, 0f));
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+			TextTutorialManager.GetInstance().PlayTutorial();
+		}
+	}
+
+	private void OnClickUpgradeStart()
+	{
+		UXAudio.OnTouchSelect();
+		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
+		S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
+		int num = 0;
+		foreach (InvenItem combineSelect in combineSelectList)
+		{
+			S_Part parts2 = GameData.Instance.GetParts(combineSelect.GetItemInfo().Itemtype);
+			if (parts2 != null && num < parts2.Grade)
+			{
+				num = parts2.Grade;
+			}
+		}
+		// Using a material of higher grade than the target needs an extra confirmation.
+		if (parts != null && parts.Grade < num)
+		{
+			ScriptManagerPlay(20503, "Parts_Upgrade_Alert");
+			PopupManager.GetInstance().AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE.ICON, "ico_alert", GameData.Instance.GetGameText("reinforce_parts"), GameData.Instance.GetGameText("reinforce_button"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool b)
+			{
+				if (b)
+				{
+					UpgradePart();
+				}
+				ScriptManager.Instance.Reset();
+			}, new Vector3(240f, 0f, 0f));
+		}
+		else
+		{
+			if ((int)GameData.Instance.tutorialStep == 262144)
+			{
+				TextTutorialManager.GetInstance().ReleaseTutorial();
+				TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			}
+			UpgradePart();
+		}
+	}
+
+	public void ScriptManagerPlay(int girlId, string scriptName)
+	{
+		if (ScriptManager.Instance != null)
+		{
+			ScriptManager.Instance.LoadGirlScript(girlId, scriptName, run: true);
+			ScriptManager.Instance.RunScript();
+			ScriptManager.Instance.SetSwallowTouch(value: true);
+		}
+		StartCoroutine(CheckProcessing(needToSetFocusedGirlNull: true));
+	}
+
+	/// <summary>
+	/// Waits for the girl script to finish, then gives touch back and unblocks the top bar that
+	/// OnClickUpgrade blocked.
+	/// </summary>
+	private IEnumerator CheckProcessing(bool needToSetFocusedGirlNull = false)
+	{
+		while (ScriptManager.Instance.IsProcessing)
+		{
+			yield return null;
+		}
+		if (ScriptManager.Instance != null)
+		{
+			ScriptManager.Instance.SetSwallowTouch(value: false);
+		}
+		if (needToSetFocusedGirlNull)
+		{
+			ScriptManager.Instance.SetFocusedGirl(null);
+		}
+		ScriptManager.Instance.Reset();
+		MainsceneUIManager.GetInstance().fuelCreditGoldPanel.SetBlockTouch(block: false);
+	}
+
+	private bool GetPartsCombineCheck(InvenItem item)
+	{
+		return combineSelectList.Contains(item);
+	}
+
+	private void SetPartsCombineCheck(InvenItem item, bool check)
+	{
+		if (check)
+		{
+			if (!combineSelectList.Contains(item))
+			{
+				combineSelectList.Add(item);
+			}
+		}
+		else
+		{
+			combineSelectList.Remove(item);
+		}
+		item.ShowPartsSelectObject(check);
+	}
+
+	private void ResetPartsCombineCheckIndex()
+	{
+		for (int i = 0; i < combineSelectList.Count; i++)
+		{
+			combineSelectList[i].SetPartsSelectLabel(i + 1);
+		}
+	}
+
+	private void ClearPartsCombineList()
+	{
+		foreach (InvenItem combineSelect in combineSelectList)
+		{
+			if ((bool)combineSelect)
+			{
+				combineSelect.ShowPartsSelectObject(show: false);
+			}
+		}
+		combineSelectList.Clear();
+	}
+
+	public void UpgradePart()
+	{
+		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
+		// The tutorial upgrade is free and is simulated locally with fixed item type 32101 going
+		// from level 1 to 2. No request is sent.
+		if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			upgradeCost = 0;
+		}
+		if (itemInfo == null)
+		{
+			return;
+		}
+		// This is a client-side coin check only. When coin is short, the player is offered the
+		// store, and declining instead sends spot-sale type 1.
+		if (GameData.Instance.user.UserInfo.Coin < upgradeCost)
+		{
+			PopupManager.GetInstance().AddCommonPopup(string.Empty, CommonPopup.ICONTYPE.NONE, GameData.Instance.GetGameText("buy_coin"), GameData.Instance.GetGameText("popup_common_move"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool b)
+			{
+				if (b)
+				{
+					PopupManager.GetInstance().AddStorePopup(5);
+				}
+				else
+				{
+					GameData.Instance.SendSpotSaleType(1);
+				}
+			});
+		}
+		else if ((int)GameData.Instance.tutorialStep == 262144)
+		{
+			beforeUpgradeAttr = GameData.Instance.GetParts(32101).Attributes;
+			ItemInfo changedIteminfo = GameData.Instance.PushTutorialItemSetting2(itemInfo.Itemid);
+			GameData.Instance.RehashItemInfo();
+			GameEvent.Instance.onUserdataChange();
+			MsgCombinePartsAns msg = MsgCombinePartsAns.CreateBuilder().SetResult(1).SetUpgraded(changedIteminfo.ToBuilder().SetItemtype(32101).SetItemLevel(2)
+				.SetPrevItemLevel(1))
+				.Build();
+			OnCombinePartsAns(msg);
+		}
+		else
+		{
+			MsgCombinePartsReq.Builder builder = MsgCombinePartsReq.CreateBuilder();
+			builder.SetItemid(itemInfo.Itemid);
+			{
+				foreach (InvenItem combineSelect in combineSelectList)
+				{
+					builder.AddConsumeParts(combineSelect.GetItemInfo().Itemid);
+				}
+				// The stats from before the upgrade are saved so the result popup can compare them
+				// with the upgraded part.
+				beforeUpgradeAttr = itemInfo.Attributes;
+				Session.Instance._.Send(builder.Build());
+				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+				{
+					GameData.Instance.NetworkTimeout();
+				});
+				return;
+			}
+		}
+	}
+
+	private void OnClickCarDesc()
+	{
+		GameObject gameObject = Utility.FindChildObjectByName(base.gameObject, "CarObject", Utility.FIND_CHILD_OBJECT_OPTION.CONTAIN);
+		gameObject.SetActive(!gameObject.activeSelf);
+	}
+
+	private void OnClickSetView()
+	{
+		bool activeSelf = carEffectDescObject.gameObject.activeSelf;
+		if (activeSelf)
+		{
+			return;
+		}
+		carEffectDescObject.gameObject.SetActive(value: true);
+		carEffectDescObject.SetData(currentCarID);
+	}
+
+	public void OnCombinePartsAns(MsgCombinePartsAns msg)
+	{
+		PopupManager.GetInstance().AddPartsUpgradeResultPopup(msg.Upgraded, beforeUpgradeAttr);
+	}
+
+	private void RunPartsAttrAnim()
+	{
+		targetPerformanceLabel.GetComponent<TweenAlpha>().PlayCustom(playForward: true);
+		targetMaxSpeedLabel.GetComponent<TweenAlpha>().PlayCustom(playForward: true);
+		targetAccelerationLabel.GetComponent<TweenAlpha>().PlayCustom(playForward: true);
+		targetStabilityLabel.GetComponent<TweenAlpha>().PlayCustom(playForward: true);
+		targetDriftLabel.GetComponent<TweenAlpha>().PlayCustom(playForward: true);
+	}
+
+	private void StopPartsAttrAnim()
+	{
+		targetPerformanceLabel.GetComponent<TweenAlpha>().ResetToBeginning();
+		targetMaxSpeedLabel.GetComponent<TweenAlpha>().ResetToBeginning();
+		targetAccelerationLabel.GetComponent<TweenAlpha>().ResetToBeginning();
+		targetStabilityLabel.GetComponent<TweenAlpha>().ResetToBeginning();
+		targetDriftLabel.GetComponent<TweenAlpha>().ResetToBeginning();
+		targetPerformanceLabel.GetComponent<TweenAlpha>().enabled = false;
+		targetMaxSpeedLabel.GetComponent<TweenAlpha>().enabled = false;
+		targetAccelerationLabel.GetComponent<TweenAlpha>().enabled = false;
+		targetStabilityLabel.GetComponent<TweenAlpha>().enabled = false;
+		targetDriftLabel.GetComponent<TweenAlpha>().enabled = false;
+	}
+
+	public void UnEquipPartsFromSV(int unequipCost, int currentCarID, int equipIndex, int equipCarId, InvenItem item, InvenItem targetItem, bool bChange)
+	{
+	}
+
+	/// <summary>
+	/// Called when the price reply arrives. It releases the wait loop in UnequipParts.
+	/// </summary>
+	public void SetUnequipCost(long coin)
+	{
+		unequipCost = coin;
+		bRecv = true;
+	}
+
+	private IEnumerator UnequipParts(int currentCarID, int equipIndex, int equipCarId, InvenItem item, InvenItem targetItem, bool bChange)
+	{
+		if (targetItem != null)
+		{
+			// Resets the handshake flags before sending. SetUnequipCost sets bRecv when the price
+			// arrives, and the timeout callback sets bTimeout.
+			bRecv = false;
+			bTimeout = false;
+			long itemid = targetItem.GetItemInfo().Itemid;
+			Session.Instance._.Send(MsgGetPriceReq.CreateBuilder().SetItemInfo(ItemInfo.CreateBuilder().SetItemid(itemid).Build()).Build());
+			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+			{
+				GameData.Instance.NetworkTimeout();
+				bTimeout = true;
+			});
+			while (!bRecv)
+			{
+				if (bTimeout)
+				{
+					// On timeout the coroutine ends without showing the confirm popup, so nothing
+					// is equipped.
+					yield break;
+				}
+				yield return null;
+			}
+			string message = (!bChange) ? "PARTS_UNEQUIP_RELEASE" : "PARTS_UNEQUIP_CHANGE";
+			MoneyUseConfirmPopup popup = (MoneyUseConfirmPopup)PopupManager.GetInstance().AddMoneyUseConfirmPopup(GameData.Instance.GetGameText(message), EnumCost.MILEAGE, unequipCost, delegate(bool bOk)
+			{
+				if (bOk)
+				{
+					// The price is paid in coin even though the popup shows the MILEAGE cost type.
+					// If coin is short, an open store is focused rather than a second one being
+					// opened.
+					if (GameData.Instance.user.UserInfo.Coin < unequipCost)
+					{
+						PopupManager.GetInstance().AddCommonPopup(string.Empty, CommonPopup.ICONTYPE.NONE, GameData.Instance.GetGameText("buy_coin"), GameData.Instance.GetGameText("popup_common_move"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool bBuy)
+						{
+							if (bBuy)
+							{
+								if (null != PopupManager.GetInstance().storePopup)
+								{
+									PopupManager.GetInstance().storePopup.SetTapFocus(5, 0f);
+								}
+								else
+								{
+									PopupManager.GetInstance().AddStorePopup(5);
+								}
+							}
+						});
+					}
+					else
+					{
+						Session.Instance._.Send(MsgEquipPartsReq.CreateBuilder().SetItemid(item.GetItemInfo().Itemid).SetEquipindex(equipIndex)
+							.SetEquipcarid(equipCarId)
+							.Build());
+						LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+						{
+							GameData.Instance.NetworkTimeout();
+						});
+					}
+				}
+			});
+			popup.SetNotifyCallback(delegate
+			{
+				GameData.Instance.SendSpotSaleType(1);
+			});
+		}
+		else
+		{
+			// When the target slot is empty, equipping is free and is sent straight away with no
+			// confirmation.
+			Session.Instance._.Send(MsgEquipPartsReq.CreateBuilder().SetItemid(item.GetItemInfo().Itemid).SetEquipindex(equipIndex)
+				.SetEquipcarid(equipCarId)
+				.Build());
+			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
+			{
+				GameData.Instance.NetworkTimeout();
+			});
+		}
+	}
+
+	private IEnumerator IEnableNPUPopupCheck()
+	{
+		while (PopupManager.GetInstance().GetPopupList().Count != 0)
+		{
+			yield return null;
+		}
+		GameData.Instance.SendSpotSaleType(1);
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Empty class with an empty constructor.
+/// </summary>
+public class Test {
+    public Test(){
+        
+       }
+}
