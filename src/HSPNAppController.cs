@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using HSPCore;
+using static HSPCore;
 using HSPConst;
 using System.Collections.Generic;
 using HSPCallback;

@@ -2,7 +2,7 @@ namespace HSPCallback {
 	using System;
 	using System.Collections.Generic;
 	using HSPCGP;
-	using HSPCore;
+	using static HSPCore;
 	using UnityEngine;
 	using HSPCallback;
 	
