@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 using Google.ProtocolBuffers;
 
 [AddComponentMenu("Battle/AllNew Battle Car")]

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Toast;
-using Toast.Lang;
-using Toast.Util;
 using System.IO;
 
 public class CommonFunction

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using Toast;
-using Toast.Device;
 using Toast.Analytics;
 using Toast.LogNCrash;
 using Toast.LogNCrash.Implementation;
-using Toast.Platform.Browser;
 
 /// <summary>
 /// 게임내 정보를 관리 한다

@@ -1,4 +1,3 @@
-using LitJson;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games (GooglePlayGames): nobody can sign in here, so sign-in, achievements, scores and real-time rooms all answer "not signed in" and nothing is shown.
+// Stand-in for Google Play Games (GooglePlayGames), plugged into the engine stand-in's UnityEngine.Social: nobody can sign in here, so sign-in, achievements, scores and real-time rooms all answer "not signed in" and nothing is shown.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -67,6 +67,12 @@ namespace GooglePlayGames
 				callback(false);
 		}
 
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+				callback(false);
+		}
+
 		public void ShowAchievementsUI()
 		{
 		}
@@ -78,6 +84,11 @@ namespace GooglePlayGames
 
 	public class PlayGamesLocalUser : ILocalUser
 	{
+		public string userName { get { return string.Empty; } }
+		public string id { get { return string.Empty; } }
+		public bool isFriend { get { return false; } }
+		public bool underage { get { return false; } }
+
 		public bool authenticated
 		{
 			get { return false; }

@@ -8,6 +8,8 @@ namespace MATSDK
 		public System.Array eventItems;
 		public string currencyCode;
 		public string advertiserRefId;
+		public string attribute1;
+		public string attribute2;
 
 		public MATEvent(string name)
 		{

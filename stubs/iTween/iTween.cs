@@ -86,10 +86,10 @@ public class iTween : MonoBehaviour
 			tween.paused = false;
 	}
 
-	/// <summary>Moves current toward target, covering the part speed * deltaTime (at most all) of the way this frame.</summary>
-	public static float FloatUpdate(float current, float target, float speed)
+	/// <summary>Moves current toward target (callers pass float or double targets), covering the part speed * deltaTime (at most all) of the way this frame.</summary>
+	public static float FloatUpdate(float current, double target, float speed)
 	{
-		return current + (target - current) * Mathf.Clamp01(speed * Time.deltaTime);
+		return current + ((float)target - current) * Mathf.Clamp01(speed * Time.deltaTime);
 	}
 
 	static void Launch(GameObject target, Kind kind, Hashtable args)
