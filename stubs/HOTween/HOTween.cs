@@ -154,15 +154,15 @@ namespace Holoville.HOTween
 		{
 			object value = null;
 			if (from is float)
-				value = Mathf.LerpUnclamped((float)from, Convert.ToSingle(to), t);
+				value = (float)from + (Convert.ToSingle(to) - (float)from) * t;
 			else if (from is Vector3 && to is Vector3)
-				value = Vector3.LerpUnclamped((Vector3)from, (Vector3)to, t);
+				value = (Vector3)from + ((Vector3)to - (Vector3)from) * t;
 			else if (from is Quaternion)
 			{
 				// The end value is Euler angles; each angle turns the short way round.
 				Vector3 a = ((Quaternion)from).eulerAngles;
 				Vector3 b = to is Quaternion ? ((Quaternion)to).eulerAngles : (Vector3)to;
-				value = Quaternion.Euler(a.x + Mathf.DeltaAngle(a.x, b.x) * t, a.y + Mathf.DeltaAngle(a.y, b.y) * t, a.z + Mathf.DeltaAngle(a.z, b.z) * t);
+				value = Quaternion.Euler(a.x + DeltaAngle(a.x, b.x) * t, a.y + DeltaAngle(a.y, b.y) * t, a.z + DeltaAngle(a.z, b.z) * t);
 			}
 			if (value == null)
 				return;
@@ -170,6 +170,15 @@ namespace Holoville.HOTween
 				property.SetValue(target, value);
 			else
 				field.SetValue(target, value);
+		}
+
+		/// <summary>The turn from angle a to angle b the short way, in -180..180 degrees.</summary>
+		static float DeltaAngle(float a, float b)
+		{
+			float d = (b - a) % 360f;
+			if (d > 180f) d -= 360f;
+			if (d < -180f) d += 360f;
+			return d;
 		}
 	}
 

@@ -31,6 +31,7 @@ public class iTween : MonoBehaviour
 	bool started;
 	bool stopped;
 	bool reverse;
+	float lastRealtime = -1f;
 	// Start and end of the tween: scale, position or Euler amount; a move follows the path through all points.
 	Vector3 from;
 	Vector3 to;
@@ -123,7 +124,10 @@ public class iTween : MonoBehaviour
 	{
 		if (stopped || paused)
 			return;
-		elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		// Ignoring the time scale, the clock is the real time between frames.
+		float now = Time.realtimeSinceStartup;
+		elapsed += !ignoreTimeScale ? Time.deltaTime : lastRealtime < 0f ? 0f : now - lastRealtime;
+		lastRealtime = now;
 		if (elapsed < delay)
 			return;
 		if (!started)
@@ -202,7 +206,7 @@ public class iTween : MonoBehaviour
 		switch (kind)
 		{
 			case Kind.Scale:
-				tr.localScale = Vector3.LerpUnclamped(from, to, e);
+				tr.localScale = from + (to - from) * e;
 				break;
 			case Kind.Move:
 			case Kind.MoveBy:
@@ -236,7 +240,7 @@ public class iTween : MonoBehaviour
 	Vector3 OnPath(float e)
 	{
 		if (points.Length == 2)
-			return Vector3.LerpUnclamped(points[0], points[1], e);
+			return points[0] + (points[1] - points[0]) * e;
 		if (e <= 0f)
 			return points[0];
 		float total = 0f;
@@ -264,7 +268,7 @@ public class iTween : MonoBehaviour
 		switch (ease)
 		{
 			case EaseType.spring:
-				return 1f - Mathf.Cos(t * 4.5f * Mathf.PI) * Mathf.Exp(-6f * t);
+				return 1f - Mathf.Cos(t * 4.5f * Mathf.PI) * (float)Math.Exp(-6f * t);
 			case EaseType.easeInSine:
 				return 1f - Mathf.Cos(t * Mathf.PI * 0.5f);
 			case EaseType.easeInOutQuad:
