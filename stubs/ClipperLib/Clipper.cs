@@ -24,9 +24,9 @@ namespace ClipperLib
 
 	public enum PolyType { ptSubject, ptClip }
 
-	public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
+	public enum ClipType { ctIntersection, ctUnion, ctDifference }
 
-	public enum PolyFillType { pftEvenOdd, pftNonZero, pftPositive, pftNegative }
+	public enum PolyFillType { pftEvenOdd, pftPositive }
 
 	/// <summary>One contour of a clipping result with the contours nested in it; the tree itself (PolyTree) is the root.</summary>
 	public class PolyNode
@@ -38,7 +38,6 @@ namespace ClipperLib
 		public List<IntPoint> Contour { get { return m_polygon; } }
 		public List<PolyNode> Childs { get { return m_Childs; } }
 		public int ChildCount { get { return m_Childs.Count; } }
-		public PolyNode Parent { get { return m_Parent; } }
 
 		/// <summary>Children of the root are outer contours, their children holes, and so on alternating.</summary>
 		public bool IsHole
@@ -186,20 +185,13 @@ namespace ClipperLib
 			{
 				case ClipType.ctIntersection: return Clipper2Lib.ClipType.Intersection;
 				case ClipType.ctUnion: return Clipper2Lib.ClipType.Union;
-				case ClipType.ctDifference: return Clipper2Lib.ClipType.Difference;
-				default: return Clipper2Lib.ClipType.Xor;
+				default: return Clipper2Lib.ClipType.Difference;
 			}
 		}
 
 		static FillRule ToFillRule(PolyFillType fillType)
 		{
-			switch (fillType)
-			{
-				case PolyFillType.pftNonZero: return FillRule.NonZero;
-				case PolyFillType.pftPositive: return FillRule.Positive;
-				case PolyFillType.pftNegative: return FillRule.Negative;
-				default: return FillRule.EvenOdd;
-			}
+			return fillType == PolyFillType.pftPositive ? FillRule.Positive : FillRule.EvenOdd;
 		}
 	}
 }

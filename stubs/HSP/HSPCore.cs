@@ -219,11 +219,6 @@ public class HSPResult : IDisposable
 		return code;
 	}
 
-	public override string ToString()
-	{
-		return code + " " + detail;
-	}
-
 	public void Dispose()
 	{
 	}

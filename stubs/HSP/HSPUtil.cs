@@ -64,11 +64,6 @@ public class HSPUiUri
 	{
 		parameters[key] = value;
 	}
-
-	public override string ToString()
-	{
-		return name;
-	}
 }
 
 public class HSPUiFactory
