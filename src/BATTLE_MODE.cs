@@ -3,6 +3,7 @@ public enum BATTLE_MODE
 {
   /** 시나리오 */
   SCENARIO = 0,
+  SINGLE = SCENARIO,
   /** 서바이벌 */
   SURVIVAL,
   /** 튜토리얼 */

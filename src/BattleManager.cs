@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
 using Brivavel;
-using Brivavel.UnityNetworking;
 
 [AddComponentMenu("Battle/Scenario Battle Manager")]
 public class BattleManager : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CJDefine;
 
 /// <summary>
 /// Compares the player's car with an opponent's: each gauge fills toward the side whose stat is

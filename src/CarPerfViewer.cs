@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CJDefine;
 
 /// <summary>
 /// Fills four stat bars against a common scale, then runs the optional callback once the animation

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Protocol;
 
 /// <summary>
 /// Shows the date result: gems for the date grade, the experience gained, and an animated

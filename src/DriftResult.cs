@@ -72,7 +72,7 @@ public class DriftResult : MonoBehaviour
 	public void ShowResult(HUD.DriftUIEffectParameters param)
 	{
 		// No drift grades are shown once the race has finished or any later state is reached.
-		if(BattleManager.Instance.raceState >= BattleManager.RACE_STATE.FINISHED) {
+		if(BattleManager.Instance.raceState >= RACE_STATE.FINISHED) {
 			return;
 		}
 		

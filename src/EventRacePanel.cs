@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using MessageID;
 
 /// <summary>
 /// Fills one reward row of up to two items; every widget is reset first, so a reused slot never

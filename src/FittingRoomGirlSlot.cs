@@ -1,5 +1,4 @@
 using UnityEngine;
-using MessageID;
 
 /// <summary>
 /// One equipped-item slot of a girl; the slot type only picks the empty-slot icon.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MessageID;
 
 /// <summary>
 /// Inventory cell; an ADD_SLOT cell shows only the add-slot object and ignores item data.

@@ -534,7 +534,7 @@ public class FollowCamera : MonoBehaviour
 			);
 			Vector3 changePos = Vector3.zero;
 
-			float rpmMultiplier = BattleManager.Instance.playerCar.realSpeed * 0.1f;
+			float rpmMultiplier = (float)BattleManager.Instance.playerCar.realSpeed * 0.1f;
 			if (bIsYShakeEnabled)
 			{
 				changePos.y = (Mathf.PerlinNoise(Time.time * 70f, 0f) - 0.5f) * 0.015f * rpmMultiplier;

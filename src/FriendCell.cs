@@ -1,5 +1,4 @@
 using UnityEngine;
-using MessageID;
 using Google.ProtocolBuffers;
 using System;
 

@@ -2,6 +2,7 @@
 public enum GRADE_TYPE
 {
     NONE = 0,
+    NORMAL = NONE,
     /** 실패 */
     MISS,
     /** 보통 */

@@ -86,7 +86,7 @@ public class ItemPurchaseCell : MonoBehaviour {
 		{
 			// The loading dialog is started before the store handles the purchase, so the store
 			// must end it on every outcome.
-			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, data: null);
+			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK);
 			itemPurchasePopup.OnClickPurchase(this);
 		}
     }

@@ -39,7 +39,7 @@ public class MainsceneUIManager : SubSceneUIManager
     /// </summary>
     public SUB_SCENES GetCurrentSubSceneType() { if (currentScene == null) return SUB_SCENES.MAIN; else return (SUB_SCENES)currentScene.sceneType; }
 
-    public void GoToNextScene(SUB_SCENES subSceneType, SCENE_TRANSITION_TYPE transitionType, SubSceneParameter param = null)
+    public void GoToNextScene(SUB_SCENES subSceneType, SCENE_TRANSITION_TYPE transitionType = SCENE_TRANSITION_TYPE.FADE_BLACK, SubSceneParameter param = null)
     {
         // Going to the scene already shown pushes nothing, so back never returns to the same
         // scene.

@@ -278,7 +278,7 @@ public class MemoryPopupEventCell : MonoBehaviour
 		// isDuringDate and the touch blocker stay set until CheckProcessing finishes after the
 		// script ends.
 		GameData.Instance.isDuringDate = true;
-		PopupManager.GetInstance().memoryPopup.SetActiveTouchRect(isOn: true);
+		PopupManager.GetInstance().memoryPopup.SetActiveTouchRect(true);
 		GameData.Instance.newBadge.InsertNewBadgeData(new NewBadgeData(memoryCell.memory.Id, memoryCell.memState.FmFlag));
 		GameData.Instance.newBadge.SaveNewBadgeString();
 		newObject.SetActive(value: false);
@@ -323,7 +323,7 @@ public class MemoryPopupEventCell : MonoBehaviour
 		}
 		ScriptManager.Instance.Reset();
 		ScriptManager.Instance.ResetDepth();
-		PopupManager.GetInstance().memoryPopup.SetActiveTouchRect(isOn: false);
+		PopupManager.GetInstance().memoryPopup.SetActiveTouchRect(false);
 		GameData.Instance.isDuringDate = false;
 	}
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Network;
-using StaticData2;
 
 public class CarShopCarCell : MonoBehaviour
 {
@@ -99,7 +97,7 @@ public class CarShopColorCell : MonoBehaviour
         colorTable = _colorTable;
         colorIndex = _colorIndex;
 
-        StaticData2.S_Color sColor = GameData.Instance.GetColorTable2(colorTable, colorIndex);
+        S_Color sColor = GameData.Instance.GetColorTable2(colorTable, colorIndex);
 
         // If the table has no entry, the sprite keeps whatever look it had before, but colorIndex
         // is still stored and returned by GetColorIndex.
@@ -340,7 +338,7 @@ public class CarUpgradeInfo : MonoBehaviour
             carObject.SetActive(true);
             emptyCarObject.SetActive(false);
 
-            StaticData2.S_Car sCar = GameData.Instance.GetCarType(carInfo.Cartype);
+            S_Car sCar = GameData.Instance.GetCarType(carInfo.Cartype);
             CarAttributes carAttr = carInfo.Attributes;
             CarAttributes increaseAttr = GameData.Instance.GetCarTotalAttribute(carInfo.Carid, -1, false, false, false);
             int maxUpgradeLevel = (int)GameData.Instance.GetVConst("maxUpgradeLevel");
@@ -600,7 +598,7 @@ public class CarUpgradeResult : MonoBehaviour
         // During this tutorial step a fixed tutorial script plays. Otherwise a random mechanic
         // line is chosen: success uses suffix 1-3 and fail uses 1-4, since Random.Range with ints
         // excludes the upper bound.
-        if (GameData.Instance.tutorialStep == 0x2000)
+        if ((int)GameData.Instance.tutorialStep == 0x2000)
             ScriptManagerPlay(20503, "Car_Upgrade_Tutorial_03");
         else
         {
@@ -814,7 +812,7 @@ public class CarUpgradeResult : MonoBehaviour
     /// </summary>
     private void Close()
     {
-        if (GameData.Instance.tutorialStep == 0x2000)
+        if ((int)GameData.Instance.tutorialStep == 0x2000)
         {
             // Sub-scene 4 is cast to the garage, and the tutorial returns to the garage stage.
             SSMyGarage garage = (SSMyGarage)MainsceneUIManager.GetInstance().GetSubScene(4);
@@ -903,7 +901,7 @@ public class CollectionCarCell : MonoBehaviour
     [SerializeField]
     private UISprite flagSprite;
 
-    private StaticData2.S_Car sCar;
+    private S_Car sCar;
     private bool isImageLoadFiinshed;
     /// <summary>
     /// hasCar starts true and is only ever cleared, so cells must not be reused for another car.
@@ -920,7 +918,7 @@ public class CollectionCarCell : MonoBehaviour
         return hasCar;
     }
 
-    public void SetData(CollectionCarWindow _collectionCarWindow, StaticData2.S_Car _sCar)
+    public void SetData(CollectionCarWindow _collectionCarWindow, S_Car _sCar)
     {
         collectionCarWindow = _collectionCarWindow;
         sCar = _sCar;

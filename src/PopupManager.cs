@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Star.UI;
 using boolean = System.Boolean;
 
 /// <summary>
@@ -508,7 +507,7 @@ public class PopupManager : MonoBehaviour {
     /// </summary>
     /// <param name="message">메시지</param>
     /// <returns>Popup</returns>
-    public Popup AddSimpleNotice(string message, float duration)
+    public Popup AddSimpleNotice(string message, float duration = 1f)
     {
         PrepareAddingPopup();
 
@@ -584,7 +583,7 @@ public class PopupManager : MonoBehaviour {
     /// <param name="cancelButtonString">Cancel버튼텍스트</param>
     /// <param name="_bCallback">콜백함수(확인(OK버튼) === true 취소(Cancel버튼) === false)</param>
     /// <returns>Popup</returns>
-    public Popup AddCommonPopup(string title, CommonPopup.ICONTYPE iconType, string message, string okButtonString, string cancelButtonString, System.Action<boolean> _bCallback, int depth = -1)
+    public Popup AddCommonPopup(string title, CommonPopup.ICONTYPE iconType, string message, string okButtonString, string cancelButtonString = null, System.Action<boolean> _bCallback = null, int depth = -1)
     {
         PrepareAddingPopup();
 
@@ -652,7 +651,7 @@ public class PopupManager : MonoBehaviour {
     /// <param name="_callback">콜백함수</param>
     /// <param name="position">(0~1000, 0~600) (position x,y의 초기값은 Vector3.zero, 좌측 하단이 0,0 우측 상단이 1000,600으로 Scale변경 시 값이 변경될 수 있다</param>
     /// <returns>Popup</returns>
-    public Popup AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback, Vector3 position)
+    public Popup AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback = null, Vector3 position = default(Vector3))
     {
 
         PrepareAddingPopup();
@@ -1221,7 +1220,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddTwoButtonCommonMPopup(TwoButtonCommonPopup.TITLE_TYPE type, string title, string message, string rightBtn, string leftBtn, System.Action<boolean> _callbackRightClicked, Vector3 position)
+    public Popup AddTwoButtonCommonMPopup(TwoButtonCommonPopup.TITLE_TYPE type, string title, string message, string rightBtn, string leftBtn, System.Action<boolean> _callbackRightClicked, Vector3 position = default(Vector3))
     {
         PrepareAddingPopup();
 
@@ -1266,7 +1265,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddOneButtonCommonSPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback, Vector3 position)
+    public Popup AddOneButtonCommonSPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback = null, Vector3 position = default(Vector3))
     {
         PrepareAddingPopup();
 
@@ -1281,7 +1280,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddOneButtonCommonMPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback, Vector3 position)
+    public Popup AddOneButtonCommonMPopup(OneButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, System.Action _callback = null, Vector3 position = default(Vector3))
     {
         PrepareAddingPopup();
 
@@ -1645,7 +1644,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddEventRaceRewardPopup(RaceZoneInfo raceZoneInfo, boolean bView)
+    public Popup AddEventRaceRewardPopup(RaceZoneInfo raceZoneInfo, boolean bView = false)
     {
         PrepareAddingPopup();
 

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 
 
 //--------------[[PROTOBUF]]-------
-using Proto;
 
-using Proto.NetStream;
 //----------------------------------
 
 /// <summary>
@@ -737,9 +735,9 @@ public class RaceCell : MonoBehaviour
 		// If the girl's node is missing, or its state is not one of these cases, the sprites and
 		// texture keep their previous settings.
 		if (gnodeData != null) {
-			switch ((Proto.GNode.Types.EnumGNodeState)gnodeData.State) {
+			switch ((GNode.Types.EnumGNodeState)gnodeData.State) {
 				//ロック中
-			case Proto.GNode.Types.EnumGNodeState.SomeStatus:
+			case GNode.Types.EnumGNodeState.SomeStatus:
 				girlLockSprite.enabled = false;
 				girlUnlockSprite.enabled = false;
 				questionMarkSprite.enabled = true;
@@ -750,7 +748,7 @@ public class RaceCell : MonoBehaviour
 				break;
 
 				//解除中
-			case Proto.GNode.Types.EnumGNodeState.UnLockTalkCanUse:
+			case GNode.Types.EnumGNodeState.UnLockTalkCanUse:
 				girlLockSprite.enabled = true;
 				girlUnlockSprite.enabled = false;
 				questionMarkSprite.enabled = false;
@@ -761,8 +759,8 @@ public class RaceCell : MonoBehaviour
 				break;
 
 				//開放済み
-			case Proto.GNode.Types.EnumGNodeState.UnLockTalkUsed:
-			case Proto.GNode.Types.EnumGNodeState.Checked:
+			case GNode.Types.EnumGNodeState.UnLockTalkUsed:
+			case GNode.Types.EnumGNodeState.Checked:
 				girlLockSprite.enabled = false;
 				girlUnlockSprite.enabled = true;
 				questionMarkSprite.enabled = false;
@@ -812,8 +810,8 @@ public class RaceCell : MonoBehaviour
 		// The bonus rate comes from the "eventRaceBonusRate" constant, defaulting to 0, so a rate
 		// of 2 reads "X2". It shows only for event, nitro and time-attack modes.
 		bonusCoinLabel.text = "X" + GameData.Instance.GetVConstNumber("eventRaceBonusRate", 0).ToString(); //イベントのボーナスレート
-		switch ((Proto.RaceInfo.Types.EnumRaceMode)raceInfo.RaceMode) {
-		case Proto.RaceInfo.Types.EnumRaceMode.RaceNormal:
+		switch ((RaceInfo.Types.EnumRaceMode)raceInfo.RaceMode) {
+		case RaceInfo.Types.EnumRaceMode.RaceNormal:
 			normalRaceObject.SetActive(true);
 			// The "2" suffix selects the new-cell variant of each grade sprite, for example
 			// "rating_a2".
@@ -856,15 +854,15 @@ public class RaceCell : MonoBehaviour
 				newSprite.enabled = true;
 			}
 			break;
-		case Proto.RaceInfo.Types.EnumRaceMode.RaceEvent:
+		case RaceInfo.Types.EnumRaceMode.RaceEvent:
 			chaseRaceObject.SetActive(true);
 			bonusCoinObject.SetActive(true);
 			break;
-		case Proto.RaceInfo.Types.EnumRaceMode.RaceNitro:
+		case RaceInfo.Types.EnumRaceMode.RaceNitro:
 			nitroRaceObject.SetActive(true);
 			bonusCoinObject.SetActive(true);
 			break;
-		case Proto.RaceInfo.Types.EnumRaceMode.RaceTimeAttack:
+		case RaceInfo.Types.EnumRaceMode.RaceTimeAttack:
 			timeAttackRaceObject.SetActive(true);
 			bonusCoinObject.SetActive(true);
 			break;
@@ -1068,14 +1066,14 @@ public class RaceCell : MonoBehaviour
 				}
 
 				// 箱エフェクト表示演出
-				switch ((Proto.RewardInfo.Types.EnumGrade)raceInfo.RewardBoxKind) {
-				case Proto.RewardInfo.Types.EnumGrade.Normal:
+				switch ((RewardInfo.Types.EnumGrade)raceInfo.RewardBoxKind) {
+				case RewardInfo.Types.EnumGrade.Normal:
 					boxSprite.spriteName = "giftbox";
 					break;
-				case Proto.RewardInfo.Types.EnumGrade.Gold:
+				case RewardInfo.Types.EnumGrade.Gold:
 					boxSprite.spriteName = "giftbox2";
 					break;
-				case Proto.RewardInfo.Types.EnumGrade.Platinum:
+				case RewardInfo.Types.EnumGrade.Platinum:
 					boxSprite.spriteName = "giftbox3";
 					break;
 				}

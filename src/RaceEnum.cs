@@ -85,6 +85,7 @@ public enum CarStats
 public enum DRIFT_TYPE
 {
     RIGHT_90_00 = 0,
+    RIGHT_90_0 = RIGHT_90_00,
     RIGHT_90_01,
     RIGHT_180_0,
     LEFT_90_00,
@@ -107,8 +108,10 @@ public enum RACE_STATE
 {
     LOADING = 0,
     READY,
+    START_READY = READY,
     RACING,
     END,
+    FINISHED = END,
     RESULT,
     COUNT
 }

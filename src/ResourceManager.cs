@@ -104,7 +104,7 @@ public class ResourceManager : MonoBehaviour
 				StartCoroutine (ILoadAsync (name, callback, usingUnityCache, param, type));
 		}
 		
-		public IEnumerator ILoadAsync (string name, Action<UnityEngine.Object, object> callback, bool usingUnityCache, object param = null, Type type = null)
+		public IEnumerator ILoadAsync (string name, Action<UnityEngine.Object, object> callback, bool usingUnityCache = false, object param = null, Type type = null)
 		{
 				if(usingUnityCache)
 				{

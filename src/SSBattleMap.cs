@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Message;
-using Constant;
 
 public class SSBattleMap : SubScene
 {
@@ -864,7 +862,7 @@ public class SSBattleMap : SubScene
             raceCell.GetRaceInfo().RaceIndex == 11 && raceCell.GetRaceInfo().ZoneId == 1 &&
             raceCell.GetRaceInfo().State == (int)RaceInfo.Types.EnumRaceState.CLEAR)
         {
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", Constant.EnumCompletion.TUTORIAL_INFORMATIONRACE);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_INFORMATIONRACE);
 
             // 튜토리얼 스텝은 다음 단계부터 작동해야 하므로 통과 처리를 수동으로 1 로 세팅해줌.
             GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_BEGINNER;
@@ -941,7 +939,7 @@ public class SSBattleMap : SubScene
 
                 TextTutorialManager.GetInstance().PlayTutorial();
 
-                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", Constant.EnumCompletion.TUTORIAL_RACESTART);
+                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_RACESTART);
             }
         }
         else if (TutorialData.GetIsTutorialCondition(EnumCompletion.TUTORIAL_FIRSTRACE, 0))
@@ -949,7 +947,7 @@ public class SSBattleMap : SubScene
             if (raceCell.GetRaceInfo().RaceIndex == 11)
             {
                 TextTutorialManager.GetInstance().ReleaseTutorial();
-                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", Constant.EnumCompletion.TUTORIAL_FIRSTRACE);
+                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_FIRSTRACE);
                 Session.Instance.client.Send(MsgUpdateCompletionReq.CreateBuilder().SetUserInfo(UserInfo.CreateBuilder().SetCompletion((int)EnumCompletion.TUTORIAL_FIRSTRACE).Build()).Build());
             }
         }
@@ -1202,7 +1200,7 @@ public class SSBattleMap : SubScene
 
                 RaceInfo info = currentRaceCell.GetRaceInfo();
 
-                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", Constant.EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
+                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
 
                 Session.Instance.client.Send(MsgBattleStartReq.CreateBuilder()
                                                 .SetRaceType((int)Race.Types.EnumRaceType.STORY)
@@ -1286,7 +1284,7 @@ public class SSBattleMap : SubScene
                 GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_BEGINNER;
                 GameData.Instance.tutorialState = 0;
 
-                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", Constant.EnumCompletion.TUTORIAL_INFORMATIONBOSSRACE);
+                GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_INFORMATIONBOSSRACE);
 
                 // Completion is sent to the server only here, at the last state of the boss
                 // tutorial.
@@ -1345,37 +1343,37 @@ public class SSBattleMap : SubScene
         MsgBattleStartAns start = GameData.Instance.battleStart; 
         if(result == null || start == null)
         {
-            return (int)Constant.GameDefine.TIP_TYPE.TIP_3;
+            return (int)GameDefine.TIP_TYPE.TIP_3;
         }
         else
         {
             if (IsTipCon1() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_1;
+                return (int)GameDefine.TIP_TYPE.TIP_1;
             }
             else if (IsTipCon2() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_2;
+                return (int)GameDefine.TIP_TYPE.TIP_2;
             }
             else if (IsTipCon3() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_3;
+                return (int)GameDefine.TIP_TYPE.TIP_3;
             }
             else if (IsTipCon4() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_4;
+                return (int)GameDefine.TIP_TYPE.TIP_4;
             }
             else if (IsTipCon5() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_5;
+                return (int)GameDefine.TIP_TYPE.TIP_5;
             }
             else if (IsTipCon6() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_6;
+                return (int)GameDefine.TIP_TYPE.TIP_6;
             }
             else if (IsTipCon7() == true)
             {
-                return (int)Constant.GameDefine.TIP_TYPE.TIP_7;
+                return (int)GameDefine.TIP_TYPE.TIP_7;
             }
             else
             {
@@ -1558,7 +1556,7 @@ public class SSBattleMap : SubScene
         }
         else if (TutorialData.GetIsTutorialCondition(EnumCompletion.TUTORIAL_INFORMATIONRACE, 0))
         {
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", Constant.EnumCompletion.TUTORIAL_INFORMATIONRACE);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_INFORMATIONRACE);
 
             TextTutorialManager.GetInstance().ReleaseTutorial();
             RaceCell cell = null;
@@ -1642,7 +1640,7 @@ public class SSBattleMap : SubScene
         else if (GameData.Instance.IsTutorialType(EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL) == false &&
                     GameData.Instance.IsTutorialType(EnumCompletion.TUTORIAL_FIRSTRACERESULT) == true)
         {
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", Constant.EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
             GameData.Instance.ShowButtonUnlockAnimation(EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
             GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL;
             GameData.Instance.tutorialState = 1;
@@ -1660,7 +1658,7 @@ public class SSBattleMap : SubScene
         }
         else if (TutorialData.GetIsTutorialCondition(EnumCompletion.TUTORIAL_UNLOCKRACE, 0))
         {
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", Constant.EnumCompletion.TUTORIAL_UNLOCKRACE);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_UNLOCKRACE);
 
             TextTutorialManager.GetInstance().ReleaseTutorial();
 
@@ -1693,7 +1691,7 @@ public class SSBattleMap : SubScene
         {
             this.isTutorialStart = false;
 
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", Constant.EnumCompletion.TUTORIAL_INFORMATIONBOSSRACE);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_INFORMATIONBOSSRACE);
             GameData.Instance.ShowButtonUnlockAnimation(EnumCompletion.TUTORIAL_INFORMATIONBOSSRACE);
             List<RaceCell> cellList = currentRaceZoneCell.GetRaceCellList();
             foreach (RaceCell c in cellList)
@@ -1722,7 +1720,7 @@ public class SSBattleMap : SubScene
         }
         else if (TutorialData.GetIsTutorialCondition(EnumCompletion.TUTORIAL_CARMASTERY02, 0))
         {
-            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", Constant.EnumCompletion.TUTORIAL_CARMASTERY02);
+            GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_CARMASTERY02);
             GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_CARMASTERY02;
             GameData.Instance.tutorialState = 1;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Announce.Types;
-using PROTOCOL;
-using PROTOCOL.Game;
+using static Announce.Types;
 
 public class SSDateMap : SubScene
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Net;
 using UnityEngine;
 
 public class SSEventRaceBattleMap : SubScene

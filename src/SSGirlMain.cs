@@ -753,7 +753,7 @@ public class SSGirlMain : SubScene
 									if (lockedGirl)
 									{
 										lockedGirl.SetFaceByGirlInfo();
-										lockedGirl.SetTransformCenter(pivotX:1.0f, pivotY:1.0f);
+										lockedGirl.SetTransformCenter(1.0f, 1.0f);
 										// The portrait is shifted 110 units down in the lock
 										// panel; the unknown panel uses 40.
 										lockedGirl.transform.localPosition = new Vector3(lockedGirl.transform.localPosition.x, lockedGirl.transform.localPosition.y - 110, 0);
@@ -822,7 +822,7 @@ public class SSGirlMain : SubScene
 							if (unknownGirl)
 							{
 								unknownGirl.SetFaceByGirlInfo();
-								unknownGirl.SetTransformCenter(pivotX:1.0f, pivotY:1.0f);
+								unknownGirl.SetTransformCenter(1.0f, 1.0f);
 								unknownGirl.transform.localPosition = new Vector3(unknownGirl.transform.localPosition.x, unknownGirl.transform.localPosition.y - 40, 0);
 								unknownGirl.SetSilhouette(true);
 								unknownGirl.SetScrollViewHeight(500);

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Google.ProtocolBuffers;
 using System.Collections.Generic;
-using AssetBundles;
-using Com.DrametorDefense.NPFGP.Data;
 
 /// <summary>
 /// Entry sub-scene that plays the greeting voice, asks once for push consent, checks the network,

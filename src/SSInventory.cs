@@ -2,7 +2,6 @@ using LitJson;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mod.MwThreeLib;
 
 public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 {
@@ -235,7 +234,7 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
     public override IEnumerator OnFinishSceneTransition()
     {
-		GameData.Instance.SetAnnounceFilter(Mod.MwThreeNet.Protocol.Announce.Types.EnumPlace.SHOP);
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.SHOP);
 		
 		yield return null;
     }
@@ -433,7 +432,7 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
 		GameEvent.Instance.onUserdataChange -= OnUserdataChange;
 
-		GameData.Instance.SetAnnounceFilter(Mod.MwThreeNet.Protocol.Announce.Types.EnumPlace.FIELD);
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.FIELD);
 
 		DestroySlot();
 		DestroyItem();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Google.ProtocolBuffers;
-using Com.DrametorDefense.NPFGP.Data;
 
 /// <summary>
 /// Developer registration screen: sends account, name and password once the session reaches auth.

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Protocol;
 
 [AddComponentMenu("UI/SubScene/SSMain")]
 public class SSMain : SubScene

@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Announce.Types;
-using Protocol;
+using static Announce.Types;
 using UnityEngine;
 
 /// <summary>

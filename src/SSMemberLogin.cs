@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Google.ProtocolBuffers;
-using Com.DrametorDefense.NPFGP.Data;
 
 /// <summary>
 /// Developer login screen that reuses the saved auth string and user.

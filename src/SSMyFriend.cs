@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJson;
-using Protocol;
-using Protocol.Type;
 
 public class SSMyFriend : SubScene {
 	private enum EnumMode

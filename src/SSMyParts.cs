@@ -453,7 +453,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			GameData.Instance.tutorialState = 4;
 			GameObject gameObject = currentItemList[1].gameObject.transform.parent.gameObject;
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			TextTutorialManager.GetInstance().SetActivMainBar(true);
 			TextTutorialManager.GetInstance().SetButton(gameObject);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_3"), new Vector3(-320f, 0f, 0f));
 			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
@@ -545,7 +545,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			if (startSlot != null && startSlot.GetType() == InvenSlot.TYPE.PARTS_INVEN_SLOT && endSlot != null && endSlot.GetType() == InvenSlot.TYPE.CAR_SLOT && endSlot.GetSettable() && endSlot == slotArray[1])
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
-				TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+				TextTutorialManager.GetInstance().SetActivMainBar(true);
 				int indexOfSlot = GetIndexOfSlot(endSlot);
 				IList<ItemInfo> list = new List<ItemInfo>();
 				// Equip indexes are 1-based on the wire, so slot i is sent as i + 1. The value 0
@@ -757,7 +757,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// Touch is turned on for the tutorial overlay only while a tutorial is still running.
 		if (GameData.Instance.tutorialStep != EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON)
 		{
-			TextTutorialManager.GetInstance().SetActiveTouch(value: true);
+			TextTutorialManager.GetInstance().SetActiveTouch(true);
 		}
 		MainsceneUIManager.GetInstance().Set3DBackgroundType(MainsceneUIManager.BGTYPE.SHOWROOM);
 		MainsceneUIManager.GetInstance().fuelCreditGoldPanel.gameObject.SetActive(value: true);
@@ -813,7 +813,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			TextTutorialManager.GetInstance().ReleaseTutorial();
 			scrollView.enabled = false;
-			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			TextTutorialManager.GetInstance().SetActivMainBar(true);
 			TextTutorialManager.GetInstance().TutorialScriptPlay("Parts_Upgrade_Tutorial_02", 1, delegate
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
@@ -988,7 +988,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		sellBackSprite.spriteName = "btn5_orange_dark";
 		foreach (InvenItem item in itemList)
 		{
-			item.ShowChecker(show: false);
+			item.ShowChecker(false);
 		}
 		// The slot objects are rebuilt only when their number changes, for example after an
 		// expansion or when the over-capacity count changes. Otherwise only the items are rebuilt.
@@ -1447,11 +1447,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			carInfoPartsAccelerationLabel.text = carTotalAttribute2.AttribAcc.ToString("+#;-#;+0");
 			carInfoPartsStabilityLabel.text = carTotalAttribute2.AttribStability.ToString("+#;-#;+0");
 			carInfoPartsDriftLabel.text = carTotalAttribute2.AttribDrift.ToString("+#;-#;+0");
-			CommonFunction.SetLabelColorByValue(carInfoPartsPerformanceLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(carInfoPartsMaxSpeedLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(carInfoPartsAccelerationLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(carInfoPartsStabilityLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(carInfoPartsDriftLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsPerformanceLabel, true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsMaxSpeedLabel, true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsAccelerationLabel, true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsStabilityLabel, true);
+			CommonFunction.SetLabelColorByValue(carInfoPartsDriftLabel, true);
 			carInfoTotalPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();
 			carInfoTotalMaxSpeedLabel.text = carTotalAttribute3.AttribMaxSpd.ToString();
 			carInfoTotalAccelerationLabel.text = carTotalAttribute3.AttribAcc.ToString();
@@ -1547,11 +1547,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		partsInfoDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
 		partsInfoMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
 		partsInfoStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
-		CommonFunction.SetLabelColorByValue(partsInfoPerformanceLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(partsInfoAccelerationLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(partsInfoDriftLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(partsInfoMaxSpeedLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(partsInfoStabilityLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(partsInfoPerformanceLabel, true);
+		CommonFunction.SetLabelColorByValue(partsInfoAccelerationLabel, true);
+		CommonFunction.SetLabelColorByValue(partsInfoDriftLabel, true);
+		CommonFunction.SetLabelColorByValue(partsInfoMaxSpeedLabel, true);
+		CommonFunction.SetLabelColorByValue(partsInfoStabilityLabel, true);
 		// In multi-sell mode single sell and upgrade stay disabled even when a part is selected.
 		if (sellType == SELLTYPE.MULTI)
 		{
@@ -1619,11 +1619,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			targetDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
 			targetMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
 			targetStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
-			CommonFunction.SetLabelColorByValue(targetPerformanceLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(targetAccelerationLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(targetDriftLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(targetMaxSpeedLabel, typeZeroIsPositive: true);
-			CommonFunction.SetLabelColorByValue(targetStabilityLabel, typeZeroIsPositive: true);
+			CommonFunction.SetLabelColorByValue(targetPerformanceLabel, true);
+			CommonFunction.SetLabelColorByValue(targetAccelerationLabel, true);
+			CommonFunction.SetLabelColorByValue(targetDriftLabel, true);
+			CommonFunction.SetLabelColorByValue(targetMaxSpeedLabel, true);
+			CommonFunction.SetLabelColorByValue(targetStabilityLabel, true);
 			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
 			sellPriceLabel.text = parts.SellPrice.ToString("N0");
 			if (parts.HasFunctionIdx)
@@ -1688,11 +1688,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		sourceDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
 		sourceMaxSpeedLabel.text = attributes.AttribMaxSpd.ToString("+#;-#;+0");
 		sourceStabilityLabel.text = attributes.AttribStability.ToString("+#;-#;+0");
-		CommonFunction.SetLabelColorByValue(sourcePerformanceLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(sourceAccelerationLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(sourceDriftLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(sourceMaxSpeedLabel, typeZeroIsPositive: true);
-		CommonFunction.SetLabelColorByValue(sourceStabilityLabel, typeZeroIsPositive: true);
+		CommonFunction.SetLabelColorByValue(sourcePerformanceLabel, true);
+		CommonFunction.SetLabelColorByValue(sourceAccelerationLabel, true);
+		CommonFunction.SetLabelColorByValue(sourceDriftLabel, true);
+		CommonFunction.SetLabelColorByValue(sourceMaxSpeedLabel, true);
+		CommonFunction.SetLabelColorByValue(sourceStabilityLabel, true);
 		CommonFunction.SetButtonEnabled(sellButton, enabled: true);
 		sellPriceLabel.text = parts.SellPrice.ToString("N0");
 		if (parts.HasFunctionIdx)
@@ -1732,18 +1732,18 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				if (currentItem.GetItemInfo().Itemid == itemID)
 				{
-					slot.SetSelect(check: true, checkSelectMultiSell);
+					slot.SetSelect(true, checkSelectMultiSell);
 					invenSlot = slot;
 					flag = true;
 				}
 				else
 				{
-					slot.SetSelect(check: false, checkSelectMultiSell);
+					slot.SetSelect(false, checkSelectMultiSell);
 				}
 			}
 			else
 			{
-				slot.SetSelect(check: false, checkSelectMultiSell);
+				slot.SetSelect(false, checkSelectMultiSell);
 			}
 		}
 		InvenSlot[] array = slotArray;
@@ -1754,12 +1754,12 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				if (currentItem2.GetItemInfo().Itemid == itemID)
 				{
-					invenSlot2.SetSelect(check: true);
+					invenSlot2.SetSelect(true);
 					invenSlot = invenSlot2;
 				}
 				else
 				{
-					invenSlot2.SetSelect(check: false);
+					invenSlot2.SetSelect(false);
 				}
 			}
 		}
@@ -1868,11 +1868,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				if (i == 1)
 				{
-					slotArray[i].SetSettable(settable: true);
+					slotArray[i].SetSettable(true);
 				}
 				else if (i == 0)
 				{
-					slotArray[i].SetUnsettable(unsettable: true);
+					slotArray[i].SetUnsettable(true);
 				}
 			}
 			return;
@@ -1893,16 +1893,16 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 						S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
 						if (partsWithItemInfo.Category == category)
 						{
-							slotArray[j].SetSettable(settable: true);
+							slotArray[j].SetSettable(true);
 						}
 						else
 						{
-							slotArray[j].SetUnsettable(unsettable: true);
+							slotArray[j].SetUnsettable(true);
 						}
 					}
 					else
 					{
-						slotArray[j].SetUnsettable(unsettable: true);
+						slotArray[j].SetUnsettable(true);
 					}
 				}
 			}
@@ -1913,8 +1913,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				if (slotArray[k].gameObject.activeSelf && slotArray[k].GetType() == InvenSlot.TYPE.CAR_SLOT)
 				{
-					slotArray[k].SetSettable(settable: true);
-					slotArray[k].SetUnsettable(unsettable: false);
+					slotArray[k].SetSettable(true);
+					slotArray[k].SetUnsettable(false);
 				}
 			}
 		}
@@ -1928,8 +1928,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			if (slotArray[l].gameObject.activeSelf && slotArray[l].GetType() == InvenSlot.TYPE.CAR_SLOT)
 			{
-				slotArray[l].SetSettable(settable: false);
-				slotArray[l].SetUnsettable(unsettable: true);
+				slotArray[l].SetSettable(false);
+				slotArray[l].SetUnsettable(true);
 			}
 		}
 	}
@@ -1940,8 +1940,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			if (slotArray[i].gameObject.activeSelf && slotArray[i].GetType() == InvenSlot.TYPE.CAR_SLOT)
 			{
-				slotArray[i].SetSettable(settable: false);
-				slotArray[i].SetUnsettable(unsettable: false);
+				slotArray[i].SetSettable(false);
+				slotArray[i].SetUnsettable(false);
 			}
 		}
 	}
@@ -2215,7 +2215,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			sellBackSprite.spriteName = "btn5_orange";
 			foreach (InvenItem item in itemList)
 			{
-				item.ShowChecker(show: true);
+				item.ShowChecker(true);
 			}
 			CommonFunction.SetButtonEnabled(sellButton, enabled: false);
 			CommonFunction.SetButtonEnabled(upgradeButton, enabled: false);
@@ -2230,7 +2230,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
 			foreach (InvenItem item2 in itemList)
 			{
-				item2.ShowChecker(show: false);
+				item2.ShowChecker(false);
 			}
 			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
 			CommonFunction.SetButtonEnabled(upgradeButton, enabled: true);
@@ -2334,7 +2334,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		if ((int)GameData.Instance.tutorialStep == 262144)
 		{
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+			TextTutorialManager.GetInstance().SetActivMainBar(true);
 			SetStage(STAGE.UPGRADE);
 		}
 		else if (flag)
@@ -2353,7 +2353,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		}
 		if (GameData.Instance.tutorialStep != EnumCompletion.TUTORIAL_COMPLETION_UI_COMMON)
 		{
-			TextTutorialManager.GetInstance().SetActiveTouch(value: true);
+			TextTutorialManager.GetInstance().SetActiveTouch(true);
 		}
 		StartCoroutine(FirstItemFocus());
 	}
@@ -2407,7 +2407,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			if ((int)GameData.Instance.tutorialStep == 262144)
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
-				TextTutorialManager.GetInstance().SetActivMainBar(value: true);
+				TextTutorialManager.GetInstance().SetActivMainBar(true);
 			}
 			UpgradePart();
 		}
@@ -2481,7 +2481,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			if ((bool)combineSelect)
 			{
-				combineSelect.ShowPartsSelectObject(show: false);
+				combineSelect.ShowPartsSelectObject(false);
 			}
 		}
 		combineSelectList.Clear();

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Constant;
 
 /// <summary>
 /// 	ショールーム用サブシーン
@@ -390,7 +389,7 @@ public class SSShowroom : SubScene, MyCarCameraCallback
 	public override IEnumerator OnFinishSceneTransition()
 	{		
 		// 通知のフィルタリング設定
-		GameData.Instance.SetAnnounceFilter( Constant.Announce.Types.EnumPlace.SHOWROOM );
+		GameData.Instance.SetAnnounceFilter( Announce.Types.EnumPlace.SHOWROOM );
 
 		yield return null;
 	}
@@ -439,7 +438,7 @@ public class SSShowroom : SubScene, MyCarCameraCallback
 	public override void Exit()
 	{
 		// 通知のフィルタリング設定
-		GameData.Instance.SetAnnounceFilter( Constant.Announce.Types.EnumPlace.DEFAULT );
+		GameData.Instance.SetAnnounceFilter( Announce.Types.EnumPlace.DEFAULT );
 		
 		if( uiGirl != null )
 		{

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Constant;
 
 /// <summary>
 /// 	総合テスト用サブシーン
@@ -55,7 +54,7 @@ public class SSTestScene : SubScene
 	public override IEnumerator OnFinishSceneTransition()
 	{		
 		// 通知のフィルタリング設定
-		GameData.Instance.SetAnnounceFilter( Constant.Announce.Types.EnumPlace.SHOWROOM );
+		GameData.Instance.SetAnnounceFilter( Announce.Types.EnumPlace.SHOWROOM );
 		
 		yield return null;
 	}
@@ -65,7 +64,7 @@ public class SSTestScene : SubScene
 	{
 		DestroyDynamicObject();
 		// 通知のフィルタリング設定
-		GameData.Instance.SetAnnounceFilter( Constant.Announce.Types.EnumPlace.DEFAULT );
+		GameData.Instance.SetAnnounceFilter( Announce.Types.EnumPlace.DEFAULT );
 	}
 	
 	#endregion

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Message.Game.Model;
 
 public class SSWorldRace : SubScene
 {
@@ -484,7 +483,7 @@ public class SSWorldRace : SubScene
 	}
 
 	//배틀 매칭 신청 결과
-	void BattleMatchAnsCallback(Message.Game.Model.MsgBattleMatchAns msg)
+	void BattleMatchAnsCallback(MsgBattleMatchAns msg)
 	{
 		MainsceneUIManager.GetInstance().GoToNextScene(
 			 SUB_SCENES.MATCHING

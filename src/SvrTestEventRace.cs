@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Protocol;
-using Protocol.Core;
 
 /// <summary>
 /// Test screen for event races: shows tickets, open state and countdowns, lists zones and their

@@ -210,7 +210,7 @@ public class TextTutorialManager : MonoBehaviour {
 		}
 	}
 	
-	public void PlayTutorial(float time) {
+	public void PlayTutorial(float time = 1f) {
 		// Stops an earlier run so two step sequences cannot overlap.
 		StopAllCoroutines();
 		StartCoroutine(PlayTutorialCoroutine(time));

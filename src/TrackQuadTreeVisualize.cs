@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Brivavel;
-using Brivavel.QuadTree;
+using QuadTree;
 
 /// <summary>
 /// Keeps the component active in edit mode, so the gizmos also draw while the game is not running.

@@ -1126,7 +1126,7 @@ public class UIGirl : MonoBehaviour
         return height;
     }
 
-    public void SetTransformCenter(float scaleX, float scaleY, bool useHeightAdjust)
+    public void SetTransformCenter(float scaleX, float scaleY, bool useHeightAdjust = false)
     {
         SetTransformByDummyObject("DUMMY_GIRLCELL", girlCellWidth, girlCellHeight);
         transformLayer.transform.localScale = new Vector3(scaleX, scaleY, 1.0f);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using com.syvozo.protocol;
 
 public class WeeklyRaceResultDetailWindow : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.syvozo.protocol;
 
 public class WeeklyRoundCell : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
-using com.syvozo.protocol;
 
 public class WeeklyRoundInfo : MonoBehaviour
 {

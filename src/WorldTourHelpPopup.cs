@@ -1,5 +1,4 @@
 using UnityEngine;
-using Course;
 
 public class WorldTourHelpPopup : Popup
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Course;
 
 /// <summary>
 /// 보상 리스트 기타 아이템부분

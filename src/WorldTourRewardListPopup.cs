@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Protocol;
 
 /// <summary>
 /// Lists the rank rewards of the current season per tier: cash and coin amounts go into fixed

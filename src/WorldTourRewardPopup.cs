@@ -1,5 +1,4 @@
 using UnityEngine;
-using Protocol;
 
 /// <summary>
 /// Shows the player's result for the season that just ended and sends the claim request. This

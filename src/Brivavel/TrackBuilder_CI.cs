@@ -65,7 +65,7 @@ namespace Brivavel
 			var builder = new TrackDecorationBuilder(this.Track.Data, trackTheme, new TrackNodeAccess(nodeMgr, propDstGroup), this.Track.quadTree, SLBuilder);
             // Reserves non-overlapping decoration spots before buildings claim space in the quad
             // tree; the remaining decorations come later with builder.Build.
-            builder.BuildNonoverlapping();
+            builder.BuildNonoverlapping(1);
 
             var buildingDstGroup = BuildingGroup;
             nodeMgr.SpawnNodes(buildingDstGroup);

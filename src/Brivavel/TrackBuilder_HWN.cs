@@ -264,7 +264,7 @@ namespace Brivavel
 			}
 			else
 			{
-				TrackRoadMeshBuilder roadMeshBuilder = new TrackRoadMeshBuilder(trackTheme, curveGeomeryTheme.splitInfos, access);
+				TrackRoadMeshBuilder roadMeshBuilder = new TrackRoadMeshBuilder(trackTheme, curveGeomeryTheme.splitInfos, access, sceneLightingInfo);
 				roadMeshBuilder.GenerateMesh(TrackData, TrackMeshGroup);
 				
 				TrackDriftLineMeshBuilder driftLineBuilder = new TrackDriftLineMeshBuilder(trackTheme, access);

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using DEngine.Core;
-using DEngine.Core.Utils;
 
 namespace Brivavel {
 	public class TrackDecorationDescription {

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// A server announcement shown on top of everything for its duration.
+/// </summary>
+public class AnnounceNotice : Popup
+{
+	[SerializeField] private UILabel messageLabel;
+
+	private float closeTime;
+
+	public void SetPopup(string message, float duration)
+	{
+		messageLabel.text = message;
+		closeTime = Time.realtimeSinceStartup + duration;
+	}
+
+	/// <summary>
+	/// Child panels are raised by the popup's own depth.
+	/// </summary>
+	public void SetDepth()
+	{
+		int depth = GetComponent<UIPanel>().depth;
+		foreach (UIPanel panel in GetComponentsInChildren<UIPanel>())
+			panel.depth += depth;
+		GetComponent<UIPanel>().depth = depth;
+	}
+
+	void Update()
+	{
+		if (!isClosing && Time.realtimeSinceStartup >= closeTime)
+			Close();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// End of a drift region.
+/// </summary>
+public class DriftEndTrigger : BattleTrigger
+{
+}

@@ -1,0 +1,18 @@
+/// <summary>
+/// How hard a battle is relative to the player, as the battle start message's RelativeDifficulty.
+/// The short names are the same levels.
+/// </summary>
+public enum EnumBattleDifficulty
+{
+	eBattle_VeryEasy = 0,
+	eBattle_Easy,
+	eBattle_Normal,
+	eBattle_Hard,
+	eBattle_Impossible,
+
+	VERYEASY = eBattle_VeryEasy,
+	EASY = eBattle_Easy,
+	NORMAL = eBattle_Normal,
+	HELL = eBattle_Hard,
+	HELL2 = eBattle_Impossible,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Point on a track where the car shifts gear.
+/// </summary>
+public class GearChangeTrigger : BattleTrigger
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The finish line of a track.
+/// </summary>
+public class GoalTrigger : BattleTrigger
+{
+}

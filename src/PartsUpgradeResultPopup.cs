@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// The result of a parts upgrade: the part's new level and its performance before and after.
+/// </summary>
+public class PartsUpgradeResultPopup : Popup
+{
+	[SerializeField] private UILabel nameLabel;
+	[SerializeField] private UILabel levelLabel;
+	[SerializeField] private UILabel beforeLabel;
+	[SerializeField] private UILabel afterLabel;
+
+	public void SetPopup(ItemInfo item, CarAttributes beforeUpgradeAttr)
+	{
+		S_Item sItem = GameData.Instance.GetItemType(item.Itemtype);
+		nameLabel.text = sItem != null ? GameData.Instance.GetContentText(sItem.Name) : string.Empty;
+		levelLabel.text = "Lv." + item.ItemLevel;
+		beforeLabel.text = CommonFunction.CalculatePerformance(beforeUpgradeAttr).ToString();
+		afterLabel.text = CommonFunction.CalculatePerformance(item.Attributes).ToString();
+	}
+
+	private void OnClickOk()
+	{
+		Close(false);
+	}
+}

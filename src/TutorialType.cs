@@ -1,0 +1,4 @@
+public enum TutorialType
+{
+	Tutorial_None,
+}

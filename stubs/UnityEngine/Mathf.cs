@@ -1,0 +1,117 @@
+// Stand-in for the Unity engine (UnityEngine): Mathf, float math helpers
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Acos(float f) { return (float)Math.Acos(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static float Min(params float[] values) { if (values.Length == 0) return 0f; float m = values[0]; foreach (float v in values) if (v < m) m = v; return m; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static int Min(params int[] values) { if (values.Length == 0) return 0; int m = values[0]; foreach (int v in values) if (v < m) m = v; return m; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static float Max(params float[] values) { if (values.Length == 0) return 0f; float m = values[0]; foreach (float v in values) if (v > m) m = v; return m; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static int Max(params int[] values) { if (values.Length == 0) return 0; int m = values[0]; foreach (int v in values) if (v > m) m = v; return m; }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Exp(float power) { return (float)Math.Exp(power); }
+		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
+
+		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
+		public static float Clamp01(float value) { return value < 0f ? 0f : (value > 1f ? 1f : value); }
+
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
+		public static float SmoothStep(float from, float to, float t)
+		{
+			t = Clamp01(t);
+			t = -2f * t * t * t + 3f * t * t;
+			return to * t + from * (1f - t);
+		}
+		// Critically damped spring (Game Programming Gems 4, 1.10)
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			smoothTime = Max(0.0001f, smoothTime);
+			float omega = 2f / smoothTime;
+			float x = omega * deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = current - target;
+			float originalTo = target;
+			float maxChange = maxSpeed * smoothTime;
+			change = Clamp(change, -maxChange, maxChange);
+			target = current - change;
+			float temp = (currentVelocity + omega * change) * deltaTime;
+			currentVelocity = (currentVelocity - omega * temp) * exp;
+			float output = target + (change + temp) * exp;
+			if (originalTo - current > 0f == output > originalTo)
+			{
+				output = originalTo;
+				currentVelocity = (output - originalTo) / deltaTime;
+			}
+			return output;
+		}
+		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Max(1e-6f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+		}
+
+		// Classic gradient noise on the integer lattice, mapped to about 0..1
+		public static float PerlinNoise(float x, float y)
+		{
+			int xi = (int)Math.Floor(x), yi = (int)Math.Floor(y);
+			float xf = x - xi, yf = y - yi;
+			float u = Fade(xf), v = Fade(yf);
+			float n00 = Grad(Hash(xi, yi), xf, yf);
+			float n10 = Grad(Hash(xi + 1, yi), xf - 1f, yf);
+			float n01 = Grad(Hash(xi, yi + 1), xf, yf - 1f);
+			float n11 = Grad(Hash(xi + 1, yi + 1), xf - 1f, yf - 1f);
+			float n = LerpUnclamped(LerpUnclamped(n00, n10, u), LerpUnclamped(n01, n11, u), v);
+			return Clamp01(n * 0.5f + 0.5f);
+		}
+		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
+		static int Hash(int x, int y)
+		{
+			unchecked
+			{
+				int h = x * 374761393 + y * 668265263;
+				h = (h ^ (h >> 13)) * 1274126177;
+				return h ^ (h >> 16);
+			}
+		}
+		static float Grad(int h, float x, float y)
+		{
+			switch (h & 7)
+			{
+				case 0: return x + y;
+				case 1: return -x + y;
+				case 2: return x - y;
+				case 3: return -x - y;
+				case 4: return x;
+				case 5: return -x;
+				case 6: return y;
+				default: return -y;
+			}
+		}
+	}
+}

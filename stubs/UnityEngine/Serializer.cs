@@ -1,0 +1,257 @@
+// Stand-in for the Unity engine (UnityEngine): the serializer's rules, used by Instantiate and by view loading
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	internal static class Serializer
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		static readonly Assembly s_engine = typeof(Object).Assembly;
+
+		static bool Has(MemberInfo m, string attributeName)
+		{
+			foreach (CustomAttributeData a in m.CustomAttributes)
+			{
+				if (a.AttributeType.Name == attributeName || a.AttributeType.Name == attributeName + "Attribute") return true;
+			}
+			return false;
+		}
+
+		static bool IsSerializableClass(Type t)
+		{
+			return t.Assembly != typeof(object).Assembly && (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
+				&& !typeof(Delegate).IsAssignableFrom(t) && (t.Attributes & TypeAttributes.Serializable) != 0 && t != typeof(string);
+		}
+
+		// A type the serializer keeps: plain values, engine objects, [Serializable] classes, arrays and lists of them
+		internal static bool IsSerializableType(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && IsSerializableType(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
+			if (t.IsValueType && t.Namespace == "UnityEngine") return true;
+			return IsSerializableClass(t) && !t.IsGenericType;
+		}
+
+		// The fields the serializer writes: public or [SerializeField], not static/readonly/[NonSerialized]
+		internal static bool IsSerialized(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (!f.IsPublic && !Has(f, "SerializeField")) return false;
+			return IsSerializableType(f.FieldType);
+		}
+
+		// The fields of the type below the engine's base classes, most derived last
+		internal static List<FieldInfo> FieldsOf(Type type)
+		{
+			var chain = new List<Type>();
+			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
+				&& t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType) chain.Add(t);
+			chain.Reverse();
+			var list = new List<FieldInfo>();
+			foreach (Type t in chain) list.AddRange(t.GetFields(Fields));
+			return list;
+		}
+
+		// Engine stand-ins keep all their state on copy (as the engine's own objects do); game types what Unity serializes
+		static bool Copies(FieldInfo f)
+		{
+			if (f.IsStatic || f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+			if (f.DeclaringType.Assembly == s_engine) return true;
+			return IsSerialized(f);
+		}
+
+		internal static Type FindType(string name)
+		{
+			name = name.Trim();
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(name, false);
+				if (t != null) return t;
+			}
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = a.GetTypes(); }
+				catch (ReflectionTypeLoadException e) { types = e.Types; }
+				foreach (Type t in types)
+				{
+					if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
+				}
+			}
+			return null;
+		}
+
+		internal static object New(Type t)
+		{
+			if (t.IsValueType) return Activator.CreateInstance(t);
+			ConstructorInfo c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			return c != null ? c.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+		}
+
+		// ---- Instantiate ----
+
+		internal static Object Instantiate(Object original, KeyValuePair<Vector3, Quaternion>? placement)
+		{
+			var go = original as GameObject;
+			var comp = original as Component;
+			if ((object)go == null && (object)comp != null) go = comp.m_gameObject;
+			if ((object)go == null)
+			{
+				Object copy = (Object)New(original.GetType());
+				CopyFields(original, copy, new Dictionary<object, object>(), 0);
+				copy.name = original.name + "(Clone)";
+				copy.hideFlags = original.hideFlags;
+				if (copy is ScriptableObject so) so.Created();
+				return copy;
+			}
+			var map = new Dictionary<object, object>();
+			bool asset = Resources.s_buildingAsset;
+			Resources.s_buildingAsset = false;
+			Engine.Suspend();
+			GameObject clone;
+			try
+			{
+				clone = CloneObjects(go, map);
+				foreach (KeyValuePair<object, object> p in new List<KeyValuePair<object, object>>(map))
+				{
+					if (p.Key is Component && !(p.Key is Transform)) CopyFields(p.Key, p.Value, map, 0);
+				}
+				clone.name = go.name + "(Clone)";
+				clone.transform.localScale = go.transform.localScale;
+				clone.transform.position = placement.HasValue ? placement.Value.Key : go.transform.position;
+				clone.transform.rotation = placement.HasValue ? placement.Value.Value : go.transform.rotation;
+			}
+			finally
+			{
+				Resources.s_buildingAsset = asset;
+				Engine.Resume();
+			}
+			return (object)comp != null ? (Object)map[comp] : clone;
+		}
+
+		static GameObject CloneObjects(GameObject src, Dictionary<object, object> map)
+		{
+			var dst = new GameObject(src.name);
+			dst.m_activeSelf = src.m_activeSelf;
+			dst.tag = src.tag;
+			dst.layer = src.layer;
+			dst.hideFlags = src.hideFlags;
+			map[src] = dst;
+			map[src.transform] = dst.transform;
+			dst.transform.localPosition = src.transform.localPosition;
+			dst.transform.localRotation = src.transform.localRotation;
+			dst.transform.localScale = src.transform.localScale;
+			foreach (Component c in src.m_components)
+			{
+				if (c is Transform || c.m_destroyed) continue;
+				var n = (Component)New(c.GetType());
+				n.m_gameObject = dst;
+				if (c is Behaviour b) ((Behaviour)n).m_enabled = b.m_enabled;
+				dst.m_components.Add(n);
+				map[c] = n;
+			}
+			foreach (Transform child in src.transform.m_children)
+			{
+				GameObject cc = CloneObjects(child.m_gameObject, map);
+				cc.transform.SetParentRaw(dst.transform);
+			}
+			return dst;
+		}
+
+		static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
+		{
+			foreach (FieldInfo f in FieldsOf(src.GetType()))
+			{
+				if (!Copies(f)) continue;
+				f.SetValue(dst, Copy(f.GetValue(src), f.DeclaringType.Assembly == s_engine, map, depth));
+			}
+		}
+
+		static object Copy(object v, bool engine, Dictionary<object, object> map, int depth)
+		{
+			if (v == null) return null;
+			object mapped;
+			if (v is Object o) return map.TryGetValue(o, out mapped) ? mapped : o;
+			Type t = v.GetType();
+			if (t.IsPrimitive || t.IsEnum || v is string) return v;
+			if (depth > 7) return engine ? v : null;
+			if (v is Array a)
+			{
+				Array r = Array.CreateInstance(t.GetElementType(), a.Length);
+				for (int i = 0; i < a.Length; i++) r.SetValue(Copy(a.GetValue(i), engine, map, depth + 1), i);
+				return r;
+			}
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var r = (IList)Activator.CreateInstance(t);
+				foreach (object e in (IList)v) r.Add(Copy(e, engine, map, depth + 1));
+				return r;
+			}
+			if (t.IsValueType && t.Namespace == "UnityEngine") return v;
+			if (engine && v is IDictionary d && t.GetConstructor(Type.EmptyTypes) != null)
+			{
+				var r = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in d) r[Copy(e.Key, engine, map, depth + 1)] = Copy(e.Value, engine, map, depth + 1);
+				return r;
+			}
+			if (IsSerializableClass(t) || (engine && t.Assembly == s_engine && !typeof(Delegate).IsAssignableFrom(t)))
+			{
+				object r = New(t);
+				CopyFields(v, r, map, depth + 1);
+				return r;
+			}
+			return engine ? v : null;
+		}
+
+		// ---- filling a loaded view ----
+
+		// Gives every serialized field of the component a value as a saved view would
+		internal static void Fill(Component c, int depth)
+		{
+			FillFields(c, c.m_gameObject, depth, 0);
+		}
+
+		static void FillFields(object target, GameObject owner, int depth, int nest)
+		{
+			foreach (FieldInfo f in FieldsOf(target.GetType()))
+			{
+				if (!IsSerialized(f)) continue;
+				object cur = f.GetValue(target);
+				Type t = f.FieldType;
+				if (cur != null && !(t.IsValueType && IsSerializableClass(t))) continue;
+				object v = Value(t, f.Name, owner, depth, nest);
+				if (v != null) f.SetValue(target, v);
+			}
+		}
+
+		static object Value(Type t, string fieldName, GameObject owner, int depth, int nest)
+		{
+			if (t == typeof(string)) return "";
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
+			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+			{
+				if (depth <= 0 || t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
+				var child = new GameObject(fieldName);
+				child.transform.SetParentRaw(owner.transform);
+				if (t == typeof(GameObject)) return child;
+				if (t == typeof(Transform)) return child.transform;
+				Component c = child.AddComponent(t);
+				if (c != null) Fill(c, depth - 1);
+				return c;
+			}
+			if (IsSerializableClass(t) && nest < 7 && !t.IsGenericType)
+			{
+				object r = New(t);
+				FillFields(r, owner, depth, nest + 1);
+				return r;
+			}
+			return null;
+		}
+	}
+}
