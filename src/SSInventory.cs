@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mod.MwThreeLib;
 
 public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 {
@@ -234,7 +233,7 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
     public override IEnumerator OnFinishSceneTransition()
     {
-		GameData.Instance.SetAnnounceFilter(Mod.MwThreeNet.Protocol.Announce.Types.EnumPlace.SHOP);
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.SHOP);
 		
 		yield return null;
     }
@@ -432,7 +431,7 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
 		GameEvent.Instance.onUserdataChange -= OnUserdataChange;
 
-		GameData.Instance.SetAnnounceFilter(Mod.MwThreeNet.Protocol.Announce.Types.EnumPlace.FIELD);
+		GameData.Instance.SetAnnounceFilter(Announce.Types.EnumPlace.FIELD);
 
 		DestroySlot();
 		DestroyItem();

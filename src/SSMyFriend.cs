@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
-using Protocol.Type;
 
 public class SSMyFriend : SubScene {
 	private enum EnumMode
