@@ -1,0 +1,10 @@
+public enum EnumRaceBuffType
+{
+	GOOD_CHAIN = 0,
+	GOOD_TO_GREAT = 1,
+	INHIBIT_QTE = 2,
+	LIGHTNING_START = 3,
+	PRESS_MISS = 4,
+	SURVIVAL_NITRO = 5,
+	TEMP_BRAKE_GOOD = 6,
+}

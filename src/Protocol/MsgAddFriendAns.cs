@@ -1,0 +1,9 @@
+public sealed class MsgAddFriendAns : PBMessage<MsgAddFriendAns, MsgAddFriendAns.Builder>
+{
+	[PBField(1)] public FriendInfo Friend => Get<FriendInfo>();
+	[PBField(2)] public Result Result => Get<Result>();
+
+	public sealed class Builder : PBBuilder<MsgAddFriendAns, Builder>
+	{
+	}
+}

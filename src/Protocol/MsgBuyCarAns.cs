@@ -1,0 +1,10 @@
+public sealed class MsgBuyCarAns : PBMessage<MsgBuyCarAns, MsgBuyCarAns.Builder>
+{
+	[PBField(1)] public int Result => Get<int>();
+	[PBField(2)] public CarInfo CarInfo => Get<CarInfo>();
+	public bool HasCarInfo => Has();
+
+	public sealed class Builder : PBBuilder<MsgBuyCarAns, Builder>
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public sealed class MsgBuyFuelReq : PBMessage<MsgBuyFuelReq, MsgBuyFuelReq.Builder>
+{
+	public sealed class Builder : PBBuilder<MsgBuyFuelReq, Builder>
+	{
+	}
+}

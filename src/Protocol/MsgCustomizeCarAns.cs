@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+public sealed class MsgCustomizeCarAns : PBMessage<MsgCustomizeCarAns, MsgCustomizeCarAns.Builder>
+{
+	[PBField(1)] public int Result => Get<int>();
+	[PBField(2)] public UserInfo UserInfo => Get<UserInfo>();
+	public bool HasUserInfo => Has();
+	[PBField(3)] public IList<CarInfo> CarInfoList => Get<IList<CarInfo>>();
+	public int CarInfoCount => CarInfoList.Count;
+
+	public sealed class Builder : PBBuilder<MsgCustomizeCarAns, Builder>
+	{
+	}
+}

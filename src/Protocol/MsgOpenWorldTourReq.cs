@@ -1,0 +1,9 @@
+public sealed class MsgOpenWorldTourReq : PBMessage<MsgOpenWorldTourReq, MsgOpenWorldTourReq.Builder>
+{
+	[PBField(1)] public int Cmd => Get<int>();
+
+	public sealed class Builder : PBBuilder<MsgOpenWorldTourReq, Builder>
+	{
+		public Builder SetCmd(int v) => Set(v);
+	}
+}

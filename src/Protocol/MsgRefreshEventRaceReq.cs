@@ -1,0 +1,6 @@
+public sealed class MsgRefreshEventRaceReq : PBMessage<MsgRefreshEventRaceReq, MsgRefreshEventRaceReq.Builder>
+{
+	public sealed class Builder : PBBuilder<MsgRefreshEventRaceReq, Builder>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+public sealed class MsgSetNicknameAns : PBMessage<MsgSetNicknameAns, MsgSetNicknameAns.Builder>
+{
+	[PBField(1)] public UserInfo UserInfo => Get<UserInfo>();
+	public bool HasUserInfo => Has();
+	[PBField(2)] public int Result => Get<int>();
+
+	public sealed class Builder : PBBuilder<MsgSetNicknameAns, Builder>
+	{
+	}
+}

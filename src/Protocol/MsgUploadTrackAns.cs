@@ -1,0 +1,6 @@
+public sealed class MsgUploadTrackAns : PBMessage<MsgUploadTrackAns, MsgUploadTrackAns.Builder>
+{
+	public sealed class Builder : PBBuilder<MsgUploadTrackAns, Builder>
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public sealed class MsgWorldTourRewardReq : PBMessage<MsgWorldTourRewardReq, MsgWorldTourRewardReq.Builder>
+{
+	public sealed class Builder : PBBuilder<MsgWorldTourRewardReq, Builder>
+	{
+	}
+}

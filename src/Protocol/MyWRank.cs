@@ -1,0 +1,13 @@
+public sealed class MyWRank : PBMessage<MyWRank, MyWRank.Builder>
+{
+	[PBField(1)] public int TimeRecord => Get<int>();
+	public bool HasTimeRecord => Has();
+	[PBField(2)] public int Rank => Get<int>();
+	public bool HasRank => Has();
+	[PBField(3)] public int WRaceId => Get<int>();
+	[PBField(4)] public int RankPercent => Get<int>();
+
+	public sealed class Builder : PBBuilder<MyWRank, Builder>
+	{
+	}
+}

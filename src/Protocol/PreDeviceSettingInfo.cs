@@ -1,0 +1,6 @@
+public sealed class PreDeviceSettingInfo : PBMessage<PreDeviceSettingInfo, PreDeviceSettingInfo.Builder>
+{
+	public sealed class Builder : PBBuilder<PreDeviceSettingInfo, Builder>
+	{
+	}
+}

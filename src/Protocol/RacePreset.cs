@@ -1,0 +1,26 @@
+public sealed class RacePreset : PBMessage<RacePreset, RacePreset.Builder>
+{
+	[PBField(1)] public int PresetType => Get<int>();
+	[PBField(2)] public int Carid => Get<int>();
+	[PBField(3)] public int Girlid => Get<int>();
+
+	public static class Types
+	{
+		public enum PresetType
+		{
+			betaNormal = 0,
+			betaJunior = 1,
+			betaBeginner = 2,
+			betaExpert = 3,
+			betaMaster = 4,
+			betaChampion = 5,
+		}
+	}
+
+	public sealed class Builder : PBBuilder<RacePreset, Builder>
+	{
+		public Builder SetPresetType(int v) => Set(v);
+		public Builder SetCarid(int v) => Set(v);
+		public Builder SetGirlid(int v) => Set(v);
+	}
+}

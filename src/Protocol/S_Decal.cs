@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+public sealed class S_Decal : PBMessage<S_Decal, S_Decal.Builder>
+{
+	[PBField(1)] public IList<string> ModelHighList => Get<IList<string>>();
+	public int ModelHighCount => ModelHighList.Count;
+	public string GetModelHigh(int i) => ModelHighList[i];
+
+	public sealed class Builder : PBBuilder<S_Decal, Builder>
+	{
+	}
+}

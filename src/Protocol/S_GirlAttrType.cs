@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+public sealed class S_GirlAttrType : PBMessage<S_GirlAttrType, S_GirlAttrType.Builder>
+{
+	[PBField(1)] public IList<float> AttrBiasList => Get<IList<float>>();
+	public float GetAttrBias(int i) => AttrBiasList[i];
+
+	public sealed class Builder : PBBuilder<S_GirlAttrType, Builder>
+	{
+	}
+}

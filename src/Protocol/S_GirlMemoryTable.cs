@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+public sealed class S_GirlMemoryTable : PBMessage<S_GirlMemoryTable, S_GirlMemoryTable.Builder>
+{
+	[PBField(1)] public IList<S_Collection> CollectionList => Get<IList<S_Collection>>();
+	public int CollectionCount => CollectionList.Count;
+	public S_Collection GetCollection(int i) => CollectionList[i];
+	[PBField(2)] public IList<S_StoryCollection> StoryCollectionList => Get<IList<S_StoryCollection>>();
+	public int StoryCollectionCount => StoryCollectionList.Count;
+
+	public sealed class Builder : PBBuilder<S_GirlMemoryTable, Builder>
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public enum UserComplete
+{
+	CompleteIntroBattle = 1,
+}
