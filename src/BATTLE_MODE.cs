@@ -17,5 +17,6 @@ public enum BATTLE_MODE
   /** 프롤로그 */
   PROLOGUE,
   /** 배틀모드 카운트 */
-  COUNT
+  COUNT,
+  BONUS,
 }

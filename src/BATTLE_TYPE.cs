@@ -4,6 +4,7 @@
 /// </summary>
 public enum BATTLE_TYPE
 {
+	BT_BATTLE = 1,
 	BT_EVENT_RACE = 2,
 	BELT_BATTLE = 5,
 }

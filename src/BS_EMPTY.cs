@@ -1,5 +1,5 @@
 using System.Collections;
-using Announce.Types;
+using static Announce.Types;
 using UnityEngine;
 
 public class BS_EMPTY : SubScene

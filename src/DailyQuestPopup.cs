@@ -199,7 +199,7 @@ public class DailyQuestPopup : Popup
 			// failure handler runs.
 			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
 			{
-				GameData.Instance.NetworkTimeout(success: false);
+				GameData.Instance.NetworkTimeout(false);
 			});
 			getRewardLabel.color = new Color(0.47058824f, 0.47058824f, 0.47058824f);
 			getRewardSprite.spriteName = "btn1_gray";

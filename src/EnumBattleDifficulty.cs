@@ -15,4 +15,9 @@ public enum EnumBattleDifficulty
 	NORMAL = eBattle_Normal,
 	HELL = eBattle_Hard,
 	HELL2 = eBattle_Impossible,
+	BD_1_EASY = eBattle_VeryEasy,
+	BD_2_SOSO = eBattle_Easy,
+	BD_3_NORMAL = eBattle_Normal,
+	BD_4_HARD = eBattle_Hard,
+	BD_5_VERY_HARD = eBattle_Impossible,
 }

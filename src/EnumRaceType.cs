@@ -6,4 +6,8 @@ public enum EnumRaceType
 {
 	NORMAL_RACE = 1,
 	TUTORIAL_RACE = 2,
+	WEEKLY_CHALLENGE = 3,
+	WORLD_CHALLENGE = 4,
+	RIVALRY = 5,
+	EVENT_CHALLENGE = 6,
 }

@@ -4,14 +4,10 @@ using System.Xml.Xsl;
 using System.Xml.Schema;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Puppetmaster;
-using PUN;
 
 
 using StreamReader = System.IO.StreamReader;
 
-using ProtocolHandler = Puppetmaster.ProtocolHandler;
-using Game.Setting;
 
 public partial class GameData : MetaData
 {

@@ -483,7 +483,7 @@ public class GirlExpansionPopup : Popup
 			MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.FITTING_ROOM);
 		}
 
-		SSFittingRoom subScene = (SSFittingRoom) MainsceneUIManager.GetInstance().GetSubScene((int)InsideEnums.SUB_SCENES.FITTING_ROOM);
+		SSFittingRoom subScene = (SSFittingRoom) MainsceneUIManager.GetInstance().GetSubScene((int)SUB_SCENES.FITTING_ROOM);
 		if(subScene != null)
 			subScene.ShowGirlExpansionResult(msg);
 

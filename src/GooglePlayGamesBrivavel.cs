@@ -9,7 +9,6 @@ using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
-using Puppetmaster;
 
 
 /// <summary>

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using Puppetmaster;
 using UnityEngine;
-using Game.UI.Common;
-using Game.UI.MainScene;
-using Game.Cs;
 
 public class GoogleProductInfoImpl : HSPPayment.HSPGoogleProductInfoCB
 {

@@ -271,7 +271,7 @@ public class HeroineWorldcup : MonoBehaviour
 		
 		if (bFirstViewHelpPage)
 		{
-			checkUpScene = EntrySceneUIManager.GetInstance().GetSubScene(SceneType.CHECK_UPDATE) as SSCheckUpdate;
+			checkUpScene = EntrySceneUIManager.GetInstance().GetSubScene((int)ENTRY_SUB_SCENES.CHECK_UPDATE) as SSCheckUpdate;
 			helpPageObj.SetActive(true);
 			if (checkUpScene != null)
 			{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Common;
 
 public class MainScene3DObjects : MonoBehaviour
 {

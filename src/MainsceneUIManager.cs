@@ -208,6 +208,11 @@ public class MainsceneUIManager : SubSceneUIManager
         return ((SUB_SCENES)subSceneType).ToString();
     }
 
+    public SubScene GetSubScene(SUB_SCENES subSceneType)
+    {
+        return GetSubScene((int)subSceneType);
+    }
+
     /// <summary>
     /// Waits for the 3D objects to exist since Set3DBackgroundType uses them.
     /// </summary>

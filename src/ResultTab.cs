@@ -179,9 +179,9 @@ internal class ResultTab : MonoBehaviour
 	{
 		BS_RESULT scene = null;
 		if (BattleManager.Instance != null)
-			scene = UIManager.GetInstance().GetSubScene((int)SCENE_LIST.RESULT) as BS_RESULT;
+			scene = UIManager.GetInstance().GetSubScene((int)BATTLE_SUB_SCENES.BS_RESULT) as BS_RESULT;
 		else
-			scene = MainsceneUIManager.GetInstance().GetSubScene((int)MAINSCENE_LIST.RACE_RESULT) as BS_RESULT;
+			scene = MainsceneUIManager.GetInstance().GetSubScene((int)SUB_SCENES.BS_RESULT) as BS_RESULT;
 		if (scene != null)
 		{
 			// Holds the badge animations until the result scene has finished its transition. If no

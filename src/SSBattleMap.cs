@@ -294,7 +294,7 @@ public class SSBattleMap : SubScene
 
             // Only BATTLE areas get a cell, so cellList indices need not match RaceZones indices.
             // Lookups therefore go by ZoneId, never by index.
-            if(area.BattleType == (int)AreaType.BATTLE)
+            if(area.BattleType == (int)BATTLE_TYPE.BT_BATTLE)
             {
                 GameObject cellGameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/RaceZoneCell")) as GameObject;
                 if(cellGameObject == null)
@@ -1203,7 +1203,7 @@ public class SSBattleMap : SubScene
                 GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL_DONE", EnumCompletion.TUTORIAL_INFORMATIONFIRSTGIRL);
 
                 Session.Instance.client.Send(MsgBattleStartReq.CreateBuilder()
-                                                .SetRaceType((int)Race.Types.EnumRaceType.STORY)
+                                                .SetRaceType((int)RaceInfo.Types.EnumRaceType.STORY)
                                                 .SetZoneId(currentRaceZoneCell.GetRaceZoneInfo().ZoneId)
                                                 .SetBattleId(info.RaceId)
                                                 .Build());
@@ -1300,7 +1300,7 @@ public class SSBattleMap : SubScene
 
     void LoseBattleCheck()
     {
-        if (GameData.Instance.isLoseBattle && GameData.Instance.CheckRaceState((int)Race.Types.EnumRaceType.BOSS, (int)ID.ZONE_HYDRA, RaceInfo.Types.EnumRaceState.BOSS))
+        if (GameData.Instance.isLoseBattle && GameData.Instance.CheckRaceState((int)RaceInfo.Types.EnumRaceType.RACE_BOSS, (int)ID.ZONE_HYDRA, RaceInfo.Types.EnumRaceState.BOSS))
 		{            
             int tipType = GetTipType();
             

@@ -240,7 +240,7 @@ public class SSCarStore : SubScene
 		{
 			// Each image load finishes before the next starts, so textures fill in left to right.
 			// A null texture leaves that cell's current image as it is.
-			yield return CarImageManager.Instance.ILoadCarImage( cell.GetCarInfo(), (Texture tex) =>
+			yield return CarImageManager.Instance.IRenderCarToTexture( cell.GetCarInfo(), (Texture tex) =>
 			{
 				if( tex != null )
 				{

@@ -214,8 +214,8 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
 
 
-		if (GameData.Instance.IsTutorialType(Constant.SmartPhone.Completion.SECTION_16) == false &&
-			GameData.Instance.tutorialStep == Constant.SmartPhone.Completion.SECTION_16)
+		if (GameData.Instance.IsTutorialType(EnumCompletion.TUTORIAL_INVENTORYUSEMENU) == false &&
+			GameData.Instance.tutorialStep == EnumCompletion.TUTORIAL_INVENTORYUSEMENU)
 		{
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_UseInventory_Title_3"),
 														GameData.Instance.GetContentText("Tutorial_UseInventory_Context_3"),
@@ -303,11 +303,11 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 		if (Input.touchCount > 0 ||
 			Input.GetMouseButtonDown(0))
 		{
-			if (GameData.Instance.IsTutorialType(Constant.SmartPhone.Completion.SECTION_16) == false &&
-				GameData.Instance.tutorialStep == Constant.SmartPhone.Completion.SECTION_16)
+			if (GameData.Instance.IsTutorialType(EnumCompletion.TUTORIAL_INVENTORYUSEMENU) == false &&
+				GameData.Instance.tutorialStep == EnumCompletion.TUTORIAL_INVENTORYUSEMENU)
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
-				GameData.Instance.tutorialStep = Constant.SmartPhone.Completion.SECTION_1;
+				GameData.Instance.tutorialStep = EnumCompletion.Complete_Modify;
 				GameData.Instance.tutorialState = 0;
 			}
 		}
@@ -1344,7 +1344,7 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 
 	public void OnUseItemAns(MsgUseItemAns msg)
 	{
-		if(msg.Result == (int)Constant.ErrorCode.OK)
+		if(msg.Result == (int)Result.E_SUCCESS)
 		{
 			S_Item sitemInfo = GameData.Instance.GetItemType(msg.RequestedItem.Itemtype);
 			

@@ -668,7 +668,7 @@ public class SSMain : SubScene
 		for(int i = 0; i < battleAreaCount; ++i)
 		{
 			S_BattleArea battleArea = battleTable.GetBattleArea(i);
-			if(battleArea.BattleType == (int)EventRaceControlType.NormalEvent)
+			if(battleArea.BattleType == (int)BATTLE_TYPE.BT_EVENT_RACE)
 			{
 				// Battle-area ids are offset by the event-race base code, so the zone index is
 				// recovered by subtracting it.
@@ -706,7 +706,7 @@ public class SSMain : SubScene
 		for(int i = 0; i < battleAreaCount; ++i)
 		{
 			S_BattleArea battleArea = battleTable.GetBattleArea(i);
-			if(battleArea.BattleType == (int)EventRaceControlType.NormalEvent)
+			if(battleArea.BattleType == (int)BATTLE_TYPE.BT_EVENT_RACE)
 			{
 				RaceZoneInfo zoneInfo = SSEventRace.GetEventRaceZoneInfo(battleArea.Id - (int)BattleTableIDErrorCode.EventRace);
 				if(SSEventRace.IsReadyEventRace(zoneInfo.ZoneId) && zoneInfo.CurrentPoint == 0)

@@ -9,6 +9,14 @@ using UnityEngine;
 /// </summary>
 public class StorePopup : Popup
 {
+	/// <summary>
+	/// Store tabs by index; the race screens open the ticket tab.
+	/// </summary>
+	public enum PAGE_TYPE
+	{
+		TICKET = 3,
+	}
+
 	[SerializeField]
 	private GameObject[] tab;
 	[SerializeField]

@@ -73,6 +73,7 @@ public class TextTutorialManager : MonoBehaviour {
 		Finger = 0,
 		FingerFlip,
 		Circle,
+		Textbox,
 	}
 	
 	private List<ButtonObjectData> buttonObjectDataList = new List<ButtonObjectData>();
@@ -203,7 +204,7 @@ public class TextTutorialManager : MonoBehaviour {
 			mainUIManager.fuelCreditGoldPanel.SetBlockTouch(isActive);
 		}
 		// Uses the main bar only when the main UI exists.
-		SSMain mainSubScene = mainUIManager != null ? (SSMain)mainUIManager.GetSubScene(MainsceneUIManager.EnumSubScene.SSMain) : null;
+		SSMain mainSubScene = mainUIManager != null ? (SSMain)mainUIManager.GetSubScene((int)SUB_SCENES.MAIN) : null;
 		if(mainSubScene != null) {
 			mainSubScene.SetActiveTouch(isActive);
 			return;

@@ -336,7 +336,7 @@ public class UIGirl : MonoBehaviour
     /// Repeated calls with the same state are ignored. An inactive object is set at once, because
     /// coroutines cannot start on it.
     /// </summary>
-    public void Focus(bool _isFocus, bool useAnimation)
+    public void Focus(bool _isFocus = true, bool useAnimation = true)
     {
         if (_isFocus == this.isFocus)
         {

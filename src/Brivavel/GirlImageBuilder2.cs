@@ -66,7 +66,7 @@ namespace Brivavel
         /// <param name="offset">캐릭터 위치 오프셋</param>
         /// <param name="ClearColor">배경 색상</param>
         /// <param name="bFast">빠름여부</param>
-        public Texture Build(UIGirl uiGirl, int imgWidth, int imgHeight, Vector2 offset, Color ClearColor,
+        public RenderTexture Build(UIGirl uiGirl, int imgWidth, int imgHeight, Vector2 offset, Color ClearColor = default(Color),
             bool bFast = false)
         {
 

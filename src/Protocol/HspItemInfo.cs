@@ -1,17 +1,17 @@
 public sealed class HspItemInfo : PBMessage<HspItemInfo, HspItemInfo.Builder>
 {
-	[PBField(1)] public int ItemId => Get<int>();
-	[PBField(2)] public int ItemSequence => Get<int>();
-	[PBField(3)] public int Quantity => Get<int>();
-	[PBField(4)] public int StoreId => Get<int>();
-	[PBField(5)] public int SentMemberNo => Get<int>();
+	[PBField(1)] public string ItemId => Get<string>();
+	[PBField(2)] public string ItemSequence => Get<string>();
+	[PBField(3)] public string Quantity => Get<string>();
+	[PBField(4)] public string StoreId => Get<string>();
+	[PBField(5)] public string SentMemberNo => Get<string>();
 
 	public sealed class Builder : PBBuilder<HspItemInfo, Builder>
 	{
-		public Builder SetItemId(int v) => Set(v);
-		public Builder SetItemSequence(int v) => Set(v);
-		public Builder SetQuantity(int v) => Set(v);
-		public Builder SetStoreId(int v) => Set(v);
-		public Builder SetSentMemberNo(int v) => Set(v);
+		public Builder SetItemId(string v) => Set(v);
+		public Builder SetItemSequence(string v) => Set(v);
+		public Builder SetQuantity(string v) => Set(v);
+		public Builder SetStoreId(string v) => Set(v);
+		public Builder SetSentMemberNo(string v) => Set(v);
 	}
 }

@@ -2,7 +2,7 @@ public sealed class HspLogin : PBMessage<HspLogin, HspLogin.Builder>
 {
 	[PBField(1)] public string MemberNo => Get<string>();
 	[PBField(2)] public string CountryCode => Get<string>();
-	[PBField(3)] public int Ticket => Get<int>();
+	[PBField(3)] public string Ticket => Get<string>();
 	[PBField(4)] public int LoginType => Get<int>();
 	[PBField(5)] public SocialMemberInfo SocialInfo => Get<SocialMemberInfo>();
 	[PBField(6)] public string LanguageCode => Get<string>();
@@ -11,7 +11,7 @@ public sealed class HspLogin : PBMessage<HspLogin, HspLogin.Builder>
 	{
 		public Builder SetMemberNo(string v) => Set(v);
 		public Builder SetCountryCode(string v) => Set(v);
-		public Builder SetTicket(int v) => Set(v);
+		public Builder SetTicket(string v) => Set(v);
 		public Builder SetLoginType(int v) => Set(v);
 		public Builder SetSocialInfo(SocialMemberInfo v) => Set(v);
 		public Builder SetSocialInfo(SocialMemberInfo.Builder v) => Set(v.Build());

@@ -20,6 +20,7 @@ public sealed class ItemInfo : PBMessage<ItemInfo, ItemInfo.Builder>
 	[PBField(14)] public RewardTypeInfo RewardTypeInfo => Get<RewardTypeInfo>();
 	public bool HasRewardTypeInfo => Has();
 	[PBField(15)] public int PrevItemLevel => Get<int>();
+	public bool HasAttributes => Has();
 
 	public static class Types
 	{

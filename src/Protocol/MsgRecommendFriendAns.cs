@@ -2,7 +2,7 @@ public sealed class MsgRecommendFriendAns : PBMessage<MsgRecommendFriendAns, Msg
 {
 	[PBField(1)] public UserInfo UserInfo => Get<UserInfo>();
 	public bool HasUserInfo => Has();
-	[PBField(2)] public Result Result => Get<Result>();
+	[PBField(2)] public int Result => Get<int>();
 
 	public sealed class Builder : PBBuilder<MsgRecommendFriendAns, Builder>
 	{

@@ -7,6 +7,9 @@ public sealed class S_GirlMemoryTable : PBMessage<S_GirlMemoryTable, S_GirlMemor
 	public S_Collection GetCollection(int i) => CollectionList[i];
 	[PBField(2)] public IList<S_StoryCollection> StoryCollectionList => Get<IList<S_StoryCollection>>();
 	public int StoryCollectionCount => StoryCollectionList.Count;
+	[PBField(3)] public IList<S_GirlMemory> GirlMemoryList => Get<IList<S_GirlMemory>>();
+	public int GirlMemoryCount => GirlMemoryList.Count;
+	public S_GirlMemory GetGirlMemory(int i) => GirlMemoryList[i];
 
 	public sealed class Builder : PBBuilder<S_GirlMemoryTable, Builder>
 	{

@@ -6,6 +6,7 @@ public sealed class S_GirlUnlockCrit : PBMessage<S_GirlUnlockCrit, S_GirlUnlockC
 	public bool HasParameter1 => Has();
 	[PBField(4)] public int Parameter2 => Get<int>();
 	public bool HasParameter2 => Has();
+	[PBField(5)] public int GirlId => Get<int>();
 
 	public sealed class Builder : PBBuilder<S_GirlUnlockCrit, Builder>
 	{

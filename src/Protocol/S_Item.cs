@@ -20,6 +20,7 @@ public sealed class S_Item : PBMessage<S_Item, S_Item.Builder>
 		MAX_STAMINA = 1,
 		NEWS_DEFENSE_COUPON = 2,
 	}
+	[PBField(10)] public int Id => Get<int>();
 
 	public static class Types
 	{

@@ -13,8 +13,10 @@ public sealed class S_Part : PBMessage<S_Part, S_Part.Builder>
 	[PBField(9)] public float FunctionAmount => Get<float>();
 	[PBField(10)] public int SellPrice => Get<int>();
 	[PBField(11)] public int Restriction => Get<int>();
+	[PBField(12)] public int Id => Get<int>();
 
 	public sealed class Builder : PBBuilder<S_Part, Builder>
 	{
+		public Builder SetAttributes(CarAttributes v) => Set(v);
 	}
 }

@@ -42,6 +42,7 @@ public sealed class S_StoreItem : PBMessage<S_StoreItem, S_StoreItem.Builder>
 	public bool HasCarSlotNeed => Has();
 	[PBField(26)] public int PartSlotNeed => Get<int>();
 	public bool HasPartSlotNeed => Has();
+	[PBField(27)] public int Store => Get<int>();
 
 	public sealed class Builder : PBBuilder<S_StoreItem, Builder>
 	{

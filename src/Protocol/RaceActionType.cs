@@ -1,0 +1,11 @@
+public enum RaceActionType
+{
+	RAT_NO_SHIFT = 0,
+	RAT_MISS_SHIFT = 1,
+	RAT_BAD_SHIFT = 2,
+	RAT_GOOD_SHIFT = 3,
+	RAT_GREAT_SHIFT = 4,
+	RAT_PERFECT_SHIFT = 5,
+	RAT_START_BOOST = 6,
+	RAT_USE_BOOST = 7,
+}
