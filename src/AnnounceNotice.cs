@@ -16,6 +16,14 @@ public class AnnounceNotice : Popup
 	}
 
 	/// <summary>
+	/// Seconds until the notice closes by itself, 0 once it is due.
+	/// </summary>
+	public float GetLeftDuration()
+	{
+		return Mathf.Max(0f, closeTime - Time.realtimeSinceStartup);
+	}
+
+	/// <summary>
 	/// Child panels are raised by the popup's own depth.
 	/// </summary>
 	public void SetDepth()

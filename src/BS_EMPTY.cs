@@ -15,6 +15,6 @@ public class BS_EMPTY : SubScene
     public override void Exit()
     {
         // Widens the announce filter back to every place.
-        GameData.Instance.SetAnnounceFilter(EnumPlace.All);
+        GameData.Instance.SetAnnounceFilter(EnumPlace.ALL);
     }
 }

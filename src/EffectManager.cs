@@ -165,7 +165,7 @@ public class EffectManager : MonoBehaviour {
 	}
 
 	// 가챠 이펙트 실행
-	public void GachaEffectStart(StoreResultCellData makeCar, StoreResultCellData[] itemData, System.Action<bool> onComplete, bool isResultPopupSkip, bool isContainer, int containerGrade){
+	public void GachaEffectStart(StoreResultCellData makeCar, StoreResultCellData[] itemData, System.Action<bool> onComplete, bool isResultPopupSkip = false, bool isContainer = false, int containerGrade = 0){
 		SetMainSceneBGTypeToNone();
 
 		// The box animation plays only for containers that hold a car; otherwise the result popup

@@ -40,9 +40,9 @@ public class EntrySceneUIManager : SubSceneUIManager {
 		
 		// Each sub-scene is found by a GameObject named exactly after its ENTRY_SUB_SCENES value,
 		// and its index becomes its sceneType; a missing object throws here.
-		sceneGroup = new SubScene[(int)ENTRY_SUB_SCENES.MAX];
+		sceneGroup = new SubScene[(int)ENTRY_SUB_SCENES.COUNT];
 		
-		for(int i=0; i<(int)ENTRY_SUB_SCENES.MAX; i++){
+		for(int i=0; i<(int)ENTRY_SUB_SCENES.COUNT; i++){
 			string sceneName = ((ENTRY_SUB_SCENES)i).ToString();
 			sceneGroup[i] = GameObject.Find(sceneName).GetComponent<SubScene>();
 			sceneGroup[i].sceneType = i;
@@ -61,7 +61,7 @@ public class EntrySceneUIManager : SubSceneUIManager {
             sceneGroup[i].gameObject.SetActive(false);
         }
 
-        int openSceneType = (int)ENTRY_SUB_SCENES.ENTRY;
+        int openSceneType = (int)ENTRY_SUB_SCENES.FIRST;
         
 		// Both branches currently open the entry sub-scene with no transition.
 		if(!useAssetBundle)

@@ -20,4 +20,9 @@ public enum EnumBattleDifficulty
 	BD_3_NORMAL = eBattle_Normal,
 	BD_4_HARD = eBattle_Hard,
 	BD_5_VERY_HARD = eBattle_Impossible,
+	Training = eBattle_VeryEasy,
+	Easy = eBattle_Easy,
+	Normal = eBattle_Normal,
+	Extreme = eBattle_Hard,
+	Nightmare = eBattle_Impossible,
 }

@@ -10,4 +10,7 @@ public enum EnumRaceType
 	WORLD_CHALLENGE = 4,
 	RIVALRY = 5,
 	EVENT_CHALLENGE = 6,
+	DuelRace = 7,
+	GirlDuel = 8,
+	FreeMatch = 9,
 }

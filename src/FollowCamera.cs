@@ -277,7 +277,7 @@ public class FollowCamera : MonoBehaviour
 				}
 	
 				BattleManager battleManager = BattleManager.Instance;
-				CarController cc = battleManager.playerCar;
+				BattleCar cc = battleManager.playerCar;
 				Vector3 lookTarget = cc.transform.position;
 				if (!battleManager.IsSoloRace)
 				{

@@ -81,7 +81,7 @@ public partial class GameData : MetaData
 		// network wait that disconnects on timeout.
 		if (msg.UserInfo.Completion == 1)
 		{
-			if (!base.IsLowMemoryDevice)
+			if (!IsLowMemoryDevice)
 			{
 				Session.Instance._.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(7).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
@@ -620,7 +620,7 @@ public partial class GameData : MetaData
 		}
 	}
 
-	public CarAttributes GetCarTotalAttribute(int carID, int passengerID, bool carAttr, bool partsAttr, bool passengerNormalBonus, bool passengerSpecialBonus, bool masteryAttr, bool useItemBonus = false)
+	public CarAttributes GetCarTotalAttribute(int carID, int passengerID, bool carAttr, bool partsAttr, bool passengerNormalBonus, bool passengerSpecialBonus = false, bool masteryAttr = false, bool useItemBonus = false)
 	{
 		// Each part is added only when its flag is set. Parts and set effects go together, and the
 		// passenger item bonus also requires the normal bonus conditions.

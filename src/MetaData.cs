@@ -18,6 +18,13 @@ public class MetaData : MonoBehaviour
 		public const EnumCompletion BATTLEMAP_SELECT_NOTPASSENGER_GIRL = EnumCompletion.CHECK_PASSANGER;
 	}
 
+	/// <summary>Where a message the player sends out goes.</summary>
+	public enum GameMessageType
+	{
+		FACEBOOK = 1,
+		TWITTER = 2,
+	}
+
 	/// <summary>The pre texts ship with the app, for the screens shown before the patch.</summary>
 	public const string PRE_TEXT_RESOURCE = "GameData/PreText";
 
@@ -66,7 +73,7 @@ public class MetaData : MonoBehaviour
 	private Dictionary<string, string> preContentText = new Dictionary<string, string>();
 	private List<string> forbiddenWords = new List<string>();
 	private VConstTable indexedVConstTable;
-	private Dictionary<string, VConst> vconstMap = new Dictionary<string, VConst>();
+	private Dictionary<string, VConst> vconstMap;
 
 	/// <summary>Tables loaded once, and those the patch rewrote since (DataPatched).</summary>
 	private HashSet<string> loadedTables = new HashSet<string>();
@@ -94,6 +101,12 @@ public class MetaData : MonoBehaviour
 			}
 			return tables;
 		}
+	}
+
+	/// <summary>A line of the debug log.</summary>
+	protected void Trace(string message)
+	{
+		Debug.Log(message);
 	}
 
 	#region Loading
@@ -310,35 +323,35 @@ public class MetaData : MonoBehaviour
 
 	#region Texts
 
-	private static string Find(Dictionary<string, string> first, Dictionary<string, string> second, string key)
+	/// <summary>A text missing from the tables shows the default given, else its key.</summary>
+	private static string Find(Dictionary<string, string> first, Dictionary<string, string> second, string key, string defaultText)
 	{
 		string text;
 		if (key == null)
-			return string.Empty;
+			return defaultText ?? string.Empty;
 		if (first.TryGetValue(key, out text) || second.TryGetValue(key, out text))
 			return text;
-		// A text missing from the tables shows its key.
-		return key;
+		return defaultText ?? key;
 	}
 
-	public string GetGameText(string key)
+	public string GetGameText(string key, string defaultText = null)
 	{
-		return Find(gameText, preGameText, key);
+		return Find(gameText, preGameText, key, defaultText);
 	}
 
-	public string GetContentText(string key)
+	public string GetContentText(string key, string defaultText = null)
 	{
-		return Find(contentText, preContentText, key);
+		return Find(contentText, preContentText, key, defaultText);
 	}
 
-	public string GetPreGameText(string key)
+	public string GetPreGameText(string key, string defaultText = null)
 	{
-		return Find(preGameText, gameText, key);
+		return Find(preGameText, gameText, key, defaultText);
 	}
 
-	public string GetPreContentText(string key)
+	public string GetPreContentText(string key, string defaultText = null)
 	{
-		return Find(preContentText, contentText, key);
+		return Find(preContentText, contentText, key, defaultText);
 	}
 
 	public void UnloadPreText()
@@ -394,10 +407,10 @@ public class MetaData : MonoBehaviour
 
 	private VConst FindVConst(string name)
 	{
-		if (vconstTable != indexedVConstTable)
+		if (vconstMap == null || vconstTable != indexedVConstTable)
 		{
 			indexedVConstTable = vconstTable;
-			vconstMap.Clear();
+			vconstMap = new Dictionary<string, VConst>();
 			if (vconstTable != null)
 			{
 				foreach (VConst one in vconstTable.VconstList)
@@ -417,9 +430,9 @@ public class MetaData : MonoBehaviour
 		return vconst.GetValue(index);
 	}
 
-	public float GetVConstNumber(string name, float defaultValue = 0)
+	public double GetVConstNumber(string name, double defaultValue = 0)
 	{
-		return (float)GetVConst(name, 0, defaultValue);
+		return GetVConst(name, 0, defaultValue);
 	}
 
 	public string GetVConstStr(string name, string defaultValue = null)
@@ -604,15 +617,15 @@ public class MetaData : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The girls in their basic form. An expanded form has the girl id followed by a rarity
-	/// digit, so it is not in the basic girls' id range.
+	/// The girls in their basic form. An expanded form's id is the girl's id followed by a
+	/// rarity digit, so it is left out when the id without its last digit is a girl's.
 	/// </summary>
 	public List<int> GetBasicGirlIDList()
 	{
 		List<int> list = new List<int>();
 		foreach (S_GirlInfo girl in girlTable.GirlInfoList)
 		{
-			if (girl.Id >= 20000 && girl.Id < 30000)
+			if (!girlMap.ContainsKey(girl.Id / 10))
 				list.Add(girl.Id);
 		}
 		return list;

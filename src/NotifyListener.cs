@@ -140,7 +140,7 @@ public class NotifyListener : IListener
     public void SelectiveNotify(int listenType)
     {
         // Types at or above MAX are ignored.
-        if (listenType < (int)NOTIFY_TYPE.MAX)
+        if (listenType < (int)NOTIFY_TYPE.COUNT)
         {
             ListenProc notifyProc = GetNotifyProc(listenType);
             if (notifyProc != null)

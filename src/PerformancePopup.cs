@@ -16,7 +16,7 @@ public class PerformancePopup : MonoBehaviour {
 	/// <summary>
 	/// targetCar must not be null. Only after this call does Update begin to follow the target.
 	/// </summary>
-	public void SetData( BattleCar targetCar, string id, int performance, int numOfStar, bool existPassenger )
+	public void SetData( BattleCar targetCar, string id, int performance, int numOfStar, bool existPassenger = false )
 	{
 		this.target = targetCar.gameObject;
 		

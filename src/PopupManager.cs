@@ -9,6 +9,15 @@ using boolean = System.Boolean;
 /// </summary>
 public class PopupManager : MonoBehaviour {
 
+    /// <summary>
+    /// Store tabs the purchase prompts open: coins (5) and cash (6).
+    /// </summary>
+    public enum STORE_TAP_TYPE
+    {
+        PURCHASE_GOLD = 5,
+        PURCHASE_CASH = 6,
+    }
+
     private static PopupManager _instance = null;
 
     private List<Popup> popupList = new List<Popup>();
@@ -887,7 +896,7 @@ public class PopupManager : MonoBehaviour {
     }
 
 
-    public Popup AddStoreResultPopup(List<StoreResultCellData> itemData, System.Action<bool> onComplete, boolean isSkip = false)
+    public Popup AddStoreResultPopup(List<StoreResultCellData> itemData, System.Action<bool> onComplete = null, boolean isSkip = false)
     {
         PrepareAddingPopup();
 
@@ -1205,7 +1214,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, string cancel, System.Action<boolean> _callback, Vector3 position)
+    public Popup AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE type, string title, string message, string ok, string cancel, System.Action<boolean> _callback, Vector3 position = default(Vector3))
     {
         PrepareAddingPopup();
 
@@ -1235,7 +1244,7 @@ public class PopupManager : MonoBehaviour {
         return controller;
     }
 
-    public Popup AddThreeButtonCommonPopup(string _mainLabel, string _fButtonLabel, string _sButtonLabel, string _tButtonLabel, System.Action<int> _callback, Vector3 position)
+    public Popup AddThreeButtonCommonPopup(string _mainLabel, string _fButtonLabel, string _sButtonLabel, string _tButtonLabel, System.Action<int> _callback, Vector3 position = default(Vector3))
     {
         PrepareAddingPopup();
 

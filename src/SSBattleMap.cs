@@ -393,7 +393,7 @@ public class SSBattleMap : SubScene
                 {
                     FocusCenterZone(currentZoneID);
                 }
-				else if(MainsceneUIManager.GetInstance().GetPrevSceneID() == (int)SUB_SCENES.RACE)
+				else if(MainsceneUIManager.GetInstance().GetPrevSceneID() == (int)SUB_SCENES.VS_RACE)
 				{
 					FocusCenterZone(currentZoneID);
 				}

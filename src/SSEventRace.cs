@@ -283,7 +283,7 @@ public class SSEventRace : SubScene
 
     public void OnClickBuyTicket()
     {
-        PopupManager.GetInstance().AddStorePopup(global::Store.Types.EnumTabGroup.COMMON_TICKET, false);
+        PopupManager.GetInstance().AddStorePopup((int)global::Store.Types.EnumTabGroup.COMMON_TICKET, false);
     }
 
     public static RaceZoneInfo GetEventRaceZoneInfo(int zoneId)

@@ -187,7 +187,7 @@ public class SSHSPLogin : SubScene {
 		if( isStartLogin == false ) {
 
 			// check network
-			if( GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == NetworkStatus.NotReachable ) {
+			if( GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == GameData.NETWORK_STATE.NONE ) {
 
 				if( isDisconnentPopup == false ) {
 					isDisconnentPopup = true;
@@ -487,7 +487,7 @@ public class SSHSPLogin : SubScene {
 	}
 
 	public void OnClickChangLogin(){		
-		EntrySceneUIManager.GetInstance().ReplaceSubScene(ENTRY_SUB_SCENES.HSP_MEMBER_LOGIN, SubSceneUIManager.SCENE_TRANSITION_TYPE.NONE );
+		EntrySceneUIManager.GetInstance().ReplaceSubScene(ENTRY_SUB_SCENES.MEMBERLOGIN, SubSceneUIManager.SCENE_TRANSITION_TYPE.NONE );
 	}
 
 	/// <summary>

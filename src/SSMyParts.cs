@@ -1429,9 +1429,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// Three totals are built: the car without parts, the parts alone with no girl and no
 			// other bonuses, and the full total. The parts row shows signed deltas, and zero is
 			// drawn as +0.
-			CarAttributes carTotalAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, blueprint: true, parts: false, view: true, upgrade: true, belt: true, likability: true);
-			CarAttributes carTotalAttribute2 = GameData.Instance.GetCarTotalAttribute(currentCarID, -1, blueprint: false, parts: true, view: false, upgrade: false, belt: false, likability: false);
-			CarAttributes carTotalAttribute3 = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, blueprint: true, parts: true, view: true, upgrade: true, belt: true, likability: true);
+			CarAttributes carTotalAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, false, true, true, true, true);
+			CarAttributes carTotalAttribute2 = GameData.Instance.GetCarTotalAttribute(currentCarID, -1, false, true, false, false, false, false);
+			CarAttributes carTotalAttribute3 = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, true, true, true, true, true);
 			carGradeBar.SetNumStar(currentCarGrade);
 			carGradeBarInfo.SetNumStar(currentCarGrade);
 			carInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();

@@ -308,7 +308,7 @@ public class SSVSRace : SubScene
 		// The world race does not change scene here. It asks the server to open the tour and shows
 		// a loading dialog that treats 10 as its timeout, calling NetworkTimeout if no reply
 		// arrives.
-		Session.Instance._.Send(MsgOpenWorldTourReq.CreateBuilder().SetCmd((int)MsgOpenWorldTourReq.Cmd.INIT).Build());
+		Session.Instance._.Send(MsgOpenWorldTourReq.CreateBuilder().SetCmd((int)MsgOpenWorldTourReq.Types.Cmd.INIT).Build());
 
 		LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10, () => {
 			GameData.Instance.NetworkTimeout(false);

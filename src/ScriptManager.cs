@@ -46,6 +46,7 @@ public class ScriptManager : MonoBehaviour
 	private int defaultDepth;
 	private int girlLayer;
 	private UIGirl focusedGirl = null;
+	private Action onFinish = null;
 	private MsgScriptProgressAns progressAnsBackup = null;
 	private Dictionary<string, int> girlsOnStage = new Dictionary<string, int>();
 
@@ -87,17 +88,19 @@ public class ScriptManager : MonoBehaviour
 	}
 
 	/// <summary>Queues the lines of a girl's script at a familiarity level (-1: any).</summary>
-	public void LoadScript(int girlID, string scriptName, int familiarityLevel, bool restrictCheck = false)
+	public void LoadScript(int girlID, string scriptName, int familiarityLevel = -1, bool restrictCheck = false)
 	{
 		foreach (S_Script script in GameData.Instance.GetScript(scriptName, girlID, familiarityLevel, restrictCheck))
 			Enqueue(script);
 	}
 
-	/// <summary>Queues a girl's script at the familiarity level she has.</summary>
-	public void LoadGirlScript(int girlID, string scriptName)
+	/// <summary>Queues a girl's script at the familiarity level she has, and plays it if asked.</summary>
+	public void LoadGirlScript(int girlID, string scriptName, bool run = false)
 	{
 		foreach (S_Script script in GameData.Instance.GetScript(scriptName, girlID))
 			Enqueue(script);
+		if (run)
+			RunScript();
 	}
 
 	/// <summary>
@@ -155,15 +158,21 @@ public class ScriptManager : MonoBehaviour
 
 	#region Playing
 
-	/// <summary>Plays the queue; the callback runs when it has played out.</summary>
+	/// <summary>
+	/// Plays the queue; the callback runs when it has played out. While it plays, lines queued
+	/// and callbacks given join the running play.
+	/// </summary>
 	public void RunScript(bool hideAtEnd = true, Action onFinish = null)
 	{
 		this.hideAtEnd = hideAtEnd;
+		this.onFinish += onFinish;
+		if (isProcessing)
+			return;
 		isProcessing = true;
-		StartCoroutine(Play(onFinish));
+		StartCoroutine(Play());
 	}
 
-	private IEnumerator Play(Action onFinish)
+	private IEnumerator Play()
 	{
 		while (lines.Count > 0)
 		{
@@ -176,8 +185,10 @@ public class ScriptManager : MonoBehaviour
 			girlsOnStage.Clear();
 		isProcessing = false;
 		isServerScript = false;
-		if (onFinish != null)
-			onFinish();
+		Action finished = onFinish;
+		onFinish = null;
+		if (finished != null)
+			finished();
 	}
 
 	private IEnumerator PlayLine(ScriptLine line)
@@ -213,8 +224,9 @@ public class ScriptManager : MonoBehaviour
 			default:
 				// IN_L, IN_R, IN_M bring a girl to a place; OUT_* take her away; FOCUS_* turn to her.
 				string place = line.command.Substring(line.command.IndexOf('_') + 1);
-				if (line.command.StartsWith("IN_"))
-					girlsOnStage[place] = int.Parse(line.param[0]);
+				int girlID;
+				if (line.command.StartsWith("IN_") && int.TryParse(line.param[0], out girlID))
+					girlsOnStage[place] = girlID;
 				else if (line.command.StartsWith("OUT_"))
 					girlsOnStage.Remove(place);
 				break;
@@ -242,6 +254,7 @@ public class ScriptManager : MonoBehaviour
 		waitingForTap = false;
 		isProcessing = false;
 		isServerScript = false;
+		onFinish = null;
 		CurrentText = string.Empty;
 		textLabel.text = string.Empty;
 		girlsOnStage.Clear();

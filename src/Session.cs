@@ -150,7 +150,7 @@ public class Session : MonoBehaviour
     }
     private bool _SendMsg(int tag, IMessageLite msg)
     {
-        if (GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == GameData.Network_Type.NONE)
+        if (GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == GameData.NETWORK_STATE.NONE)
         {
             this.Disconnect();
             return false;
@@ -169,7 +169,7 @@ public class Session : MonoBehaviour
 
     private bool _SendPreMsg(int tag, IMessageLite msg)
     {
-        if (GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == GameData.Network_Type.NONE)
+        if (GameData.Instance != null && GameData.Instance.CheckNetworkConnection() == GameData.NETWORK_STATE.NONE)
         {
             this.Disconnect();
             return false;

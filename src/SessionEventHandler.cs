@@ -1693,7 +1693,7 @@ public class SessionEventHandler : MsgDispatch
             GameData.Instance.carList = msg;
 		}
 
-        SSCarStore carStore = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.CAR_STORE) as SSCarStore;
+        SSCarStore carStore = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.CARSTORE) as SSCarStore;
         if (carStore != null) {
             carStore.SetData();
         }
@@ -2654,7 +2654,7 @@ public class SessionEventHandler : MsgDispatch
     public override void OnDispatch(MsgUpgradeInfoAns msg)
     {
         LoadingDialog.Instance.EndLoad();
-        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MY_GARAGE) as SSMyGarage;
+        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MYGARAGE) as SSMyGarage;
         if(ssMyGarage != null)
         {
             ssMyGarage.OnMsgUpgradeInfoAns(msg);
@@ -2683,7 +2683,7 @@ public class SessionEventHandler : MsgDispatch
         {
             GameData.Instance.ApplyRacePresetSet(msg.RacePresetSet);
         }
-        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MY_GARAGE) as SSMyGarage;
+        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MYGARAGE) as SSMyGarage;
         if(ssMyGarage != null)
         {
             ssMyGarage.OnMsgUpgradeCarAns(msg);
@@ -2698,7 +2698,7 @@ public class SessionEventHandler : MsgDispatch
         LoadingDialog.Instance.EndLoad();
 
         // The garage sees the reply before the user info is applied.
-        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MY_GARAGE) as SSMyGarage;
+        SSMyGarage ssMyGarage = MainsceneUIManager.GetInstance().GetSubScene(SUB_SCENES.MYGARAGE) as SSMyGarage;
         if(ssMyGarage != null)
         {
             ssMyGarage.OnMsgCombineCarAns(msg);

@@ -14,8 +14,8 @@ public abstract class SubSceneParameter
 /// </summary>
 public abstract class SubScene : MonoBehaviour
 {
-	[HideInInspector] public int sceneType = (int)SUB_SCENES.NONE;
-	[HideInInspector] public int prevScene = (int)SUB_SCENES.NONE;
+	[HideInInspector] public int sceneType = (int)SUB_SCENES.EMPTY;
+	[HideInInspector] public int prevScene = (int)SUB_SCENES.EMPTY;
 	[HideInInspector] public bool isSubSceneInitialized = false;
 	[HideInInspector] public bool isSubSceneEnterCompleted = false;
 	[HideInInspector] public bool isSubSceneTransitionCompleted = false;

@@ -32,7 +32,7 @@ public abstract class SubSceneUIManager : MonoBehaviour
 	public GameObject SceneDownPos = null;
 
 	protected string subScenePath = string.Empty;
-	protected int prevScene = (int)SUB_SCENES.NONE;
+	protected int prevScene = (int)SUB_SCENES.EMPTY;
 	private bool changePrevScene = true;
 
 	[SerializeField] private GameObject subSceneParentObject = null;
@@ -43,7 +43,7 @@ public abstract class SubSceneUIManager : MonoBehaviour
 	private bool appQuitFlag = false;
 	private string logString = string.Empty;
 
-	protected int sceneToChange = (int)SUB_SCENES.NONE;
+	protected int sceneToChange = (int)SUB_SCENES.EMPTY;
 	protected SubScene[] sceneGroup = null;
 	protected bool isDuringChange = false;
 	[System.NonSerialized] public bool isDying = false;
@@ -75,7 +75,7 @@ public abstract class SubSceneUIManager : MonoBehaviour
 		{
 			string subPath = subScenePath + subSceneName;
 			// Battle scenes are loaded from a fixed prefab folder instead of subScenePath.
-			if(subSceneType == (int)SUB_SCENES.BATTLE)
+			if(subSceneType == (int)SUB_SCENES.BS_RESULT)
 			{
 				subPath = "Prefabs/UI/SubScene/BattleScene/" + subSceneName;
 			}
@@ -102,9 +102,9 @@ public abstract class SubSceneUIManager : MonoBehaviour
 
 		subSceneParam = param;
 
-		prevScene = (currentScene == null) ? (int)SUB_SCENES.NONE : currentScene.sceneType;
+		prevScene = (currentScene == null) ? (int)SUB_SCENES.EMPTY : currentScene.sceneType;
 		// With no previous scene, MYSTOREHOUSE becomes the scene to go back to.
-		prevScene = prevScene == (int)SUB_SCENES.NONE ? (int)SUB_SCENES.MYSTOREHOUSE : prevScene;
+		prevScene = prevScene == (int)SUB_SCENES.EMPTY ? (int)SUB_SCENES.INVENTORY : prevScene;
 
 		if(currentScene != null)
 		{

@@ -114,7 +114,7 @@ public class TutorialManager : MonoBehaviour
 		guideAnimators[tutorialGuideIndex].gameObject.SetActive( isShow );
 	}
 
-	public void DelayedGotoStep( int step, float delay )
+	public void DelayedGotoStep( int step, float delay = 0f )
 	{
 		StartCoroutine( IDelayedGotoStep(step, delay) );
 	}

@@ -51,6 +51,12 @@ public sealed class Announce : PBMessage<Announce, Announce.Builder>
 			NORMAL = 38,
 			Minimum = 39,
 			Weeklyrace = 40,
+			DateDating = 41,
+			Dating = 42,
+			Main = 43,
+			WEEKLY_MATCHING = 44,
+			Tune = 45,
+			All = 46,
 		}
 	}
 

@@ -16,7 +16,7 @@ public sealed class MsgBattleStartAns : PBMessage<MsgBattleStartAns, MsgBattleSt
 	public bool HasGirlAppear => Has();
 	[PBField(7)] public int ZoneId => Get<int>();
 	public bool HasZoneId => Has();
-	[PBField(8)] public int RelativeDifficulty => Get<int>();
+	[PBField(8)] public EnumBattleDifficulty RelativeDifficulty => Get<EnumBattleDifficulty>();
 	public bool HasRelativeDifficulty => Has();
 	[PBField(9)] public int RaceType => Get<int>();
 	[PBField(10)] public int BuffFlag => Get<int>();

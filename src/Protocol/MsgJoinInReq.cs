@@ -4,7 +4,7 @@ public sealed class MsgJoinInReq : PBMessage<MsgJoinInReq, MsgJoinInReq.Builder>
 	[PBField(2)] public string Username => Get<string>();
 	[PBField(3)] public string Passwd => Get<string>();
 	[PBField(4)] public string ClientId => Get<string>();
-	[PBField(5)] public int Devid => Get<int>();
+	[PBField(5)] public string Devid => Get<string>();
 
 	public sealed class Builder : PBBuilder<MsgJoinInReq, Builder>
 	{
@@ -12,6 +12,6 @@ public sealed class MsgJoinInReq : PBMessage<MsgJoinInReq, MsgJoinInReq.Builder>
 		public Builder SetUsername(string v) => Set(v);
 		public Builder SetPasswd(string v) => Set(v);
 		public Builder SetClientId(string v) => Set(v);
-		public Builder SetDevid(int v) => Set(v);
+		public Builder SetDevid(string v) => Set(v);
 	}
 }

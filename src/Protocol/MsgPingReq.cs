@@ -4,5 +4,6 @@ public sealed class MsgPingReq : PBMessage<MsgPingReq, MsgPingReq.Builder>
 
 	public sealed class Builder : PBBuilder<MsgPingReq, Builder>
 	{
+		public Builder SetGlobalTime(double v) => Set(v);
 	}
 }

@@ -15,7 +15,7 @@ public sealed class MyGirlInfo : PBMessage<MyGirlInfo, MyGirlInfo.Builder>
 	[PBField(7)] public IList<GirlExpansionCritInfo> GirlExpansionCritInfoList => Get<IList<GirlExpansionCritInfo>>();
 	public int GirlExpansionCritInfoCount => GirlExpansionCritInfoList.Count;
 	public GirlExpansionCritInfo GetGirlExpansionCritInfo(int i) => GirlExpansionCritInfoList[i];
-	[PBField(8)] public int SpecialDressSlot => Get<int>();
+	[PBField(8)] public long SpecialDressSlot => Get<long>();
 	public bool HasSpecialDressSlot => Has();
 	[PBField(9)] public bool SpecialDressVisibleCheck => Get<bool>();
 	[PBField(10)] public long DressSlot => Get<long>();
@@ -94,7 +94,7 @@ public sealed class MyGirlInfo : PBMessage<MyGirlInfo, MyGirlInfo.Builder>
 		public Builder AddGirlExpansionCritInfo(GirlExpansionCritInfo v) => Add(v);
 		public Builder AddGirlExpansionCritInfo(GirlExpansionCritInfo.Builder v) => Add(v.Build());
 		public Builder ClearGirlExpansionCritInfo() => Clear();
-		public Builder SetSpecialDressSlot(int v) => Set(v);
+		public Builder SetSpecialDressSlot(long v) => Set(v);
 		public Builder SetSpecialDressVisibleCheck(bool v) => Set(v);
 		public Builder SetDressSlot(long v) => Set(v);
 		public Builder SetAccessorySlot1(long v) => Set(v);

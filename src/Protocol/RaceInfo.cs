@@ -89,6 +89,7 @@ public sealed class RaceInfo : PBMessage<RaceInfo, RaceInfo.Builder>
 			TimeAttack = 5,
 			Normal = 6,
 			Time = 7,
+			STORY = 8,
 		}
 	}
 

@@ -15,7 +15,7 @@ public sealed class S_Achievement : PBMessage<S_Achievement, S_Achievement.Build
 	public bool HasBonusIndex => Has();
 	[PBField(11)] public int BonusValue => Get<int>();
 	[PBField(12)] public string SnsTitle => Get<string>();
-	[PBField(13)] public int SnsImage => Get<int>();
+	[PBField(13)] public string SnsImage => Get<string>();
 	public bool HasSnsImage => Has();
 	[PBField(14)] public string SnsDesc => Get<string>();
 

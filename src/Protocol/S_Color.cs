@@ -24,8 +24,9 @@ public sealed class S_Color : PBMessage<S_Color, S_Color.Builder>
 	[PBField(22)] public float SecondSpecPower => Get<float>();
 	[PBField(23)] public float SecondToneExponent => Get<float>();
 	[PBField(24)] public float SecondToneBrightness => Get<float>();
-	[PBField(25)] public string Table => Get<string>();
-	[PBField(26)] public int Index => Get<int>();
+	[PBField(25)] public int ColorType => Get<int>();
+	[PBField(26)] public string Table => Get<string>();
+	[PBField(27)] public int Index => Get<int>();
 
 	public sealed class Builder : PBBuilder<S_Color, Builder>
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 public sealed class S_GirlInfo : PBMessage<S_GirlInfo, S_GirlInfo.Builder>
 {
 	[PBField(1)] public int Rarity => Get<int>();
-	[PBField(2)] public string BiasIcon => Get<string>();
+	[PBField(2)] public int BiasIcon => Get<int>();
 	public bool HasBiasIcon => Has();
 	[PBField(3)] public string Name => Get<string>();
 	[PBField(4)] public int AttrType => Get<int>();

@@ -13,6 +13,7 @@ public sealed class S_Item : PBMessage<S_Item, S_Item.Builder>
 	[PBField(7)] public string ItemIcon => Get<string>();
 	[PBField(8)] public string Description => Get<string>();
 	[PBField(9)] public int Param => Get<int>();
+	[PBField(10)] public int Id => Get<int>();
 
 	public enum ItemIndex
 	{
@@ -20,7 +21,6 @@ public sealed class S_Item : PBMessage<S_Item, S_Item.Builder>
 		MAX_STAMINA = 1,
 		NEWS_DEFENSE_COUPON = 2,
 	}
-	[PBField(10)] public int Id => Get<int>();
 
 	public static class Types
 	{

@@ -25,6 +25,7 @@ public sealed class S_StoreItem : PBMessage<S_StoreItem, S_StoreItem.Builder>
 	public bool HasAosProductId => Has();
 	[PBField(15)] public string Name => Get<string>();
 	[PBField(16)] public int SalePrice => Get<int>();
+	public bool HasSalePrice => Has();
 	[PBField(17)] public int ShopRelease => Get<int>();
 	[PBField(18)] public string ShopUrlImage => Get<string>();
 	public bool HasShopUrlImage => Has();

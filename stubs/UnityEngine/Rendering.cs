@@ -167,6 +167,7 @@ namespace UnityEngine
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
 		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
 		public static void Blit(Texture source, RenderTexture dest) { RenderTexture.active = dest; }
+		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, -1); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { RenderTexture.active = dest; }
 		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
 	}

@@ -1,0 +1,144 @@
+// Typed commands that stand in for the player's taps and the screen he looks at
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+	public static class Commands
+	{
+		public const string Help =
+			"frames N           run N frames (Engine.frameTime seconds each, paced to the clock)\n" +
+			"call Type.Method   call the method on the active component of that type, as a button's EventDelegate does\n" +
+			"input NAME TEXT    set the text of the UIInput on the active object NAME (a name or a path)\n" +
+			"screen             print the scene, sub-scenes, open popups, the input with the focus and the text of active labels\n" +
+			"quit";
+
+		static readonly MethodInfo s_subSceneName = typeof(SubSceneUIManager).GetMethod("GetSubSceneNameString", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		/// <summary>Runs one command line; false once the player is to stop.</summary>
+		public static bool Run(string line, TextWriter output)
+		{
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			string rest = words.Length > 1 ? words[1] : "";
+			switch (words.Length == 0 ? "" : words[0])
+			{
+				case "":
+					break;
+				case "frames":
+					int count;
+					if (!int.TryParse(rest, out count))
+						count = 1;
+					Frames(count);
+					break;
+				case "call":
+					Call(rest, output);
+					break;
+				case "input":
+					string[] parts = rest.Split(' ', 2);
+					GameObject target = GameObject.Find(parts[0]);
+					UIInput field = target == null ? null : target.GetComponent<UIInput>();
+					if (field == null)
+						output.WriteLine("no active input " + parts[0]);
+					else
+						field.value = parts.Length > 1 ? parts[1] : "";
+					break;
+				case "screen":
+					Screen(output);
+					break;
+				case "quit":
+					Application.Quit();
+					Engine.Frame();
+					return false;
+				default:
+					output.WriteLine(Help);
+					break;
+			}
+			return !Engine.hasQuit;
+		}
+
+		/// <summary>Runs frames at the pace of the game's clock, so that the server's answers arrive in game time.</summary>
+		public static void Frames(int count)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			for (int i = 0; i < count && !Engine.hasQuit; i++)
+			{
+				Engine.Frame();
+				int wait = (int)((i + 1) * Engine.frameTime * 1000f - clock.ElapsedMilliseconds);
+				if (wait > 0)
+					Thread.Sleep(wait);
+			}
+		}
+
+		/// <summary>Type.Method: the handler a button's EventDelegate names, on the first active and enabled component of the type.</summary>
+		static void Call(string name, TextWriter output)
+		{
+			int dot = name.LastIndexOf('.');
+			Type type = dot > 0 ? typeof(SubScene).Assembly.GetType(name.Substring(0, dot)) : null;
+			MonoBehaviour target = null;
+			if (type != null)
+			{
+				foreach (Object o in Object.FindObjectsOfType(type))
+				{
+					if (o is MonoBehaviour mb && mb.enabled)
+					{
+						target = mb;
+						break;
+					}
+				}
+			}
+			if (target == null)
+			{
+				output.WriteLine("no active " + (dot > 0 ? name.Substring(0, dot) : name));
+				return;
+			}
+			try
+			{
+				new EventDelegate(target, name.Substring(dot + 1)).Execute();
+			}
+			catch (TargetInvocationException e)
+			{
+				UnityEngine.Debug.LogException(e.InnerException);
+			}
+		}
+
+		/// <summary>What the screen shows, a line each, closed by "end".</summary>
+		public static void Screen(TextWriter output)
+		{
+			output.WriteLine("scene " + Application.loadedLevelName);
+			foreach (Object o in Object.FindObjectsOfType(typeof(SubSceneUIManager)))
+			{
+				SubScene current = ((SubSceneUIManager)o).CurrentScene;
+				if (current != null)
+					output.WriteLine("sub-scene " + s_subSceneName.Invoke(o, new object[] { current.sceneType }));
+			}
+			PopupManager popups = PopupManager.GetInstance();
+			if (popups != null)
+			{
+				foreach (Popup p in popups.GetPopupList())
+				{
+					if (p != null)
+						output.WriteLine("popup " + p.GetType().Name);
+				}
+			}
+			if (UIInput.selection != null)
+				output.WriteLine("focus " + PathOf(UIInput.selection.transform));
+			foreach (Object o in Object.FindObjectsOfType(typeof(UILabel)))
+			{
+				UILabel label = (UILabel)o;
+				if (label.enabled && label.text.Length > 0)
+					output.WriteLine("label " + PathOf(label.transform) + ": " + label.text);
+			}
+			output.WriteLine("end");
+		}
+
+		static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+public static class CommonIds
+{
+	public enum BattleMap
+	{
+		Epilogue = global::BattleMap.Epilogue,
+	}
+}
