@@ -91,7 +91,7 @@ public class ResourceManager : MonoBehaviour
 
 		public UnityEngine.Object Load (string name, Type type = null)
 		{
-				return LoadFromBundle (name, type);
+				return LoadFromBundle (name, type) ?? Resources.Load (name, type ?? typeof(UnityEngine.Object));
 		}
 	
 		public UnityEngine.Object[] LoadAll (string name, Type type)

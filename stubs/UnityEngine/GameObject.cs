@@ -66,6 +66,8 @@ namespace UnityEngine
 				return null;
 			}
 			if (type == typeof(Transform)) return m_transform;
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.requiredComponent) == null) AddComponent(r.requiredComponent);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
@@ -202,6 +204,7 @@ namespace UnityEngine
 			var go = new GameObject(type.ToString());
 			go.AddComponent<MeshFilter>();
 			go.AddComponent<MeshRenderer>();
+			go.AddComponent<MeshCollider>();
 			return go;
 		}
 	}

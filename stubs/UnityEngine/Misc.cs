@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): system language, 3D text and the Android Java bridge (no Java here)
+// Stand-in for the Unity engine (UnityEngine): system language, 3D text and the Android Java bridge (no Java here: calls do nothing)
 using System;
 
 namespace UnityEngine
@@ -13,15 +13,22 @@ namespace UnityEngine
 		public float characterSize { get; set; } = 1f;
 	}
 
-	/// A Java object of the Android runtime; there is none on this machine, so making one fails.
+	/// A Java object of the Android runtime (the device): there is none on this machine, so every
+	/// call does nothing and answers an empty object, an empty string or the default value.
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw new Exception("No Java runtime: " + className + " is not available on this platform"); }
+		public AndroidJavaObject(string className, params object[] args) { }
+		static T Empty<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(null);
+			if (typeof(T) == typeof(string)) return (T)(object)"";
+			return default(T);
+		}
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) { return Empty<T>(); }
+		public T Get<T>(string fieldName) { return Empty<T>(); }
+		public T GetStatic<T>(string fieldName) { return Empty<T>(); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Empty<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public void Dispose() { }
 	}
