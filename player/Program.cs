@@ -9,6 +9,8 @@ namespace Player
 	{
 		public static int Main(string[] args)
 		{
+			// The game is pointed at this machine (the stand-in server), never at the address it names
+			ServerInfo.hostName = "127.0.0.1";
 			for (int i = 0; i < args.Length; i += 2)
 			{
 				string value = i + 1 < args.Length ? args[i + 1] : null;

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Brivavel;
+using UnityEngine;
+using Xunit;
+
+public class TrackBuilderTests
+{
+	// BattleManager picks the builder from the track's theme; theme 3 is the first European one.
+	static TrackBuilderBase BuilderForTheme(int theme)
+	{
+		object manager = RuntimeHelpers.GetUninitializedObject(typeof(BattleManager));
+		MethodInfo create = typeof(BattleManager).GetMethod("CreateTrackBuilder", BindingFlags.Instance | BindingFlags.NonPublic);
+		return (TrackBuilderBase)create.Invoke(manager, new object[] { theme, 0 });
+	}
+
+	[Fact]
+	public void ThemeBuilderMakesRoadMeshAlongClosedLoop()
+	{
+		if (ResourceManager.Instance == null)
+			new GameObject("ResourceManager").AddComponent<ResourceManager>();
+
+		TrackBuilderBase builder = BuilderForTheme(3);
+		Assert.IsType<TrackBuilder>(builder);
+
+		// A closed loop of eight corners on a 600-unit circle, built in the builder's own data.
+		TrackData data = builder.Track.Data;
+		for (int i = 0; i <= 8; ++i)
+		{
+			float a = Mathf.PI * 2f * i / 8f;
+			data.AppendPoint(new Vector2(Mathf.Cos(a) * 600f, Mathf.Sin(a) * 600f));
+		}
+		data.CloseLoop();
+		data.RebuildDriftRegions();
+		Assert.True(data.Length > 3000f);
+
+		int percent = 0;
+		int steps = 0;
+		while (builder.BuildStep(ref percent))
+			Assert.True(++steps < 10);
+
+		List<Vector3> road = new List<Vector3>();
+		int meshes = 0;
+		foreach (MeshFilter mf in builder.TrackMeshGroup.GetComponentsInChildren<MeshFilter>(true))
+		{
+			if (!mf.gameObject.name.StartsWith("TrackMesh"))
+				continue;
+			meshes++;
+			Mesh mesh = mf.sharedMesh;
+			Vector3[] v = mesh.vertices;
+			int[] t = mesh.triangles;
+			Assert.True(t.Length > 0);
+			Assert.Equal(0, t.Length % 3);
+			foreach (int index in t)
+				Assert.InRange(index, 0, v.Length - 1);
+			Matrix4x4 toWorld = mf.transform.localToWorldMatrix;
+			foreach (Vector3 p in v)
+				road.Add(toWorld.MultiplyPoint3x4(p));
+		}
+		Assert.True(meshes > 0);
+
+		// Every 50 units along the road stretch there is road surface within the road's width.
+		TrackRange ranges = new EuroTrackTheme(data, 0).GetRoadRanges();
+		foreach (TrackRange.Range r in ranges.Ranges)
+		{
+			for (float d = r.Start + 1f; d < r.End - 1f; d += 50f)
+			{
+				Vector3 centre = data.CanvasToWorld(data.PointAtDistanceFromStart(d));
+				float best = float.MaxValue;
+				foreach (Vector3 p in road)
+					best = Mathf.Min(best, new Vector2(p.x - centre.x, p.z - centre.z).magnitude);
+				Assert.True(best < data.RoadWidth + 6f, "no road near distance " + d + " (nearest " + best + ")");
+			}
+		}
+	}
+}
