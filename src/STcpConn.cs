@@ -100,6 +100,9 @@ public class STcpConn
 				OnConnected(tcpCli);
 				if(nRead == 0)
 					return 0;
+				// 密钥后的数据移到缓冲区开头 OnRecv从开头解析
+				Buffer.BlockCopy(rbuff, offset, rbuff, 0, nRead);
+				offset = 0;
 			}
 			// 仍然没有填满 等下次recv
 			if(cipherData.state == 1)

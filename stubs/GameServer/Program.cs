@@ -87,10 +87,6 @@ namespace GameServer
 		public Cipher()
 		{
 			RandomNumberGenerator.Fill(ServerKey);
-			// The key is itself one frame of tag 0 (no message) whose body is a field the MsgHead
-			// skips: should it reach the client in the same read as the first frame, PBConn.OnRecv
-			// (which parses from the start of its buffer) steps over it instead of reading noise.
-			ServerKey[0] = 0; ServerKey[1] = 126; ServerKey[2] = 0x0A; ServerKey[3] = 124;
 			byte sum = 0;
 			foreach (byte b in ServerKey) sum ^= b;
 			On = (sum & 1) != 0;
