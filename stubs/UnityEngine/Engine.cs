@@ -235,12 +235,12 @@ namespace UnityEngine
 
 		// ---- reflection ----
 
-		static readonly Dictionary<string, MethodInfo[]> s_methods = new Dictionary<string, MethodInfo[]>();
+		static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
 
 		// The methods named so on the type and its bases (any access), most derived first
 		internal static MethodInfo[] Methods(Type type, string name)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name;
+			var key = (type, name);
 			MethodInfo[] found;
 			if (s_methods.TryGetValue(key, out found)) return found;
 			var list = new List<MethodInfo>();
