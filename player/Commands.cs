@@ -1,5 +1,6 @@
 // Typed commands that stand in for the player's taps and the screen he looks at
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -13,7 +14,11 @@ namespace Player
 	{
 		public const string Help =
 			"frames N           run N frames (Engine.frameTime seconds each, paced to the clock)\n" +
-			"call Type.Method   call the method on the active component of that type, as a button's EventDelegate does\n" +
+			"call Type.Method [#N] [ARG ...]\n" +
+			"                   call the method on the active component of that type, as a button's EventDelegate does;\n" +
+			"                   #N takes the N-th active one (from 0); ARGs are the method's parameters (a GameObject or\n" +
+			"                   component: the active object of that name or path; the last takes the rest of the line);\n" +
+			"                   with a method that takes none, ARG picks the component by its object's name or path\n" +
 			"input NAME TEXT    set the text of the UIInput on the active object NAME (a name or a path)\n" +
 			"screen             print the scene, sub-scenes, open popups, the input with the focus and the text of active labels\n" +
 			"quit";
@@ -74,36 +79,79 @@ namespace Player
 			}
 		}
 
-		/// <summary>Type.Method: the handler a button's EventDelegate names, on the first active and enabled component of the type.</summary>
-		static void Call(string name, TextWriter output)
+		/// <summary>Type.Method [#N] [ARG ...]: the handler a button's EventDelegate names, on an active and enabled component of the type.</summary>
+		static void Call(string line, TextWriter output)
 		{
+			string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			string name = words.Length > 0 ? words[0] : "";
+			string rest = words.Length > 1 ? words[1].Trim() : "";
 			int dot = name.LastIndexOf('.');
 			Type type = dot > 0 ? typeof(SubScene).Assembly.GetType(name.Substring(0, dot)) : null;
-			MonoBehaviour target = null;
+			string methodName = name.Substring(dot + 1);
+			List<MonoBehaviour> active = new List<MonoBehaviour>();
 			if (type != null)
 			{
 				foreach (Object o in Object.FindObjectsOfType(type))
 				{
 					if (o is MonoBehaviour mb && mb.enabled)
-					{
-						target = mb;
-						break;
-					}
+						active.Add(mb);
 				}
 			}
+			int index = 0;
+			if (rest.StartsWith("#"))
+			{
+				string[] pick = rest.Split(' ', 2);
+				index = int.Parse(pick[0].Substring(1));
+				rest = pick.Length > 1 ? pick[1].Trim() : "";
+			}
+			MethodInfo method = null;
+			for (Type t = type; t != null && method == null && rest.Length > 0; t = t.BaseType)
+			{
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name == methodName && m.GetParameters().Length > 0)
+						method = m;
+				}
+			}
+			MonoBehaviour target = index < active.Count ? active[index] : null;
+			if (method == null && rest.Length > 0)
+				target = active.Find(mb => mb.name == rest || PathOf(mb.transform).EndsWith("/" + rest));
 			if (target == null)
 			{
-				output.WriteLine("no active " + (dot > 0 ? name.Substring(0, dot) : name));
+				output.WriteLine("no active " + (dot > 0 ? name.Substring(0, dot) : name) + (rest.Length > 0 ? " " + rest : ""));
 				return;
 			}
 			try
 			{
-				new EventDelegate(target, name.Substring(dot + 1)).Execute();
+				if (method == null)
+					new EventDelegate(target, methodName).Execute();
+				else
+				{
+					ParameterInfo[] ps = method.GetParameters();
+					string[] args = rest.Split(' ', ps.Length, StringSplitOptions.RemoveEmptyEntries);
+					object[] values = new object[ps.Length];
+					for (int i = 0; i < ps.Length; i++)
+						values[i] = i < args.Length ? Value(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+					method.Invoke(target, values);
+				}
 			}
 			catch (TargetInvocationException e)
 			{
 				UnityEngine.Debug.LogException(e.InnerException);
 			}
+		}
+
+		/// <summary>A parameter's value from its text: an object by name or path, a number, a flag, an enum member or a text.</summary>
+		static object Value(string text, Type type)
+		{
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject go = GameObject.Find(text);
+				return go == null || type == typeof(GameObject) ? go : (object)go.GetComponent(type);
+			}
+			if (type.IsEnum)
+				return Enum.Parse(type, text, true);
+			return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>What the screen shows, a line each, closed by "end".</summary>

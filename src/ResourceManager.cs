@@ -106,13 +106,15 @@ public class ResourceManager : MonoBehaviour
 		
 		public IEnumerator ILoadAsync (string name, Action<UnityEngine.Object, object> callback, bool usingUnityCache = false, object param = null, Type type = null)
 		{
+				// As Load: what no bundle holds comes from Resources
+				Action<UnityEngine.Object, object> loaded = (obj, p) => callback (obj ?? Resources.Load (name, type ?? typeof(UnityEngine.Object)), p);
 				if(usingUnityCache)
 				{
-					yield return(StartCoroutine(ILoadFromBundle(name, callback, param, type)));				
+					yield return(StartCoroutine(ILoadFromBundle(name, loaded, param, type)));				
 				}
 				else
 				{
-					yield return(StartCoroutine(ILoadFromBundleManual(name, callback, param, type)));					
+					yield return(StartCoroutine(ILoadFromBundleManual(name, loaded, param, type)));					
 				}
 		}
 		

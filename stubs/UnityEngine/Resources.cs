@@ -6,12 +6,30 @@ using System.IO;
 namespace UnityEngine
 {
 	// What a path gives (path without extension, relative to Resources.rootPath):
-	//   <path>.prefab  a view: a GameObject whose components are the type names listed one a line,
-	//                  their serialized fields filled as Unity's serializer would (see Serializer.Fill)
+	//   <path>.prefab  a view: a GameObject built from the lines of the file (see "A view" below),
+	//                  the serialized fields of its components filled as Unity's serializer would
 	//   <path>.txt / <path>.bytes  a TextAsset
 	//   art (textures, materials, sounds, shaders, fonts, atlases) asked by type, or a file of an art kind
 	//                  (.png .jpg .tga .psd .mat .shader .wav .ogg .mp3 .ttf .otf): a blank placeholder
 	//   anything else  null
+	//
+	// A view: plain text, one line each, "#" starts a comment. What a prefab holds that the code reads:
+	//   Type                      a component of the root object
+	//   path: Type Type ...       components of the object at path (child names joined by "/"; the
+	//                             object is made where nothing else makes it); the word "inactive"
+	//                             among them: the object starts inactive
+	//   [path/]field[N]           the array or list field holds N elements
+	//   [path/]member = value     a value set in the prefab on the field of a component of the object at
+	//                             path (the root without one); member is a field, "field.sub" in a
+	//                             serializable class, "field[i]" an element. A plain value is a number,
+	//                             true/false, an enum member's name or a text; for a GameObject or
+	//                             Component field it is the path of another view (a prefab asset the
+	//                             code instantiates); "null" keeps a reference unset
+	// Everything else is filled as Unity's serializer would: a text an empty one, an array or list an
+	// empty one (its elements filled where it has N), a serializable class a new instance, and a
+	// GameObject or Component reference the child object named after the field ("field[i]" for an
+	// element; the one the view lists at that path, or a new one) carrying that component, filled the
+	// same way to ViewDepth levels below the root (deeper where the view lists the child).
 	public static class Resources
 	{
 		internal static bool s_buildingAsset;
@@ -131,30 +149,45 @@ namespace UnityEngine
 			return false;
 		}
 
-		// A view: the root object with the listed components, fields filled to ViewDepth levels of child objects
+		// A view: the root object, the listed objects and components, their values, the rest filled
 		static GameObject View(string path, string file)
 		{
 			bool was = s_buildingAsset;
 			s_buildingAsset = true;
 			try
 			{
-				var go = new GameObject(LastPart(path));
-				var added = new List<Component>();
+				var spec = new Serializer.ViewSpec(path, new GameObject(LastPart(path)));
+				var inactive = new List<GameObject>();
 				foreach (string raw in File.ReadAllLines(file))
 				{
 					string line = raw.Trim();
 					if (line.Length == 0 || line.StartsWith("#")) continue;
-					Type t = Serializer.FindType(line);
-					if (t == null || !typeof(Component).IsAssignableFrom(t))
+					int eq = line.IndexOf('='), colon = line.IndexOf(':');
+					if (eq > 0 || line.EndsWith("]"))
 					{
-						Debug.LogWarning("The referenced script (" + line + ") on view " + path + " is missing!");
+						string member = eq > 0 ? line.Substring(0, eq).Trim() : line;
+						int slash = member.LastIndexOf('/');
+						spec.Value(slash < 0 ? "" : member.Substring(0, slash), member.Substring(slash + 1), eq > 0 ? line.Substring(eq + 1).Trim() : null);
 						continue;
 					}
-					Component c = go.AddComponent(t);
-					if (c != null && !added.Contains(c)) added.Add(c);
+					GameObject at = colon < 0 ? spec.root : spec.Object(line.Substring(0, colon).Trim());
+					foreach (string word in (colon < 0 ? line : line.Substring(colon + 1)).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+					{
+						if (word == "inactive")
+						{
+							inactive.Add(at);
+							continue;
+						}
+						Type t = Serializer.FindType(word);
+						if (t == null || !typeof(Component).IsAssignableFrom(t))
+							Debug.LogWarning("The referenced script (" + word + ") on view " + path + " is missing!");
+						else
+							at.AddComponent(t);
+					}
 				}
-				foreach (Component c in added) Serializer.Fill(c, ViewDepth);
-				return go;
+				spec.Fill(ViewDepth);
+				foreach (GameObject go in inactive) go.m_activeSelf = false;
+				return spec.root;
 			}
 			finally
 			{

@@ -211,47 +211,217 @@ namespace UnityEngine
 		// ---- filling a loaded view ----
 
 		// Gives every serialized field of the component a value as a saved view would
-		internal static void Fill(Component c, int depth)
+		internal static void Fill(Component c, int depth, ViewSpec spec = null)
 		{
-			FillFields(c, c.m_gameObject, depth, 0);
+			if (spec != null)
+			{
+				if (!spec.filled.Add(c)) return;
+				spec.Apply(c);
+			}
+			// A renderer of a view draws with its (blank) material
+			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null);
+			FillFields(c, c.m_gameObject, depth, 0, spec);
 		}
 
-		static void FillFields(object target, GameObject owner, int depth, int nest)
+		static void FillFields(object target, GameObject owner, int depth, int nest, ViewSpec spec)
 		{
 			foreach (FieldInfo f in FieldsOf(target.GetType()))
 			{
 				if (!IsSerialized(f)) continue;
 				object cur = f.GetValue(target);
 				Type t = f.FieldType;
-				if (cur != null && !(t.IsValueType && IsSerializableClass(t))) continue;
-				object v = Value(t, f.Name, owner, depth, nest);
-				if (v != null) f.SetValue(target, v);
+				if (cur == null)
+				{
+					if (spec != null && target is Component tc && spec.unset.Contains(new KeyValuePair<Component, string>(tc, f.Name))) continue;
+					object v = Value(t, f.Name, owner, depth, nest, spec);
+					if (v != null) f.SetValue(target, v);
+				}
+				else if (cur is IList list && (t.IsArray || t.IsGenericType))
+				{
+					// The elements a view gives the array or list
+					Type e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+					for (int i = 0; i < list.Count; i++)
+					{
+						if (list[i] == null) list[i] = Value(e, f.Name + "[" + i + "]", owner, depth, nest + 1, spec);
+						else if (IsSerializableClass(e) && !e.IsValueType && nest < 7) FillFields(list[i], owner, depth, nest + 1, spec);
+					}
+				}
+				else if (IsSerializableClass(t) && nest < 7 && !t.IsGenericType)
+				{
+					FillFields(cur, owner, depth, nest + 1, spec);
+					if (t.IsValueType) f.SetValue(target, cur);
+				}
 			}
 		}
 
-		static object Value(Type t, string fieldName, GameObject owner, int depth, int nest)
+		static object Value(Type t, string fieldName, GameObject owner, int depth, int nest, ViewSpec spec)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
-				if (depth <= 0 || t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
-				var child = new GameObject(fieldName);
-				child.transform.SetParentRaw(owner.transform);
+				if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
+				// The child named after the field: one the view lists (at any depth), else a new one
+				GameObject child = null;
+				foreach (Transform ch in owner.transform.m_children) if (ch.m_gameObject.name == fieldName) child = ch.m_gameObject;
+				if (child == null)
+				{
+					if (depth <= 0) return null;
+					child = new GameObject(fieldName);
+					child.transform.SetParentRaw(owner.transform);
+				}
 				if (t == typeof(GameObject)) return child;
 				if (t == typeof(Transform)) return child.transform;
-				Component c = child.AddComponent(t);
-				if (c != null) Fill(c, depth - 1);
+				Component c = child.GetComponent(t) ?? child.AddComponent(t);
+				if (c != null) Fill(c, Math.Max(depth - 1, 0), spec);
 				return c;
 			}
 			if (IsSerializableClass(t) && nest < 7 && !t.IsGenericType)
 			{
 				object r = New(t);
-				FillFields(r, owner, depth, nest + 1);
+				FillFields(r, owner, depth, nest + 1, spec);
 				return r;
 			}
 			return null;
+		}
+
+		// What a view file sets beyond its root's components (see Resources): objects at paths and values
+		internal sealed class ViewSpec
+		{
+			internal readonly string view;
+			internal readonly GameObject root;
+			internal readonly HashSet<Component> filled = new HashSet<Component>();
+			internal readonly HashSet<KeyValuePair<Component, string>> unset = new HashSet<KeyValuePair<Component, string>>();
+			// path, member, value (null: member ends in [N], a length); an applied one is taken out
+			readonly List<string[]> m_values = new List<string[]>();
+
+			internal ViewSpec(string view, GameObject root)
+			{
+				this.view = view;
+				this.root = root;
+			}
+
+			// The object at the path below the root, made where missing
+			internal GameObject Object(string path)
+			{
+				GameObject at = root;
+				foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					GameObject next = null;
+					foreach (Transform ch in at.transform.m_children) if (ch.m_gameObject.name == name) next = ch.m_gameObject;
+					if (next == null)
+					{
+						next = new GameObject(name);
+						next.transform.SetParentRaw(at.transform);
+					}
+					at = next;
+				}
+				return at;
+			}
+
+			internal void Value(string path, string member, string value)
+			{
+				m_values.Add(new[] { path, member, value });
+			}
+
+			string PathOf(GameObject go)
+			{
+				string path = null;
+				for (Transform t = go.transform; t != null && t.m_gameObject != root; t = t.m_parent) path = path == null ? t.m_gameObject.name : t.m_gameObject.name + "/" + path;
+				return path ?? "";
+			}
+
+			// Sets the values of the component's object that name a field of the component
+			internal void Apply(Component c)
+			{
+				string path = PathOf(c.m_gameObject);
+				foreach (string[] v in m_values.ToArray())
+				{
+					if (v[0] != path) continue;
+					string[] segs = v[1].Split('.');
+					if (v[2] == "null" && segs.Length == 1 && FieldOf(c.GetType(), segs[0]) != null)
+						unset.Add(new KeyValuePair<Component, string>(c, segs[0]));
+					else if (!Set(c, segs, 0, v[2])) continue;
+					m_values.Remove(v);
+				}
+			}
+
+			internal void Fill(int depth)
+			{
+				FillTree(root, 0, depth);
+				foreach (string[] v in m_values) Debug.LogWarning("View " + view + ": no field for " + (v[0].Length > 0 ? v[0] + "/" : "") + v[1]);
+			}
+
+			void FillTree(GameObject go, int level, int depth)
+			{
+				foreach (Component c in go.m_components.ToArray()) if (!(c is Transform)) Serializer.Fill(c, Math.Max(depth - level, 1), this);
+				foreach (Transform ch in go.transform.m_children.ToArray()) FillTree(ch.m_gameObject, level + 1, depth);
+			}
+
+			static FieldInfo FieldOf(Type type, string name)
+			{
+				return FieldsOf(type).Find(f => f.Name == name && IsSerialized(f));
+			}
+
+			// Sets segs[k..] ("name" or "name[i]") below obj to the value, or the length where value is null
+			bool Set(object obj, string[] segs, int k, string value)
+			{
+				string name = segs[k];
+				int index = -1, b = name.IndexOf('[');
+				if (b > 0)
+				{
+					index = int.Parse(name.Substring(b + 1, name.Length - b - 2));
+					name = name.Substring(0, b);
+				}
+				FieldInfo f = FieldOf(obj.GetType(), name);
+				if (f == null) return false;
+				bool last = k == segs.Length - 1;
+				Type t = f.FieldType;
+				if (index < 0)
+				{
+					object cur = last ? Convert(value, t) : f.GetValue(obj) ?? New(t);
+					if (!last && !Set(cur, segs, k + 1, value)) return false;
+					f.SetValue(obj, cur);
+					return true;
+				}
+				Type e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+				IList list = (IList)f.GetValue(obj);
+				int count = last && value == null ? index : Math.Max(index + 1, list == null ? 0 : list.Count);
+				if (t.IsArray)
+				{
+					Array r = Array.CreateInstance(e, count);
+					for (int i = 0; list != null && i < list.Count && i < count; i++) r.SetValue(list[i], i);
+					list = r;
+				}
+				else
+				{
+					if (list == null) list = (IList)Activator.CreateInstance(t);
+					while (list.Count > count) list.RemoveAt(list.Count - 1);
+					while (list.Count < count) list.Add(e.IsValueType ? Activator.CreateInstance(e) : null);
+				}
+				f.SetValue(obj, list);
+				if (last && value == null) return true;
+				object el = last ? Convert(value, e) : list[index] ?? New(e);
+				if (!last && !Set(el, segs, k + 1, value)) return false;
+				list[index] = el;
+				return true;
+			}
+
+			object Convert(string value, Type t)
+			{
+				if (value.Length > 1 && value[0] == '"' && value[value.Length - 1] == '"') value = value.Substring(1, value.Length - 2);
+				if (t == typeof(string)) return value;
+				if (t.IsEnum) return Enum.Parse(t, value, true);
+				if (t.IsPrimitive) return System.Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
+				if (typeof(Object).IsAssignableFrom(t))
+				{
+					Object o = value == "null" ? null : Resources.Load(value, t);
+					if (o == null && value != "null") Debug.LogWarning("View " + view + ": no asset " + value + " of type " + t.Name);
+					return o;
+				}
+				throw new ArgumentException("View " + view + ": a " + t.Name + " has no plain value");
+			}
 		}
 	}
 }

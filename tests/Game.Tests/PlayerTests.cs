@@ -77,7 +77,11 @@ public class PlayerTests : IDisposable
 			}
 			if (!process.WaitForExit(10000))
 				process.Kill();
+			process.WaitForExit();
 			process.Dispose();
+			// No exception from the game on standard error
+			lock (log)
+				Assert.DoesNotContain("Exception", log.ToString());
 		}
 	}
 
