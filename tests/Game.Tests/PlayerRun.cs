@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Xunit;
+
+/// <summary>One run of the player program (player/) against a stand-in server, with a folder of saved data.</summary>
+public sealed class PlayerRun : IDisposable
+{
+	private readonly Process process;
+	private readonly StringBuilder log = new StringBuilder();
+
+	public PlayerRun(int port, string data)
+	{
+		ProcessStartInfo info = new ProcessStartInfo("dotnet") {
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+		};
+		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1:" + port, "--data", data })
+			info.ArgumentList.Add(a);
+		process = Process.Start(info);
+		process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+		process.BeginErrorReadLine();
+	}
+
+	/// <summary>Types the commands, then "screen"; gives the screen printed.</summary>
+	public string Do(params string[] commands)
+	{
+		foreach (string c in commands)
+			process.StandardInput.WriteLine(c);
+		process.StandardInput.WriteLine("screen");
+		StringBuilder screen = null;
+		string line;
+		while ((line = process.StandardOutput.ReadLine()) != null && !(screen != null && line == "end")) {
+			if (line.StartsWith("scene "))
+				screen = new StringBuilder();
+			if (screen != null)
+				screen.AppendLine(line);
+		}
+		Assert.True(line != null, "the player stopped: " + log);
+		return screen.ToString();
+	}
+
+	/// <summary>Runs frames until the screen shows all that is wanted (30 s at most).</summary>
+	public string Until(params string[] wanted)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		string screen;
+		while (!Array.TrueForAll(wanted, (screen = Do("frames 10")).Contains))
+			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "not on the screen: " + string.Join(", ", wanted) + "\n" + screen + log);
+		return screen;
+	}
+
+	public void Dispose()
+	{
+		try {
+			process.StandardInput.WriteLine("quit");
+		} catch (IOException) {
+		}
+		if (!process.WaitForExit(10000))
+			process.Kill();
+		process.WaitForExit();
+		process.Dispose();
+		// No exception from the game on standard error
+		lock (log)
+			Assert.DoesNotContain("Exception", log.ToString());
+	}
+}
+
+/// <summary>
+/// A stand-in server (on a free loopback port) for the tests of one class, with a data folder per
+/// account, and accounts that have played every tutorial step, so that a test starts at the screen it
+/// is about.
+/// </summary>
+public class ServerFixture : IDisposable
+{
+	public readonly GameServer.Server Server = new GameServer.Server(GameServer.World.Load(Path.Combine(AppContext.BaseDirectory, "seed.txt")), 0);
+	private readonly string root = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+
+	public GameServer.World World => Server.World;
+
+	/// <summary>The data folder (Application.persistentDataPath) of a player's account.</summary>
+	public string Data(string name) => Path.Combine(root, name);
+
+	/// <summary>A new account on the server (password "secret"), its tutorial done.</summary>
+	public GameServer.Account Ready(string id)
+	{
+		return World.Join(id, "secret", id + " nick");
+	}
+
+	/// <summary>The player signed in to a new ready account, on the main screen.</summary>
+	public PlayerRun SignIn(string id)
+	{
+		Ready(id);
+		PlayerRun player = new PlayerRun(Server.Port, Data(id));
+		player.Until("sub-scene FIRST");
+		player.Do("call SSFirst.OnClickSignIn", "input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
+		player.Until("scene BeginScene", "sub-scene MAIN");
+		return player;
+	}
+
+	/// <summary>The player again on the saved account (entry screen, then MEMBERLOGIN), on the main screen.</summary>
+	public PlayerRun Restart(string id)
+	{
+		PlayerRun player = new PlayerRun(Server.Port, Data(id));
+		player.Until("sub-scene MEMBERLOGIN");
+		player.Do("call SSMemberLogin.OnClickMemberLogin");
+		player.Until("scene BeginScene", "sub-scene MAIN");
+		return player;
+	}
+
+	public void Dispose()
+	{
+		Server.Dispose();
+		if (Directory.Exists(root))
+			Directory.Delete(root, true);
+	}
+}
