@@ -1,5 +1,5 @@
 // The start: points the game at a server, loads the first scene, then runs frames on typed commands.
-//   dotnet run --project player -- --server 127.0.0.1:11011 [--data DIR]
+//   dotnet run --project player -- --server 127.0.0.1:11011 [--web 127.0.0.1:11080] [--data DIR]
 using System;
 using UnityEngine;
 
@@ -11,6 +11,7 @@ namespace Player
 		{
 			// The game is pointed at this machine (the stand-in server), never at the address it names
 			ServerInfo.hostName = "127.0.0.1";
+			string web = "127.0.0.1:11080";
 			for (int i = 0; i < args.Length; i += 2)
 			{
 				string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -21,14 +22,22 @@ namespace Player
 					ServerInfo.hostName = value.Substring(0, colon);
 					ServerInfo.port = int.Parse(value.Substring(colon + 1));
 				}
+				else if (args[i] == "--web" && colon > 0)
+					web = value;
 				else if (args[i] == "--data" && value != null)
+				{
 					Application.persistentDataPath = value;
+					Application.temporaryCachePath = System.IO.Path.Combine(value, "cache");
+				}
 				else
 				{
-					Console.Error.WriteLine("usage: Player [--server HOST:PORT] [--data DIR]");
+					Console.Error.WriteLine("usage: Player [--server HOST:PORT] [--web HOST:PORT] [--data DIR]");
 					return 2;
 				}
 			}
+			// The settings the game reads its file server (the asset patch) and its log collector from
+			PatchManager.patchURL = "http://" + web + "/patch/";
+			Toast.LogNCrash.Implementation.LogNCrashSettings.SetterUri = "http://" + web;
 
 			Scenes.Register();
 			Engine.LoadScene(Scenes.First);

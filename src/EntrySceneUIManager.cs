@@ -61,7 +61,7 @@ public class EntrySceneUIManager : SubSceneUIManager {
             sceneGroup[i].gameObject.SetActive(false);
         }
 
-        int openSceneType = (int)ENTRY_SUB_SCENES.FIRST;
+        int openSceneType = (int)ENTRY_SUB_SCENES.HSPLOGIN;
         
 		// Both branches currently open the entry sub-scene with no transition.
 		if(!useAssetBundle)

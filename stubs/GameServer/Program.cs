@@ -1,7 +1,8 @@
 // Stand-in for the game's server: listens on 127.0.0.1, does the key exchange and stream cipher of
 // src/STcpConn.cs from the server side, reads and writes PBConn frames with the game's own message
 // classes, and answers each request from a small state seeded from seed.txt (see World.cs, Handlers.cs).
-//   dotnet run --project stubs/GameServer -- --port 11011 [--seed path/to/seed.txt]
+// WebServer.cs is the file server of the asset patch and the log-and-crash collector.
+//   dotnet run --project stubs/GameServer -- --port 11011 [--seed path/to/seed.txt] [--web 11080] [--webroot DIR]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,14 +19,19 @@ namespace GameServer
 		public static int Main(string[] args)
 		{
 			int port = ServerInfo.port;
+			int webPort = 11080;
 			string seed = Path.Combine(AppContext.BaseDirectory, "seed.txt");
+			string webRoot = Path.Combine(AppContext.BaseDirectory, "web");
 			for (int i = 0; i + 1 < args.Length; i += 2) {
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
 				else if (args[i] == "--seed") seed = args[i + 1];
-				else { Console.Error.WriteLine("usage: GameServer [--port N] [--seed FILE]"); return 2; }
+				else if (args[i] == "--web") webPort = int.Parse(args[i + 1]);
+				else if (args[i] == "--webroot") webRoot = args[i + 1];
+				else { Console.Error.WriteLine("usage: GameServer [--port N] [--seed FILE] [--web N] [--webroot DIR]"); return 2; }
 			}
-			using (Server server = new Server(World.Load(seed), port)) {
-				Console.WriteLine("stand-in game server on 127.0.0.1:" + server.Port);
+			using (Server server = new Server(World.Load(seed), port))
+			using (WebServer web = new WebServer(webRoot, webPort)) {
+				Console.WriteLine("stand-in game server on 127.0.0.1:" + server.Port + ", files and log collector on http://127.0.0.1:" + web.Port + "/");
 				Thread.Sleep(Timeout.Infinite);
 			}
 			return 0;

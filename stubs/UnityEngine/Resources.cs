@@ -9,6 +9,8 @@ namespace UnityEngine
 	//   <path>.prefab  a view: a GameObject built from the lines of the file (see "A view" below),
 	//                  the serialized fields of its components filled as Unity's serializer would
 	//   <path>.txt / <path>.bytes  a TextAsset
+	//   <path>.asset   a ScriptableObject: the type's name on the first line, then "member = value" lines
+	//                  as in a view
 	//   art (textures, materials, sounds, shaders, fonts, atlases) asked by type, or a file of an art kind
 	//                  (.png .jpg .tga .psd .mat .shader .wav .ogg .mp3 .ttf .otf): a blank placeholder
 	//   anything else  null
@@ -101,6 +103,21 @@ namespace UnityEngine
 				if (type == typeof(GameObject) || wantsObject) return view;
 				Component c = view.GetComponent(type);
 				if (c != null) return c;
+			}
+			if ((wantsObject || typeof(ScriptableObject).IsAssignableFrom(type)) && files.TryGetValue(".asset", out file))
+			{
+				ScriptableObject asset = null;
+				var spec = new Serializer.ViewSpec(path, null);
+				foreach (string raw in File.ReadAllLines(file))
+				{
+					string line = raw.Trim();
+					int eq = line.IndexOf('=');
+					if (line.Length == 0 || line.StartsWith("#")) continue;
+					if (asset == null) asset = ScriptableObject.CreateInstance(Serializer.FindType(line));
+					else if (eq > 0) spec.Set(asset, line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
+				}
+				if (asset != null) asset.name = LastPart(path);
+				return asset;
 			}
 			if ((wantsObject || type == typeof(TextAsset)) && (files.TryGetValue(".txt", out file) || files.TryGetValue(".bytes", out file)))
 			{

@@ -364,6 +364,12 @@ namespace UnityEngine
 				return FieldsOf(type).Find(f => f.Name == name && IsSerialized(f));
 			}
 
+			// Sets the member ("a.b[i]...") of obj to the value; false when obj has no such field
+			internal bool Set(object obj, string member, string value)
+			{
+				return Set(obj, member.Split('.'), 0, value);
+			}
+
 			// Sets segs[k..] ("name" or "name[i]") below obj to the value, or the length where value is null
 			bool Set(object obj, string[] segs, int k, string value)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): downloads (WWW), asset bundles and their cache; only local files are read
+// Stand-in for the Unity engine (UnityEngine): downloads (WWW) over HTTP or from files, asset bundles and their cache
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,31 +6,88 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	/// A fetch that is done at once: a file:// address (or a plain path) is read from disk; anything
-	/// else gives the error "not available", there being no network here.
+	/// A fetch: an http:// or https:// address is fetched over the network (GET, or POST with the
+	/// data and headers given) while the frames run; a file:// address (or a plain path) is read
+	/// from disk at once.
 	public sealed class WWW : IDisposable
 	{
+		static readonly System.Net.Http.HttpClient s_http = new System.Net.Http.HttpClient();
 		readonly string m_url;
 		byte[] m_bytes;
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public string error { get; }
-		public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
-		public Texture2D texture { get { var t = new Texture2D(2, 2); if (m_bytes != null) t.LoadImage(m_bytes); return t; } }
+		string m_error;
+		long m_received, m_length = -1;
+		readonly System.Threading.Tasks.Task m_fetch;
+		public bool isDone { get { return m_fetch == null || m_fetch.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : m_length > 0 ? (float)System.Threading.Interlocked.Read(ref m_received) / m_length : 0f; } }
+		public string error { get { return isDone ? m_error : null; } }
+		public byte[] bytes { get { return (isDone ? m_bytes : null) ?? new byte[0]; } }
+		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+		public Texture2D texture { get { var t = new Texture2D(2, 2); if (isDone && m_bytes != null) t.LoadImage(m_bytes); return t; } }
 		public Texture2D textureNonReadable { get { return texture; } }
-		public AssetBundle assetBundle { get { return m_bytes == null ? null : AssetBundle.Open(m_bytes, m_url); } }
+		public AssetBundle assetBundle { get { return isDone && m_bytes != null ? AssetBundle.Open(m_bytes, m_url) : null; } }
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
+
+		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
 		{
 			m_url = url;
+			if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+			{
+				m_fetch = Fetch(url, postData, headers, cacheFile);
+				return;
+			}
 			string path = LocalPath(url);
 			try
 			{
 				if (path != null && File.Exists(path)) m_bytes = File.ReadAllBytes(path);
-				else error = path != null ? "Couldn't open file " + path : "not available";
+				else m_error = path != null ? "Couldn't open file " + path : "not available";
 			}
-			catch (Exception e) { error = e.Message; }
+			catch (Exception e) { m_error = e.Message; }
+		}
+
+		async System.Threading.Tasks.Task Fetch(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
+		{
+			try
+			{
+				var request = new System.Net.Http.HttpRequestMessage(postData == null ? System.Net.Http.HttpMethod.Get : System.Net.Http.HttpMethod.Post, url);
+				if (postData != null) request.Content = new System.Net.Http.ByteArrayContent(postData);
+				if (headers != null)
+				{
+					foreach (KeyValuePair<string, string> h in headers)
+					{
+						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					}
+				}
+				using (var response = await s_http.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
+				{
+					m_length = response.Content.Headers.ContentLength ?? -1;
+					var data = new MemoryStream();
+					using (Stream body = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
+					{
+						var buffer = new byte[16384];
+						int n;
+						while ((n = await body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false)) > 0)
+						{
+							data.Write(buffer, 0, n);
+							System.Threading.Interlocked.Add(ref m_received, n);
+						}
+					}
+					if (!response.IsSuccessStatusCode)
+					{
+						m_error = (int)response.StatusCode + " " + response.ReasonPhrase;
+						return;
+					}
+					m_bytes = data.ToArray();
+					if (cacheFile != null)
+					{
+						Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+						File.WriteAllBytes(cacheFile, m_bytes);
+					}
+				}
+			}
+			catch (Exception e) { m_error = e.Message; }
 		}
 
 		static string LocalPath(string url)
@@ -40,7 +97,12 @@ namespace UnityEngine
 			return url.Contains("://") ? null : url;
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		/// The bundle at url from the download cache when that version is there, else downloaded and cached.
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			string file = Caching.FileOf(url, version);
+			return File.Exists(file) ? new WWW(file) : new WWW(url, null, null, file);
+		}
 		public void Dispose() { m_bytes = null; }
 	}
 
@@ -114,10 +176,17 @@ namespace UnityEngine
 		public AssetBundle assetBundle { get; internal set; }
 	}
 
-	/// The download cache: nothing is downloaded here, so nothing is cached.
+	/// The download cache: what LoadFromCacheOrDownload fetched, a file per address and version
+	/// under the application's cache folder.
 	public static class Caching
 	{
 		public static bool ready { get { return true; } }
-		public static bool IsVersionCached(string url, int version) { return false; }
+		public static bool IsVersionCached(string url, int version) { return File.Exists(FileOf(url, version)); }
+
+		internal static string FileOf(string url, int version)
+		{
+			byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(url ?? ""));
+			return Path.Combine(Application.temporaryCachePath, "Caching", Convert.ToHexString(hash) + "_" + version);
+		}
 	}
 }
