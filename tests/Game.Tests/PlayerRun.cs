@@ -10,13 +10,18 @@ public sealed class PlayerRun : IDisposable
 	private readonly Process process;
 	private readonly StringBuilder log = new StringBuilder();
 
-	public PlayerRun(int port, string data)
+	/// <summary>The player against the game server on port, and the file server on web (the player's default when 0).</summary>
+	public PlayerRun(int port, string data, int web = 0)
 	{
 		ProcessStartInfo info = new ProcessStartInfo("dotnet") {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
 		};
 		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--server", "127.0.0.1:" + port, "--data", data })
 			info.ArgumentList.Add(a);
+		if (web != 0) {
+			info.ArgumentList.Add("--web");
+			info.ArgumentList.Add("127.0.0.1:" + web);
+		}
 		process = Process.Start(info);
 		process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
 		process.BeginErrorReadLine();
@@ -67,7 +72,7 @@ public sealed class PlayerRun : IDisposable
 }
 
 /// <summary>
-/// A stand-in server (on a free loopback port) for the tests of one class, with a data folder per
+/// A stand-in server and file server (on free loopback ports) for the tests of one class, with a data folder per
 /// account, and accounts that have played every tutorial step, so that a test starts at the screen it
 /// is about.
 /// </summary>
@@ -76,6 +81,7 @@ public class ServerFixture : IDisposable
 	public readonly GameServer.Server Server = new GameServer.Server(GameServer.World.Load(Path.Combine(AppContext.BaseDirectory, "seed.txt")), 0);
 	private readonly string root = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
 
+	public readonly GameServer.WebServer Web = new GameServer.WebServer(Path.Combine(AppContext.BaseDirectory, "web"), 0);
 	public GameServer.World World => Server.World;
 
 	/// <summary>The data folder (Application.persistentDataPath) of a player's account.</summary>
@@ -87,23 +93,31 @@ public class ServerFixture : IDisposable
 		return World.Join(id, "secret", id + " nick");
 	}
 
-	/// <summary>The player signed in to a new ready account, on the main screen.</summary>
+	/// <summary>A run of the player with the data folder of the account name.</summary>
+	public PlayerRun Run(string name)
+	{
+		return new PlayerRun(Server.Port, Data(name), Web.Port);
+	}
+
+	/// <summary>The player signed in to a new ready account, on the main screen: from the platform
+	/// login to the developers' login screens (FIRST, then SIGNIN).</summary>
 	public PlayerRun SignIn(string id)
 	{
 		Ready(id);
-		PlayerRun player = new PlayerRun(Server.Port, Data(id));
-		player.Until("sub-scene FIRST");
-		player.Do("call SSFirst.OnClickSignIn", "input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
+		PlayerRun player = Run(id);
+		player.Until("sub-scene HSPLOGIN");
+		player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout", "call SSFirst.OnClickSignIn",
+			"input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
 		player.Until("scene BeginScene", "sub-scene MAIN");
 		return player;
 	}
 
-	/// <summary>The player again on the saved account (entry screen, then MEMBERLOGIN), on the main screen.</summary>
+	/// <summary>The player again on the saved account (MEMBERLOGIN), on the main screen.</summary>
 	public PlayerRun Restart(string id)
 	{
-		PlayerRun player = new PlayerRun(Server.Port, Data(id));
-		player.Until("sub-scene MEMBERLOGIN");
-		player.Do("call SSMemberLogin.OnClickMemberLogin");
+		PlayerRun player = Run(id);
+		player.Until("sub-scene HSPLOGIN");
+		player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogin");
 		player.Until("scene BeginScene", "sub-scene MAIN");
 		return player;
 	}
@@ -111,6 +125,7 @@ public class ServerFixture : IDisposable
 	public void Dispose()
 	{
 		Server.Dispose();
+		Web.Dispose();
 		if (Directory.Exists(root))
 			Directory.Delete(root, true);
 	}

@@ -21,25 +21,45 @@ public class PlayerTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void StartsOnTheEntryScreen()
+	public void ANewUserSignsInWithThePlatformThroughTheAssetPatch()
 	{
-		using (PlayerRun player = new PlayerRun(server.Port, fixture.Data("entry"))) {
-			string screen = player.Until("sub-scene FIRST");
-			Assert.Contains("scene Entry", screen);
-			Assert.Contains("joinInBtnLabel: new user", screen);
-			Assert.Contains("signInBtnLabel: login", screen);
+		string data = fixture.Data("platform");
+		using (PlayerRun player = fixture.Run("platform")) {
+			// The first start asks for push messages, signs in with the platform, patches, logs in.
+			player.Until("sub-scene HSPLOGIN", "popup CommonPopup");
+			player.Do("call CommonPopup.OnClickOk");
+			string screen = player.Until("scene BeginScene", "sub-scene MAIN");
+			Assert.Contains(Coins, screen);
+			Assert.True(File.Exists(Path.Combine(data, "Sound_Sfx")), "no patch");
+			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo20101_US")), "no pre-download voice");
+			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo20101_US")), "a voice fetched before it was asked for");
 		}
+		int served;
+		lock (fixture.Web.Served)
+			served = fixture.Web.Served.Count;
+		using (PlayerRun player = fixture.Run("platform")) {
+			// The same member again: the patch has nothing left to fetch.
+			Assert.Contains(Coins, player.Until("scene BeginScene", "sub-scene MAIN"));
+			lock (fixture.Web.Served)
+				Assert.DoesNotContain(fixture.Web.Served.GetRange(served, fixture.Web.Served.Count - served), p => p.EndsWith(".zip"));
+		}
+		Assert.Single(server.World.Accounts.Values, a => a.MemberNo != null);
 	}
 
 	[Fact]
 	public void JoinsInThenSignsInAgainWithTheSavedAccount()
 	{
 		string data = fixture.Data("racer1");
-		using (PlayerRun player = new PlayerRun(server.Port, data)) {
-			player.Until("sub-scene FIRST");
+		using (PlayerRun player = fixture.Run("racer1")) {
+			// From the platform login to the developers' screens
+			player.Until("sub-scene HSPLOGIN");
+			player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout");
+			string screen = player.Until("sub-scene FIRST");
+			Assert.Contains("joinInBtnLabel: new user", screen);
+			Assert.Contains("signInBtnLabel: login", screen);
 			player.Do("call SSFirst.OnClickJoinIn", "input UserId racer1", "input Password1 secret", "input Password2 secret");
 			// The nickname is empty: the screen sends nothing and puts the focus on it.
-			string screen = player.Do("call SSJoinIn.OnSubmitPassword2", "frames 50");
+			screen = player.Do("call SSJoinIn.OnSubmitPassword2", "frames 50");
 			Assert.Contains("sub-scene JOININ", screen);
 			Assert.Contains("focus UI_entryScene/JOININ/UserName", screen);
 			Assert.False(server.World.Accounts.ContainsKey("racer1"));
@@ -50,9 +70,10 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			Assert.True(File.Exists(Path.Combine(data, "S_Cars.pb")), "no data patch");
 			Assert.Contains(Coins, screen);
 		}
-		using (PlayerRun player = new PlayerRun(server.Port, data)) {
-			// The entry screen goes on to the saved account.
-			Assert.Contains("loginBtnLabel: racer1", player.Until("sub-scene MEMBERLOGIN"));
+		using (PlayerRun player = fixture.Run("racer1")) {
+			// The developers' login screen shows the saved account.
+			player.Until("sub-scene HSPLOGIN");
+			Assert.Contains("loginBtnLabel: racer1", player.Do("call SSHSPLogin.OnClickChangLogin", "frames 5"));
 			player.Do("call SSMemberLogin.OnClickMemberLogin");
 			Assert.Contains(Coins, player.Until("scene BeginScene", "sub-scene MAIN"));
 		}
