@@ -50,6 +50,58 @@ namespace GameServer
 			return it;
 		}
 
+		/// <summary>A new car of the type in the garage, in the colour and decal chosen (the type's colour when none is).</summary>
+		private static CarInfo NewCar(Account a, S_Car s, CarInfo chosen)
+		{
+			CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot,
+				"ColorTable", s.ColorTable, "ColorIndex", chosen != null && chosen.HasColorIndex ? chosen.ColorIndex : s.ColorIndex,
+				"DecalIndex", IfSet(chosen, "DecalIndex"));
+			a.Put(car);
+			return car;
+		}
+
+		private static readonly Random Draw = new Random();
+
+		/// <summary>
+		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
+		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
+		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
+		/// mail when it is full.
+		/// </summary>
+		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
+		{
+			List<S_StoreItemGroup> table = w.Table<S_ItemTable>().StoreItemGroupList.Where(g => g.ItemGroupId == (s.HasGachaId ? s.GachaId : s.ItemGroupId)).ToList();
+			List<KeyValuePair<int, int>> got = new List<KeyValuePair<int, int>>();
+			for (int n = 0; n < count; n++) {
+				if (s.HasGachaId) {
+					for (int d = 0; d < s.Amount && table.Count > 0; d++) {
+						S_StoreItemGroup prize = table[Draw.Next(table.Count)];
+						got.Add(new KeyValuePair<int, int>(prize.ItemType, prize.Amount));
+					}
+					continue;
+				}
+				got.Add(new KeyValuePair<int, int>(s.ItemType, s.Amount));
+				if (s.HasItemGroupId)
+					got.AddRange(table.Select(g => new KeyValuePair<int, int>(g.ItemType, g.Amount)));
+			}
+			foreach (KeyValuePair<int, int> p in got) {
+				S_Car car = p.Key < 20000 ? w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == p.Key) : null;
+				bool coin = p.Key == (int)InsideEnums.ITEM_CATEGORY.COIN;
+				if (coin || p.Key == (int)InsideEnums.ITEM_CATEGORY.CASH)
+					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
+				else if (car != null && a.Cars.Count < a.User.GarageSize)
+					cars.Add(NewCar(a, car, null));
+				else if (car != null)
+					a.Mails.Add(New<MailInfo>("MailId", a.Mails.Count == 0 ? 1 : a.Mails.Max(x => x.MailId) + 1, "Itemtype", car.Id, "Itemnum", 1,
+						"Subject", car.Name, "SenderName", "Store"));
+				else {
+					ItemInfo it = Give(a, p.Key, p.Value);
+					ItemInfo before;
+					items[it.Itemid] = items.TryGetValue(it.Itemid, out before) ? With(it, "DeltaNum", before.DeltaNum + p.Value) : it;
+				}
+			}
+		}
+
 		/// <summary>Adds the money and exp of a seed reward ("reward.NAME" or "coupon.CODE").</summary>
 		private static RewardInfo Grant(Account a, UserInfo add)
 		{
@@ -241,10 +293,7 @@ namespace GameServer
 				} else if (!a.Pay(s.PriceCash, s.PriceCoin)) {
 					o.Add(New<MsgBuyCarAns>("Result", (int)(a.User.Cash < s.PriceCash ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN)));
 				} else {
-					CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot,
-						"ColorTable", s.ColorTable, "ColorIndex", m.CarInfo.HasColorIndex ? m.CarInfo.ColorIndex : s.ColorIndex);
-					a.Put(car);
-					o.Add(New<MsgBuyCarAns>("Result", OK, "CarInfo", car));
+					o.Add(New<MsgBuyCarAns>("Result", OK, "CarInfo", NewCar(a, s, m.CarInfo)));
 					o.Add(Update(a));
 				}
 				break;
@@ -414,22 +463,30 @@ namespace GameServer
 				o.Add(New<MsgBuyEventRaceTicketAns>("UserInfo", a.User));
 				break;
 			case MsgBuyProductReq m: {
-				S_StoreItem s = w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.Id == m.StoreItemId);
+				S_ItemTable t = w.Table<S_ItemTable>();
+				S_StoreItem s = t.StoreItemList.FirstOrDefault(x => x.Id == m.StoreItemId);
 				int count = Math.Max(1, m.Buycount);
-				int r;
-				RewardInfo reward = null;
-				if (s == null)
+				int r = OK;
+				List<CarInfo> cars = new List<CarInfo>();
+				Dictionary<long, ItemInfo> items = new Dictionary<long, ItemInfo>();
+				if (m.HspItemInfoList.Count > 0) {
+					// The delivery of what the platform has been paid for (only a test records a paid purchase)
+					foreach (HspItemInfo paid in m.HspItemInfoList) {
+						S_StoreItem p = t.StoreItemList.FirstOrDefault(x => x.HasAosProductId && x.AosProductId == paid.ItemId);
+						if (p != null)
+							Deliver(w, a, p, 1, cars, items);
+					}
+				} else if (s == null)
 					r = Fail;
 				else if (s.PriceRealMoney > 0 || s.PriceRealMoneyInt > 0)
-					r = (int)Result.E_INSUFFICIENT_CASH;	// bought with real money: never paid here
+					r = (int)Result.E_INSUFFICIENT_CASH;	// bought with real money: paid through the platform, never here
 				else if (!a.Pay((long)s.PriceCash * count, s.PriceCoin * count))
 					r = (int)(a.User.Cash < (long)s.PriceCash * count ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN);
-				else {
-					r = OK;
-					reward = New<RewardInfo>("ItemInfo", new[] { Give(a, s.ItemType, s.Amount * count) }, "UserInfo", a.User);
-				}
-				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "TransactionId", m.TransactionId,
-					"UserInfo", a.User, "RewardInfo", reward));
+				else
+					Deliver(w, a, s, count, cars, items);
+				RewardInfo reward = r != OK ? null : New<RewardInfo>("CarInfo", cars, "ItemInfo", items.Values, "UserInfo", a.User);
+				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "UserInfo", a.User, "RewardInfo", reward,
+					"TransactionId", m.HspItemInfoList.Count > 0 ? m.TransactionId : null, "HspItemInfo", m.HspItemInfoList));
 				break;
 			}
 			case MsgUseCouponReq m: {

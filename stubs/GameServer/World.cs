@@ -278,7 +278,9 @@ namespace GameServer
 				User = Msg.With(u.UserInfo, "Charname", name),
 				Cars = u.Cars.CarInfoList.ToList(), Items = u.Items.ItemInfoList.ToList(),
 				Girls = u.MyGirls.MyGirlInfoList.ToList(), Zones = u.RaceZones.RaceZoneList.ToList(),
-				GirlItems = u.GirlItems.GirlItemInfoList.ToList(), Mails = u.MailBox.MailList.ToList(), Rest = u,
+				GirlItems = u.GirlItems.GirlItemInfoList.ToList(), Mails = u.MailBox.MailList.ToList(),
+				// A spot sale's ExipreTime in the seed counts from the join
+				Rest = Msg.With(u, "SpotSale", u.SpotSaleList.Select(x => Msg.With(x, "ExipreTime", Now + x.ExipreTime))),
 			};
 			Accounts[id] = a;
 			return a;
