@@ -7,9 +7,9 @@ public enum EnumCost
 	Gold = 4,
 	IAP = 5,
 	MILEAGE = 6,
-	REALMONEY = 7,
-	REAL_MONEY = 8,
+	REALMONEY = IAP,
+	REAL_MONEY = IAP,
 	SOCIALPOINT = 9,
-	SOCIAL_POINT = 10,
+	SOCIAL_POINT = SOCIALPOINT,
 	eCost_FUEL = 11,
 }
