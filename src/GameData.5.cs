@@ -885,8 +885,13 @@ public partial class GameData : MetaData
         TracePurchase(_productId, _cost, _cost, CURRENCY, user.UserInfo.Charlevel);
     }
 
+    /// <summary>
+    /// 구매 실패: the platform took no payment, so nothing is delivered; the store says so.
+    /// </summary>
     public void PurchaseFailed()
     {
+        LoadingDialog.Instance.EndLoad();
+        PopupManager.GetInstance().AddCommonPopup(string.Empty, CommonPopup.ICONTYPE.NONE, GetGameText("purchase_failed"), GetGameText("popup_common_ok"));
     }
 
     /// <summary>
