@@ -26,7 +26,8 @@ namespace UnityEngine
 		// Where saved files and PlayerPrefs go; the player may point it elsewhere before the first use
 		public static string persistentDataPath { get { return Dir(ref s_persistent, "persistent"); } set { s_persistent = value; } }
 		public static string temporaryCachePath { get { return Dir(ref s_cache, "cache"); } set { s_cache = value; } }
-		public static string dataPath { get { return Dir(ref s_data, "data"); } set { s_data = value; } }
+		// The game's asset folder, as the editor's Assets: the one that holds Resources/
+		public static string dataPath { get { return s_data ?? Path.GetDirectoryName(Resources.rootPath); } set { s_data = value; } }
 
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get; set; }
