@@ -19,9 +19,7 @@ public class SSFirst : SubScene
 	// Use this for initialization
 	void Start ()
 	{
-		// The platform SDK starts here as on the platform's login screen (SSHSPLogin): the store's
-		// purchases go through it.
-		HSPCore.CreateInstance();
+	
 	}
 	
 	void OnDestroy()
