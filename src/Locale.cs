@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class Locale
 {
-    static CountryCode c_cc = CountryCode.US;
-    static CountryCode c_vcc = CountryCode.US;
+    static CountryCode c_cc = CountryCode.EN;
+    static CountryCode c_vcc = CountryCode.EN;
     static string ccPrefsString = "COUNTRY_CODE";
     static string vccPrefsString = "VOICE_COUNTRY_CODE";
 
     public static void Initialize()
     {
         // A stored choice wins over the system language. Languages other than Korean, Japanese and
-        // Chinese fall back to US.
+        // Chinese fall back to EN.
         if (PlayerPrefs.HasKey(ccPrefsString))
         {
             SetCountryCode((CountryCode)PlayerPrefs.GetInt(ccPrefsString));
@@ -36,7 +36,7 @@ public class Locale
                     }
                 default:
                     {
-                        SetCountryCode(CountryCode.US);
+                        SetCountryCode(CountryCode.EN);
                         break;
                     }
             }

@@ -1,9 +1,8 @@
 public enum CountryCode
 {
-	CN = 0,
+	KR = 0,
 	EN = 1,
-	JP = 2,
-	KR = 3,
+	CN = 2,
+	JP = 3,
 	TW = 4,
-	US = 5,
 }

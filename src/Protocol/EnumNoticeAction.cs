@@ -6,10 +6,10 @@ public enum EnumNoticeAction
 	FRIEND = 3,
 	MAIL = 4,
 	MyGarage = 5,
-	Notice = 6,
+	Notice = NONE,
 	OPTION = 7,
 	STORE_PAGE = 8,
-	Shop = 9,
+	Shop = STORE_PAGE,
 	Synthesis = 10,
 	WEB_PAGE = 11,
 }

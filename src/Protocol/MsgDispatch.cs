@@ -124,6 +124,7 @@ public class MsgDispatch
 		On<MsgGetPriceAns>((d, m) => d.OnDispatch(m));
 		On<MsgGetPriceReq>((d, m) => d.OnDispatch(m));
 		On<MsgGetQuestRewardAns>((d, m) => d.OnDispatch(m));
+		On<MsgGetQuestRewardReq>((d, m) => d.OnDispatch(m));
 		On<MsgGetWRaceInfoAns>((d, m) => d.OnDispatch(m));
 		On<MsgGetWRaceInfoReq>((d, m) => d.OnDispatch(m));
 		On<MsgGiftPartsAns>((d, m) => d.OnDispatch(m));
@@ -380,6 +381,7 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgGetPriceAns msg) { }
 	public virtual void OnDispatch(MsgGetPriceReq msg) { }
 	public virtual void OnDispatch(MsgGetQuestRewardAns msg) { }
+	public virtual void OnDispatch(MsgGetQuestRewardReq msg) { }
 	public virtual void OnDispatch(MsgGetWRaceInfoAns msg) { }
 	public virtual void OnDispatch(MsgGetWRaceInfoReq msg) { }
 	public virtual void OnDispatch(MsgGiftPartsAns msg) { }

@@ -19,8 +19,8 @@ public sealed class QuestInfo : PBMessage<QuestInfo, QuestInfo.Builder>
 	{
 		public enum QuestState
 		{
-			SUCCESS = 0,
 			PROCEEDING = 1,
+			SUCCESS = 3,
 		}
 
 		public enum QuestType
