@@ -60,6 +60,69 @@ namespace GameServer
 			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
 		}
 
+		/// <summary>Grant, then the level its exp reaches in S_PlayerLevelTable (a bigger tank and cash a level); the LevelUp to answer, null without one.</summary>
+		private static LevelUpInfo Gain(World w, Account a, UserInfo add)
+		{
+			Grant(a, add);
+			int up = w.Table<S_PlayerLevelTable>().LevelList.Count(l => l.Level > a.User.Charlevel && l.Exp <= a.User.Charexp);
+			if (up == 0)
+				return null;
+			a.SetUser("Charlevel", a.User.Charlevel + up, "Fuelvalue", a.User.Fuelvalue + up * (int)w.Rule("LevelUpFuel"), "Cash", a.User.Cash + up * (long)w.Rule("LevelUpCash"));
+			return New<LevelUpInfo>("Level", a.User.Charlevel, "FuelMax", a.User.Fuelvalue, "Cash", up * (int)w.Rule("LevelUpCash"));
+		}
+
+		// The main screen's own state of an account: properties (daily quest, attendance) and quests, in its user data
+		private static readonly string[] DailySteps = { "DQUEST_RACE", "DQUEST_DATE", "DQUEST_PARTSUP" };
+
+		private static CharProperty Prop(Account a, string name) =>
+			a.Rest.PropertySet.PropertyList.FirstOrDefault(p => p.PropertyName == name) ?? New<CharProperty>("PropertyName", name);
+
+		private static void SetProp(Account a, CharProperty p) =>
+			a.Rest = With(a.Rest, "PropertySet", New<CharPropertySet>("Property", a.Rest.PropertySet.PropertyList.Where(x => x.PropertyName != p.PropertyName).Append(p)));
+
+		private static QuestInfo Quest(Account a, QuestInfo q) =>
+			a.Rest.QuestSet.QuestList.FirstOrDefault(x => x.Girlid == q.Girlid && x.Questtype == q.Questtype);
+
+		/// <summary>Puts quest q in the place of old (null takes old out).</summary>
+		private static void PutQuest(Account a, QuestInfo old, QuestInfo q) =>
+			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.SelectMany(x => x == old ? (q == null ? new QuestInfo[0] : new[] { q }) : new[] { x })));
+
+		/// <summary>
+		/// At login: on a new day the daily quest starts again (DQUEST 1, its steps 0, Tvalue the end of the
+		/// day) and the event buffs run to the end of the day; a spot sale not yet started runs SpotSaleTime
+		/// from now; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
+		/// and grants reward.attend; the DayGifts of that day, else null.
+		/// </summary>
+		private static DayGifts NewDay(World w, Account a)
+		{
+			double day = Math.Floor(World.Now / 86400);
+			if (Prop(a, "DQUEST").Tvalue <= World.Now) {
+				SetProp(a, With(Prop(a, "DQUEST"), "Nvalue", 1, "Tvalue", (day + 1) * 86400));
+				foreach (string n in DailySteps)
+					SetProp(a, With(Prop(a, n), "Nvalue", 0));
+				if (a.Rest.HasEventdata)
+					a.Rest = With(a.Rest, "Eventdata", New<EventDatas>("EventData", a.Rest.Eventdata.EventDataList.Select(e => With(e, "EventTime", (day + 1) * 86400))));
+			}
+			a.Rest = With(a.Rest, "SpotSale", a.Rest.SpotSaleList.Select(x => x.ExipreTime == 0 ? With(x, "ExipreTime", World.Now + w.Rule("SpotSaleTime")) : x));
+			CharProperty at = Prop(a, "ATTEND");
+			if (at.Tvalue >= day)
+				return null;
+			SetProp(a, at = With(at, "Nvalue", at.Nvalue % Math.Max(1, (int)w.Rule("AttendDays")) + 1, "Tvalue", day));
+			UserInfo add = w.Reward("attend") ?? new UserInfo();
+			Grant(a, add);
+			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", new[] { add.Coin, add.Cash }.Select((n, i) => New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY + i, "StackNum", n)).Where(x => x.StackNum > 0));
+		}
+
+		/// <summary>One more step of the daily quest (DailySteps); all at their rule NAME_MAX make it completable (DQUEST 2).</summary>
+		private static void DailyStep(World w, Account a, string name)
+		{
+			if (Prop(a, "DQUEST").Nvalue != 1)
+				return;
+			SetProp(a, With(Prop(a, name), "Nvalue", Prop(a, name).Nvalue + 1));
+			if (DailySteps.All(n => Prop(a, n).Nvalue >= w.Rule(n + "_MAX")))
+				SetProp(a, With(Prop(a, "DQUEST"), "Nvalue", 2));
+		}
+
 		private static int SellPrice(World w, int itemtype)
 		{
 			S_StoreItem s = w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.ItemType == itemtype);
@@ -170,7 +233,8 @@ namespace GameServer
 				n.LastLogin = World.Now;
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
-				o.Add(n.UserData());
+				DayGifts gift = NewDay(w, n);
+				o.Add(With(n.UserData(), "Daygift", gift));
 				break;
 			}
 			case MsgReconnectReq m: {
@@ -217,7 +281,7 @@ namespace GameServer
 				o.Add(New<MsgSelectPassengerAns>("UserInfo", a.User));
 				break;
 			case MsgNotifyReq m:
-				o.Add(New<MsgNotifyEvent>("UserInfo", a.User, "NotifyInfo", New<NotifyInfo>("InvitationCount", a.Invitations.Count), "MailBox", a.Box()));
+				o.Add(New<MsgNotifyEvent>("UserInfo", a.User, "NotifyInfo", New<NotifyInfo>("InvitationCount", a.Invitations.Count), "MailBox", a.Box(), "PropertySet", a.Rest.PropertySet));
 				break;
 			case MsgCheatReq m:
 				// Developer commands: INITDB starts the account afresh from the seed.
@@ -351,7 +415,8 @@ namespace GameServer
 					used.Add(With(p, "StackNum", 0));
 				}
 				a.Put(it = With(it, "PrevItemLevel", it.ItemLevel, "ItemLevel", it.ItemLevel + used.Count));
-				o.Add(New<MsgCombinePartsAns>("Result", OK, "Consumed", used, "Upgraded", it, "UserInfo", a.User, "CarInfo", a.Car(it.Equipcarid)));
+				DailyStep(w, a, "DQUEST_PARTSUP");
+				o.Add(New<MsgCombinePartsAns>("Result", OK, "Consumed", used, "Upgraded", it, "UserInfo", a.User, "CarInfo", a.Car(it.Equipcarid), "PropertySet", a.Rest.PropertySet));
 				break;
 			}
 			case MsgExpandSlotReq m: {
@@ -378,6 +443,10 @@ namespace GameServer
 					a.Items.RemoveAll(x => x.Itemid == it.Itemid);
 				else
 					a.Put(it);
+				// A fuel item (category 605) fills Param units of the tank
+				S_Item si = w.Table<S_ItemTable>().ItemList.FirstOrDefault(x => x.Id == it.Itemtype);
+				if (si != null && si.Category == 605)
+					a.SetUser("Fueltime", Math.Max(World.Now, a.User.Fueltime - n * si.Param * w.Rule("FuelFillTime")));
 				// A gift to a girl raises her familiarity.
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
 				if (g != null)
@@ -433,9 +502,11 @@ namespace GameServer
 				break;
 			}
 			case MsgUseCouponReq m: {
+				// Code 0 taken, 84 unknown; result and code 72 used before (OptionPopup.OnUseCouponAns)
 				UserInfo add;
-				bool ok = w.Coupons.TryGetValue(m.CouponString, out add) && a.Coupons.Add(m.CouponString);
-				o.Add(New<MsgUseCouponAns>("Result", ok ? OK : Fail, "Code", ok ? OK : Fail, "RewardInfo", ok ? Grant(a, add) : null));
+				bool known = w.Coupons.TryGetValue(m.CouponString, out add);
+				bool ok = known && a.Coupons.Add(m.CouponString);
+				o.Add(New<MsgUseCouponAns>("Result", ok ? OK : known ? 72 : Fail, "Code", ok ? 0 : known ? 72 : 84, "RewardInfo", ok ? Grant(a, add) : null));
 				break;
 			}
 
@@ -444,27 +515,59 @@ namespace GameServer
 				o.Add(New<MsgCheckMailBoxAns>("MailBox", a.Box(), "OpenPopup", m.OpenPopup ? (object)1 : null));
 				break;
 			case MsgGetMailItemReq m: {
-				MailInfo mail = a.Mails.FirstOrDefault(x => x.MailId == m.Mail.MailId);
-				ItemInfo it = null;
-				if (mail != null) {
+				// One mail by its id; without an id, every mail of the box (0 mail, 1 social)
+				List<ItemInfo> items = new List<ItemInfo>();
+				List<CarInfo> cars = new List<CarInfo>();
+				LevelUpInfo up = null;
+				foreach (MailInfo mail in a.Mails.Where(x => m.Mail.MailId != 0 ? x.MailId == m.Mail.MailId : x.BoxType == m.Mail.BoxType).ToList()) {
 					a.Mails.Remove(mail);
-					it = Give(a, mail.Itemtype, Math.Max(1, mail.Itemnum));
+					int n = Math.Max(1, mail.Itemnum);
+					S_Car s = w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == mail.Itemtype);
+					// Coin, cash, exp and social point are amounts (ITEM_ID_GENERATE_BASE)
+					if (mail.Itemtype >= (int)ITEM_ID_GENERATE_BASE.MONEY && mail.Itemtype <= 61004)
+						up = Gain(w, a, New<UserInfo>(new[] { "Coin", "Cash", "Charexp", "SocialPoint" }[mail.Itemtype - (int)ITEM_ID_GENERATE_BASE.MONEY], n)) ?? up;
+					else if (s != null) {
+						CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot, "ColorTable", s.ColorTable, "ColorIndex", s.ColorIndex);
+						a.Put(car);
+						cars.Add(car);
+					} else
+						items.Add(Give(a, mail.Itemtype, n));
 				}
-				o.Add(New<MsgGetMailItemAns>("UserInfo", a.User, "MailBox", a.Box(), "ItemInfo", One(it)));
+				o.Add(New<MsgGetMailItemAns>("UserInfo", With(a.User, "LevelUp", up), "MailBox", a.Box(), "ItemInfo", items, "CarInfo", cars));
 				break;
 			}
 			case MsgGetDailyQuestRewardReq m: {
-				int day = (int)(World.Now / 86400);
-				RewardInfo r = a.DailyDay == day ? null : Grant(a, w.Reward("daily"));
-				a.DailyDay = day;
-				o.Add(New<MsgGetDailyQuestRewardAns>("RewardInfo", r));
+				// Once every step of the day is done (DQUEST 2); then DQUEST 3 until the next day
+				CharProperty dq = Prop(a, "DQUEST");
+				RewardInfo r = null;
+				if (dq.Nvalue == 2) {
+					SetProp(a, With(dq, "Nvalue", 3));
+					r = Grant(a, w.Reward("daily"));
+				}
+				o.Add(New<MsgGetDailyQuestRewardAns>("RewardInfo", r, "PropertySet", a.Rest.PropertySet));
 				break;
 			}
 			case MsgSetQuestStateReq m: {
-				QuestInfo q = m.QuestInfo;
-				a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList
-					.Where(x => x.Girlid != q.Girlid || x.Questtype != q.Questtype).Append(q)));
-				o.Add(New<MsgSetQuestStateAns>("QuestInfo", q));
+				// A new quest seen (1 to 2); the rest of the quest is the server's
+				QuestInfo q = Quest(a, m.QuestInfo);
+				if (q != null && q.State == (int)QuestInfo.Types.QuestState.PROCEEDING && m.QuestInfo.State == 2)
+					PutQuest(a, q, q = With(q, "State", 2));
+				o.Add(New<MsgSetQuestStateAns>("QuestInfo", q ?? m.QuestInfo));
+				break;
+			}
+			case MsgGetQuestRewardReq m: {
+				// A done quest's reward, once: the quest leaves the account
+				QuestInfo q = Quest(a, m.QuestInfo);
+				LevelUpInfo up = null;
+				MyGirlInfo g = null;
+				if (q != null && q.State == (int)QuestInfo.Types.QuestState.SUCCESS) {
+					PutQuest(a, q, null);
+					up = Gain(w, a, New<UserInfo>("Charexp", q.RewardXP, "Coin", q.RewardCr, "Cash", q.RewardCash));
+					g = a.Girl(q.Girlid);
+					if (g != null && q.RewardFamiliarity > 0)
+						a.Put(g = With(g, "Familiarity", g.Familiarity + q.RewardFamiliarity, "DeltaFamiliarity", q.RewardFamiliarity));
+				}
+				o.Add(New<MsgGetQuestRewardAns>("QuestInfo", q ?? m.QuestInfo, "UserInfo", With(a.User, "LevelUp", up), "GirlInfo", g));
 				break;
 			}
 			case MsgGetMemoryRewardReq m:
@@ -564,7 +667,8 @@ namespace GameServer
 				if (g != null)
 					a.Put(g = With(g, "Familiarity", g.Familiarity + add, "DeltaFamiliarity", add));
 				c.DateGirl = 0;
-				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "UpdateGirlInfo", One(g)));
+				DailyStep(w, a, "DQUEST_DATE");
+				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "UpdateGirlInfo", One(g), "PropertySet", a.Rest.PropertySet));
 				break;
 			}
 
@@ -586,18 +690,20 @@ namespace GameServer
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
 				RewardInfo reward = null;
+				LevelUpInfo up = null;
 				if (m.IsPlayerWin && !m.Withdraw) {
 					int coin = race == null ? 0 : race.RewardCoin;
 					int exp = race == null ? 0 : race.WinPoint;
-					a.SetUser("Coin", a.User.Coin + coin, "Charexp", a.User.Charexp + exp);
+					up = Gain(w, a, New<UserInfo>("Coin", coin, "Charexp", exp));
 					z = Clear(a, m.ZoneId, race);
+					DailyStep(w, a, "DQUEST_RACE");
 					race = Race(a, m.ZoneId, m.BattleId);
 					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", exp);
 				}
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", m.IsPlayerWin, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", a.User, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
+					"IsSubDriver", m.IsSubDriver, "UserInfo", With(a.User, "LevelUp", up), "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
 					"MyCarInfo", a.Car(a.User.Currentcar), "MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord,
-					"MyMaxSpeed", m.LinearMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", m.RaceAction));
+					"MyMaxSpeed", m.LinearMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", m.RaceAction, "PropertySet", a.Rest.PropertySet));
 				break;
 			}
 			case MsgRaceRewardReq m: {

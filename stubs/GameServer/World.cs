@@ -113,7 +113,6 @@ namespace GameServer
 		public Dictionary<string, double> GiftTime = new Dictionary<string, double>();
 		public HashSet<string> Coupons = new HashSet<string>();
 		public double LastLogin;
-		public int DailyDay;
 		public bool Recommended;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);
