@@ -19,8 +19,8 @@ namespace Player
 			"                   #N takes the N-th active one (from 0); ARGs are the method's parameters (a GameObject or\n" +
 			"                   component: the active object of that name or path; the last takes the rest of the line);\n" +
 			"                   with a method that takes none, ARG picks the component by its object's name or path\n" +
-			"input NAME TEXT    set the text of the UIInput on the active object NAME (a name or a path)\n" +
-			"screen             print the scene, sub-scenes, open popups, the input with the focus and the text of active labels\n" +
+			"input NAME TEXT    set the text of the UIInput (or the value of the UISlider) on the active object NAME (a name or a path)\n" +
+			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels and the value of active sliders\n" +
 			"quit";
 
 		static readonly MethodInfo s_subSceneName = typeof(SubSceneUIManager).GetMethod("GetSubSceneNameString", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -47,10 +47,13 @@ namespace Player
 					string[] parts = rest.Split(' ', 2);
 					GameObject target = GameObject.Find(parts[0]);
 					UIInput field = target == null ? null : target.GetComponent<UIInput>();
-					if (field == null)
-						output.WriteLine("no active input " + parts[0]);
-					else
+					UISlider slider = target == null ? null : target.GetComponent<UISlider>();
+					if (field != null)
 						field.value = parts.Length > 1 ? parts[1] : "";
+					else if (slider != null && parts.Length > 1)
+						slider.value = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+					else
+						output.WriteLine("no active input " + parts[0]);
 					break;
 				case "screen":
 					Screen(output);
@@ -181,6 +184,8 @@ namespace Player
 				if (label.enabled && label.text.Length > 0)
 					output.WriteLine("label " + PathOf(label.transform) + ": " + label.text);
 			}
+			foreach (Object o in Object.FindObjectsOfType(typeof(UISlider)))
+				output.WriteLine("slider " + PathOf(((UISlider)o).transform) + ": " + ((UISlider)o).value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			output.WriteLine("end");
 		}
 

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Top bar of the main scene: the back button of the current screen, its title, the player's
-/// fuel, credit and gold, and the race setting window it opens.
+/// level, experience, fuel (and the time to its next unit), credit and gold, the race setting
+/// window and the option popup it opens.
 /// </summary>
 public class FuelCreditGoldPanel : MonoBehaviour
 {
@@ -33,6 +34,9 @@ public class FuelCreditGoldPanel : MonoBehaviour
 	[SerializeField] private UILabel fuelLabel;
 	[SerializeField] private UILabel creditLabel;
 	[SerializeField] private UILabel goldLabel;
+	[SerializeField] private UILabel levelLabel;
+	[SerializeField] private UILabel expLabel;
+	[SerializeField] private UILabel fuelTimeLabel;
 	[SerializeField] private UILabel titleLabel;
 	[SerializeField] private GameObject settingButton;
 	[SerializeField] private GameObject optionButton;
@@ -65,6 +69,14 @@ public class FuelCreditGoldPanel : MonoBehaviour
 		// Fuel refills with time, so the count is read again every frame.
 		if (fuelLabel != null && HasUser())
 			fuelLabel.text = GameData.Instance.GetCurrentFuel() + "/" + GameData.Instance.user.UserInfo.Fuelvalue;
+		// Time to the next unit: each unit takes fuelFillTime, the last one ends at Fueltime.
+		if (fuelTimeLabel != null && HasUser())
+		{
+			double left = GameData.Instance.user.UserInfo.Fueltime - Session.Instance.GetServerTime();
+			double unit = GameData.Instance.GetVConstNumber("fuelFillTime", 0);
+			int next = left > 0 && unit > 0 ? Mathf.CeilToInt((float)(left - unit * Mathf.Floor((float)(left / unit)))) : 0;
+			fuelTimeLabel.text = left > 0 ? (next / 60) + ":" + (next % 60).ToString("00") : string.Empty;
+		}
 	}
 
 	private bool HasUser()
@@ -87,6 +99,12 @@ public class FuelCreditGoldPanel : MonoBehaviour
 			creditLabel.text = userInfo.Coin.ToString("N0");
 		if (goldLabel != null)
 			goldLabel.text = userInfo.Cash.ToString("N0");
+		if (levelLabel != null)
+			levelLabel.text = "Lv." + userInfo.Charlevel;
+		// The experience toward the next level, whose entry follows the current one in the table.
+		S_PlayerLevelTable levels = GameData.Instance.playerLevelTable;
+		if (expLabel != null)
+			expLabel.text = userInfo.Charexp + (userInfo.Charlevel < levels.LevelCount ? "/" + levels.GetLevel(userInfo.Charlevel).Exp : string.Empty);
 	}
 
 	/// <summary>
@@ -188,6 +206,29 @@ public class FuelCreditGoldPanel : MonoBehaviour
 				});
 			}
 		});
+	}
+
+	private void OnClickOption()
+	{
+		PopupManager.GetInstance().AddOptionPopup();
+	}
+
+	/// <summary>
+	/// The fuel gauge: with a fuel item (category 605) the fuel-use popup, then gold for what is
+	/// still missing, as the race start offers; without one gold at once.
+	/// </summary>
+	private void OnClickFuel()
+	{
+		foreach (ItemInfo item in GameData.Instance.itemArray.Values)
+		{
+			S_Item sItem = GameData.Instance.GetItemType(item.Itemtype);
+			if (sItem != null && sItem.Category == 605)
+			{
+				PopupManager.GetInstance().AddFuelUsePopup(OnFuelPlus);
+				return;
+			}
+		}
+		OnFuelPlus();
 	}
 
 	private void OnClickSetting()

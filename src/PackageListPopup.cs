@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,30 +12,25 @@ public class PackageListPopup : Popup
 	[SerializeField] private UISprite[] activeSprites;
 
 	/// <summary>
-	/// The package store items are the sponsor items whose id the player's DayPaidItem holds when
-	/// bought; rows follow the store order.
+	/// The packages are the items of the sponsor store tab (OWNED) that give a daily item
+	/// (ItemType2), a row each in the store order; the player's DayPaidItem holds the one bought.
 	/// </summary>
 	public void SetData()
 	{
 		int activeID = GameData.Instance.GetPropertyInt("DayPaidItem", 0);
-		S_StoreItem active = activeID > 0 ? GameData.Instance.GetStoreItem(activeID) : null;
+		List<S_StoreItem> packages = new List<S_StoreItem>();
+		List<S_StoreItem> tab;
+		if (GameData.Instance.storeMap.TryGetValue((int)StoreType.OWNED, out tab))
+			packages = tab.FindAll(item => item.ItemType2 != 0);
 
 		for (int i = 0; i < nameLabels.Length; i++)
 		{
-			nameLabels[i].text = string.Empty;
+			S_StoreItem package = i < packages.Count ? packages[i] : null;
+			nameLabels[i].text = package != null ? GameData.Instance.GetContentText(package.Name) : string.Empty;
 			if (i < descLabels.Length)
-				descLabels[i].text = string.Empty;
+				descLabels[i].text = package != null && package.HasDescB ? GameData.Instance.GetContentText(package.DescB) : string.Empty;
 			if (i < activeSprites.Length)
-				activeSprites[i].enabled = false;
-		}
-
-		if (active != null && nameLabels.Length > 0)
-		{
-			nameLabels[0].text = GameData.Instance.GetContentText(active.Name);
-			if (descLabels.Length > 0 && active.HasDescB)
-				descLabels[0].text = GameData.Instance.GetContentText(active.DescB);
-			if (activeSprites.Length > 0)
-				activeSprites[0].enabled = true;
+				activeSprites[i].enabled = package != null && package.Id == activeID;
 		}
 	}
 

@@ -52,8 +52,21 @@ public class QuestPopup : Popup
 		Close();
 	}
 
+	/// <summary>
+	/// A done quest asks the server for its reward and stays open until MsgGetQuestRewardAns; a
+	/// given quest only closes.
+	/// </summary>
 	private void OnClickOk()
 	{
-		Close(false);
+		if (type != TYPE.QUEST_COMPLETE)
+		{
+			Close(false);
+			return;
+		}
+
+		Session.Instance._.Send(MsgGetQuestRewardReq.CreateBuilder().SetQuestInfo(questInfo).Build());
+		LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => {
+			GameData.Instance.NetworkTimeout(false);
+		});
 	}
 }

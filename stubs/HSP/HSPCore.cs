@@ -70,8 +70,10 @@ public class HSPCore
 		return true;
 	}
 
+	/// <summary>The SDK object, made on first use when the game signed in without the platform (its account screens).</summary>
 	public static HSPCore GetInstance()
 	{
+		CreateInstance();
 		return instance;
 	}
 
