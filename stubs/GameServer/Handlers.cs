@@ -91,7 +91,7 @@ namespace GameServer
 		/// At login: on a new day the daily quest starts again (DQUEST 1, its steps 0, Tvalue the end of the
 		/// day) and the event buffs run to the end of the day; a spot sale not yet started runs SpotSaleTime
 		/// from now; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
-		/// and grants reward.attend; the DayGifts of that day, else null.
+		/// and gives AttendItemNum of the item AttendItem; the DayGifts of that day, else null.
 		/// </summary>
 		private static DayGifts NewDay(World w, Account a)
 		{
@@ -108,9 +108,8 @@ namespace GameServer
 			if (at.Tvalue >= day)
 				return null;
 			SetProp(a, at = With(at, "Nvalue", at.Nvalue % Math.Max(1, (int)w.Rule("AttendDays")) + 1, "Tvalue", day));
-			UserInfo add = w.Reward("attend") ?? new UserInfo();
-			Grant(a, add);
-			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", new[] { add.Coin, add.Cash }.Select((n, i) => New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY + i, "StackNum", n)).Where(x => x.StackNum > 0));
+			int item = (int)w.Rule("AttendItem");
+			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", item == 0 ? null : new[] { Give(a, item, Math.Max(1, (int)w.Rule("AttendItemNum"))) });
 		}
 
 		/// <summary>One more step of the daily quest (DailySteps); all at their rule NAME_MAX make it completable (DQUEST 2).</summary>
