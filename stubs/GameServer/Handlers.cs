@@ -109,7 +109,7 @@ namespace GameServer
 				return null;
 			SetProp(a, at = With(at, "Nvalue", at.Nvalue % Math.Max(1, (int)w.Rule("AttendDays")) + 1, "Tvalue", day));
 			int item = (int)w.Rule("AttendItem");
-			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", item == 0 ? null : new[] { Give(a, item, Math.Max(1, (int)w.Rule("AttendItemNum"))) });
+			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", item == 0 ? null : new[] { With(Give(a, item, Math.Max(1, (int)w.Rule("AttendItemNum"))), "StackNum", Math.Max(1, (int)w.Rule("AttendItemNum"))) });
 		}
 
 		/// <summary>One more step of the daily quest (DailySteps); all at their rule NAME_MAX make it completable (DQUEST 2).</summary>

@@ -1,0 +1,299 @@
+using System;
+using System.Linq;
+using Xunit;
+using static GameServer.Msg;
+
+/// <summary>
+/// The main screen's own jobs (SSMain, its top bar and popups), each as a new user does them: the
+/// player against the stand-in server, read from the screen, and the state the server kept.
+/// </summary>
+public class MainScreenTests : IClassFixture<ServerFixture>
+{
+	private readonly ServerFixture fixture;
+
+	public MainScreenTests(ServerFixture fixture)
+	{
+		this.fixture = fixture;
+	}
+
+	private GameServer.Account Account(string id) => fixture.World.Accounts[id];
+
+	/// <summary>What the first login of a day shows, closed: the two notices, the attendance and the girl's new quest.</summary>
+	private static void PastTheDay(PlayerRun player)
+	{
+		player.Until("popup NoticePopup", "popup QuestPopup");
+		player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20");
+		player.Until("popup AttendantEventPopup");
+		player.Do("call AttendantEventPopup.OnClickOk", "call QuestPopup.OnClickOk", "frames 20");
+	}
+
+	private PlayerRun Main(string id)
+	{
+		PlayerRun player = fixture.SignIn(id);
+		PastTheDay(player);
+		return player;
+	}
+
+	/// <summary>The player again, the same day: the notices and the new quest again, no attendance.</summary>
+	private PlayerRun Again(string id)
+	{
+		PlayerRun player = fixture.Restart(id);
+		player.Until("popup NoticePopup", "popup QuestPopup");
+		player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20", "call QuestPopup.OnClickOk", "frames 20");
+		return player;
+	}
+
+	[Fact]
+	public void TopBarShowsTheProfileAndFuelItemsFillTheTank()
+	{
+		using (PlayerRun player = Main("profile")) {
+			string screen = player.Do();
+			Assert.Contains("Fuel_Credit_Gold_Panel/levelLabel: Lv.1", screen);
+			Assert.Contains("Fuel_Credit_Gold_Panel/expLabel: 0/100", screen);
+			Assert.Contains("Fuel_Credit_Gold_Panel/fuelLabel: 10/10", screen);
+			Assert.Contains("Fuel_Credit_Gold_Panel/goldLabel: 20", screen);
+
+			// A full tank takes no fuel item.
+			screen = player.Do("call FuelCreditGoldPanel.OnClickFuel", "frames 20", "call FuelUseCell.OnClickUse", "frames 5");
+			Assert.Contains("popup FuelUsePopup", screen);
+			Assert.Contains("popup_refill_fuel_already_max", screen);
+		}
+		// Three units short: a fuel can of one unit (two from the seed, one from the attendance)
+		GameServer.Account a = Account("profile");
+		a.SetUser("Fueltime", GameServer.World.Now + 3 * 300);
+		using (PlayerRun player = Again("profile")) {
+			string screen = player.Do("call FuelCreditGoldPanel.OnClickFuel", "frames 20");
+			Assert.Contains("Fuel_Credit_Gold_Panel/fuelLabel: 7/10", screen);
+			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
+			player.Do("call FuelUseCell.OnClickUse FuelUseCell(Clone)", "frames 20");
+			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 45001).StackNum);
+			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 8/10");
+		}
+	}
+
+	[Fact]
+	public void MainGirlGivesHerRewardOnceACoolDown()
+	{
+		using (PlayerRun player = Main("girl")) {
+			GameServer.Account a = Account("girl");
+			string screen = player.Do("call SSMain.OnClickReward", "frames 30");
+			Assert.Equal(10100, a.User.Coin);
+			Assert.Contains("gInfoRewardCooltimeLabel: 00:59", screen);
+			Assert.Contains("Fuel_Credit_Gold_Panel/creditLabel: 10,100", screen);
+
+			// In the cool-down the server gives nothing.
+			player.Do("call SSMain.OnClickReward", "frames 30");
+			Assert.Equal(10100, a.User.Coin);
+
+			screen = player.Do("call SSMain.OnClickHeartButton", "call HeartGauge.OnClick", "frames 20");
+			Assert.Contains("popup FamiliarityPopup", screen);
+			screen = player.Do("call FamiliarityPopup.OnClickClose", "call SSMain.OnClickMainGirl", "frames 20");
+			Assert.DoesNotContain("popup", screen);
+		}
+	}
+
+	[Fact]
+	public void MailGiftsGoToTheAccountOneOrAll()
+	{
+		using (PlayerRun player = Main("mail")) {
+			GameServer.Account a = Account("mail");
+			string screen = player.Do("call SSMain.OnClickMailButton", "frames 30");
+			Assert.Contains("popup MailPopup", screen);
+			Assert.Contains("bubble[0]/bubbleLabel: 3", screen);
+			Assert.Contains("titleLable: Race bonus", screen);
+
+			// The second cell: the credits
+			player.Do("call MailGiftCell.OnClickGet #1", "frames 30");
+			Assert.Equal(10500, a.User.Coin);
+			Assert.Equal(2, a.Mails.Count);
+
+			screen = player.Do("call MailPopup.OnClickGet", "frames 30");
+			Assert.Empty(a.Mails);
+			Assert.Equal(25, a.User.Cash);
+			Assert.Contains("Fuel_Credit_Gold_Panel/goldLabel: 25", screen);
+			Assert.DoesNotContain("titleLable:", screen);
+		}
+	}
+
+	[Fact]
+	public void NoticesComeFromTheServerAndStayClosedWhenAsked()
+	{
+		using (PlayerRun player = fixture.SignIn("notice")) {
+			string screen = player.Until("popup NoticePopup");
+			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			screen = player.Do("call NoticePopup.OnClickCancel", "frames 20");
+			Assert.Contains("reopenLabel: notice_popup_reviewing_forever", screen);
+			// Never again
+			player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20");
+			player.Until("popup AttendantEventPopup");
+		}
+		using (PlayerRun player = fixture.Restart("notice")) {
+			string screen = player.Until("popup NoticePopup");
+			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			screen = player.Do("call NoticePopup.OnClickCancel", "frames 30");
+			Assert.DoesNotContain("popup NoticePopup", screen);
+			Assert.DoesNotContain("notice_popup_reviewing_forever", screen);
+		}
+	}
+
+	[Fact]
+	public void PromotionPackagesAndTipsOpen()
+	{
+		using (PlayerRun player = Main("promo")) {
+			string screen = player.Do("call SSMain.OnClickPromotionButton", "call PopupManager.AddPackageListPopup", "frames 20");
+			Assert.Contains("nameLabels[0]: Daily gold pack", screen);
+			Assert.Contains("descLabels[1]: A fuel can a day for 30 days", screen);
+			screen = player.Do("call PackageListPopup.OnClickClose", "call PopupManager.AddTipPopup 2", "frames 20", "call TipPopup.OnClickCancel", "frames 20");
+			Assert.DoesNotContain("popup", screen);
+		}
+	}
+
+	[Fact]
+	public void DoneQuestGivesItsRewardOnceAndRaisesTheLevel()
+	{
+		using (PlayerRun player = Main("quest")) {
+			GameServer.Account a = Account("quest");
+			string screen = player.Do("call SSMain.OnClickQuestComplete", "frames 20");
+			Assert.Contains("QuestPopup(Clone)/expLabel: 120", screen);
+			screen = player.Do("call QuestPopup.OnClickOk", "frames 30");
+			Assert.DoesNotContain("popup QuestPopup", screen);
+			Assert.Equal(2, a.User.Charlevel);
+			Assert.Equal(10300, a.User.Coin);
+			Assert.Equal(20 + 2 + 5, a.User.Cash);
+			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 1);
+			Assert.Contains("Fuel_Credit_Gold_Panel/levelLabel: Lv.2", screen);
+			Assert.DoesNotContain("quest_title_1", screen);
+
+			// The new quest, once seen, is not given again at the next login.
+			player.Do("call MainGirlQuestCell.OnPress false", "frames 20");
+			Assert.Equal(2, a.Rest.QuestSet.QuestList.Single(q => q.Girlid == 2).State);
+		}
+	}
+
+	[Fact]
+	public void DailyQuestRewardOnceItsStepsAreDone()
+	{
+		using (PlayerRun player = Main("daily")) {
+			string screen = player.Do("call SSMain.OnClickDailyQuest", "frames 20");
+			Assert.Contains("quest1CountLabel: 0/3", screen);
+			// Not done: the button sends nothing.
+			player.Do("call DailyQuestPopup.OnClickGetReward", "frames 20", "call DailyQuestPopup.OnClickExit");
+			Assert.Equal(10000, Account("daily").User.Coin);
+		}
+		GameServer.Account a = Account("daily");
+		a.Rest = With(a.Rest, "PropertySet", New<CharPropertySet>("Property", a.Rest.PropertySet.PropertyList
+			.Select(p => p.PropertyName == "DQUEST" ? With(p, "Nvalue", 2) : p.PropertyName.StartsWith("DQUEST_") ? With(p, "Nvalue", 3) : p)));
+		using (PlayerRun player = Again("daily")) {
+			string screen = player.Do("call SSMain.OnClickDailyQuest", "frames 20");
+			Assert.Contains("quest1CountLabel: 3/3", screen);
+			player.Do("call DailyQuestPopup.OnClickGetReward", "frames 30", "call DailyQuestPopup.OnClickExit");
+			Assert.Equal(11000, a.User.Coin);
+			Assert.Equal(24, a.User.Cash);
+			Assert.Equal(3, a.Rest.PropertySet.PropertyList.Single(p => p.PropertyName == "DQUEST").Nvalue);
+		}
+	}
+
+	[Fact]
+	public void AttendanceOnTheFirstLoginOfADay()
+	{
+		using (PlayerRun player = fixture.SignIn("attend")) {
+			player.Until("popup NoticePopup");
+			player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20");
+			string screen = player.Until("popup AttendantEventPopup");
+			Assert.Contains("dayCountLabel: 1", screen);
+			Assert.Contains("rewardLabel: Fuel 1 x1", screen);
+			Assert.Equal(3, Account("attend").Items.Single(i => i.Itemtype == 45001).StackNum);
+		}
+		using (PlayerRun player = fixture.Restart("attend")) {
+			player.Until("popup NoticePopup");
+			string screen = player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 50");
+			Assert.DoesNotContain("AttendantEventPopup", screen);
+		}
+	}
+
+	[Fact]
+	public void EventBuffsAndSpotSaleShow()
+	{
+		using (PlayerRun player = Main("event")) {
+			string screen = player.Do("call EventBuffIconArrayRoot.OnClickEventBuffIcon01", "call SSMain.OnClickEvent", "frames 10");
+			Assert.Contains("eventBuffTitleLabel: buff_infowindow_title_00", screen);
+			Assert.Contains("spotSaleButton/spotLeftTimeLabel: 59:", screen);
+			screen = player.Do("call SSMain.OnClickSpot", "frames 20");
+			Assert.Contains("NPUCell(Clone)/titleLable: Fuel 5", screen);
+			Assert.DoesNotContain("popup", player.Do("call NPUPopup.OnClickCancel", "frames 20"));
+		}
+	}
+
+	[Fact]
+	public void OptionsKeepVolumesSendPushAndTakeCoupons()
+	{
+		using (PlayerRun player = Main("option")) {
+			GameServer.Account a = Account("option");
+			player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20", "input soundSlider 0.25", "call OptionPopup.OnChangeSoundVolume",
+				"input voiceSlider 0.5", "call OptionPopup.OnChangeVoiceVolume", "call OptionPopup.OnClickPushToggle", "frames 20");
+			Assert.Equal(2, a.User.OptionFlag & 2);
+
+			string screen = player.Do("call OptionPopup.OnClickCoupon", "input textField NOPE", "call OptionPopup.OnClickCouponOk", "frames 20");
+			Assert.Contains("messageLabel: coupon_error_invalid", screen);
+			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "input textField WELCOME", "call OptionPopup.OnClickCouponOk", "frames 20");
+			Assert.Contains("messageLabel: coupon_success", screen);
+			Assert.Equal(11000, a.User.Coin);
+			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickCouponOk", "frames 20");
+			Assert.Contains("messageLabel: coupon_error_used", screen);
+			Assert.Equal(11000, a.User.Coin);
+
+			// Not signed in to the platform: no account to map to
+			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickGoogle", "frames 20");
+			Assert.Contains("messageLabel: login_fail_message", screen);
+		}
+		using (PlayerRun player = Again("option")) {
+			string screen = player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20");
+			Assert.Contains("OptionPopup(Clone)/soundSlider: 0.25", screen);
+			Assert.Contains("OptionPopup(Clone)/voiceSlider: 0.5", screen);
+		}
+	}
+
+	[Fact]
+	public void NicknameChangesUnlessEmptyOrTaken()
+	{
+		fixture.Ready("taken").SetUser("Charname", "Taken");
+		using (PlayerRun player = Main("nick")) {
+			GameServer.Account a = Account("nick");
+			player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20", "call OptionPopup.OnClickChangeNick", "frames 20");
+			// Empty: nothing is sent
+			string screen = player.Do("call NickPopup.OnClickEnter", "frames 20");
+			Assert.DoesNotContain("popup TwoButtonCommonPopup", screen);
+			screen = player.Do("input input Taken", "call NickPopup.OnUIInput", "call NickPopup.OnClickEnter", "frames 20");
+			Assert.Contains("errorLabel: nickname_popup_type_duplicate", screen);
+			Assert.DoesNotContain("popup TwoButtonCommonPopup", screen);
+
+			screen = player.Do("input input Speedy", "call NickPopup.OnUIInput", "call NickPopup.OnClickEnter", "frames 20");
+			Assert.Contains("popup TwoButtonCommonPopup", screen);
+			screen = player.Do("call TwoButtonCommonPopup.OnClickOk", "frames 30");
+			Assert.Equal("Speedy", a.User.Charname);
+			Assert.Contains("OptionPopup(Clone)/nickNameLabel: Speedy", screen);
+		}
+	}
+
+	[Fact]
+	public void LevelUpPopupShowsTheNewLevelThenCloses()
+	{
+		using (PlayerRun player = Main("levelup")) {
+			string screen = player.Do("call PopupManager.AddLevelUpPopup 2 11 5", "frames 10");
+			Assert.Contains("LevelUpPopup(Clone)/levelLabel: 1", screen);
+			Assert.Contains("LevelUpPopup(Clone)/oilLabel: 11", screen);
+			player.Until("LevelUpPopup(Clone)/levelLabel: 2");
+			Assert.DoesNotContain("popup LevelUpPopup", player.Do("frames 200"));
+		}
+	}
+
+	[Fact]
+	public void BackButtonAsksToQuit()
+	{
+		using (PlayerRun player = Main("back")) {
+			string screen = player.Do("call SSMain.OnClickAndroidBackButton", "frames 20");
+			Assert.Contains("titleLabel: exit_popup_title", screen);
+			Assert.DoesNotContain("popup", player.Do("call CommonPopup.OnClickCancel", "frames 20"));
+		}
+	}
+}
