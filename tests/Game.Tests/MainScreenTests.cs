@@ -64,6 +64,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = Again("profile")) {
 			string screen = player.Do("call FuelCreditGoldPanel.OnClickFuel", "frames 20");
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelLabel: 7/10", screen);
+			Assert.Contains("Fuel_Credit_Gold_Panel/fuelTimeLabel: 4:", screen);
 			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
 			player.Do("call FuelUseCell.OnClickUse FuelUseCell(Clone)", "frames 20");
 			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 45001).StackNum);
