@@ -141,8 +141,7 @@ namespace GameServer
 
 		/// <summary>
 		/// At login: on a new day the daily quest starts again (DQUEST 1, its steps 0, Tvalue the end of the
-		/// day) and the event buffs run to the end of the day; a spot sale not yet started runs SpotSaleTime
-		/// from now; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
+		/// day) and the event buffs run to the end of the day; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
 		/// and gives AttendItemNum of the item AttendItem; the DayGifts of that day, else null.
 		/// </summary>
 		private static DayGifts NewDay(World w, Account a)
@@ -155,7 +154,6 @@ namespace GameServer
 				if (a.Rest.HasEventdata)
 					a.Rest = With(a.Rest, "Eventdata", New<EventDatas>("EventData", a.Rest.Eventdata.EventDataList.Select(e => With(e, "EventTime", (day + 1) * 86400))));
 			}
-			a.Rest = With(a.Rest, "SpotSale", a.Rest.SpotSaleList.Select(x => x.ExipreTime == 0 ? With(x, "ExipreTime", World.Now + w.Rule("SpotSaleTime")) : x));
 			CharProperty at = Prop(a, "ATTEND");
 			if (at.Tvalue >= day)
 				return null;

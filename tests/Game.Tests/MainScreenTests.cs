@@ -220,7 +220,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("eventBuffTitleLabel: buff_infowindow_title_00", screen);
 			Assert.Contains("spotSaleButton/spotLeftTimeLabel: 59:", screen);
 			screen = player.Do("call SSMain.OnClickSpot", "frames 20");
-			Assert.Contains("NPUCell(Clone)/titleLable: Fuel 5", screen);
+			Assert.Contains("NPUCell(Clone)/titleLable: Tire set", screen);
 			Assert.DoesNotContain("popup", player.Do("call NPUPopup.OnClickCancel", "frames 20"));
 		}
 	}
