@@ -17,7 +17,8 @@ namespace Player
 			"call Type.Method [#N] [ARG ...]\n" +
 			"                   call the method on the active component of that type, as a button's EventDelegate does;\n" +
 			"                   #N takes the N-th active one (from 0); ARGs are the method's parameters (a GameObject or\n" +
-			"                   component: the active object of that name or path; the last takes the rest of the line);\n" +
+			"                   component: the active object of that name or path, or the one above it with the component;\n" +
+			"                   the last takes the rest of the line);\n" +
 			"                   with a method that takes none, ARG picks the component by its object's name or path\n" +
 			"input NAME TEXT    set the text of the UIInput on the active object NAME (a name or a path)\n" +
 			"screen             print the scene, sub-scenes, open popups, the input with the focus and the text of active labels\n" +
@@ -147,7 +148,13 @@ namespace Player
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject go = GameObject.Find(text);
-				return go == null || type == typeof(GameObject) ? go : (object)go.GetComponent(type);
+				if (go == null || type == typeof(GameObject))
+					return go;
+				// A part of a cell (a button on it) stands for the cell's component above it
+				Transform t = go.transform;
+				while (t != null && t.gameObject.GetComponent(type) == null)
+					t = t.parent;
+				return t == null ? null : t.gameObject.GetComponent(type);
 			}
 			if (type.IsEnum)
 				return Enum.Parse(type, text, true);

@@ -12,8 +12,8 @@ public class PartsUpgradeResultPopup : Popup
 
 	public void SetPopup(ItemInfo item, CarAttributes beforeUpgradeAttr)
 	{
-		S_Item sItem = GameData.Instance.GetItemType(item.Itemtype);
-		nameLabel.text = sItem != null ? GameData.Instance.GetContentText(sItem.Name) : string.Empty;
+		S_Part sPart = GameData.Instance.GetParts(item.Itemtype);
+		nameLabel.text = sPart != null ? GameData.Instance.GetContentText(sPart.Name) : string.Empty;
 		levelLabel.text = "Lv." + item.ItemLevel;
 		beforeLabel.text = CommonFunction.CalculatePerformance(beforeUpgradeAttr).ToString();
 		afterLabel.text = CommonFunction.CalculatePerformance(item.Attributes).ToString();

@@ -6,7 +6,8 @@ public enum EnumCost
 	CREDIT = 3,
 	Gold = 4,
 	IAP = 5,
-	MILEAGE = 6,
+	// The coin that takes a part off a car (the parts screen pays and checks it as coin)
+	MILEAGE = COIN,
 	REALMONEY = 7,
 	REAL_MONEY = 8,
 	SOCIALPOINT = 9,

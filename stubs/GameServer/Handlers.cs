@@ -35,19 +35,68 @@ namespace GameServer
 			return left > 0 ? Math.Max(0, a.User.Fuelvalue - (int)Math.Ceiling(left / Math.Max(1, w.Rule("FuelFillTime")))) : a.User.Fuelvalue + a.User.Fuelbonus;
 		}
 
+		/// <summary>Fuel over the tank (Fuelbonus, from fuel items, counted while the tank is full) goes first.</summary>
 		private static void UseFuel(World w, Account a, int n)
 		{
-			a.SetUser("Fueltime", Math.Max(a.User.Fueltime, World.Now) + n * w.Rule("FuelFillTime"));
+			int bonus = a.User.Fueltime > World.Now ? 0 : Math.Min(n, a.User.Fuelbonus);
+			a.SetUser("Fuelbonus", a.User.Fuelbonus - bonus, "Fueltime", Math.Max(a.User.Fueltime, World.Now) + (n - bonus) * w.Rule("FuelFillTime"));
 		}
 
-		/// <summary>Adds amount of an item type (a stack of it when one is owned).</summary>
-		private static ItemInfo Give(Account a, int itemtype, int amount)
+		/// <summary>Adds n fuel: the tank fills first, the rest goes over it.</summary>
+		private static void AddFuel(World w, Account a, int n)
 		{
-			ItemInfo it = a.Items.FirstOrDefault(x => x.Itemtype == itemtype && x.Equipcarid == 0);
-			it = it == null ? New<ItemInfo>("Itemid", a.NewItemId(), "Itemtype", itemtype, "StackNum", amount, "DeltaNum", amount)
-				: With(it, "StackNum", it.StackNum + amount, "DeltaNum", amount);
-			a.Put(it);
-			return it;
+			double fill = Math.Max(1, w.Rule("FuelFillTime"));
+			int missing = a.User.Fueltime > World.Now ? (int)Math.Ceiling((a.User.Fueltime - World.Now) / fill) : 0;
+			a.SetUser("Fueltime", n >= missing ? 0.0 : a.User.Fueltime - n * fill, "Fuelbonus", a.User.Fuelbonus + Math.Max(0, n - missing));
+		}
+
+		private static S_Part Part(World w, int itemtype) => w.Table<S_ItemTable>().PartList.FirstOrDefault(x => x.Id == itemtype);
+		private static S_Item ItemType(World w, int itemtype) => w.Table<S_ItemTable>().ItemList.FirstOrDefault(x => x.Id == itemtype);
+		private static S_PartLevel PartLevel(World w, S_Part p, int level) => w.Table<S_ItemTable>().PartLevelList.FirstOrDefault(x => x.Grade == p.Grade && x.Level == level);
+
+		/// <summary>A part's figures at a level, as the parts screen works them out (its constants 0.13 and 0.172).</summary>
+		private static CarAttributes PartAttributes(S_Part p, int level)
+		{
+			float f = 0.13f * (level - 1) * (1f - (p.Grade - 1) * 0.172f);
+			Func<int, int> at = v => (int)Math.Floor(v + v * f);
+			return New<CarAttributes>("AttribMaxSpd", at(p.Attributes.AttribMaxSpd), "AttribAcc", at(p.Attributes.AttribAcc),
+				"AttribStability", at(p.Attributes.AttribStability), "AttribDrift", at(p.Attributes.AttribDrift));
+		}
+
+		/// <summary>The car with the bonuses (effect type 4) of the part sets on it: a set's total for that many pieces, split by its type's ratios.</summary>
+		private static CarInfo SetEffects(World w, Account a, CarInfo car)
+		{
+			S_Cars t = w.Table<S_Cars>();
+			List<CarEffect> effects = car.CarEffectList.Where(e => e.EType != 4).ToList();
+			foreach (IGrouping<int, S_Part> set in a.Items.Where(x => x.Equipcarid == car.Carid && x.Equipindex > 0).Select(x => Part(w, x.Itemtype))
+				.Where(p => p != null && p.HasSetid).GroupBy(p => p.Setid)) {
+				S_SetEffect s = t.SetEffectList.FirstOrDefault(x => x.Id == set.Key);
+				S_SetEffectType r = t.SetEffectTypeList.FirstOrDefault(x => x.Id == set.Key);
+				int n = set.Count(), total = s == null || n < 2 ? 0 : n == 2 ? s.SetEffectValue2 : n == 3 ? s.SetEffectValue3 : s.SetEffectValue4;
+				if (total > 0 && r != null)
+					effects.Add(New<CarEffect>("EId", set.Key, "EType", 4, "ESet", n, "EAttr", New<CarAttributes>("AttribMaxSpd", (int)(total * r.AttribMaxSpd),
+						"AttribAcc", (int)(total * r.AttribAcc), "AttribStability", (int)(total * r.AttribStability), "AttribDrift", (int)(total * r.AttribDrift))));
+			}
+			a.Put(car = With(car, "CarEffect", effects));
+			return car;
+		}
+
+		/// <summary>Adds amount of an item type: a stack of it when one is owned, a part each at level 1; a new item takes the next place.</summary>
+		private static ItemInfo[] Give(World w, Account a, int itemtype, int amount)
+		{
+			S_Part p = Part(w, itemtype);
+			ItemInfo it = p == null ? a.Items.FirstOrDefault(x => x.Itemtype == itemtype && x.Equipcarid == 0) : null;
+			if (it != null) {
+				a.Put(it = With(it, "StackNum", it.StackNum + amount, "DeltaNum", amount));
+				return new[] { it };
+			}
+			List<ItemInfo> given = new List<ItemInfo>();
+			for (int i = 0; i < (p == null ? 1 : amount); i++) {
+				it = New<ItemInfo>("Itemid", a.NewItemId(), "Itemtype", itemtype, "Pos", a.Items.Count == 0 ? 1 : a.Items.Max(x => x.Pos) + 1);
+				a.Put(it = p == null ? With(it, "StackNum", amount, "DeltaNum", amount) : With(it, "ItemLevel", 1, "Attributes", PartAttributes(p, 1)));
+				given.Add(it);
+			}
+			return given.ToArray();
 		}
 
 		/// <summary>Adds the money and exp of a seed reward ("reward.NAME" or "coupon.CODE").</summary>
@@ -60,11 +109,16 @@ namespace GameServer
 			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
 		}
 
-		private static int SellPrice(World w, int itemtype)
+		/// <summary>Coin for one: a part by its grade and level, an item by its own price.</summary>
+		private static int SellPrice(World w, ItemInfo it)
 		{
-			S_StoreItem s = w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.ItemType == itemtype);
-			return s == null ? 0 : (int)(s.PriceCoin / 2);
+			S_Part p = Part(w, it.Itemtype);
+			return p != null ? PartLevel(w, p, it.ItemLevel)?.SellPrice ?? 0 : ItemType(w, it.Itemtype)?.SellPrice ?? 0;
 		}
+
+		private static int UnequipCost(World w, ItemInfo it) => (int)w.Rule("UnequipCoin") * (Part(w, it.Itemtype)?.Grade ?? 0);
+
+		private static int FreePartSlots(World w, Account a) => a.User.PartsSlotNum - a.Items.Count(x => x.Equipindex <= 0 && Part(w, x.Itemtype) != null);
 
 		private static Cost SlotCost(World w, CarInfo car) => New<Cost>("Coin", (int)w.Rule("SlotCoin") * (car.SlotNum + 1));
 
@@ -298,31 +352,38 @@ namespace GameServer
 
 			// Parts and items
 			case MsgEquipPartsReq m: {
+				// On a car slot (from 1) or off (car 0); the part that comes off pays its unequip price.
 				ItemInfo it = a.Item(m.Itemid);
-				if (it == null)
-					break;
+				S_Part p = it == null ? null : Part(w, it.Itemtype);
+				CarInfo car = a.Car(m.Equipcarid);
+				S_Car type = car == null ? null : w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == car.Cartype);
+				ItemInfo off = m.Equipcarid == 0 ? it : a.Items.FirstOrDefault(x => x.Equipcarid == m.Equipcarid && x.Equipindex == m.Equipindex && x.Itemid != m.Itemid);
+				bool ok = p != null && (m.Equipcarid == 0 ? it.Equipindex > 0 && FreePartSlots(w, a) > 0
+					: type != null && p.Grade <= type.Grade && m.Equipindex >= 1 && m.Equipindex <= car.SlotNum)
+					&& a.Pay(0, off == null ? 0 : UnequipCost(w, off));
+				car = a.Car(m.Equipcarid == 0 && it != null ? it.Equipcarid : m.Equipcarid);
 				List<ItemInfo> changed = new List<ItemInfo>();
-				if (m.Equipcarid != 0) {
-					foreach (ItemInfo old in a.Items.Where(x => x.Equipcarid == m.Equipcarid && x.Equipindex == m.Equipindex && x.Itemid != m.Itemid).ToList()) {
-						ItemInfo off = With(old, "Equipcarid", 0, "Equipindex", 0);
-						a.Put(off);
-						changed.Add(off);
-					}
+				if (ok) {
+					if (off != null && off != it)
+						changed.Add(With(off, "Equipcarid", 0, "Equipindex", 0));
+					changed.Add(With(it, "Equipcarid", m.Equipcarid, "Equipindex", m.Equipcarid == 0 ? 0 : m.Equipindex));
+					changed.ForEach(a.Put);
+					if (car != null)
+						car = SetEffects(w, a, car);
 				}
-				a.Put(it = With(it, "Equipcarid", m.Equipcarid, "Equipindex", m.Equipindex));
-				changed.Add(it);
-				o.Add(New<MsgChangeParts>("ItemInfo", changed, "UserInfo", a.User, "CarInfo", a.Car(m.Equipcarid)));
+				o.Add(New<MsgChangeParts>("ItemInfo", changed, "UserInfo", a.User, "CarInfo", car));
 				break;
 			}
 			case MsgSellPartsReq m: {
+				// A part on a car is not sold.
 				List<ItemInfo> sold = new List<ItemInfo>();
 				for (int i = 0; i < m.ItemidList.Count; i++) {
 					ItemInfo it = a.Item(m.ItemidList[i]);
-					if (it == null)
+					if (it == null || it.Equipindex > 0)
 						continue;
 					int have = Math.Max(1, it.StackNum);
 					int n = Math.Min(have, i < m.ItemcntList.Count && m.ItemcntList[i] > 0 ? m.ItemcntList[i] : have);
-					a.SetUser("Coin", a.User.Coin + n * SellPrice(w, it.Itemtype));
+					a.SetUser("Coin", a.User.Coin + n * SellPrice(w, it));
 					it = With(it, "StackNum", have - n);
 					if (it.StackNum == 0)
 						a.Items.RemoveAll(x => x.Itemid == it.Itemid);
@@ -333,25 +394,32 @@ namespace GameServer
 				o.Add(New<MsgDeleteParts>("ItemInfo", sold, "UserInfo", a.User));
 				break;
 			}
-			case MsgGetPriceReq m:
-				o.Add(New<MsgGetPriceAns>("Cost", New<Cost>("Coin", SellPrice(w, m.ItemInfo.Itemtype))));
+			case MsgGetPriceReq m: {
+				ItemInfo it = a.Item(m.ItemInfo.Itemid);
+				o.Add(New<MsgGetPriceAns>("Cost", New<Cost>("Coin", it == null ? 0 : UnequipCost(w, it))));
 				break;
+			}
 			case MsgCombinePartsReq m: {
+				// The materials' exp (their level's MixExp) goes into the part, up to its top level; it
+				// costs twice that exp in coin, rounded up to tens, as the parts screen shows.
 				ItemInfo it = a.Item(m.Itemid);
-				if (it == null) {
-					o.Add(New<MsgCombinePartsAns>("Result", Fail));
+				S_Part p = it == null ? null : Part(w, it.Itemtype);
+				List<ItemInfo> used = m.ConsumePartsList.Distinct().Where(id => id != m.Itemid).Select(a.Item)
+					.Where(x => x != null && x.Equipindex <= 0 && Part(w, x.Itemtype) != null).ToList();
+				int exp = used.Sum(x => PartLevel(w, Part(w, x.Itemtype), x.ItemLevel)?.MixExp ?? 0);
+				int cost = (exp * 2 + 9) / 10 * 10;
+				if (p == null || used.Count == 0 || !a.Pay(0, cost)) {
+					o.Add(New<MsgCombinePartsAns>("Result", p == null || used.Count == 0 ? Fail : (int)Result.E_INSUFFICIENT_COIN, "UserInfo", a.User));
 					break;
 				}
-				List<ItemInfo> used = new List<ItemInfo>();
-				foreach (long id in m.ConsumePartsList) {
-					ItemInfo p = a.Item(id);
-					if (p == null || id == m.Itemid)
-						continue;
-					a.Items.Remove(p);
-					used.Add(With(p, "StackNum", 0));
-				}
-				a.Put(it = With(it, "PrevItemLevel", it.ItemLevel, "ItemLevel", it.ItemLevel + used.Count));
-				o.Add(New<MsgCombinePartsAns>("Result", OK, "Consumed", used, "Upgraded", it, "UserInfo", a.User, "CarInfo", a.Car(it.Equipcarid)));
+				used.ForEach(x => a.Items.Remove(x));
+				int level = it.ItemLevel;
+				exp += it.ItemExp;
+				for (S_PartLevel l; level < p.LevelMax && (l = PartLevel(w, p, level)) != null && exp >= l.Exp; level++)
+					exp -= l.Exp;
+				a.Put(it = With(it, "PrevItemLevel", it.ItemLevel, "ItemLevel", level, "ItemExp", level < p.LevelMax ? exp : 0, "Attributes", PartAttributes(p, level)));
+				o.Add(New<MsgCombinePartsAns>("Result", OK, "Consumed", used.Select(x => With(x, "StackNum", 0)), "Upgraded", it, "UserInfo", a.User,
+					"CarInfo", a.Car(it.Equipcarid)));
 				break;
 			}
 			case MsgExpandSlotReq m: {
@@ -369,20 +437,35 @@ namespace GameServer
 			case MsgUseItemReq m: {
 				ItemInfo it = a.Item(m.Item.Itemid);
 				int n = Math.Max(1, m.ItemAmount);
-				if (it == null || Math.Max(1, it.StackNum) < n) {
+				S_Item s = it == null ? null : ItemType(w, it.Itemtype);
+				S_StoreItem box = s == null || s.Category != (int)S_Item.Types.ITEM_CATEGORY.IC_GACHA ? null
+					: w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.Id.ToString() == s.Resources);
+				// A box needs the free part slots its store item names, as the inventory checks
+				if (it == null || Math.Max(1, it.StackNum) < n || box != null && box.PartSlotNeed > FreePartSlots(w, a)) {
 					o.Add(New<MsgUseItemAns>("Result", Fail, "RequestedItem", m.Item));
 					break;
 				}
+				// What it does, as its static data says: a gift to a girl raises her familiarity, fuel
+				// (category 605) fills Param a use, a box gives the item group of its store item.
+				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
+				RewardInfo reward = null;
+				if (g != null)
+					a.Put(g = With(g, "Familiarity", g.Familiarity + n * (int)w.Rule("GiftFamiliarity"), "DeltaFamiliarity", n * (int)w.Rule("GiftFamiliarity")));
+				else if (s != null && s.Category == 605)
+					AddFuel(w, a, n * s.Param);
+				else if (box != null) {
+					IEnumerable<S_StoreItemGroup> inside = !box.HasItemGroupId ? new[] { New<S_StoreItemGroup>("ItemType", box.ItemType, "Amount", box.Amount) }
+						: w.Table<S_ItemTable>().StoreItemGroupList.Where(x => x.ItemGroupId == box.ItemGroupId);
+					reward = New<RewardInfo>("ItemInfo", inside.SelectMany(x => Give(w, a, x.ItemType, x.Amount * n)).ToList(), "UserInfo", a.User);
+				}
+				// Used after what it gives is in, so that nothing new takes its id
+				ItemInfo asked = it;
 				it = With(it, "StackNum", Math.Max(1, it.StackNum) - n, "DeltaNum", -n);
 				if (it.StackNum == 0)
 					a.Items.RemoveAll(x => x.Itemid == it.Itemid);
 				else
 					a.Put(it);
-				// A gift to a girl raises her familiarity.
-				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				if (g != null)
-					a.Put(g = With(g, "Familiarity", g.Familiarity + n * (int)w.Rule("GiftFamiliarity"), "DeltaFamiliarity", n * (int)w.Rule("GiftFamiliarity")));
-				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", m.Item, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g));
+				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", asked, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g, "RewardInfo", reward));
 				break;
 			}
 			case MsgSellGirlItemReq m: {
@@ -426,7 +509,7 @@ namespace GameServer
 					r = (int)(a.User.Cash < (long)s.PriceCash * count ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN);
 				else {
 					r = OK;
-					reward = New<RewardInfo>("ItemInfo", new[] { Give(a, s.ItemType, s.Amount * count) }, "UserInfo", a.User);
+					reward = New<RewardInfo>("ItemInfo", Give(w, a, s.ItemType, s.Amount * count), "UserInfo", a.User);
 				}
 				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "TransactionId", m.TransactionId,
 					"UserInfo", a.User, "RewardInfo", reward));
@@ -445,12 +528,12 @@ namespace GameServer
 				break;
 			case MsgGetMailItemReq m: {
 				MailInfo mail = a.Mails.FirstOrDefault(x => x.MailId == m.Mail.MailId);
-				ItemInfo it = null;
+				ItemInfo[] it = null;
 				if (mail != null) {
 					a.Mails.Remove(mail);
-					it = Give(a, mail.Itemtype, Math.Max(1, mail.Itemnum));
+					it = Give(w, a, mail.Itemtype, Math.Max(1, mail.Itemnum));
 				}
-				o.Add(New<MsgGetMailItemAns>("UserInfo", a.User, "MailBox", a.Box(), "ItemInfo", One(it)));
+				o.Add(New<MsgGetMailItemAns>("UserInfo", a.User, "MailBox", a.Box(), "ItemInfo", it));
 				break;
 			}
 			case MsgGetDailyQuestRewardReq m: {
@@ -605,7 +688,7 @@ namespace GameServer
 				RaceInfo race = Race(a, m.ZoneId, m.RaceId);
 				RewardInfo reward = null;
 				if (race != null && race.FirstPlayReward) {
-					reward = New<RewardInfo>("ItemInfo", One(race.ItemInfo.Itemtype != 0 ? Give(a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null), "UserInfo", a.User);
+					reward = New<RewardInfo>("ItemInfo", race.ItemInfo.Itemtype != 0 ? Give(w, a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null, "UserInfo", a.User);
 					race = With(race, "FirstPlayReward", false);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
