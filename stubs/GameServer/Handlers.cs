@@ -50,8 +50,40 @@ namespace GameServer
 			a.SetUser("Fueltime", n >= missing ? 0.0 : a.User.Fueltime - n * fill, "Fuelbonus", a.User.Fuelbonus + Math.Max(0, n - missing));
 		}
 
-		private static S_Part Part(World w, int itemtype) => w.Table<S_ItemTable>().PartList.FirstOrDefault(x => x.Id == itemtype);
-		private static S_Item ItemType(World w, int itemtype) => w.Table<S_ItemTable>().ItemList.FirstOrDefault(x => x.Id == itemtype);
+		/// <summary>Adds amount of an item type (a stack of it when one is owned); a new item takes the next place.</summary>
+		private static ItemInfo Give(Account a, int itemtype, int amount)
+		{
+			ItemInfo it = a.Items.FirstOrDefault(x => x.Itemtype == itemtype && x.Equipcarid == 0);
+			it = it == null ? New<ItemInfo>("Itemid", a.NewItemId(), "Itemtype", itemtype, "StackNum", amount, "DeltaNum", amount, "Pos", NewPos(a))
+				: With(it, "StackNum", it.StackNum + amount, "DeltaNum", amount);
+			a.Put(it);
+			return it;
+		}
+
+		/// <summary>Adds the money and exp of a seed reward ("reward.NAME" or "coupon.CODE").</summary>
+		private static RewardInfo Grant(Account a, UserInfo add)
+		{
+			if (add == null)
+				return null;
+			a.SetUser("Cash", a.User.Cash + add.Cash, "Coin", a.User.Coin + add.Coin, "Charexp", a.User.Charexp + add.Charexp,
+				"SocialPoint", a.User.SocialPoint + add.SocialPoint, "EventRaceTicket", a.User.EventRaceTicket + add.EventRaceTicket);
+			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
+		}
+
+		/// <summary>Coin for one: a part by its grade and level, an item by its own price.</summary>
+		private static int SellPrice(World w, ItemInfo it)
+		{
+			S_Part p = Part(w, it.Itemtype);
+			return p != null ? PartLevel(w, p, it.ItemLevel)?.SellPrice ?? 0 : ItemType(w, it.Itemtype)?.SellPrice ?? 0;
+		}
+
+		private static int UnequipCost(World w, ItemInfo it) => (int)w.Rule("UnequipCoin") * (Part(w, it.Itemtype)?.Grade ?? 0);
+
+		private static int FreePartSlots(World w, Account a) => a.User.PartsSlotNum - a.Items.Count(x => x.Equipindex <= 0 && Part(w, x.Itemtype) != null);
+
+		// The game's table look-ups keep the last entry of an id
+		private static S_Part Part(World w, int itemtype) => w.Table<S_ItemTable>().PartList.LastOrDefault(x => x.Id == itemtype);
+		private static S_Item ItemType(World w, int itemtype) => w.Table<S_ItemTable>().ItemList.LastOrDefault(x => x.Id == itemtype);
 		private static S_PartLevel PartLevel(World w, S_Part p, int level) => w.Table<S_ItemTable>().PartLevelList.FirstOrDefault(x => x.Grade == p.Grade && x.Level == level);
 
 		/// <summary>A part's figures at a level, as the parts screen works them out (its constants 0.13 and 0.172).</summary>
@@ -81,44 +113,20 @@ namespace GameServer
 			return car;
 		}
 
-		/// <summary>Adds amount of an item type: a stack of it when one is owned, a part each at level 1; a new item takes the next place.</summary>
+		/// <summary>Adds amount of an item type, a part each at level 1 (parts don't stack).</summary>
 		private static ItemInfo[] Give(World w, Account a, int itemtype, int amount)
 		{
 			S_Part p = Part(w, itemtype);
-			ItemInfo it = p == null ? a.Items.FirstOrDefault(x => x.Itemtype == itemtype && x.Equipcarid == 0) : null;
-			if (it != null) {
-				a.Put(it = With(it, "StackNum", it.StackNum + amount, "DeltaNum", amount));
-				return new[] { it };
-			}
-			List<ItemInfo> given = new List<ItemInfo>();
-			for (int i = 0; i < (p == null ? 1 : amount); i++) {
-				it = New<ItemInfo>("Itemid", a.NewItemId(), "Itemtype", itemtype, "Pos", a.Items.Count == 0 ? 1 : a.Items.Max(x => x.Pos) + 1);
-				a.Put(it = p == null ? With(it, "StackNum", amount, "DeltaNum", amount) : With(it, "ItemLevel", 1, "Attributes", PartAttributes(p, 1)));
-				given.Add(it);
-			}
-			return given.ToArray();
+			if (p == null)
+				return new[] { Give(a, itemtype, amount) };
+			ItemInfo[] given = new ItemInfo[amount];
+			for (int i = 0; i < amount; i++)
+				a.Put(given[i] = New<ItemInfo>("Itemid", a.NewItemId(), "Itemtype", itemtype, "Pos", NewPos(a), "ItemLevel", 1, "Attributes", PartAttributes(p, 1)));
+			return given;
 		}
 
-		/// <summary>Adds the money and exp of a seed reward ("reward.NAME" or "coupon.CODE").</summary>
-		private static RewardInfo Grant(Account a, UserInfo add)
-		{
-			if (add == null)
-				return null;
-			a.SetUser("Cash", a.User.Cash + add.Cash, "Coin", a.User.Coin + add.Coin, "Charexp", a.User.Charexp + add.Charexp,
-				"SocialPoint", a.User.SocialPoint + add.SocialPoint, "EventRaceTicket", a.User.EventRaceTicket + add.EventRaceTicket);
-			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
-		}
-
-		/// <summary>Coin for one: a part by its grade and level, an item by its own price.</summary>
-		private static int SellPrice(World w, ItemInfo it)
-		{
-			S_Part p = Part(w, it.Itemtype);
-			return p != null ? PartLevel(w, p, it.ItemLevel)?.SellPrice ?? 0 : ItemType(w, it.Itemtype)?.SellPrice ?? 0;
-		}
-
-		private static int UnequipCost(World w, ItemInfo it) => (int)w.Rule("UnequipCoin") * (Part(w, it.Itemtype)?.Grade ?? 0);
-
-		private static int FreePartSlots(World w, Account a) => a.User.PartsSlotNum - a.Items.Count(x => x.Equipindex <= 0 && Part(w, x.Itemtype) != null);
+		/// <summary>The game keeps one item a place (ItemInfo.Pos).</summary>
+		private static int NewPos(Account a) => a.Items.Count == 0 ? 1 : a.Items.Max(x => x.Pos) + 1;
 
 		private static Cost SlotCost(World w, CarInfo car) => New<Cost>("Coin", (int)w.Rule("SlotCoin") * (car.SlotNum + 1));
 
@@ -509,7 +517,7 @@ namespace GameServer
 					r = (int)(a.User.Cash < (long)s.PriceCash * count ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN);
 				else {
 					r = OK;
-					reward = New<RewardInfo>("ItemInfo", Give(w, a, s.ItemType, s.Amount * count), "UserInfo", a.User);
+					reward = New<RewardInfo>("ItemInfo", new[] { Give(a, s.ItemType, s.Amount * count) }, "UserInfo", a.User);
 				}
 				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "TransactionId", m.TransactionId,
 					"UserInfo", a.User, "RewardInfo", reward));
@@ -528,12 +536,12 @@ namespace GameServer
 				break;
 			case MsgGetMailItemReq m: {
 				MailInfo mail = a.Mails.FirstOrDefault(x => x.MailId == m.Mail.MailId);
-				ItemInfo[] it = null;
+				ItemInfo it = null;
 				if (mail != null) {
 					a.Mails.Remove(mail);
-					it = Give(w, a, mail.Itemtype, Math.Max(1, mail.Itemnum));
+					it = Give(a, mail.Itemtype, Math.Max(1, mail.Itemnum));
 				}
-				o.Add(New<MsgGetMailItemAns>("UserInfo", a.User, "MailBox", a.Box(), "ItemInfo", it));
+				o.Add(New<MsgGetMailItemAns>("UserInfo", a.User, "MailBox", a.Box(), "ItemInfo", One(it)));
 				break;
 			}
 			case MsgGetDailyQuestRewardReq m: {
@@ -688,7 +696,7 @@ namespace GameServer
 				RaceInfo race = Race(a, m.ZoneId, m.RaceId);
 				RewardInfo reward = null;
 				if (race != null && race.FirstPlayReward) {
-					reward = New<RewardInfo>("ItemInfo", race.ItemInfo.Itemtype != 0 ? Give(w, a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null, "UserInfo", a.User);
+					reward = New<RewardInfo>("ItemInfo", One(race.ItemInfo.Itemtype != 0 ? Give(a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null), "UserInfo", a.User);
 					race = With(race, "FirstPlayReward", false);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
