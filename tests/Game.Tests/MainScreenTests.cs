@@ -66,7 +66,8 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelLabel: 7/10", screen);
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelTimeLabel: 4:", screen);
 			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
-			player.Do("call FuelUseCell.OnClickUse FuelUseCell(Clone)", "frames 20");
+			// The cells: the fuel can (5 units), then the seed's one-unit fuel
+			player.Do("call FuelUseCell.OnClickUse #1", "frames 20");
 			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 45001).StackNum);
 			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 8/10");
 		}
