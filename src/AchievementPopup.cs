@@ -40,6 +40,19 @@ public class AchievementPopup : Popup
 		scrollView.ResetPosition();
 	}
 
+	public override void Open()
+	{
+		base.Open();
+		// A reward taken or shared changes a cell's state and the order
+		GameEvent.Instance.onAchievementChange += SetData;
+	}
+
+	public override void Close(bool byScript = true)
+	{
+		base.Close(byScript);
+		GameEvent.Instance.onAchievementChange -= SetData;
+	}
+
 	public void SetDepth()
 	{
 		int depth = GetComponent<UIPanel>().depth;

@@ -74,7 +74,7 @@ public sealed class MyGirlInfo : PBMessage<MyGirlInfo, MyGirlInfo.Builder>
 			UNLOCKED = 0,
 			GROWNUP = 1,
 			ADULT = 2,
-			ENABLED = 3,
+			ENABLED = 7,
 			LOCKED_CASH = 4,
 			LOCKED_MISSION = 5,
 		}

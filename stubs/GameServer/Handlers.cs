@@ -60,6 +60,29 @@ namespace GameServer
 			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
 		}
 
+		/// <summary>A memory's or achievement's reward: coin (61001), cash (61002), exp (61003) or an item.</summary>
+		private static void Reward(Account a, int kind, int amount, List<ItemInfo> items)
+		{
+			if (kind == 61001 || kind == 61002 || kind == 61003)
+				a.SetUser("Coin", a.User.Coin + (kind == 61001 ? amount : 0), "Cash", a.User.Cash + (kind == 61002 ? amount : 0),
+					"Charexp", a.User.Charexp + (kind == 61003 ? amount : 0));
+			else if (kind != 0)
+				items.Add(Give(a, kind, Math.Max(1, amount)));
+		}
+
+		private static S_GirlInfo SGirl(World w, int id) => w.Table<S_GirlTable>().GirlInfoList.FirstOrDefault(x => x.Id == id);
+
+		/// <summary>The conditions of a girl's expansion to the next rarity (none when the table has no set).</summary>
+		private static S_GirlExpansionCritSet ExpansionSet(World w, MyGirlInfo g) =>
+			SGirl(w, g.Girlid)?.SGirlExpansionCritSetList.FirstOrDefault(x => x.TargetRarity == g.Rarity + 1);
+
+		/// <summary>Whether the item is one of the girl's items that the account owns.</summary>
+		private static bool GirlOwns(World w, Account a, int girlid, long itemid)
+		{
+			GirlItemInfo gi = a.GirlItems.FirstOrDefault(x => x.ItemId == itemid);
+			return gi != null && w.Table<S_GirlTable>().GirlItemInfoList.Any(x => x.Id == gi.ItemType && x.GirlId == girlid);
+		}
+
 		private static int SellPrice(World w, int itemtype)
 		{
 			S_StoreItem s = w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.ItemType == itemtype);
@@ -393,6 +416,8 @@ namespace GameServer
 						continue;
 					a.GirlItems.Remove(gi);
 					IMessageLite s = w.Entry("S_GirlTable", "GirlItemInfo", "Id", gi.ItemType);
+					if (s != null && (int)Get(s, "SellPrice") < 0)
+						continue;
 					a.SetUser("Coin", a.User.Coin + (s == null ? 0 : (int)Get(s, "SellPrice")));
 					sold.Add(With(gi, "StackNum", 0));
 				}
@@ -467,23 +492,35 @@ namespace GameServer
 				o.Add(New<MsgSetQuestStateAns>("QuestInfo", q));
 				break;
 			}
-			case MsgGetMemoryRewardReq m:
-				a.Rest = With(a.Rest, "MyMemorySet", m.MyMemorySet);
-				Grant(a, w.Reward("memory"));
-				o.Add(New<MsgGetMemoryRewardAns>("MyMemorySet", m.MyMemorySet, "UserInfo", a.User));
+			case MsgGetMemoryRewardReq m: {
+				// An achievement whose reward waits gives it once, then offers sharing.
+				List<ItemInfo> items = new List<ItemInfo>();
+				List<MyMemoryState> done = new List<MyMemoryState>();
+				foreach (MyMemoryState req in m.MyMemorySet.MemoryList) {
+					MyMemoryState st = a.Rest.MyMemorySet.MemoryList.FirstOrDefault(x => x.Id == req.Id);
+					IMessageLite s = w.Entry("S_AchievementTable", "Achievement", "Index", req.Id);
+					if (st == null || s == null || st.State != (int)E_MemoryState.DisplayRewardButton)
+						continue;
+					done.Add(st = With(st, "State", (int)E_MemoryState.DisplayShareButton));
+					a.Rest = With(a.Rest, "MyMemorySet", With(a.Rest.MyMemorySet, "Memory", a.Rest.MyMemorySet.MemoryList.Select(x => x.Id == st.Id ? st : x)));
+					Reward(a, (int)Get(s, "RewardIndex"), (int)Get(s, "RewardValue"), items);
+				}
+				o.Add(New<MsgGetMemoryRewardAns>("MyMemorySet", New<MyMemorySet>("Memory", done), "UserInfo", a.User, "ItemInfo", items));
 				break;
+			}
 
 			// Girls
 			case MsgSetMainGirlReq m: {
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				if (g != null)
+				if (g != null && g.State == (int)MyGirlInfo.Types.EnumGirlState.ENABLED)
 					a.SetUser("MainGirl", g.Girlid);
 				o.Add(New<MsgSetMainGirlAns>("UserInfo", a.User, "GirlInfo", One(g)));
 				break;
 			}
 			case MsgCollectFamiliarityReq m: {
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				if (g != null && g.NextFamiliarityTime <= World.Now) {
+				// Not while she is annoyed or bad, nor before her time
+				if (g != null && g.NextFamiliarityTime <= World.Now && g.Emotion != (int)EnumEmotion.EMOTION_ANNOYED && g.Emotion != (int)EnumEmotion.EMOTION_BAD) {
 					a.SetUser("Coin", a.User.Coin + g.NextCoin);
 					a.Put(g = With(g, "NextFamiliarityTime", World.Now + w.Rule("CollectTime")));
 				}
@@ -492,7 +529,9 @@ namespace GameServer
 			}
 			case MsgUpdateMyGirlInfoReq m: {
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				if (g != null)
+				// A slot takes one of her items the account owns (an id below 1 empties it).
+				string[] slots = { "DressSlot", "SpecialDressSlot", "AccessorySlot1", "AccessorySlot2", "AccessorySlot3", "AccessorySlot4" };
+				if (g != null && slots.All(n => !(IfSet(m.GirlInfo, n) is long id) || id < 1 || GirlOwns(w, a, g.Girlid, id)))
 					a.Put(g = Take(g, m.GirlInfo, "Dress", "DressSlot", "SpecialDressSlot", "SpecialDressVisibleCheck", "AccessaryFlag",
 						"AccessorySlot1", "AccessorySlot2", "AccessorySlot3", "AccessorySlot4"));
 				o.Add(New<MsgUpdateMyGirlInfoAns>("UpdateGirlInfo", One(g)));
@@ -502,28 +541,54 @@ namespace GameServer
 				a.Rest = With(a.Rest, "GirlMemorySet", m.GirlMemorySet);
 				o.Add(New<MsgUpdateGirlMemoryAns>("UserInfo", a.User, "GirlMemorySet", m.GirlMemorySet));
 				break;
-			case MsgGetGirlMemoryRewardReq m:
-				a.Rest = With(a.Rest, "GirlMemorySet", m.GirlMemorySet);
-				Grant(a, w.Reward("memory"));
-				o.Add(New<MsgGetGirlMemoryRewardAns>("GirlMemorySet", m.GirlMemorySet, "UserInfo", a.User));
+			case MsgGetGirlMemoryRewardReq m: {
+				// A girl's memory whose reward waits (COMPLETE) gives it once and is marked taken (GOT).
+				List<ItemInfo> items = new List<ItemInfo>();
+				foreach (GirlMemory req in m.GirlMemorySet.GirlMemoryList)
+					foreach (MemoryState want in req.MemoryList) {
+						GirlMemory gm = a.Rest.GirlMemorySet.GirlMemoryList.FirstOrDefault(x => x.Girlid == req.Girlid);
+						MemoryState st = gm?.MemoryList.FirstOrDefault(x => x.Id == want.Id);
+						IMessageLite s = w.Entry("S_GirlMemoryTable", "GirlMemory", "Id", want.Id);
+						if (st == null || s == null || st.RewardState != (int)MemoryState.State.COMPLETE)
+							continue;
+						gm = With(gm, "Memory", gm.MemoryList.Select(x => x.Id == st.Id ? With(x, "RewardState", (int)MemoryState.State.GOT) : x));
+						a.Rest = With(a.Rest, "GirlMemorySet", With(a.Rest.GirlMemorySet, "GirlMemory", a.Rest.GirlMemorySet.GirlMemoryList.Select(x => x.Girlid == gm.Girlid ? gm : x)));
+						Reward(a, (int)Get(s, "Rewarditem"), (int)Get(s, "Rewardvalue"), items);
+					}
+				o.Add(New<MsgGetGirlMemoryRewardAns>("GirlMemorySet", a.Rest.GirlMemorySet, "UserInfo", a.User, "ItemInfo", items));
 				break;
+			}
 			case MsgGirlExpansionInfoReq m:
 				o.Add(New<MsgGirlExpansionInfoAns>("GirlInfo", a.Girl(m.GirlInfo.Girlid)));
 				break;
 			case MsgGirlExpansionCritClearReq m: {
+				// A condition of the next expansion met at once for its price in cash
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				GirlExpansionCritInfo crit = g?.GirlExpansionCritInfoList.FirstOrDefault(x => x.Critid == m.Critid);
-				if (crit != null && a.Pay(crit.ClearCash, 0))
-					a.Put(g = With(g, "GirlExpansionCritInfo", g.GirlExpansionCritInfoList.Select(x => x.Critid == m.Critid ? With(x, "ClearCash", 0, "CurrentValue", -1) : x)));
+				S_GirlExpansionCrit crit = g == null ? null : ExpansionSet(w, g)?.SGirlExpansionCritList.FirstOrDefault(x => x.Critid == m.Critid);
+				GirlExpansionCritInfo info = g?.GirlExpansionCritInfoList.FirstOrDefault(x => x.Critid == m.Critid);
+				int cash = info != null ? info.ClearCash : crit == null ? 0 : crit.ClearCash;
+				if (crit != null && cash > 0 && (info == null || info.CurrentValue < crit.Param1) && a.Pay(cash, 0))
+					a.Put(g = With(g, "GirlExpansionCritInfo", g.GirlExpansionCritInfoList.Where(x => x.Critid != m.Critid)
+						.Append(New<GirlExpansionCritInfo>("Critid", m.Critid, "CurrentValue", crit.Param1, "ClearCash", 0))));
 				o.Add(New<MsgGirlExpansionCritClearAns>("UserInfo", a.User, "GirlInfo", g));
 				break;
 			}
 			case MsgGirlRarityExpandReq m: {
+				// The game's conditions: familiarity level 4, happy, her swimsuit owned, each condition of the
+				// set met, the next rarity in the table, and its price in coin. The game takes result 1 as done.
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				bool ok = g != null && g.GirlExpansionCritInfoList.All(x => x.ClearCash == 0);
+				S_GirlInfo basic = g == null ? null : SGirl(w, g.Girlid);
+				S_GirlInfo now = basic == null ? null : g.Rarity == basic.Rarity ? basic : SGirl(w, g.Girlid * 10 + g.Rarity);
+				S_GirlExpansionCritSet set = basic == null ? null : ExpansionSet(w, g);
+				bool ok = now != null && SGirl(w, g.Girlid * 10 + g.Rarity + 1) != null
+					&& g.Familiarity >= now.FamiliaritySection1 + now.FamiliaritySection2 + now.FamiliaritySection3
+					&& g.Emotion == (int)EnumEmotion.HAPPY
+					&& a.GirlItems.Any(gi => w.Table<S_GirlTable>().GirlItemInfoList.Any(x => x.Id == gi.ItemType && x.GirlId == g.Girlid && x.Slot == 3 && x.SellPrice < 0))
+					&& (set == null || set.SGirlExpansionCritList.All(c => c.Param1 <= 0 || g.GirlExpansionCritInfoList.Any(x => x.Critid == c.Critid && x.CurrentValue >= c.Param1)))
+					&& a.Pay(0, set == null ? 0 : set.ExpansionCoin);
 				if (ok)
 					a.Put(g = With(g, "Rarity", g.Rarity + 1, "GirlExpansionCritInfo", new GirlExpansionCritInfo[0]));
-				o.Add(New<MsgGirlRarityExpandAns>("Result", ok ? OK : Fail, "UserInfo", a.User, "GirlInfo", g));
+				o.Add(New<MsgGirlRarityExpandAns>("Result", ok ? 1 : Fail, "UserInfo", a.User, "GirlInfo", g));
 				break;
 			}
 			case MsgFMBoostInfoReq m: {

@@ -24,12 +24,13 @@ namespace UnityEngine
 	//                             serializable class, "field[i]" an element. A plain value is a number,
 	//                             true/false, an enum member's name or a text; for a GameObject or
 	//                             Component field it is the path of another view (a prefab asset the
-	//                             code instantiates); "null" keeps a reference unset
+	//                             code instantiates); "null" keeps a reference (or an element) unset
 	// Everything else is filled as Unity's serializer would: a text an empty one, an array or list an
 	// empty one (its elements filled where it has N), a serializable class a new instance, and a
 	// GameObject or Component reference the child object named after the field ("field[i]" for an
-	// element; the one the view lists at that path, or a new one) carrying that component, filled the
-	// same way to ViewDepth levels below the root (deeper where the view lists the child).
+	// element; the one the view lists at that path, or deeper below the object, or a new one)
+	// carrying that component, filled the same way to ViewDepth levels below the root (deeper where
+	// the view lists the child).
 	public static class Resources
 	{
 		internal static bool s_buildingAsset;

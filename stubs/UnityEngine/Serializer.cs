@@ -242,6 +242,7 @@ namespace UnityEngine
 					Type e = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 					for (int i = 0; i < list.Count; i++)
 					{
+						if (list[i] == null && spec != null && target is Component lc && spec.unset.Contains(new KeyValuePair<Component, string>(lc, f.Name + "[" + i + "]"))) continue;
 						if (list[i] == null) list[i] = Value(e, f.Name + "[" + i + "]", owner, depth, nest + 1, spec);
 						else if (IsSerializableClass(e) && !e.IsValueType && nest < 7) FillFields(list[i], owner, depth, nest + 1, spec);
 					}
@@ -265,6 +266,7 @@ namespace UnityEngine
 				// The child named after the field: one the view lists (at any depth), else a new one
 				GameObject child = null;
 				foreach (Transform ch in owner.transform.m_children) if (ch.m_gameObject.name == fieldName) child = ch.m_gameObject;
+				if (child == null && spec != null) child = spec.Listed(owner, fieldName);
 				if (child == null)
 				{
 					if (depth <= 0) return null;
@@ -293,6 +295,8 @@ namespace UnityEngine
 			internal readonly GameObject root;
 			internal readonly HashSet<Component> filled = new HashSet<Component>();
 			internal readonly HashSet<KeyValuePair<Component, string>> unset = new HashSet<KeyValuePair<Component, string>>();
+			// the objects the view names at a path, in its order
+			readonly List<GameObject> m_listed = new List<GameObject>();
 			// path, member, value (null: member ends in [N], a length); an applied one is taken out
 			readonly List<string[]> m_values = new List<string[]>();
 
@@ -317,7 +321,19 @@ namespace UnityEngine
 					}
 					at = next;
 				}
+				if (!m_listed.Contains(at)) m_listed.Add(at);
 				return at;
+			}
+
+			// A listed object of that name below owner, at any depth
+			internal GameObject Listed(GameObject owner, string name)
+			{
+				foreach (GameObject go in m_listed)
+				{
+					if (go.name != name) continue;
+					for (Transform t = go.transform.m_parent; t != null; t = t.m_parent) if (t.m_gameObject == owner) return go;
+				}
+				return null;
 			}
 
 			internal void Value(string path, string member, string value)
@@ -343,6 +359,7 @@ namespace UnityEngine
 					if (v[2] == "null" && segs.Length == 1 && FieldOf(c.GetType(), segs[0]) != null)
 						unset.Add(new KeyValuePair<Component, string>(c, segs[0]));
 					else if (!Set(c, segs, 0, v[2])) continue;
+					else if (v[2] == "null" && segs.Length == 1) unset.Add(new KeyValuePair<Component, string>(c, segs[0]));
 					m_values.Remove(v);
 				}
 			}
