@@ -87,10 +87,12 @@ public class ServerFixture : IDisposable
 		return World.Join(id, "secret", id + " nick");
 	}
 
-	/// <summary>The player signed in to a new ready account, on the main screen.</summary>
-	public PlayerRun SignIn(string id)
+	/// <summary>The player signed in to a new ready account (changed first by prepare), on the main screen.</summary>
+	public PlayerRun SignIn(string id, Action<GameServer.Account> prepare = null)
 	{
-		Ready(id);
+		GameServer.Account account = Ready(id);
+		if (prepare != null)
+			prepare(account);
 		PlayerRun player = new PlayerRun(Server.Port, Data(id));
 		player.Until("sub-scene FIRST");
 		player.Do("call SSFirst.OnClickSignIn", "input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
