@@ -63,22 +63,15 @@ public class GirlTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void MakesAnOwnedGirlTheMainGirl()
+	public void MakesAnOwnedGirlTheMainGirlAndNotALockedOne()
 	{
 		using (PlayerRun player = GirlList("girls-main")) {
+			player.Do("call GirlMainCell.OnClick #2", "frames 20", "call SSGirlMain.OnPressMainGirl", "frames 50");
+			Assert.Equal(1, fixture.World.Accounts["girls-main"].User.MainGirl);
 			player.Do("call GirlMainCell.OnClick #1", "frames 20", "call SSGirlMain.OnPressMainGirl", "frames 50");
 			Assert.Equal(2, fixture.World.Accounts["girls-main"].User.MainGirl);
 			player.Do("call SSGirlMain.OnClickBack");
 			Assert.Contains("gInfoNameLabel: Bora", player.Until("sub-scene MAIN", "gInfoNameLabel"));
-		}
-	}
-
-	[Fact]
-	public void ALockedGirlIsNotMadeTheMainGirl()
-	{
-		using (PlayerRun player = GirlList("girls-main-locked")) {
-			player.Do("call GirlMainCell.OnClick #2", "frames 20", "call SSGirlMain.OnPressMainGirl", "frames 50");
-			Assert.Equal(1, fixture.World.Accounts["girls-main-locked"].User.MainGirl);
 		}
 	}
 
@@ -170,6 +163,18 @@ public class GirlTests : IClassFixture<ServerFixture>
 			player.Do("call MemoryPopupEventCell.OnClickGetButton #1", "frames 50");
 			Assert.Contains(Coins(10300), player.Do("call MemoryPopupEventCell.OnClickGetButton #1", "frames 50"));
 			Assert.Equal(10300, fixture.World.Accounts["girls-memory"].User.Coin);
+		}
+	}
+
+	[Fact]
+	public void ShowsTheCostumesSheWasGiven()
+	{
+		using (PlayerRun player = GirlList("girls-gifts")) {
+			string screen = player.Do("call SSGirlMain.OnClickAchievement", "frames 30", "call MemoryPopup.OnClickGift", "frames 10");
+			Assert.Contains("giftTabScript/clothesAccCountLabel: [f5bb41](1/1)", screen);
+			screen = player.Do("call MemoryGiftCell.OnClickIcon #0", "frames 10");
+			Assert.Contains("popup GiftItemDescPopup", screen);
+			Assert.Contains("GiftItemDescPopup(Clone)/PanelChild/ContentsObject/name: Party dress", screen);
 		}
 	}
 
