@@ -18,30 +18,10 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 
 	private GameServer.Account Account(string id) => fixture.World.Accounts[id];
 
-	/// <summary>What the first login of a day shows, closed: the two notices, the attendance and the girl's new quest.</summary>
-	private static void PastTheDay(PlayerRun player)
-	{
-		player.Until("popup NoticePopup", "popup QuestPopup");
-		player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20");
-		player.Until("popup AttendantEventPopup");
-		player.Do("call AttendantEventPopup.OnClickOk", "call QuestPopup.OnClickOk", "frames 20");
-	}
-
-	private PlayerRun Main(string id)
-	{
-		PlayerRun player = fixture.SignIn(id);
-		PastTheDay(player);
-		return player;
-	}
+	private PlayerRun Main(string id) => fixture.SignIn(id);
 
 	/// <summary>The player again, the same day: the notices and the new quest again, no attendance.</summary>
-	private PlayerRun Again(string id)
-	{
-		PlayerRun player = fixture.Restart(id);
-		player.Until("popup NoticePopup", "popup QuestPopup");
-		player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20", "call QuestPopup.OnClickOk", "frames 20");
-		return player;
-	}
+	private PlayerRun Again(string id) => fixture.Restart(id);
 
 	[Fact]
 	public void TopBarShowsTheProfileAndFuelItemsFillTheTank()
@@ -58,7 +38,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("popup FuelUsePopup", screen);
 			Assert.Contains("popup_refill_fuel_already_max", screen);
 		}
-		// Three units short: a fuel can of one unit (two from the seed, one from the attendance)
+		// Three units short: a fuel can of five units (three from the seed) fills it, two over the tank
 		GameServer.Account a = Account("profile");
 		a.SetUser("Fueltime", GameServer.World.Now + 3 * 300);
 		using (PlayerRun player = Again("profile")) {
@@ -66,10 +46,9 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelLabel: 7/10", screen);
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelTimeLabel: 4:", screen);
 			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
-			// The cells: the fuel can (5 units), then the seed's one-unit fuel
-			player.Do("call FuelUseCell.OnClickUse #1", "frames 20");
-			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 45001).StackNum);
-			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 8/10");
+			player.Do("call FuelUseCell.OnClickUse", "frames 20");
+			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 2001).StackNum);
+			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 12/10");
 		}
 	}
 
@@ -120,7 +99,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void NoticesComeFromTheServerAndStayClosedWhenAsked()
 	{
-		using (PlayerRun player = fixture.SignIn("notice")) {
+		using (PlayerRun player = fixture.SignIn("notice", showTheDay: true)) {
 			string screen = player.Until("popup NoticePopup");
 			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 20");
@@ -129,7 +108,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20");
 			player.Until("popup AttendantEventPopup");
 		}
-		using (PlayerRun player = fixture.Restart("notice")) {
+		using (PlayerRun player = fixture.Restart("notice", true)) {
 			string screen = player.Until("popup NoticePopup");
 			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 30");
@@ -198,15 +177,16 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void AttendanceOnTheFirstLoginOfADay()
 	{
-		using (PlayerRun player = fixture.SignIn("attend")) {
+		// A first login today: the attendance not yet taken
+		using (PlayerRun player = fixture.SignIn("attend", a => a.Rest = With(a.Rest, "PropertySet", New<CharPropertySet>()), true)) {
 			player.Until("popup NoticePopup");
 			player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 20");
 			string screen = player.Until("popup AttendantEventPopup");
 			Assert.Contains("dayCountLabel: 1", screen);
 			Assert.Contains("rewardLabel: Fuel 1 x1", screen);
-			Assert.Equal(3, Account("attend").Items.Single(i => i.Itemtype == 45001).StackNum);
+			Assert.Equal(1, Account("attend").Items.Single(i => i.Itemtype == 45001).StackNum);
 		}
-		using (PlayerRun player = fixture.Restart("attend")) {
+		using (PlayerRun player = fixture.Restart("attend", true)) {
 			player.Until("popup NoticePopup");
 			string screen = player.Do("call NoticePopup.OnClickCancel", "frames 20", "call NoticePopup.OnClickCancel", "frames 50");
 			Assert.DoesNotContain("AttendantEventPopup", screen);

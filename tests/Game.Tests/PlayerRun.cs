@@ -87,10 +87,14 @@ public class ServerFixture : IDisposable
 	/// <summary>The data folder (Application.persistentDataPath) of a player's account.</summary>
 	public string Data(string name) => Path.Combine(root, name);
 
-	/// <summary>A new account on the server (password "secret"), its tutorial done.</summary>
+	/// <summary>A new account on the server (password "secret"), its tutorial done, already in play
+	/// today (its attendance taken).</summary>
 	public GameServer.Account Ready(string id)
 	{
-		return World.Join(id, "secret", id + " nick");
+		GameServer.Account a = World.Join(id, "secret", id + " nick");
+		a.Rest = GameServer.Msg.With(a.Rest, "PropertySet", GameServer.Msg.New<CharPropertySet>("Property",
+			new[] { GameServer.Msg.New<CharProperty>("PropertyName", "ATTEND", "Tvalue", Math.Floor(GameServer.World.Now / 86400)) }));
+		return a;
 	}
 
 	/// <summary>A run of the player with the data folder of the account name.</summary>
@@ -99,27 +103,54 @@ public class ServerFixture : IDisposable
 		return new PlayerRun(Server.Port, Data(name), Web.Port);
 	}
 
-	/// <summary>The player signed in to a new ready account, on the main screen: from the platform
-	/// login to the developers' login screens (FIRST, then SIGNIN).</summary>
-	public PlayerRun SignIn(string id)
+	/// <summary>The player signed in to a new ready account (changed first by prepare), on the main screen:
+	/// from the platform login to the developers' login screens (FIRST, then SIGNIN); what the login
+	/// shows over the main screen closed unless asked to stay.</summary>
+	public PlayerRun SignIn(string id, Action<GameServer.Account> prepare = null, bool showTheDay = false)
 	{
-		Ready(id);
+		GameServer.Account account = Ready(id);
+		if (prepare != null)
+			prepare(account);
 		PlayerRun player = Run(id);
 		player.Until("sub-scene HSPLOGIN");
 		player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout", "call SSFirst.OnClickSignIn",
 			"input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
 		player.Until("scene BeginScene", "sub-scene MAIN");
+		if (!showTheDay)
+			PastTheDay(player);
 		return player;
 	}
 
 	/// <summary>The player again on the saved account (MEMBERLOGIN), on the main screen.</summary>
-	public PlayerRun Restart(string id)
+	public PlayerRun Restart(string id, bool showTheDay = false)
 	{
 		PlayerRun player = Run(id);
 		player.Until("sub-scene HSPLOGIN");
 		player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogin");
 		player.Until("scene BeginScene", "sub-scene MAIN");
+		if (!showTheDay)
+			PastTheDay(player);
 		return player;
+	}
+
+	/// <summary>Closes what a login shows over the main screen (the notices, the attendance, a girl's new
+	/// quest) as a user taps each away, until nothing more comes.</summary>
+	public static void PastTheDay(PlayerRun player)
+	{
+		for (int quiet = 0; quiet < 3; ) {
+			string screen = player.Do("frames 10");
+			if (screen.Contains("popup NoticePopup"))
+				player.Do("call NoticePopup.OnClickCancel");
+			else if (screen.Contains("popup AttendantEventPopup"))
+				player.Do("call AttendantEventPopup.OnClickOk");
+			else if (screen.Contains("popup QuestPopup"))
+				player.Do("call QuestPopup.OnClickOk");
+			else {
+				quiet++;
+				continue;
+			}
+			quiet = 0;
+		}
 	}
 
 	public void Dispose()
