@@ -18,7 +18,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 		this.fixture = fixture;
 	}
 
-	private static string Coins(int n) => "fuelCreditGoldPanel/creditLabel: " + n.ToString("N0");
+	private static string Coins(int n) => "Fuel_Credit_Gold_Panel/creditLabel: " + n.ToString("N0");
 
 	private MyGirlInfo Girl(string id, int girlid) => fixture.World.Accounts[id].Girl(girlid);
 

@@ -105,8 +105,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 20");
 			Assert.Contains("reopenLabel: notice_popup_reviewing_forever", screen);
 			// Never again
-			player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20");
-			player.Until("popup AttendantEventPopup");
+			Assert.DoesNotContain("popup NoticePopup", player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20"));
 		}
 		using (PlayerRun player = fixture.Restart("notice", true)) {
 			string screen = player.Until("popup NoticePopup");
