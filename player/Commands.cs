@@ -109,7 +109,8 @@ namespace Player
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (m.Name == methodName && m.GetParameters().Length > 0)
+					// An interface's method the type implements explicitly is named "Interface.Method"
+					if ((m.Name == methodName || m.Name.EndsWith("." + methodName)) && m.GetParameters().Length > 0)
 						method = m;
 				}
 			}

@@ -239,8 +239,8 @@ public class SSShowroom : SubScene, MyCarCameraCallback
 			girlRarityBar.SetData( myGirlInfo );
 
 			CarInfo rideCarInfo = null;
-			// Finds the car in use for the upgrade level; if no car matches rideCarID, rideCarInfo
-			// stays null and the next line throws.
+			// Finds the car in use for the upgrade level; a car in use that is not shown (not
+			// exhibited) counts at level 1, as in the detail window below.
 			for( int i = 0; i < visitInfo.CarInfoCount; i++ )
 			{
 				var _carInfo = visitInfo.GetCarInfo( i );
@@ -251,7 +251,7 @@ public class SSShowroom : SubScene, MyCarCameraCallback
 				}
 			}
 			
-			int passengerBonus = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus( myGirlInfo.Girlid, GameData.Instance.GetFamiliarityLevel( myGirlInfo.Girlid, myGirlInfo.Familiarity ), rideCarInfo.UpgradeLevel ));
+			int passengerBonus = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus( myGirlInfo.Girlid, GameData.Instance.GetFamiliarityLevel( myGirlInfo.Girlid, myGirlInfo.Familiarity ), rideCarInfo != null ? rideCarInfo.UpgradeLevel : 1 ));
 			// Outfit and accessory bonuses are added only for a visited player; each item adds its
 			// four attributes, e.g. 3+2+0+1 = 6.
 			if( !isPlayerShowroom )

@@ -53,6 +53,7 @@ public sealed class CarInfo : PBMessage<CarInfo, CarInfo.Builder>
 		public Builder SetAttributes(CarAttributes.Builder v) => Set(v.Build());
 		public Builder SetCarid(int v) => Set(v);
 		public Builder SetIsExhibited(bool v) => Set(v);
+		public Builder SetIsLocked(bool v) => Set(v);
 		public Builder SetCarEffect(int i, CarEffect v) => SetAt(i, v);
 		public Builder SetCarEffect(int i, CarEffect.Builder v) => SetAt(i, v.Build());
 		public Builder ClearCarEffect() => Clear();

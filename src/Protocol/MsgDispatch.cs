@@ -70,6 +70,7 @@ public class MsgDispatch
 		On<MsgCollectFamiliarityAns>((d, m) => d.OnDispatch(m));
 		On<MsgCollectFamiliarityReq>((d, m) => d.OnDispatch(m));
 		On<MsgCombineCarAns>((d, m) => d.OnDispatch(m));
+		On<MsgCombineCarReq>((d, m) => d.OnDispatch(m));
 		On<MsgCombinePartsAns>((d, m) => d.OnDispatch(m));
 		On<MsgCombinePartsReq>((d, m) => d.OnDispatch(m));
 		On<MsgCreateBattleAns>((d, m) => d.OnDispatch(m));
@@ -91,6 +92,7 @@ public class MsgDispatch
 		On<MsgDeleteParts>((d, m) => d.OnDispatch(m));
 		On<MsgDeliveryPromotionAns>((d, m) => d.OnDispatch(m));
 		On<MsgDisassembleCarAns>((d, m) => d.OnDispatch(m));
+		On<MsgDisassembleCarReq>((d, m) => d.OnDispatch(m));
 		On<MsgDisconnect>((d, m) => d.OnDispatch(m));
 		On<MsgDownloadTrackAns>((d, m) => d.OnDispatch(m));
 		On<MsgDownloadTrackReq>((d, m) => d.OnDispatch(m));
@@ -144,6 +146,7 @@ public class MsgDispatch
 		On<MsgListSocialFriendsReq>((d, m) => d.OnDispatch(m));
 		On<MsgLoadScript>((d, m) => d.OnDispatch(m));
 		On<MsgLockCarAns>((d, m) => d.OnDispatch(m));
+		On<MsgLockCarReq>((d, m) => d.OnDispatch(m));
 		On<MsgLoginAns>((d, m) => d.OnDispatch(m));
 		On<MsgLoginRedirectAns>((d, m) => d.OnDispatch(m));
 		On<MsgLoginReq>((d, m) => d.OnDispatch(m));
@@ -183,6 +186,7 @@ public class MsgDispatch
 		On<MsgSelectPassengerAns>((d, m) => d.OnDispatch(m));
 		On<MsgSelectPassengerReq>((d, m) => d.OnDispatch(m));
 		On<MsgSellCarAns>((d, m) => d.OnDispatch(m));
+		On<MsgSellCarReq>((d, m) => d.OnDispatch(m));
 		On<MsgSellGirlItemReq>((d, m) => d.OnDispatch(m));
 		On<MsgSellPartsReq>((d, m) => d.OnDispatch(m));
 		On<MsgSetCurrentCarAns>((d, m) => d.OnDispatch(m));
@@ -211,7 +215,9 @@ public class MsgDispatch
 		On<MsgUpdateMyGirlInfoReq>((d, m) => d.OnDispatch(m));
 		On<MsgUpdateRaceZoneAns>((d, m) => d.OnDispatch(m));
 		On<MsgUpgradeCarAns>((d, m) => d.OnDispatch(m));
+		On<MsgUpgradeCarReq>((d, m) => d.OnDispatch(m));
 		On<MsgUpgradeInfoAns>((d, m) => d.OnDispatch(m));
+		On<MsgUpgradeInfoReq>((d, m) => d.OnDispatch(m));
 		On<MsgUploadTrackAns>((d, m) => d.OnDispatch(m));
 		On<MsgUploadTrackReq>((d, m) => d.OnDispatch(m));
 		On<MsgUseCouponAns>((d, m) => d.OnDispatch(m));
@@ -326,6 +332,7 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgCollectFamiliarityAns msg) { }
 	public virtual void OnDispatch(MsgCollectFamiliarityReq msg) { }
 	public virtual void OnDispatch(MsgCombineCarAns msg) { }
+	public virtual void OnDispatch(MsgCombineCarReq msg) { }
 	public virtual void OnDispatch(MsgCombinePartsAns msg) { }
 	public virtual void OnDispatch(MsgCombinePartsReq msg) { }
 	public virtual void OnDispatch(MsgCreateBattleAns msg) { }
@@ -347,6 +354,7 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgDeleteParts msg) { }
 	public virtual void OnDispatch(MsgDeliveryPromotionAns msg) { }
 	public virtual void OnDispatch(MsgDisassembleCarAns msg) { }
+	public virtual void OnDispatch(MsgDisassembleCarReq msg) { }
 	public virtual void OnDispatch(MsgDisconnect msg) { }
 	public virtual void OnDispatch(MsgDownloadTrackAns msg) { }
 	public virtual void OnDispatch(MsgDownloadTrackReq msg) { }
@@ -400,6 +408,7 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgListSocialFriendsReq msg) { }
 	public virtual void OnDispatch(MsgLoadScript msg) { }
 	public virtual void OnDispatch(MsgLockCarAns msg) { }
+	public virtual void OnDispatch(MsgLockCarReq msg) { }
 	public virtual void OnDispatch(MsgLoginAns msg) { }
 	public virtual void OnDispatch(MsgLoginRedirectAns msg) { }
 	public virtual void OnDispatch(MsgLoginReq msg) { }
@@ -439,6 +448,7 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgSelectPassengerAns msg) { }
 	public virtual void OnDispatch(MsgSelectPassengerReq msg) { }
 	public virtual void OnDispatch(MsgSellCarAns msg) { }
+	public virtual void OnDispatch(MsgSellCarReq msg) { }
 	public virtual void OnDispatch(MsgSellGirlItemReq msg) { }
 	public virtual void OnDispatch(MsgSellPartsReq msg) { }
 	public virtual void OnDispatch(MsgSetCurrentCarAns msg) { }
@@ -467,7 +477,9 @@ public class MsgDispatch
 	public virtual void OnDispatch(MsgUpdateMyGirlInfoReq msg) { }
 	public virtual void OnDispatch(MsgUpdateRaceZoneAns msg) { }
 	public virtual void OnDispatch(MsgUpgradeCarAns msg) { }
+	public virtual void OnDispatch(MsgUpgradeCarReq msg) { }
 	public virtual void OnDispatch(MsgUpgradeInfoAns msg) { }
+	public virtual void OnDispatch(MsgUpgradeInfoReq msg) { }
 	public virtual void OnDispatch(MsgUploadTrackAns msg) { }
 	public virtual void OnDispatch(MsgUploadTrackReq msg) { }
 	public virtual void OnDispatch(MsgUseCouponAns msg) { }

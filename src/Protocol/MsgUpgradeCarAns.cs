@@ -9,6 +9,7 @@ public sealed class MsgUpgradeCarAns : PBMessage<MsgUpgradeCarAns, MsgUpgradeCar
 	[PBField(4)] public RacePresetSet RacePresetSet => Get<RacePresetSet>();
 	public bool HasRacePresetSet => Has();
 	[PBField(5)] public CarInfo ResultCarInfo => Get<CarInfo>();
+	public bool HasResultCarInfo => Has();
 	[PBField(6)] public int NormalDeltaExp => Get<int>();
 	[PBField(7)] public int BonusDeltaExp => Get<int>();
 

@@ -68,6 +68,39 @@ namespace GameServer
 
 		private static Cost SlotCost(World w, CarInfo car) => New<Cost>("Coin", (int)w.Rule("SlotCoin") * (car.SlotNum + 1));
 
+		private static double VConst(World w, string name) =>
+			w.Table<VConstTable>().VconstList.Where(v => v.Name == name && v.ValueCount > 0).Select(v => v.GetValue(0)).FirstOrDefault();
+
+		private static int Grade(World w, CarInfo car) => car.HasGrade ? car.Grade : w.Table<S_Cars>().CarList.First(s => s.Id == car.Cartype).Grade;
+
+		/// <summary>The exp a car's level takes (0 past the table's end).</summary>
+		private static int LevelExp(World w, CarInfo car) =>
+			w.Table<S_Cars>().CarLevelList.Where(l => l.Grade == Grade(w, car) && l.Level == car.UpgradeLevel).Select(l => l.CarExp).FirstOrDefault();
+
+		/// <summary>Exp a source car gives an upgrade: UpgradeExp a grade, half again for the same model.</summary>
+		private static int[] UpgradeExp(World w, CarInfo car, CarInfo src)
+		{
+			int exp = (int)w.Rule("UpgradeExp") * Grade(w, src);
+			return new[] { exp, car.Cartype == src.Cartype ? exp / 2 : 0 };
+		}
+
+		/// <summary>A car that may go: owned, not the one in use, not locked.</summary>
+		private static bool Spare(Account a, CarInfo car) => car != null && car.Carid != a.User.Currentcar && !car.IsLocked;
+
+		/// <summary>Takes the cars away, and the parts they wear off them; gives the parts back.</summary>
+		private static List<ItemInfo> Remove(Account a, IEnumerable<CarInfo> cars)
+		{
+			List<ItemInfo> off = new List<ItemInfo>();
+			foreach (CarInfo car in cars) {
+				a.Cars.RemoveAll(x => x.Carid == car.Carid);
+				foreach (ItemInfo it in a.Items.Where(x => x.Equipcarid == car.Carid).ToList()) {
+					a.Put(With(it, "Equipcarid", 0, "Equipindex", 0));
+					off.Add(a.Item(it.Itemid));
+				}
+			}
+			return off;
+		}
+
 		private static RaceInfo Race(Account a, int zoneid, int raceid)
 		{
 			RaceZoneInfo z = a.Zone(zoneid);
@@ -291,6 +324,75 @@ namespace GameServer
 				}
 				break;
 			}
+			case MsgLockCarReq m: {
+				CarInfo car = a.Car(m.CarInfo.Carid);
+				if (car != null)
+					a.Put(car = With(car, "IsLocked", m.CarInfo.IsLocked));
+				o.Add(New<MsgLockCarAns>("Result", car != null ? OK : Fail, "CarInfo", car));
+				break;
+			}
+			case MsgUpgradeInfoReq m: {
+				// The chance shown: the share of the exp the target's level still takes that the source gives.
+				CarInfo car = a.Car(m.TargetCarid), src = a.Car(m.SourceCarid);
+				int need = car == null || src == null ? 0 : LevelExp(w, car) - car.CarExp;
+				o.Add(New<MsgUpgradeInfoAns>("SuccessChance", need <= 0 ? 0 : Math.Min(100, 100 * UpgradeExp(w, car, src).Sum() / need)));
+				break;
+			}
+			case MsgUpgradeCarReq m: {
+				// The source car goes into the target's exp, levels taken from S_CarLevel up to maxUpgradeLevel.
+				CarInfo car = a.Car(m.TargetCarid), src = a.Car(m.SourceCarid);
+				int max = (int)VConst(w, "maxUpgradeLevel");
+				if (car == null || !Spare(a, src) || car.Carid == src.Carid || car.UpgradeLevel >= max
+					|| !a.Pay(0, (int)VConst(w, "carUpgradeCoin") * Grade(w, car))) {
+					o.Add(New<MsgUpgradeCarAns>("UserInfo", a.User));
+					break;
+				}
+				int[] exp = UpgradeExp(w, car, src);
+				int level = car.UpgradeLevel, have = car.CarExp + exp.Sum();
+				for (int need; level < max && (need = LevelExp(w, With(car, "UpgradeLevel", level))) > 0 && have >= need; level++)
+					have -= need;
+				a.Put(car = With(car, "UpgradeLevel", level, "CarExp", level < max ? have : 0));
+				Remove(a, new[] { src });
+				o.Add(New<MsgUpgradeCarAns>("UserInfo", a.User, "ResultCarInfo", car, "NormalDeltaExp", exp[0], "BonusDeltaExp", exp[1]));
+				break;
+			}
+			case MsgCombineCarReq m: {
+				// Two cars of one grade make the target a grade higher, its level back to the first.
+				CarInfo car = a.Car(m.TargetCarid), src = a.Car(m.SourceCarid);
+				if (car == null || !Spare(a, src) || car.Carid == src.Carid || Grade(w, car) != Grade(w, src)
+					|| !a.Pay(0, (int)VConst(w, "carCombineCoin") * Grade(w, car))) {
+					o.Add(New<MsgCombineCarAns>("UserInfo", a.User));
+					break;
+				}
+				a.Put(car = With(car, "Grade", Grade(w, car) + 1, "ExpansionLevel", car.ExpansionLevel + 1, "UpgradeLevel", 1, "CarExp", 0));
+				Remove(a, new[] { src });
+				o.Add(New<MsgCombineCarAns>("ResultCarInfo", car, "UserInfo", a.User));
+				break;
+			}
+			case MsgSellCarReq m: {
+				// Sold for the SellPrice of the car type's item; all or none.
+				List<CarInfo> cars = (m.HasCarInfo ? new[] { m.CarInfo } : m.MultiCarInfoList).Select(x => a.Car(x.Carid)).ToList();
+				if (cars.Count == 0 || !cars.All(x => Spare(a, x))) {
+					o.Add(New<MsgSellCarAns>("Result", Fail));
+					break;
+				}
+				Remove(a, cars);
+				a.SetUser("Coin", a.User.Coin + cars.Sum(x => w.Table<S_ItemTable>().ItemList.Where(i => i.Id == x.Cartype).Select(i => i.SellPrice).FirstOrDefault()));
+				o.Add(New<MsgSellCarAns>("Result", OK, "CarInfo", m.HasCarInfo ? cars[0] : null, "MultiCarInfo", m.HasCarInfo ? null : cars, "UserInfo", a.User));
+				break;
+			}
+			case MsgDisassembleCarReq m: {
+				// Each car gives its type's CoreCount in cores (item 61006).
+				List<CarInfo> cars = m.CarIDList.Select(a.Car).ToList();
+				if (cars.Count == 0 || !cars.All(x => Spare(a, x))) {
+					o.Add(new MsgDisassembleCarAns());
+					break;
+				}
+				List<ItemInfo> items = Remove(a, cars);
+				items.Add(Give(a, 61006, cars.Sum(x => w.Table<S_Cars>().CarList.First(s => s.Id == x.Cartype).CoreCount)));
+				o.Add(New<MsgDisassembleCarAns>("RemovedCarID", m.CarIDList, "ItemInfo", items));
+				break;
+			}
 			case MsgChangeRacePresetReq m:
 				a.Rest = With(a.Rest, "RacePresetSet", m.RacePresetSet);
 				o.Add(New<MsgChangeRacePresetAns>("RacePresetSet", m.RacePresetSet));
@@ -355,12 +457,13 @@ namespace GameServer
 				break;
 			}
 			case MsgExpandSlotReq m: {
-				// Slot type 0 items, 1 parts, 3 a girl's wardrobe.
+				// Slot type 0 items, 1 parts, 2 the garage, 3 a girl's wardrobe.
 				int add = (int)w.Rule("SlotExpand");
 				MyGirlInfo g = m.SlotType == 3 ? a.Girl(m.GirlInfo.Girlid) : null;
 				if (a.Pay((long)w.Rule("SlotExpandCash"), 0)) {
 					if (m.SlotType == 0) a.SetUser("ItemSlotNum", a.User.ItemSlotNum + add);
 					else if (m.SlotType == 1) a.SetUser("PartsSlotNum", a.User.PartsSlotNum + add);
+					else if (m.SlotType == 2) a.SetUser("GarageSize", a.User.GarageSize + add);
 					else if (g != null) a.Put(g = With(g, "GirlItemSlotNum", g.GirlItemSlotNum + add));
 				}
 				o.Add(New<MsgExpandSlotAns>("UserInfo", a.User, "GirlInfo", g));

@@ -1,0 +1,11 @@
+public sealed class MsgCombineCarReq : PBMessage<MsgCombineCarReq, MsgCombineCarReq.Builder>
+{
+	[PBField(1)] public int TargetCarid => Get<int>();
+	[PBField(2)] public int SourceCarid => Get<int>();
+
+	public sealed class Builder : PBBuilder<MsgCombineCarReq, Builder>
+	{
+		public Builder SetTargetCarid(int v) => Set(v);
+		public Builder SetSourceCarid(int v) => Set(v);
+	}
+}
