@@ -3,7 +3,8 @@ public enum EnumCost
 	CASH = 0,
 	COIN = 1,
 	CORE = 2,
-	CREDIT = 3,
+	// The price of a decal in cash
+	CREDIT = CASH,
 	Gold = 4,
 	IAP = 5,
 	MILEAGE = 6,

@@ -297,15 +297,23 @@ namespace GameServer
 				break;
 			}
 			case MsgCustomizeCarReq m: {
+				// A new plate costs grade x grade x 200 coin of the car type, as the customize screen
+				// shows; the screen takes 1 as done.
 				List<CarInfo> done = new List<CarInfo>();
+				int r = Fail;
 				foreach (CarInfo ci in m.CarInfoList) {
 					CarInfo car = a.Car(ci.Carid);
 					if (car == null)
 						continue;
+					int grade = w.Table<S_Cars>().CarList.First(s => s.Id == car.Cartype).Grade;
+					if (ci.HasPlateName && !a.Pay(0, grade * grade * 200)) {
+						r = (int)Result.E_INSUFFICIENT_COIN;
+						continue;
+					}
 					a.Put(car = Take(car, ci, "ColorIndex", "DecalIndex", "PlateName", "ColorTable"));
 					done.Add(car);
 				}
-				o.Add(New<MsgCustomizeCarAns>("Result", done.Count > 0 ? OK : Fail, "UserInfo", a.User, "CarInfo", done));
+				o.Add(New<MsgCustomizeCarAns>("Result", done.Count > 0 ? 1 : r, "UserInfo", a.User, "CarInfo", done));
 				break;
 			}
 			case MsgCarSlotCostReq m: {
@@ -467,6 +475,27 @@ namespace GameServer
 					else if (g != null) a.Put(g = With(g, "GirlItemSlotNum", g.GirlItemSlotNum + add));
 				}
 				o.Add(New<MsgExpandSlotAns>("UserInfo", a.User, "GirlInfo", g));
+				break;
+			}
+			case MsgUseItemReq m when m.CarInfoList.Count > 0: {
+				// Paint or a decal on a car: one of the item is used, or with none left its price paid
+				// (coin, else cash); no item takes the decal off. The screen takes 1 as done.
+				CarInfo car = a.Car(m.CarInfoList[0].Carid);
+				ItemInfo it = a.Item(m.Item.Itemid);
+				S_Item s = it == null ? null : w.Table<S_ItemTable>().ItemList.FirstOrDefault(x => x.Id == it.Itemtype);
+				if (car == null || m.Item.Itemid != 0 && (it == null || it.StackNum <= 0
+					&& (s == null || !(s.HasUseCoin || s.HasUseCash) || !a.Pay(s.HasUseCoin ? 0 : s.UseCash, s.HasUseCoin ? s.UseCoin : 0)))) {
+					o.Add(New<MsgUseItemAns>("Result", Fail, "RequestedItem", m.Item));
+					break;
+				}
+				if (it != null && it.StackNum > 0) {
+					a.Put(it = With(it, "StackNum", it.StackNum - 1, "DeltaNum", -1));
+					// Decals stay owned at none left.
+					if (it.StackNum == 0 && !(s != null && s.Category >= 621 && s.Category <= 625))
+						a.Items.Remove(a.Item(it.Itemid));
+				}
+				a.Put(car = Take(car, m.CarInfoList[0], "ColorIndex", "DecalIndex", "ColorTable"));
+				o.Add(New<MsgUseItemAns>("Result", 1, "RequestedItem", m.Item, "ItemInfo", One(it), "CarInfo", new[] { car }, "UserInfo", a.User));
 				break;
 			}
 			case MsgUseItemReq m: {
