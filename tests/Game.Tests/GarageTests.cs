@@ -58,11 +58,9 @@ public class GarageTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void UpgradeWantsTheCredit()
 	{
-		fixture.Ready("poor").SetUser("Coin", 100);
-		using (PlayerRun player = new PlayerRun(fixture.Server.Port, fixture.Data("poor"))) {
-			player.Until("sub-scene FIRST");
-			player.Do("call SSFirst.OnClickSignIn", "input UserId poor", "input Password secret", "call SSSignIn.OnSubmitPassword");
-			player.Until("sub-scene MAIN");
+		fixture.SignIn("poor").Dispose();
+		Account("poor").SetUser("Coin", 100);
+		using (PlayerRun player = fixture.Restart("poor")) {
 			Garage(player);
 			player.Do("call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart");
 			Assert.Contains("messageLabel: buy_coin", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 20"));
