@@ -64,7 +64,8 @@ public sealed class MyGirlInfo : PBMessage<MyGirlInfo, MyGirlInfo.Builder>
 
 	public enum GIRLSTATUS
 	{
-		MYPOSSIBLEGIRL = 0,
+		// An owned girl, the state Types.EnumGirlState.ENABLED
+		MYPOSSIBLEGIRL = 7,
 	}
 
 	public static class Types

@@ -90,7 +90,8 @@ public class PartsTests : IClassFixture<ServerFixture>
 			Assert.Contains("MultiSellPopup(Clone)/PriceLabel: 300", player.Until("popup MultiSellPopup"));
 			player.Do("call MultiSellPopup.OnClickOk");
 			player.Until(Coins(10400));
-			Assert.Equal(new long[] { 1, 2, 6 }, fixture.World.Accounts["seller"].Items.Select(x => x.Itemid).OrderBy(x => x));
+			// The three loose parts are sold; the part on the car and the items stay
+			Assert.Equal(new long[] { 1, 2, 6 }, fixture.World.Accounts["seller"].Items.Select(x => x.Itemid).Where(x => x <= 6).OrderBy(x => x));
 		}
 	}
 

@@ -18,8 +18,9 @@ public class StoreTests : IClassFixture<ServerFixture>
 
 	private static int Stack(GameServer.Account a, int itemtype) => a.Items.Where(i => i.Itemtype == itemtype).Sum(i => i.StackNum);
 
-	/// <summary>The gacha's prizes the account has (seed.txt: a roadster, 2 fuel cans, a nitro, a tire set), one a draw.</summary>
-	private static int Draws(GameServer.Account a) => a.Cars.Count(c => c.Cartype == 102) + a.Mails.Count(m => m.Itemtype == 102)
+	/// <summary>The gacha's prizes the account has (seed.txt: a roadster, 2 fuel cans, a nitro, a tire set), one a
+	/// draw, beyond a new account's roadster and three fuel cans.</summary>
+	private static int Draws(GameServer.Account a) => a.Cars.Count(c => c.Cartype == 102) - 1 + a.Mails.Count(m => m.Itemtype == 102)
 		+ (Stack(a, 2001) - 3) / 2 + Stack(a, 30001) + Stack(a, 30002);
 
 	/// <summary>A new account's player in the store popup, on the tab of the handler (OnPress2, ...), showing the text.</summary>
@@ -42,10 +43,11 @@ public class StoreTests : IClassFixture<ServerFixture>
 			player.Do("call CarShopColorCell.OnClickCell #1", "call CarShopDecalCell.OnClickCell #2", "frames 5", "call SSCarStore.OnClickBuy");
 			player.Until("creditLabel: 4,000");
 			GameServer.Account a = Account("carbuyer");
-			Assert.Equal(2, a.Cars.Count);
-			Assert.Equal(102, a.Cars[1].Cartype);
-			Assert.Equal(2, a.Cars[1].ColorIndex);
-			Assert.Equal(2, a.Cars[1].DecalIndex);
+			// The new account's four cars and the one bought
+			Assert.Equal(5, a.Cars.Count);
+			Assert.Equal(102, a.Cars[4].Cartype);
+			Assert.Equal(2, a.Cars[4].ColorIndex);
+			Assert.Equal(2, a.Cars[4].DecalIndex);
 			Assert.Equal(4000, a.User.Coin);
 		}
 	}
@@ -61,7 +63,8 @@ public class StoreTests : IClassFixture<ServerFixture>
 			player.Until("goldLabel: 5");
 			player.Do("call SSCarStore.OnClickBuy", "frames 50");
 			GameServer.Account a = Account("goldcar");
-			Assert.Equal(1, a.Cars.Count(c => c.Cartype == 103));
+			// The new account's GT and the one bought
+			Assert.Equal(2, a.Cars.Count(c => c.Cartype == 103));
 			Assert.Equal(5, a.User.Cash);
 		}
 	}
