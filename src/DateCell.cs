@@ -36,11 +36,11 @@ public class DateCell : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A spot is open once its state is past 0 (locked).
+	/// A spot is open while bit 0 of its state (locked) is clear, as the date tickets read it.
 	/// </summary>
 	public bool IsOpen()
 	{
-		return placeInfo != null && placeInfo.State > 0;
+		return placeInfo != null && (placeInfo.State & 1) == 0;
 	}
 
 	public int GetPlaceID()

@@ -6,8 +6,9 @@ using UnityEngine;
 /// <summary>
 /// Plays the girls' scripts: lines are queued (from the script table, from the server's script
 /// set, or as single commands) and RunScript plays the queue in order. A speech line shows its
-/// text and waits for a tap (OnClickNext); commands move girls, change the background, wait, or
-/// call back the object that asked for the script.
+/// text and waits for a tap (OnClickNext); commands bring girls in and out and turn to one, change
+/// the background, show a date notice, wait, fade the scene out, or call back the object that asked
+/// for the script.
 /// </summary>
 public class ScriptManager : MonoBehaviour
 {
@@ -21,6 +22,7 @@ public class ScriptManager : MonoBehaviour
 	}
 
 	public const string TEXT = "TEXT";
+	private const float FadeDuration = 0.5f;
 
 	private static ScriptManager instance = null;
 
@@ -48,7 +50,9 @@ public class ScriptManager : MonoBehaviour
 	private UIGirl focusedGirl = null;
 	private Action onFinish = null;
 	private MsgScriptProgressAns progressAnsBackup = null;
-	private Dictionary<string, int> girlsOnStage = new Dictionary<string, int>();
+	private Dictionary<string, UIGirl> girlsOnStage = new Dictionary<string, UIGirl>();
+	private GameObject background = null;
+	private bool hideTopBarUntilEnd = false;
 
 	/// <summary>The background the CHANGE command set last.</summary>
 	public string Background { get; private set; }
@@ -125,13 +129,19 @@ public class ScriptManager : MonoBehaviour
 			LoadScript(call.Girlid, call.Name, call.FmLevel, true);
 	}
 
-	/// <summary>A script set from the server; with a state it plays at once.</summary>
+	/// <summary>
+	/// A script set from the server; with a state it plays at once, and a top bar the state hid
+	/// (SessionEventHandler) comes back when it has played.
+	/// </summary>
 	public void OnMsgLoadScript(ScriptSet scriptSet, ScriptState state = null)
 	{
 		isServerScript = true;
 		LoadScriptSet(scriptSet);
 		if (state != null)
+		{
+			hideTopBarUntilEnd |= state.HasHideTopBar && state.HideTopBar;
 			RunScript();
+		}
 	}
 
 	public void OnMsgScriptProgressAns(MsgScriptProgressAns msg)
@@ -181,8 +191,12 @@ public class ScriptManager : MonoBehaviour
 		}
 		CurrentText = string.Empty;
 		textLabel.text = string.Empty;
+		nameLabel.text = string.Empty;
 		if (hideAtEnd)
-			girlsOnStage.Clear();
+			ClearStage();
+		if (hideTopBarUntilEnd && MainsceneUIManager.GetInstance() != null)
+			MainsceneUIManager.GetInstance().fuelCreditGoldPanel.gameObject.SetActive(true);
+		hideTopBarUntilEnd = false;
 		isProcessing = false;
 		isServerScript = false;
 		Action finished = onFinish;
@@ -219,17 +233,105 @@ public class ScriptManager : MonoBehaviour
 					callbackTarget.SendMessage(line.param[0], line.param[1], SendMessageOptions.DontRequireReceiver);
 				break;
 			case "CHANGE":
-				Background = line.param[0];
+				yield return StartCoroutine(IChangeBackground(line.param[0]));
+				break;
+			case "DATE_NOTICE":
+				// The text key, the seconds it shows and its icon.
+				PopupManager.GetInstance().AddDateNotice(GameData.Instance.GetGameText(line.text),
+					float.Parse(line.param[0], System.Globalization.CultureInfo.InvariantCulture), int.Parse(line.param[1]));
+				break;
+			case "FADE_CLOSE":
+				TweenAlpha fade = TweenAlpha.Begin(panel.gameObject, FadeDuration, 0f);
+				while (fade.enabled)
+					yield return null;
+				ClearStage();
+				panel.alpha = 1f;
 				break;
 			default:
-				// IN_L, IN_R, IN_M bring a girl to a place; OUT_* take her away; FOCUS_* turn to her.
+				// IN_L, IN_R, IN_M bring a girl (param: her id, her dress) to a place; OUT_* take her
+				// away; FOCUS_* turn to the girl given, else to the one at the place.
 				string place = line.command.Substring(line.command.IndexOf('_') + 1);
 				int girlID;
-				if (line.command.StartsWith("IN_") && int.TryParse(line.param[0], out girlID))
-					girlsOnStage[place] = girlID;
+				int.TryParse(line.param[0], out girlID);
+				if (line.command.StartsWith("IN_") && girlID > 0)
+				{
+					RemoveGirl(place);
+					yield return StartCoroutine(UIGirl.IMakeUIGirl(girlID, GameData.Instance.GetMyGirlInfo(girlID), line.param[1], panel.transform, false, false,
+						(UIGirl girl) => PlaceGirl(girl, place)));
+				}
 				else if (line.command.StartsWith("OUT_"))
-					girlsOnStage.Remove(place);
+				{
+					RemoveGirl(place);
+				}
+				else if (line.command.StartsWith("FOCUS_"))
+				{
+					UIGirl girl = null;
+					foreach (UIGirl one in girlsOnStage.Values)
+						if (one.girlID == girlID)
+							girl = one;
+					if (girl != null || girlsOnStage.TryGetValue(place, out girl))
+						focusedGirl = girl;
+				}
 				break;
+		}
+	}
+
+	private void PlaceGirl(UIGirl girl, string place)
+	{
+		if (girl == null)
+			return;
+		// Left, middle and right thirds of the screen.
+		girl.transform.localPosition = new Vector3(("LMR".IndexOf(place) - 1) * 320f, 0f, 0f);
+		girl.SetDepth(panel.depth + 1);
+		foreach (Transform t in girl.GetComponentsInChildren<Transform>(true))
+			t.gameObject.layer = girlLayer;
+		girlsOnStage[place] = girl;
+	}
+
+	private void RemoveGirl(string place)
+	{
+		UIGirl girl;
+		if (!girlsOnStage.TryGetValue(place, out girl))
+			return;
+		girlsOnStage.Remove(place);
+		if (focusedGirl == girl)
+			focusedGirl = null;
+		if (girl != null)
+			Destroy(girl.gameObject);
+	}
+
+	/// <summary>Takes the girls and the background off the stage.</summary>
+	private void ClearStage()
+	{
+		foreach (string place in new List<string>(girlsOnStage.Keys))
+			RemoveGirl(place);
+		if (background != null)
+			Destroy(background);
+		background = null;
+		Background = null;
+	}
+
+	/// <summary>
+	/// Puts up a background behind the girls: a race one (RaceBG_...) or a date one (named after
+	/// its place); DELETE takes it down.
+	/// </summary>
+	private IEnumerator IChangeBackground(string name)
+	{
+		if (background != null)
+			Destroy(background);
+		background = null;
+		Background = name == "DELETE" ? null : name;
+		if (Background == null)
+			yield break;
+		UnityEngine.Object obj = null;
+		yield return ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.ILoadAsync(
+			(name.StartsWith("RaceBG") ? "Prefabs/Background/RaceBG/" : "Prefabs/UI/DateBG/") + name, (UnityEngine.Object o, object p) => obj = o));
+		if (obj != null && Background == name)
+		{
+			background = Instantiate(obj) as GameObject;
+			background.transform.parent = panel.transform;
+			background.transform.localPosition = Vector3.zero;
+			background.transform.localScale = Vector3.one;
 		}
 	}
 
@@ -242,8 +344,8 @@ public class ScriptManager : MonoBehaviour
 	/// <summary>The girl standing at a place (L, R or M); 0 when none.</summary>
 	public int GetGirlAt(string place)
 	{
-		int girlID;
-		return girlsOnStage.TryGetValue(place, out girlID) ? girlID : 0;
+		UIGirl girl;
+		return girlsOnStage.TryGetValue(place, out girl) ? girl.girlID : 0;
 	}
 
 	/// <summary>Drops the queue and stops playing.</summary>
@@ -257,7 +359,10 @@ public class ScriptManager : MonoBehaviour
 		onFinish = null;
 		CurrentText = string.Empty;
 		textLabel.text = string.Empty;
-		girlsOnStage.Clear();
+		nameLabel.text = string.Empty;
+		hideTopBarUntilEnd = false;
+		TweenAlpha.Begin(panel.gameObject, 0f, 1f);
+		ClearStage();
 	}
 
 	public void ResetProcessing()
@@ -280,6 +385,7 @@ public class ScriptManager : MonoBehaviour
 		focusedGirl = girl;
 	}
 
+	/// <summary>The layer of the girls brought in from now on.</summary>
 	public void SetGirlLayer(int layer)
 	{
 		girlLayer = layer;

@@ -60,6 +60,25 @@ namespace GameServer
 			return New<RewardInfo>("UserInfo", a.User, "Charexp", add.Charexp);
 		}
 
+		/// <summary>Takes one item of a type; null when none is owned.</summary>
+		private static ItemInfo TakeOne(Account a, int itemtype)
+		{
+			ItemInfo it = a.Items.FirstOrDefault(x => x.Itemtype == itemtype && x.StackNum > 0);
+			if (it == null)
+				return null;
+			it = With(it, "StackNum", it.StackNum - 1, "DeltaNum", -1);
+			if (it.StackNum == 0)
+				a.Items.RemoveAll(x => x.Itemid == it.Itemid);
+			else
+				a.Put(it);
+			return it;
+		}
+
+		/// <summary>The girl's script of that name, as the set a script message calls; null when the table has none.</summary>
+		private static ScriptSet Scripts(World w, int girlid, string name) =>
+			w.Table<S_ScriptTable>().ScriptList.Any(x => x.Id == girlid && x.ScriptName == name)
+				? New<ScriptSet>("CallScript", new[] { New<CallScript>("Name", name, "Girlid", girlid, "FmLevel", -1) }) : null;
+
 		private static int SellPrice(World w, int itemtype)
 		{
 			S_StoreItem s = w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.ItemType == itemtype);
@@ -540,31 +559,61 @@ namespace GameServer
 				o.Add(New<MsgFMBoostAns>("Result", r, "GirlInfo", g, "UserInfo", a.User));
 				break;
 			}
+			// Dating: the date map reads result 1 as done and 3 as short of money.
 			case MsgDateProposeReq m: {
+				// A girl still cooling down is asked out only by paying to skip the wait: cash for each
+				// started 15 minutes left, or one item of the type offered.
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				bool ok = g != null && g.DateCoolTime <= World.Now && a.Pay(m.Cost.Cash, m.Cost.Coin);
-				if (ok)
-					a.Put(g = With(g, "DateCoolTime", World.Now + w.Rule("DateCoolTime")));
-				o.Add(New<MsgDateProposeAns>("Result", ok ? OK : Fail, "UserInfo", a.User, "GirlInfo", g));
+				ItemInfo used = null;
+				bool ok = g != null && (g.DateCoolTime <= World.Now
+					|| (m.Cost.HasCash ? a.Pay(g.DateCoolTimeResetCost * (long)Math.Ceiling((g.DateCoolTime - World.Now) / 900), 0)
+						: (used = TakeOne(a, m.Cost.Item.Itemtype)) != null));
+				if (ok && g.DateCoolTime > World.Now)
+					a.Put(g = With(g, "DateCoolTime", 0.0));
+				// Her first date opens with her proposal script.
+				bool first = ok && g.DatingStateCount == 0 && Scripts(w, g.Girlid, "Date_Propose") != null;
+				o.Add(New<MsgDateProposeAns>("Result", ok ? 1 : Fail, "UserInfo", a.User, "GirlInfo", g,
+					"Script", first ? Scripts(w, g.Girlid, "Date_Propose") : null, "ItemInfo", One(used)));
 				break;
 			}
 			case MsgDateStartReq m: {
+				// A girl not cooling down, at a place of the account's date map, open (state bit 0 clear),
+				// paid with its ticket or the date's coin price (a date without a place costs nothing);
+				// a place's date plays her script named after it.
 				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
-				int r = g == null ? Fail : Fuel(w, a) <= 0 ? (int)Result.E_NO_OIL : OK;
-				if (r == OK) {
-					UseFuel(w, a, 1);
+				DatingPlaceInfo place = a.Rest.DateZone.PlaceList.FirstOrDefault(p => p.Placeid == m.DatePlace);
+				S_DatingPlace s = w.Table<S_GirlTable>().DatingPlaceList.FirstOrDefault(p => p.Id == m.DatePlace);
+				VConst price = w.Table<VConstTable>().VconstList.FirstOrDefault(v => v.Name == "dateCoinCost");
+				ItemInfo ticket = null;
+				int r = g == null || g.DateCoolTime > World.Now || (m.DatePlace != 0 && (place == null || s == null || (place.State & 1) != 0)) ? Fail
+					: m.DatePlace == 0 ? 1
+					: s.HasTicketid ? ((ticket = TakeOne(a, s.Ticketid)) != null ? 1 : Fail)
+					: a.Pay(0, price == null || price.ValueCount == 0 ? 0 : (long)price.GetValue(0)) ? 1 : 3;
+				o.Add(New<MsgDateStartAns>("Result", r, "UserInfo", a.User, "DatePlace", m.DatePlace != 0 ? (object)m.DatePlace : null,
+					"StartOption", 0, "ItemInfo", One(ticket)));
+				if (r == 1) {
 					c.DateGirl = g.Girlid;
+					c.DatePlace = m.DatePlace;
+					ScriptSet set = s == null ? null : Scripts(w, g.Girlid, s.Name);
+					if (set != null)
+						o.Add(New<MsgLoadScript>("Script", set, "State", New<ScriptState>("HideTopBar", true)));
 				}
-				o.Add(New<MsgDateStartAns>("Result", r, "UserInfo", a.User, "DatePlace", m.DatePlace, "StartOption", 0));
 				break;
 			}
 			case MsgDateStopReq m: {
+				// The date's end: familiarity, the cool-down, the place among her dates, her closing script.
 				MyGirlInfo g = a.Girl(c.DateGirl);
 				int add = (int)w.Rule("DateFamiliarity");
-				if (g != null)
-					a.Put(g = With(g, "Familiarity", g.Familiarity + add, "DeltaFamiliarity", add));
-				c.DateGirl = 0;
-				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "UpdateGirlInfo", One(g)));
+				if (g != null) {
+					List<DatingState> dates = g.DatingStateList.ToList();
+					if (c.DatePlace != 0 && !dates.Any(d => d.Placeid == c.DatePlace))
+						dates.Add(New<DatingState>("Placeid", c.DatePlace));
+					a.Put(g = With(g, "Familiarity", g.Familiarity + add, "DeltaFamiliarity", add,
+						"DateCoolTime", World.Now + w.Rule("DateCoolTime"), "DateCoolTimeResetCost", (int)w.Rule("DateSkipCash"), "DatingState", dates));
+				}
+				ScriptSet end = g == null ? null : Scripts(w, g.Girlid, "Date_End");
+				c.DateGirl = c.DatePlace = 0;
+				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "CallScript", end?.CallScriptList));
 				break;
 			}
 

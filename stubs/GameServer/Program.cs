@@ -133,8 +133,8 @@ namespace GameServer
 		/// <summary>Milliseconds between the key and the data patch.</summary>
 		public static int PatchDelay = 300;
 		public Account Account;
-		/// <summary>The girl of the date in progress.</summary>
-		public int DateGirl;
+		/// <summary>The girl and the place (0: none) of the date in progress.</summary>
+		public int DateGirl, DatePlace;
 
 		public Connection(World world, TcpClient client)
 		{

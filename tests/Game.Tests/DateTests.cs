@@ -1,0 +1,99 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// Dates (the date map, its scripts through ScriptManager, the result), each as a new user does them
+/// from the main screen with the main girl: places and scripts of stubs/GameServer/seed.txt.
+/// </summary>
+public class DateTests : IClassFixture<ServerFixture>
+{
+	private const string Text = "ScriptManager/textLabel: ";
+	private readonly ServerFixture fixture;
+
+	public DateTests(ServerFixture fixture)
+	{
+		this.fixture = fixture;
+	}
+
+	/// <summary>The date map with the main girl, her first proposal and the opening tapped through.</summary>
+	private static void OpenDateMap(PlayerRun player, string opening = "Where are we going today?")
+	{
+		player.Do("call SSMain.OnClickMainGirlDateButton");
+		player.Until(Text + "You want to go out with me? Sure!");
+		player.Do("call ScriptManager.OnClickNext");
+		player.Until(Text + opening);
+		player.Do("call ScriptManager.OnClickNext");
+	}
+
+	[Fact]
+	public void DatesAtAPlaceThenTheResultRaisesFamiliarityAndStartsTheCoolDown()
+	{
+		using (PlayerRun player = fixture.SignIn("dater")) {
+			GameServer.Account a = fixture.World.Accounts["dater"];
+			OpenDateMap(player);
+			player.Do("call DateCell.OnClickCell 41001");
+			player.Until(Text + "The park is so green today.");
+			player.Do("call ScriptManager.OnClickNext");
+			player.Until(Text + "Let's sit on that bench.");
+			player.Do("call ScriptManager.OnClickNext", "frames 20");
+			Assert.Equal(9500, a.User.Coin);
+
+			// The exit button of the top bar, confirmed: the result and her closing words.
+			Assert.Contains("End the date now?", player.Do("call FuelCreditGoldPanel.OnClickPrev Fuel_Credit_Gold_Panel"));
+			player.Do("call CommonPopup.OnClickOk");
+			player.Until(Text + "Thank you, I had a good time.");
+			player.Do("call ScriptManager.OnClickNext");
+			player.Until("sub-scene MAIN");
+			MyGirlInfo g = a.Girl(1);
+			Assert.Equal(50, g.Familiarity);
+			Assert.True(g.DateCoolTime > GameServer.World.Now + 3000);
+			Assert.Equal(41001, g.DatingStateList.Single().Placeid);
+
+			// Cooling down, she says no.
+			player.Do("call SSMain.OnClickMainGirlDateButton");
+			Assert.Contains("[Error] DateCoolTime", player.Until("sub-scene MAIN", "popup SimpleNotice"));
+		}
+	}
+
+	/// <summary>The player again on an account changed while away.</summary>
+	private PlayerRun SignInChanged(string id, System.Action<GameServer.Account> change)
+	{
+		fixture.SignIn(id).Dispose();
+		change(fixture.World.Accounts[id]);
+		return fixture.Restart(id);
+	}
+
+	[Fact]
+	public void ALockedPlaceOrAMissingTicketStartsNoDate()
+	{
+		using (PlayerRun player = fixture.SignIn("nodate")) {
+			OpenDateMap(player);
+			Assert.DoesNotContain("popup", player.Do("call DateCell.OnClickCell 42002", "frames 20"));
+			Assert.Contains("You need a [FFEB04]Beach ticket[-] for this date", player.Do("call DateCell.OnClickCell 42001", "frames 20"));
+			Assert.DoesNotContain(Text, player.Do("call CommonPopup.OnClickOk", "frames 50"));
+			Assert.Equal(10000, fixture.World.Accounts["nodate"].User.Coin);
+		}
+	}
+
+	[Fact]
+	public void ATicketPlaceTakesOneTicket()
+	{
+		using (PlayerRun player = SignInChanged("ticket", a => a.Items.Add(GameServer.Msg.New<ItemInfo>("Itemid", 9L, "Itemtype", 60101, "StackNum", 1, "Pos", 9)))) {
+			OpenDateMap(player);
+			player.Do("call DateCell.OnClickCell 42001");
+			player.Until("prevButtonLabel: Exit");
+			GameServer.Account a = fixture.World.Accounts["ticket"];
+			Assert.Null(a.Item(9));
+			Assert.Equal(10000, a.User.Coin);
+		}
+	}
+
+	[Fact]
+	public void ASulkingGirlOpensWithTheDateNotice()
+	{
+		using (PlayerRun player = SignInChanged("sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
+			OpenDateMap(player, "Hmph. Fine, let's go.");
+			Assert.Contains("DateNotice(Clone)/messageLabel: She is sulking: this date counts for less", player.Until("popup DateNotice"));
+		}
+	}
+}
