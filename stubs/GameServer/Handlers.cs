@@ -612,8 +612,13 @@ namespace GameServer
 						"DateCoolTime", World.Now + w.Rule("DateCoolTime"), "DateCoolTimeResetCost", (int)w.Rule("DateSkipCash"), "DatingState", dates));
 				}
 				ScriptSet end = g == null ? null : Scripts(w, g.Girlid, "Date_End");
+				// Her scenes of the collection (category 2) open.
+				int[] scenes = g == null ? new int[0] : w.Table<S_GirlMemoryTable>().CollectionList
+					.Where(x => x.Category == 2 && x.Contentsid == g.Girlid.ToString()).Select(x => x.Id).ToArray();
+				a.Rest = With(a.Rest, "Collections", New<Collections>("Collection", a.Rest.Collections.CollectionList.Union(scenes)));
 				c.DateGirl = c.DatePlace = 0;
-				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "CallScript", end?.CallScriptList));
+				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "CallScript", end?.CallScriptList,
+					"NewCollections", New<Collections>("Collection", scenes)));
 				break;
 			}
 

@@ -148,6 +148,8 @@ namespace GameServer
 
 		public MsgUserData UserData()
 		{
+			// The collection keeps every car type the account has had.
+			Rest = Msg.With(Rest, "Collections", Msg.New<Collections>("Collection", Rest.Collections.CollectionList.Union(Cars.Select(c => c.Cartype))));
 			return Msg.With(Rest, "UserInfo", User, "Cars", Msg.New<Cars>("CarInfo", Cars), "Items", Msg.New<Items>("ItemInfo", Items),
 				"MyGirls", Msg.New<MyGirls>("MyGirlInfo", Girls), "RaceZones", Msg.New<RaceZones>("RaceZone", Zones),
 				"GirlItems", Msg.New<GirlItems>("GirlItemInfo", GirlItems), "MailBox", Box(),

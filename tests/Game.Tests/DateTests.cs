@@ -48,6 +48,8 @@ public class DateTests : IClassFixture<ServerFixture>
 			Assert.Equal(50, g.Familiarity);
 			Assert.True(g.DateCoolTime > GameServer.World.Now + 3000);
 			Assert.Equal(41001, g.DatingStateList.Single().Placeid);
+			// Her scene of the collection opens.
+			Assert.Contains(2001, a.Rest.Collections.CollectionList);
 
 			// Cooling down, she says no.
 			player.Do("call SSMain.OnClickMainGirlDateButton");
@@ -56,7 +58,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	}
 
 	/// <summary>The player again on an account changed while away.</summary>
-	private PlayerRun SignInChanged(string id, System.Action<GameServer.Account> change)
+	internal static PlayerRun SignInChanged(ServerFixture fixture, string id, System.Action<GameServer.Account> change)
 	{
 		fixture.SignIn(id).Dispose();
 		change(fixture.World.Accounts[id]);
@@ -78,7 +80,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ATicketPlaceTakesOneTicket()
 	{
-		using (PlayerRun player = SignInChanged("ticket", a => a.Items.Add(GameServer.Msg.New<ItemInfo>("Itemid", 9L, "Itemtype", 60101, "StackNum", 1, "Pos", 9)))) {
+		using (PlayerRun player = SignInChanged(fixture, "ticket", a => a.Items.Add(GameServer.Msg.New<ItemInfo>("Itemid", 9L, "Itemtype", 60101, "StackNum", 1, "Pos", 9)))) {
 			OpenDateMap(player);
 			player.Do("call DateCell.OnClickCell 42001");
 			player.Until("prevButtonLabel: Exit");
@@ -91,7 +93,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ASulkingGirlOpensWithTheDateNotice()
 	{
-		using (PlayerRun player = SignInChanged("sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
+		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
 			OpenDateMap(player, "Hmph. Fine, let's go.");
 			Assert.Contains("DateNotice(Clone)/messageLabel: She is sulking: this date counts for less", player.Until("popup DateNotice"));
 		}
