@@ -19,7 +19,8 @@ public class CollectionTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ListsCarsCgsAndScenariosMarkedWithWhatTheAccountHas()
 	{
-		using (PlayerRun player = fixture.SignIn("collector")) {
+		// The account has never had a roadster
+		using (PlayerRun player = fixture.SignIn("collector", a => a.Cars.RemoveAll(c => c.Cartype == 102))) {
 			player.Do("call SSMain.OnClickCollectionButton");
 			// CG 3001 is always open; her scene opens with a date.
 			player.Until(Window + "girlWindow/storyOnNumLabel: (1/2)", Window + "girlWindow/girlOnNumLabel: (0/1)");

@@ -58,12 +58,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	}
 
 	/// <summary>The player again on an account changed while away.</summary>
-	internal static PlayerRun SignInChanged(ServerFixture fixture, string id, System.Action<GameServer.Account> change)
-	{
-		fixture.SignIn(id).Dispose();
-		change(fixture.World.Accounts[id]);
-		return fixture.Restart(id);
-	}
+	internal static PlayerRun SignInChanged(ServerFixture fixture, string id, System.Action<GameServer.Account> change) => fixture.SignIn(id, change);
 
 	[Fact]
 	public void ALockedPlaceOrAMissingTicketStartsNoDate()
@@ -80,12 +75,12 @@ public class DateTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ATicketPlaceTakesOneTicket()
 	{
-		using (PlayerRun player = SignInChanged(fixture, "ticket", a => a.Items.Add(GameServer.Msg.New<ItemInfo>("Itemid", 9L, "Itemtype", 60101, "StackNum", 1, "Pos", 9)))) {
+		using (PlayerRun player = SignInChanged(fixture, "ticket", a => a.Items.Add(GameServer.Msg.New<ItemInfo>("Itemid", 99L, "Itemtype", 60101, "StackNum", 1, "Pos", 99)))) {
 			OpenDateMap(player);
 			player.Do("call DateCell.OnClickCell 42001");
 			player.Until("prevButtonLabel: Exit");
 			GameServer.Account a = fixture.World.Accounts["ticket"];
-			Assert.Null(a.Item(9));
+			Assert.Null(a.Item(99));
 			Assert.Equal(10000, a.User.Coin);
 		}
 	}

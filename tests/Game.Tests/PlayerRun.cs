@@ -67,7 +67,7 @@ public sealed class PlayerRun : IDisposable
 		process.Dispose();
 		// No exception from the game on standard error
 		lock (log)
-			Assert.DoesNotContain("Exception", log.ToString());
+			Assert.False(log.ToString().Contains("Exception"), "exceptions on standard error:\n" + log);
 	}
 }
 
