@@ -1936,6 +1936,8 @@ public class SessionEventHandler : MsgDispatch
 		
 		GameEvent.friendListCallback(msg);
 		GameEvent.friendRequestCallback(msg);
+		if (SSMyFriend.Instance != null)
+			SSMyFriend.Instance.OnFriendList(msg);
 
 	}
 
@@ -1944,6 +1946,8 @@ public class SessionEventHandler : MsgDispatch
         LoadingDialog.Instance.EndLoad();
 
         GameEvent.friendCandidateListCallback(msg.FriendsList);
+        if (SSFriendCandidate.Instance != null)
+            SSFriendCandidate.Instance.OnFriendCandidateList(msg);
     }
 
     public override void OnDispatch(MsgSearchFriendAns msg)
@@ -2025,6 +2029,8 @@ public class SessionEventHandler : MsgDispatch
         LoadingDialog.Instance.EndLoad();
 
         GameEvent.friendSearchRemoveCallback(msg.Friend.UserId, msg.Result);
+        if (SSFriendCandidate.Instance != null)
+            SSFriendCandidate.Instance.OnAddFriend(msg);
     }
 
     public override void OnDispatch(MsgDelFriendAns msg)
@@ -2032,6 +2038,8 @@ public class SessionEventHandler : MsgDispatch
         LoadingDialog.Instance.EndLoad();
 
         GameEvent.friendListRemoveCallback(msg.Friend.UserId);
+        if (SSMyFriend.Instance != null)
+            SSMyFriend.Instance.OnDelFriend(msg);
     }
 
     public override void OnDispatch(MsgDelInvitationAns msg)

@@ -99,7 +99,17 @@ namespace GameServer
 			return New<FriendInfo>("UserId", New<UserId>("Charid", b.Id), "Charlevel", b.User.Charlevel, "Charname", b.User.Charname,
 				"CarInfo", b.Car(b.User.Currentcar), "MainGirl", b.User.MainGirl, "LastLoginTime", b.LastLogin,
 				"TotalFamiliarity", b.Girls.Sum(g => g.Familiarity), "GiftCoolTime", me.GiftTime.TryGetValue(b.Id, out t) ? t : 0.0,
-				"State", me.Friends.Contains(b.Id) ? 1 : 0);
+				"State", b.Online != null ? 1 : 0, "Visit", New<VisitInfo>("UserInfo", New<UserInfo>("Charname", b.User.Charname)));
+		}
+
+		/// <summary>The gifts given today: the count starts again each day.</summary>
+		private static int GiveCount(Account a)
+		{
+			int day = (int)(World.Now / 86400);
+			if (a.GiveDay != day)
+				a.SetUser("GiveCount", 0);
+			a.GiveDay = day;
+			return a.User.GiveCount;
 		}
 
 		private static IEnumerable<FriendInfo> Friends(World w, Account me, IEnumerable<string> ids) =>
@@ -167,7 +177,9 @@ namespace GameServer
 					break;
 				}
 				c.Account = n;
+				n.Online = c;
 				n.LastLogin = World.Now;
+				GiveCount(n);
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				o.Add(n.UserData());
@@ -177,6 +189,7 @@ namespace GameServer
 				Account n;
 				if (w.Accounts.TryGetValue(m.SessionInfo.Accountid, out n)) {
 					c.Account = n;
+					n.Online = c;
 					o.Add(New<MsgReconnectAns>("Result", 0, "SessionInfo", m.SessionInfo));
 				} else {
 					o.Add(New<MsgReconnectAns>("Result", 1));
@@ -719,7 +732,9 @@ namespace GameServer
 			case MsgGiveToFriendReq m: {
 				Account b = Find(w, m.Friend);
 				double t;
-				if (b != null && a.Friends.Contains(b.Id) && (!a.GiftTime.TryGetValue(b.Id, out t) || t <= World.Now)) {
+				VConst max = (VConst)w.Entry("VConstTable", "Vconst", "Name", "maxGiveCount");
+				if (b != null && a.Friends.Contains(b.Id) && (!a.GiftTime.TryGetValue(b.Id, out t) || t <= World.Now)
+					&& GiveCount(a) < (max == null ? double.MaxValue : max.GetValue(0))) {
 					a.GiftTime[b.Id] = World.Now + w.Rule("GiftCoolTime");
 					b.SetUser("SocialPoint", b.User.SocialPoint + w.Rule("GiftPoint"));
 					a.SetUser("GiveCount", a.User.GiveCount + 1);

@@ -185,6 +185,8 @@ namespace GameServer
 			} catch (Exception e) {
 				Console.Error.WriteLine(e);
 			} finally {
+				if (Account != null && Account.Online == this)
+					Account.Online = null;
 				client.Close();
 			}
 		}

@@ -113,7 +113,9 @@ namespace GameServer
 		public Dictionary<string, double> GiftTime = new Dictionary<string, double>();
 		public HashSet<string> Coupons = new HashSet<string>();
 		public double LastLogin;
-		public int DailyDay;
+		public int DailyDay, GiveDay;
+		/// <summary>The connection signed in to the account, while there is one.</summary>
+		public Connection Online;
 		public bool Recommended;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);

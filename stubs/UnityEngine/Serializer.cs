@@ -414,6 +414,12 @@ namespace UnityEngine
 				if (t == typeof(string)) return value;
 				if (t.IsEnum) return Enum.Parse(t, value, true);
 				if (t.IsPrimitive) return System.Convert.ChangeType(value, t, System.Globalization.CultureInfo.InvariantCulture);
+				if (typeof(Object).IsAssignableFrom(t) && value.StartsWith("./"))
+				{
+					// An object of this view, by its path
+					GameObject at = Object(value.Substring(2));
+					return t == typeof(GameObject) ? at : t == typeof(Transform) ? at.transform : at.GetComponent(t) ?? at.AddComponent(t);
+				}
 				if (typeof(Object).IsAssignableFrom(t))
 				{
 					Object o = value == "null" ? null : Resources.Load(value, t);
