@@ -683,7 +683,8 @@ namespace GameServer
 				o.Add(New<MsgFriendListAns>("Friends", Friends(w, a, a.Friends), "Invitations", Friends(w, a, a.Invitations), "MaxFriend", (int)w.Rule("MaxFriend")));
 				break;
 			case MsgFriendCandidateListReq m:
-				o.Add(New<MsgFriendCandidateListAns>("Friends", Friends(w, a, w.Accounts.Keys.Where(id => id != a.Id && !a.Friends.Contains(id)).Take(20))));
+				o.Add(New<MsgFriendCandidateListAns>("Friends", Friends(w, a, w.Accounts.Values.Where(x => x != a && !a.Friends.Contains(x.Id))
+					.OrderByDescending(x => x.LastLogin).Select(x => x.Id).Take(20))));
 				break;
 			case MsgSearchFriendReq m:
 				o.Add(New<MsgSearchFriendAns>("Friends", Friends(w, a, w.Accounts.Values.Where(x => x != a && m.Charname.Length > 0 && x.User.Charname.Contains(m.Charname)).Select(x => x.Id))));
