@@ -111,11 +111,12 @@ namespace GameServer
 		public MsgUserData Rest;
 		public HashSet<string> Friends = new HashSet<string>(), Invitations = new HashSet<string>();
 		public Dictionary<string, double> GiftTime = new Dictionary<string, double>();
-		public HashSet<string> Coupons = new HashSet<string>();
-		public double LastLogin;
-		public int DailyDay, GiveDay;
+		public int GiveDay;
 		/// <summary>The connection signed in to the account, while there is one.</summary>
 		public Connection Online;
+		public HashSet<string> Coupons = new HashSet<string>();
+		public double LastLogin;
+		public int DailyDay;
 		public bool Recommended;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);

@@ -24,8 +24,8 @@ namespace UnityEngine
 	//                             serializable class, "field[i]" an element. A plain value is a number,
 	//                             true/false, an enum member's name or a text; for a GameObject or
 	//                             Component field it is the path of another view (a prefab asset the
-	//                             code instantiates), or "./path" an object of this view; "null" keeps
-	//                             a reference unset
+	//                             code instantiates), or "./path" the object at that path in this view
+	//                             (made where missing); "null" keeps a reference unset
 	// Everything else is filled as Unity's serializer would: a text an empty one, an array or list an
 	// empty one (its elements filled where it has N), a serializable class a new instance, and a
 	// GameObject or Component reference the child object named after the field ("field[i]" for an

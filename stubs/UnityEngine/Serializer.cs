@@ -418,7 +418,10 @@ namespace UnityEngine
 				{
 					// An object of this view, by its path
 					GameObject at = Object(value.Substring(2));
-					return t == typeof(GameObject) ? at : t == typeof(Transform) ? at.transform : at.GetComponent(t) ?? at.AddComponent(t);
+					if (t == typeof(GameObject)) return at;
+					Component c = at.GetComponent(t) ?? at.AddComponent(t);
+					if (c != null) Serializer.Fill(c, 1, this);
+					return c;
 				}
 				if (typeof(Object).IsAssignableFrom(t))
 				{
