@@ -640,6 +640,9 @@ namespace GameServer
 				break;
 			}
 			case MsgBattleResultReq m: {
+				// The tutorial race run to its end is its step done (the game sends no step for it)
+				if (m.RaceType == (int)EnumRaceType.TUTORIAL_RACE && !m.Withdraw)
+					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
 				RewardInfo reward = null;

@@ -185,7 +185,8 @@ namespace GameServer
 		/// seed.txt: one message a line, "path Field=value ..." (a value with spaces in quotes, a list
 		/// as a,b,c). The path starts with a table name, "user" (the user data of a new account),
 		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
-		/// amounts it adds) or "rule" (numbers of the game's rules).
+		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
+		/// the password Passwd once the file is read, its other values set on its user info).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -196,6 +197,7 @@ namespace GameServer
 					w.Tables[name] = (IMessageLite)Activator.CreateInstance(t);
 			}
 			int n = 0;
+			List<KeyValuePair<string, Dictionary<string, string>>> accounts = new List<KeyValuePair<string, Dictionary<string, string>>>();
 			foreach (string raw in File.ReadLines(file)) {
 				++n;
 				string line = raw.Trim();
@@ -216,6 +218,8 @@ namespace GameServer
 					else if (path[0] == "rule")
 						foreach (KeyValuePair<string, string> kv in values)
 							w.Rules[kv.Key] = double.Parse(kv.Value, CultureInfo.InvariantCulture);
+					else if (path[0] == "account")
+						accounts.Add(new KeyValuePair<string, Dictionary<string, string>>(path[1], values));
 					else {
 						if (!w.Tables.ContainsKey(path[0]))
 							w.Tables[path[0]] = (IMessageLite)Activator.CreateInstance(typeof(MsgDispatch).Assembly.GetType(path[0], true));
@@ -224,6 +228,11 @@ namespace GameServer
 				} catch (Exception e) when (e is ArgumentException || e is FormatException || e is TypeLoadException) {
 					Console.Error.WriteLine(file + ":" + n + ": skipped: " + e.Message);
 				}
+			}
+			foreach (KeyValuePair<string, Dictionary<string, string>> acc in accounts) {
+				Account a = w.Join(acc.Key, acc.Value["Passwd"], acc.Key);
+				acc.Value.Remove("Passwd");
+				a.User = (UserInfo)Msg.Apply(a.User, new string[0], 0, acc.Value);
 			}
 			return w;
 		}

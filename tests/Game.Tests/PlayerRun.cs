@@ -87,10 +87,12 @@ public class ServerFixture : IDisposable
 	/// <summary>The data folder (Application.persistentDataPath) of a player's account.</summary>
 	public string Data(string name) => Path.Combine(root, name);
 
-	/// <summary>A new account on the server (password "secret"), its tutorial done.</summary>
+	/// <summary>A new account on the server (password "secret"), every tutorial step done.</summary>
 	public GameServer.Account Ready(string id)
 	{
-		return World.Join(id, "secret", id + " nick");
+		GameServer.Account a = World.Join(id, "secret", id + " nick");
+		a.SetUser("Completion", -1L);
+		return a;
 	}
 
 	/// <summary>A run of the player with the data folder of the account name.</summary>
