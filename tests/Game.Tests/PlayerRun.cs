@@ -87,11 +87,12 @@ public class ServerFixture : IDisposable
 	/// <summary>The data folder (Application.persistentDataPath) of a player's account.</summary>
 	public string Data(string name) => Path.Combine(root, name);
 
-	/// <summary>A new account on the server (password "secret"), its tutorial done, already in play
+	/// <summary>A new account on the server (password "secret"), every tutorial step done, already in play
 	/// today (its attendance taken).</summary>
 	public GameServer.Account Ready(string id)
 	{
 		GameServer.Account a = World.Join(id, "secret", id + " nick");
+		a.SetUser("Completion", -1L);
 		a.Rest = GameServer.Msg.With(a.Rest, "PropertySet", GameServer.Msg.New<CharPropertySet>("Property",
 			new[] { GameServer.Msg.New<CharProperty>("PropertyName", "ATTEND", "Tvalue", Math.Floor(GameServer.World.Now / 86400)) }));
 		return a;
