@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -21,7 +22,11 @@ namespace Player
 			"                   the last takes the rest of the line);\n" +
 			"                   with a method that takes none, ARG picks the component by its object's name or path\n" +
 			"input NAME TEXT    set the text of the UIInput (or the value of the UISlider) on the active object NAME (a name or a path)\n" +
-			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels and the value of active sliders\n" +
+			"gui CAPTION        tap the button of the immediate-mode GUI (OnGUI) with that caption, in the next frame\n" +
+			"touch N            N fingers held and moving on the screen (the first holds the mouse button); touch 0 lifts them\n" +
+			"scene NAME         load the scene NAME, as the editor opens a scene (objects kept over loads stay)\n" +
+			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels, the value of active sliders\n" +
+			"                   and the texts of the last OnGUI pass\n" +
 			"quit";
 
 		static readonly MethodInfo s_subSceneName = typeof(SubSceneUIManager).GetMethod("GetSubSceneNameString", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -55,6 +60,18 @@ namespace Player
 						slider.value = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
 					else
 						output.WriteLine("no active input " + parts[0]);
+					break;
+				case "gui":
+					GUI.Press(rest);
+					break;
+				case "touch":
+					int fingers;
+					int.TryParse(rest, out fingers);
+					Input.SetTouches(new Touch[Math.Max(fingers, 0)].Select(t => new Touch { phase = TouchPhase.Moved }).ToArray());
+					Input.SetMouseButton(0, fingers > 0);
+					break;
+				case "scene":
+					Application.LoadLevel(rest);
 					break;
 				case "screen":
 					Screen(output);
@@ -194,6 +211,8 @@ namespace Player
 			}
 			foreach (Object o in Object.FindObjectsOfType(typeof(UISlider)))
 				output.WriteLine("slider " + PathOf(((UISlider)o).transform) + ": " + ((UISlider)o).value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			foreach (string text in GUI.shown)
+				output.WriteLine("gui " + text);
 			output.WriteLine("end");
 		}
 

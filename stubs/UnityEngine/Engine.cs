@@ -7,7 +7,7 @@
 //   Engine.hasQuit                  // true once Application.Quit was handled (OnApplicationQuit sent)
 // A frame advances Time by Engine.frameTime (scaled by Time.timeScale), then runs, as Unity does:
 // pending Start calls, FixedUpdate (per fixed step), Update, Invoke and
-// coroutines (null, WaitForSeconds, AsyncOperation, WWW, Coroutine), LateUpdate, WaitForEndOfFrame,
+// coroutines (null, WaitForSeconds, AsyncOperation, WWW, Coroutine), LateUpdate, OnGUI (one pass), WaitForEndOfFrame,
 // deferred Destroy, a pending scene load, then clears one-frame input.
 using System;
 using System.Collections;
@@ -68,6 +68,9 @@ namespace UnityEngine
 			s_phase = Phase.Late;
 			RunStarts();
 			CallAll("LateUpdate");
+			GUI.BeginPass();
+			CallAll("OnGUI");
+			GUI.EndPass();
 
 			s_phase = Phase.EndOfFrame;
 			ResumeCoroutines(Phase.EndOfFrame);
