@@ -15,6 +15,9 @@ namespace Player
 		{
 			Application.RegisterScene("Entry", Entry);
 			Application.RegisterScene(SceneLoader.DUMMY_SCENE, Dummy);
+			// Test scenes the editor opens by name
+			Application.RegisterScene("CarTest", CarTest);
+			Application.RegisterScene("GirlImageBuilderTest", GirlImageBuilderTest);
 			Application.RegisterScene("BeginScene", BeginScene);
 			Application.RegisterScene("Battle", Battle);
 		}
@@ -59,6 +62,21 @@ namespace Player
 		{
 			Add("Prefabs/UI/LoadingDialog", "LoadingDialog", null);
 			Add("Scenes/Dummy/Dummy", "Dummy", null);
+		}
+
+		/// <summary>The car tools: the car test screen with its garage car, the car spec values, the log camera, the frame counter.</summary>
+		static void CarTest()
+		{
+			Add("Scenes/CarTest/CarTestSceneControll", "CarTestSceneControll", null);
+			Add("Scenes/CarTest/CarSpecTester", "CarSpecTester", null);
+			Add("Scenes/CarTest/DebugCamera", "DebugCamera", null);
+			Add("Prefabs/UI/FPSDisplay", "FPSDisplay", null);
+		}
+
+		/// <summary>A girl's picture built from her model.</summary>
+		static void GirlImageBuilderTest()
+		{
+			Add("Scenes/GirlImageBuilderTest/GirlImageBuilderTEST", "GirlImageBuilderTEST", null);
 		}
 
 		static void BeginScene()

@@ -39,9 +39,19 @@ public class FPSDisplay : MonoBehaviour {
 
 	static string CliVer = "1.2";
 
+	/// <summary>
+	/// A new report for the track about to be raced: the samples start again from this moment.
+	/// </summary>
 	public void InitReport(string track)
 	{
-
+		timeA = Time.timeSinceLevelLoad;
+		fps = 0;
+		lastFPS = 0;
+		minFPS = -1;
+		maxFPS = -1;
+		totFPS = 0;
+		sampleCnt = 0;
+		Debug.Log("FPS report " + CliVer + ": track " + track);
 	}
 
 	// Use this for initialization

@@ -170,6 +170,7 @@ public partial class GameData : MetaData {
     }
 
     void Update() {
+        DebugModeCheck();
     }
 
     #region Debug

@@ -137,6 +137,8 @@ public class SSMentholroom : SubScene
 			return result;
 		};
 
+		// The garage shows the car picked here, in the colour picked
+		carinGarage.SetGetCarListFunction(() => f().ConvertAll(car => CarInfo.CreateBuilder().SetCartype(car.Id).SetColorTable(car.ColorTable).SetColorIndex(car.ColorIndex).Build()));
 		carinGarage.multipleMode = false;
 		carinGarage.OnUserdataChange();
 	}

@@ -172,6 +172,10 @@ public class SSScriptTest : SubScene
     public void SetData(int _girlID)
     {
         girlID = _girlID;
+        // The listed scripts play for this girl
+        foreach (List<ScriptPlayCell> cellList in new List<ScriptPlayCell>[] { tap1CellList, tap2CellList, tap3CellList, tap4CellList })
+            foreach (ScriptPlayCell cell in cellList)
+                cell.girlID = girlID;
 
         tap1Label.text = GameData.Instance.GetContentText("ScriptTabA");
         tap2Label.text = GameData.Instance.GetContentText("ScriptTabB");
@@ -180,15 +184,42 @@ public class SSScriptTest : SubScene
     }
 
     /// <summary>
-    /// Toggle callback; the tab index is passed on but only the scroll position is reset.
+    /// Toggle callback: the tab (1 to 4) lists its scripts.
     /// </summary>
     void OnToggle(UIButtonToggle toggle)
     {
         SetScriptButton(toggle.index);
     }
 
+    /// <summary>
+    /// One cell a script name of the tab, for the girl picked; the fourth tab has no names.
+    /// </summary>
     private void SetScriptButton(int index)
     {
+        DestroyScriptCell();
+
+        string[][] nameArrays = { tap1ScriptNameArray, tap2ScriptNameArray, tap3ScriptNameArray, new string[0] };
+        List<ScriptPlayCell>[] cellLists = { tap1CellList, tap2CellList, tap3CellList, tap4CellList };
+        if (index >= 1 && index <= cellLists.Length)
+        {
+            string[] names = nameArrays[index - 1];
+            for (int i = 0; i < names.Length; ++i)
+            {
+                GameObject cellObject
+                    = (GameObject)GameObject.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/ScriptPlayCell"));
+                cellObject.name = names[i];
+                cellObject.transform.parent = scrollView.transform;
+                cellObject.transform.localScale = Vector3.one;
+                cellObject.transform.localPosition = new Vector3(0.0f, -80 * i, 0.0f);
+                ScriptPlayCell cell = cellObject.GetComponent<ScriptPlayCell>();
+                cell.girlID = girlID;
+                cell.scriptName = names[i];
+                cell.target = gameObject;
+                cell.functionName = "OnStartScriptCell";
+                cellLists[index - 1].Add(cell);
+            }
+        }
+
         scrollView.ResetPosition();
     }
 

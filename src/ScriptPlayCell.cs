@@ -31,7 +31,7 @@ public class ScriptPlayCell : MonoBehaviour
 		if (string.IsNullOrEmpty(scriptName))
 			return;
 
-		ScriptManager.Instance.LoadScript(girlID, scriptName, GameData.Instance.GetFamiliarityLevel(girlID), true);
+		ScriptManager.Instance.LoadScript(girlID, scriptName, GameData.Instance.GetFamiliarityLevel(girlID));
 		ScriptManager.Instance.RunScript();
 
 		if (target != null && !string.IsNullOrEmpty(functionName))

@@ -332,7 +332,8 @@ namespace GameServer
 			RaceZoneInfo z = a.Zone(zoneid);
 			if (z == null || race == null)
 				return z;
-			race = With(race, "ClearRec", New<ClearInfo>("Flag", 1, "Grade", race.ClearRec.Grade + 1));
+			// State bit 2: cleared, as the race cells read it
+			race = With(race, "ClearRec", New<ClearInfo>("Flag", 1, "Grade", race.ClearRec.Grade + 1), "State", race.State | 2);
 			z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r), "ClearCount", z.ClearCount + 1,
 				"CurrentPoint", z.CurrentPoint + race.WinPoint, "DeltaProgress", race.WinPoint);
 			a.Put(z);
