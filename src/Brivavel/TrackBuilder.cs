@@ -2,8 +2,7 @@ namespace Brivavel
 {
 	/// <summary>
 	/// The European street track: shadowed road, drift and lane lines and road guards of the
-	/// European theme. The theme has no variation presets, which the decoration and building
-	/// builders read, so its props are the start and end zones only.
+	/// European theme, with its buildings, bridge and street props placed by the base builder.
 	/// </summary>
 	[TrackBuilder("Euro")]
 	public class TrackBuilder : TrackBuilderBase
@@ -12,10 +11,6 @@ namespace Brivavel
 		{
 			// The European theme knows normal (0) and boss (1) lighting only.
 			trackTheme = new EuroTrackTheme(TrackData, lighting == 1 ? 1 : 0);
-		}
-
-		protected override void BuildProps(ISceneLightingBuilder SLBuilder)
-		{
 		}
 
 		public override void GenerateRoadMesh(ISceneLightingInfo sceneLightingInfo)

@@ -42,7 +42,7 @@ namespace Brivavel
 
 			buildingInfos = GenerateBuildingInfos();
 
-			string bm = theme.Variation.BuildingMaterial;
+			string bm = theme.Variation != null ? theme.Variation.BuildingMaterial : string.Empty;
 			if (bm != string.Empty) {
 
 				buildingMaterial = ResourceManager.Instance.Load(bm, null) as Material;

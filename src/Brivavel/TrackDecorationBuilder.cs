@@ -45,7 +45,7 @@ namespace Brivavel {
 			nodeAccess = na;
 			this.quadtree = quadtree;
 			this.SLBuilder = SLBuilder;
-			string buildingMatPath = theme.Variation.BuildingMaterial;
+			string buildingMatPath = theme.Variation != null ? theme.Variation.BuildingMaterial : string.Empty;
 			buildingMaterial = ResourceManager.Instance.Load(buildingMatPath, null) as Material;
 		}
 

@@ -570,11 +570,14 @@ namespace GameServer
 
 			// Races
 			case MsgBattleStartReq m: {
-				if (Fuel(w, a) <= 0) {
+				// The race takes the fuel the car burns (CarInfo.FuelConsume, one at least).
+				CarInfo mine = a.Car(a.User.Currentcar);
+				int need = Math.Max(1, mine == null ? 0 : mine.FuelConsume);
+				if (Fuel(w, a) < need) {
 					o.Add(New<MsgBattleStartAns>("Result", (int)Result.E_NO_OIL));
 					break;
 				}
-				UseFuel(w, a, 1);
+				UseFuel(w, a, need);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
 					"WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar),

@@ -220,6 +220,17 @@ namespace UnityEngine
 			}
 			// A renderer of a view draws with its (blank) material
 			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null);
+			// and a mesh filter holds a blank mesh: the corners of a unit box, no triangles (nothing
+			// drawn), so that what measures it finds a small, finite extent
+			if (c is MeshFilter mf && mf.sharedMesh == null)
+			{
+				var blank = new Mesh { name = c.m_gameObject.name };
+				var corners = new Vector3[8];
+				for (int i = 0; i < 8; i++) corners[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+				blank.vertices = corners;
+				blank.RecalculateBounds();
+				mf.sharedMesh = blank;
+			}
 			FillFields(c, c.m_gameObject, depth, 0, spec);
 		}
 
@@ -265,6 +276,7 @@ namespace UnityEngine
 				// The child named after the field: one the view lists (at any depth), else a new one
 				GameObject child = null;
 				foreach (Transform ch in owner.transform.m_children) if (ch.m_gameObject.name == fieldName) child = ch.m_gameObject;
+				if (child == null && spec != null) child = spec.Listed(owner, fieldName);
 				if (child == null)
 				{
 					if (depth <= 0) return null;
@@ -293,6 +305,7 @@ namespace UnityEngine
 			internal readonly GameObject root;
 			internal readonly HashSet<Component> filled = new HashSet<Component>();
 			internal readonly HashSet<KeyValuePair<Component, string>> unset = new HashSet<KeyValuePair<Component, string>>();
+			readonly List<GameObject> m_listed = new List<GameObject>();
 			// path, member, value (null: member ends in [N], a length); an applied one is taken out
 			readonly List<string[]> m_values = new List<string[]>();
 
@@ -316,8 +329,20 @@ namespace UnityEngine
 						next.transform.SetParentRaw(at.transform);
 					}
 					at = next;
+					if (!m_listed.Contains(at)) m_listed.Add(at);
 				}
 				return at;
+			}
+
+			// A listed object of that name further below the owner ("a/b/field")
+			internal GameObject Listed(GameObject owner, string name)
+			{
+				foreach (GameObject go in m_listed)
+				{
+					if (go.name != name) continue;
+					for (Transform t = go.transform.m_parent; t != null; t = t.m_parent) if (t.m_gameObject == owner) return go;
+				}
+				return null;
 			}
 
 			internal void Value(string path, string member, string value)
