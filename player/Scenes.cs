@@ -74,6 +74,13 @@ namespace Player
 
 		static void Battle()
 		{
+			Add("Prefabs/UI/LoadingDialog", "LoadingDialog", null);
+			Add("Prefabs/Popup/PopupManager", "PopupManager", null);
+			Add("Prefabs/UI/ScriptManager", "ScriptManager", null);
+			Add("Scenes/Battle/EffectManager", "EffectManager", null);
+			Add("Scenes/Battle/FPSDisplay", "FPSDisplay", null);
+			Add("Scenes/Battle/DirectionalLight", "Directional light", null);
+			Add("Scenes/Battle/LightSourceManager", "LightSourceManager", null);
 			Add("Scenes/Battle/BattleManager", "BattleManager", null);
 			Add("Scenes/Battle/UI_battleScene", "UI_battleScene", null);
 		}
