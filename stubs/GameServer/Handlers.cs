@@ -373,6 +373,10 @@ namespace GameServer
 					o.Add(New<MsgUseItemAns>("Result", Fail, "RequestedItem", m.Item));
 					break;
 				}
+				// A fuel item (category 605) fills the tank by its Param a piece.
+				IMessageLite kind = w.Entry("S_ItemTable", "Item", "Id", it.Itemtype);
+				if (kind != null && (int)Get(kind, "Category") == 605)
+					a.SetUser("Fueltime", Math.Max(World.Now, a.User.Fueltime - n * (int)Get(kind, "Param") * w.Rule("FuelFillTime")));
 				it = With(it, "StackNum", Math.Max(1, it.StackNum) - n, "DeltaNum", -n);
 				if (it.StackNum == 0)
 					a.Items.RemoveAll(x => x.Itemid == it.Itemid);
