@@ -65,6 +65,16 @@ public class HUD : MonoBehaviour
 	public void SetButtonCallbackTarget(GameObject target)
 	{
 		buttonCallbackTarget = target;
+		// The booster button reports its presses here, and they go on as booster clicks.
+		BoosterButton booster = boosterButton != null ? boosterButton.GetComponent<BoosterButton>() : null;
+		if (booster != null)
+			booster.Target = gameObject;
+	}
+
+	public void OnPressBooster(bool isPressed)
+	{
+		if (isPressed)
+			OnButtonEvent(UI_BUTTON_EVENT_TYPE.ClickBooster);
 	}
 
 	/// <summary>
@@ -323,13 +333,33 @@ public class HUD : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens the pause menu; BattleManager closes it again.
+	/// Pauses the race and opens the menu: go on, race again (a new start of the same race) or
+	/// give up (the race is withdrawn and the game goes back to the main scene). BattleManager
+	/// closes it again on the back key.
 	/// </summary>
 	public void OnClickMenuButton()
 	{
 		isMenuButtonState = true;
-		if (BattleManager.Instance != null)
-			BattleManager.Instance.TogglePause();
+		BattleManager bm = BattleManager.Instance;
+		if (bm == null)
+			return;
+		bm.TogglePause();
+		PopupManager.GetInstance().AddThreeButtonCommonPopup("battle_menu_title", "battle_menu_resume", "battle_menu_retry", "battle_menu_giveup", (choice) =>
+		{
+			isMenuButtonState = false;
+			bm.TogglePause();
+			MsgBattleStartAns start = GameData.Instance.battleStart;
+			if (choice == 1)
+			{
+				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(start.RaceType).SetZoneId(start.ZoneId).SetBattleId(start.BattleId).Build());
+				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });
+			}
+			else if (choice == 2)
+			{
+				Session.Instance.Send(GameData.Instance.CreateBattleResultReq().SetWithdraw(true).Build());
+				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });
+			}
+		});
 	}
 
 	public void SetActiveMenuButton()

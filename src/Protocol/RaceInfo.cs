@@ -83,11 +83,11 @@ public sealed class RaceInfo : PBMessage<RaceInfo, RaceInfo.Builder>
 		{
 			RACE_BOSS = 0,
 			RACE_NORMAL = 1,
-			EventPerfect = 2,
+			EventPerfect = 6,
 			Weekly = 3,
 			Sponsor = 4,
 			TimeAttack = 5,
-			Normal = 6,
+			Normal = 1,
 			Time = 7,
 			STORY = 8,
 		}

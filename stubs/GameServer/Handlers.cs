@@ -592,19 +592,48 @@ namespace GameServer
 			case MsgBattleResultReq m: {
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				// Won by the records: the player finished, before the opponent or with the opponent
+				// still on the track (no time); a hired driver's race is won as sent.
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && race != null && m.TimeRecord > 0
+					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
+				// The drift record: the count of each grade, the longest run of good or better, and the
+				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
+				List<RaceAction> shifts = m.RaceAction.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
+				int combo = 0, run = 0;
+				foreach (RaceAction x in shifts)
+					combo = Math.Max(combo, run = x.Action >= (int)RaceActionType.RAT_GOOD_SHIFT ? run + 1 : 0);
+				double best = shifts.Count(x => x.Action >= (int)RaceActionType.RAT_GREAT_SHIFT) / (double)Math.Max(1, shifts.Count);
+				int grade = best >= 0.9 ? 0 : best >= 0.7 ? 1 : best >= 0.5 ? 2 : best >= 0.3 ? 3 : 4;
+				RaceActionList record = New<RaceActionList>("Action", shifts.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count())), "ComboCount", combo);
 				RewardInfo reward = null;
-				if (m.IsPlayerWin && !m.Withdraw) {
-					int coin = race == null ? 0 : race.RewardCoin;
-					int exp = race == null ? 0 : race.WinPoint;
-					a.SetUser("Coin", a.User.Coin + coin, "Charexp", a.User.Charexp + exp);
+				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
+				int compensation = 0;
+				UserInfo user = a.User;
+				if (win && race != null) {
+					// The race's credit, the boosters left turned to credit, its win points as
+					// experience; a level reached fills the tank
+					compensation = m.LeftBoost * (int)w.Rule("BoosterCoin");
+					delta = New<DeltaInfo>("Coin", race.RewardCoin + compensation, "Charexp", race.WinPoint);
+					a.SetUser("Coin", a.User.Coin + delta.Coin, "Charexp", a.User.Charexp + delta.Charexp);
+					S_PlayerLevel next = w.Table<S_PlayerLevelTable>().LevelList.FirstOrDefault(l => l.Level == a.User.Charlevel + 1);
+					if (next != null && a.User.Charexp >= next.Exp)
+						a.SetUser("Charlevel", next.Level, "Charexp", a.User.Charexp - next.Exp, "Fueltime", 0.0);
+					user = next != null && a.User.Charlevel == next.Level ? With(a.User, "LevelUp", New<LevelUpInfo>("Level", next.Level, "FuelMax", a.User.Fuelvalue)) : a.User;
+					// The race is cleared (its reward waits on the map), its record the best grade
+					// it was won with (a bit each, SSS first)
+					int bestGrade = race.ClearRec.Flag > 0 ? Math.Min(grade, (int)Math.Log(race.ClearRec.Flag, 2)) : grade;
 					z = Clear(a, m.ZoneId, race);
-					race = Race(a, m.ZoneId, m.BattleId);
-					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", exp);
+					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
+					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
+					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", delta.Charexp);
 				}
-				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", m.IsPlayerWin, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", a.User, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
-					"MyCarInfo", a.Car(a.User.Currentcar), "MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord,
-					"MyMaxSpeed", m.LinearMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", m.RaceAction));
+				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
+					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
+					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Track", IfSet(race, "Track"),
+					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
+					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
+					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
+					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume)));
 				break;
 			}
 			case MsgRaceRewardReq m: {
@@ -614,6 +643,10 @@ namespace GameServer
 				if (race != null && race.FirstPlayReward) {
 					reward = New<RewardInfo>("ItemInfo", One(race.ItemInfo.Itemtype != 0 ? Give(a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null), "UserInfo", a.User);
 					race = With(race, "FirstPlayReward", false);
+				}
+				if (race != null) {
+					// The claimed clear is complete: the race can be raced again
+					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 				}

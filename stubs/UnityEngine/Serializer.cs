@@ -272,11 +272,12 @@ namespace UnityEngine
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
-				if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
 				// The child named after the field: one the view lists (at any depth), else a new one
 				GameObject child = null;
 				foreach (Transform ch in owner.transform.m_children) if (ch.m_gameObject.name == fieldName) child = ch.m_gameObject;
 				if (child == null && spec != null) child = spec.Listed(owner, fieldName);
+				// A field of an abstract kind takes the component the view puts on that child
+				if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return child == null ? null : child.GetComponent(t);
 				if (child == null)
 				{
 					if (depth <= 0) return null;
