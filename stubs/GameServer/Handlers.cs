@@ -586,7 +586,7 @@ namespace GameServer
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
 					"WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar),
 					"RaceInfo", race, "Track", IfSet(race, "Track"), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
-					"RaceZoneList", One(a.Zone(m.ZoneId))));
+					"RaceZoneList", One(a.Zone(m.ZoneId)), "NitroReadyNum", (int)w.Rule("RaceBoosters")));
 				break;
 			}
 			case MsgBattleResultReq m: {
