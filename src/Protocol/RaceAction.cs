@@ -12,10 +12,10 @@ public sealed class RaceAction : PBMessage<RaceAction, RaceAction.Builder>
 	{
 		public enum EnumRaceAction
 		{
-			BOOSTER = 0,
+			BOOSTER = 7,
 			COUNTON = 1,
-			DRIFT_BAD = 2,
-			DRIFT_MISS = 3,
+			DRIFT_BAD = 3,
+			DRIFT_MISS = 2,
 			DRIFT_GOOD = 4,
 			DRIFT_GREAT = 5,
 			DRIFT_EXCELLENT = 6,

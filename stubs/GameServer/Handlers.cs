@@ -609,6 +609,7 @@ namespace GameServer
 				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
 				int compensation = 0;
 				UserInfo user = a.User;
+				MyGirlInfo unlocked = null;
 				if (win && race != null) {
 					// The race's credit, the boosters left turned to credit, its win points as
 					// experience; a level reached fills the tank
@@ -626,6 +627,14 @@ namespace GameServer
 					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
 					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", delta.Charexp);
+					// A race for a girl unlocks her: she joins (state 7, unlocked) and her node is
+					// checked
+					if (race.HasUnlockGirlInfo && a.Girl(race.UnlockGirlInfo.Girlid) == null) {
+						unlocked = With(race.UnlockGirlInfo, "State", 7, "GirlItemSlotNum", 10);
+						a.Put(unlocked);
+						GNode node = New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked);
+						a.Rest = With(a.Rest, "Ggraph", With(a.Rest.Ggraph, "Gnode", a.Rest.Ggraph.GnodeList.Select(n => n.GirlInfo.Girlid == unlocked.Girlid ? node : n)));
+					}
 				}
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
 					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
@@ -633,7 +642,9 @@ namespace GameServer
 					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
 					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
 					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
-					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume)));
+					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
+					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
+					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked)))));
 				break;
 			}
 			case MsgRaceRewardReq m: {
