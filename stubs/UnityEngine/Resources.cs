@@ -28,8 +28,10 @@ namespace UnityEngine
 	// Everything else is filled as Unity's serializer would: a text an empty one, an array or list an
 	// empty one (its elements filled where it has N), a serializable class a new instance, and a
 	// GameObject or Component reference the child object named after the field ("field[i]" for an
-	// element; the one the view lists at that path, or a new one) carrying that component, filled the
-	// same way to ViewDepth levels below the root (deeper where the view lists the child).
+	// element; the one the view lists at that path or further down, "a/b/field", or a new one)
+	// carrying that component (a field of an abstract kind: the component the view puts there),
+	// filled the same way to ViewDepth levels below the root (deeper where the view lists the child);
+	// a renderer gets a blank material, a mesh filter a blank mesh with the extent of a unit box.
 	public static class Resources
 	{
 		internal static bool s_buildingAsset;

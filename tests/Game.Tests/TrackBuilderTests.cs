@@ -75,3 +75,47 @@ public class TrackBuilderTests
 		}
 	}
 }
+
+public class TrackThemeTests
+{
+	// The seed's track in each theme the seed's races use: 3 Euro, 0 California, 9 circuit, 10
+	// highway, 15 highway at night.
+	[Theory]
+	[InlineData(3)] [InlineData(0)] [InlineData(9)] [InlineData(10)] [InlineData(15)]
+	public void SeedTrackBuildsWithBuildingsAndProps(int theme)
+	{
+		if (ResourceManager.Instance == null)
+			new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		// The battle scene's light and light sources, which the builders read
+		if (GameObject.Find("Directional light") == null)
+			((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/DirectionalLight"))).name = "Directional light";
+		// (a new light source manager, as each race scene has)
+		Object.DestroyImmediate(GameObject.Find("LightSourceManager"));
+		((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/LightSourceManager"))).name = "LightSourceManager";
+		Engine.Frame();
+
+		GameServer.World world = GameServer.World.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "seed.txt"));
+		TrackInfo track = world.Table<S_TrackTable>().TrackList[0];
+		object manager = RuntimeHelpers.GetUninitializedObject(typeof(BattleManager));
+		MethodInfo create = typeof(BattleManager).GetMethod("CreateTrackBuilder", BindingFlags.Instance | BindingFlags.NonPublic);
+		TrackBuilderBase builder = (TrackBuilderBase)create.Invoke(manager, new object[] { theme, 0 });
+		try
+		{
+			builder.Track.trackData.Set(track);
+			int percent = 0;
+			while (builder.BuildStep(ref percent)) { }
+
+			Assert.NotNull(builder.Track.goalTrigger);
+			// the drift region of its bend: its start and end triggers
+			Assert.Equal(2, builder.Track.driftActionTriggersList.Count);
+			Assert.NotEmpty(builder.TrackMeshGroup.GetComponentsInChildren<MeshFilter>(true));
+			// The theme's buildings and props along the road (placed under their track nodes)
+			Assert.Contains(builder.BuildingGroup.GetComponentsInChildren<Transform>(true), t => t.name != "BuildingGroup" && !t.name.StartsWith("TrackNode"));
+			Assert.Contains(builder.DecorationGroup.GetComponentsInChildren<Transform>(true), t => t.name != "Decorations" && !t.name.StartsWith("TrackNode"));
+		}
+		finally
+		{
+			Object.DestroyImmediate(builder.TrackRoot);
+		}
+	}
+}

@@ -1,0 +1,112 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+/// <summary>
+/// Races run to their end from the player's taps (stubs/GameServer/seed.txt: race 1-5 on the
+/// Euro track, for girl 3, its win points a new account's first level). A race lasts about 22 s
+/// of game time, so these tests take as long.
+/// </summary>
+public class RaceTests : IClassFixture<ServerFixture>
+{
+	private readonly ServerFixture fixture;
+
+	/// <summary>
+	/// A good race's taps, in frames after the ready camera's clips end: the start button held so
+	/// that the needle stands in the start window at the start, a booster just before the bend, the
+	/// drift pressed where the bend begins and released where it ends, the other booster after it.
+	/// </summary>
+	private static readonly string[] Well = {
+		"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
+		"frames 630", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
+		"frames 267", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",
+	};
+
+	public RaceTests(ServerFixture fixture)
+	{
+		this.fixture = fixture;
+	}
+
+	/// <summary>Race 1-5 started from the map, up to the end of the ready camera.</summary>
+	private static void ToTheStart(PlayerRun player)
+	{
+		player.Do("call SSMain.OnClickBattleButton", "frames 100", "call SSBattleMap.OnClickLeft", "frames 60",
+			"call RaceCell.OnClickCell #4", "frames 20", "call BattleMapInfoWindow.OnClickStart");
+		player.Until("scene Battle", "enemyPerformancePopup/idLabel: Street Coupe");
+		// The ready camera's two clips end (their end event: blank clips carry none).
+		player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation");
+	}
+
+	private string Race(string id, bool well)
+	{
+		using (PlayerRun player = fixture.SignIn(id)) {
+			ToTheStart(player);
+			Assert.Contains("countLabel: 3", player.Do("frames 10"));
+			if (well)
+				player.Do(Well);
+			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
+			string result = player.Do("call ResultTab.ClickTab TOTAL", "frames 5");
+			if (well) {
+				// The bonus, the girl won, back to the map: the level reached, the credit paid
+				player.Do("call BS_RESULT.OnClickGetBonus", "frames 50", "call StoreResultPopup.OnClickCancel");
+				result += player.Until("sub-scene BS_UNLOCKGIRL", "nameLabel: Chae");
+				player.Do("call BS_UNLOCKGIRL.OnClickOk");
+				result += player.Until("sub-scene BATTLE_MAP", "popup LevelUpPopup", "levelLabel: 2");
+			} else {
+				player.Do("call BS_RESULT.OnClickOk");
+				result += player.Until("sub-scene BATTLE_MAP");
+			}
+			return result;
+		}
+	}
+
+	[Fact]
+	public void RacedWellTheRaceIsWonRacedIdleItIsLost()
+	{
+		Task<string> well = Task.Run(() => Race("ace", true));
+		string idle = Race("idler", false);
+		string won = well.Result;
+
+		// The records: two great drifts against two missed ones, the faster time winning
+		Assert.Contains("GreatLabel: 2", won);
+		Assert.Contains("MissLabel: 0", won);
+		Assert.Contains("MissLabel: 2", idle);
+		Assert.Contains("GreatLabel: 0", idle);
+		// The rewards: the race's credit and win points, none for a loss
+		Assert.Contains("tabs[0]/RewardObject/CoinLabel: 400", won);
+		Assert.Contains("ExpLabel: +100", won);
+		Assert.Contains("tabs[0]/RewardObject/CoinLabel: 0", idle);
+		Assert.Contains("creditLabel: 10,400", won);
+		Assert.Contains("creditLabel: 10,000", idle);
+
+		GameServer.Account ace = fixture.World.Accounts["ace"], idler = fixture.World.Accounts["idler"];
+		Assert.Equal(2, ace.User.Charlevel);
+		Assert.NotNull(ace.Girl(3));
+		Assert.Null(idler.Girl(3));
+		RaceInfo cleared = ace.Zone(1).RaceList.First(r => r.RaceId == 7), open = idler.Zone(1).RaceList.First(r => r.RaceId == 7);
+		Assert.NotEqual(0, cleared.State & (int)RaceInfo.Types.EnumRaceState.CLEAR);
+		Assert.Equal(0, open.State & (int)RaceInfo.Types.EnumRaceState.CLEAR);
+	}
+
+	[Fact]
+	public void TheMenuRacesAgainOrGivesUp()
+	{
+		using (PlayerRun player = fixture.SignIn("quitter")) {
+			ToTheStart(player);
+			string screen = player.Do("frames 300", "call HUD.OnClickMenuButton", "frames 10");
+			Assert.Contains("popup LoginConPopup", screen);
+			Assert.Contains("secondButtonLabel: Race again", screen);
+			Assert.Contains("thirdButtonLabel: Give up", screen);
+			// Again: a new start of the race (its fuel taken again)
+			player.Do("call LoginConPopup.OnClickSecond");
+			player.Until("scene Battle", "enemyPerformancePopup/idLabel: Street Coupe");
+			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation",
+				"frames 100", "call HUD.OnClickMenuButton", "frames 10", "call LoginConPopup.OnClickThird");
+			// Given up: back to the main screen, the race lost and still open
+			Assert.Contains("fuelLabel: 8/10", player.Until("scene BeginScene", "sub-scene MAIN"));
+			GameServer.Account a = fixture.World.Accounts["quitter"];
+			Assert.Equal(10000, a.User.Coin);
+			Assert.Equal(0, a.Zone(1).RaceList.First(r => r.RaceId == 7).State);
+		}
+	}
+}
