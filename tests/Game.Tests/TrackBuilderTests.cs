@@ -20,6 +20,7 @@ public class TrackBuilderTests
 	{
 		if (ResourceManager.Instance == null)
 			new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		TrackThemeTests.SceneLight();
 
 		TrackBuilderBase builder = BuilderForTheme(3);
 		Assert.IsType<TrackBuilder>(builder);
@@ -78,6 +79,13 @@ public class TrackBuilderTests
 
 public class TrackThemeTests
 {
+	/// <summary>The battle scene's light, which the builders cast the props' shadows by.</summary>
+	public static void SceneLight()
+	{
+		if (GameObject.Find("Directional light") == null)
+			((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/DirectionalLight"))).name = "Directional light";
+	}
+
 	// The seed's track in each theme the seed's races use: 3 Euro, 0 California, 9 circuit, 10
 	// highway, 15 highway at night.
 	[Theory]
@@ -86,10 +94,8 @@ public class TrackThemeTests
 	{
 		if (ResourceManager.Instance == null)
 			new GameObject("ResourceManager").AddComponent<ResourceManager>();
-		// The battle scene's light and light sources, which the builders read
-		if (GameObject.Find("Directional light") == null)
-			((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/DirectionalLight"))).name = "Directional light";
-		// (a new light source manager, as each race scene has)
+		SceneLight();
+		// A new light source manager, as each race scene has
 		Object.DestroyImmediate(GameObject.Find("LightSourceManager"));
 		((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/LightSourceManager"))).name = "LightSourceManager";
 		Engine.Frame();
