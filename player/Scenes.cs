@@ -85,12 +85,20 @@ namespace Player
 			Add("Scenes/BeginScene/EffectManager", "EffectManager", null);
 			Add("Scenes/BeginScene/MainScene3DObjects", "MainScene3DObjects", null);
 			Add("Scenes/BeginScene/UI3DMap", "UI3DMap", null);
+			Add("Scenes/BeginScene/TrackMinimapRenderer", "TrackMinimapRenderer", null);
 			// Loads its sub-scenes, popup manager and loading dialog from Prefabs/
 			Add("Scenes/BeginScene/UI_mainScene", "UI_mainScene", null);
 		}
 
 		static void Battle()
 		{
+			Add("Prefabs/UI/LoadingDialog", "LoadingDialog", null);
+			Add("Prefabs/Popup/PopupManager", "PopupManager", null);
+			Add("Prefabs/UI/ScriptManager", "ScriptManager", null);
+			Add("Scenes/Battle/EffectManager", "EffectManager", null);
+			Add("Scenes/Battle/FPSDisplay", "FPSDisplay", null);
+			Add("Scenes/Battle/DirectionalLight", "Directional light", null);
+			Add("Scenes/Battle/LightSourceManager", "LightSourceManager", null);
 			Add("Scenes/Battle/BattleManager", "BattleManager", null);
 			Add("Scenes/Battle/UI_battleScene", "UI_battleScene", null);
 		}

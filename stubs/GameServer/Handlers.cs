@@ -174,7 +174,8 @@ namespace GameServer
 			int up = w.Table<S_PlayerLevelTable>().LevelList.Count(l => l.Level > a.User.Charlevel && l.Exp <= a.User.Charexp);
 			if (up == 0)
 				return null;
-			a.SetUser("Charlevel", a.User.Charlevel + up, "Fuelvalue", a.User.Fuelvalue + up * (int)w.Rule("LevelUpFuel"), "Cash", a.User.Cash + up * (long)w.Rule("LevelUpCash"));
+			// A level reached also fills the tank
+			a.SetUser("Charlevel", a.User.Charlevel + up, "Fuelvalue", a.User.Fuelvalue + up * (int)w.Rule("LevelUpFuel"), "Cash", a.User.Cash + up * (long)w.Rule("LevelUpCash"), "Fueltime", 0.0);
 			return New<LevelUpInfo>("Level", a.User.Charlevel, "FuelMax", a.User.Fuelvalue, "Cash", up * (int)w.Rule("LevelUpCash"));
 		}
 
@@ -1083,16 +1084,19 @@ namespace GameServer
 
 			// Races
 			case MsgBattleStartReq m: {
-				if (Fuel(w, a) <= 0) {
+				// The race takes the fuel the car burns (CarInfo.FuelConsume, one at least).
+				CarInfo mine = a.Car(a.User.Currentcar);
+				int need = Math.Max(1, mine == null ? 0 : mine.FuelConsume);
+				if (Fuel(w, a) < need) {
 					o.Add(New<MsgBattleStartAns>("Result", (int)Result.E_NO_OIL));
 					break;
 				}
-				UseFuel(w, a, 1);
+				UseFuel(w, a, need);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
 					"WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar),
-					"RaceInfo", race, "Track", IfSet(race, "Track"), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Passenger", a.User.PassengerGirl,
-					"RaceZoneList", One(a.Zone(m.ZoneId))));
+					"RaceInfo", race, "Track", IfSet(race, "Track"), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
+					"RaceZoneList", One(a.Zone(m.ZoneId)), "NitroReadyNum", (int)w.Rule("RaceBoosters")));
 				break;
 			}
 			case MsgBattleResultReq m: {
@@ -1101,21 +1105,58 @@ namespace GameServer
 					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				// Won by the records: the player finished, before the opponent or with the opponent
+				// still on the track (no time); a hired driver's race is won as sent.
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && race != null && m.TimeRecord > 0
+					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
+				// The drift record: the count of each grade, the longest run of good or better, and the
+				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
+				List<RaceAction> shifts = m.RaceAction.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
+				int combo = 0, run = 0;
+				foreach (RaceAction x in shifts)
+					combo = Math.Max(combo, run = x.Action >= (int)RaceActionType.RAT_GOOD_SHIFT ? run + 1 : 0);
+				double best = shifts.Count(x => x.Action >= (int)RaceActionType.RAT_GREAT_SHIFT) / (double)Math.Max(1, shifts.Count);
+				int grade = best >= 0.9 ? 0 : best >= 0.7 ? 1 : best >= 0.5 ? 2 : best >= 0.3 ? 3 : 4;
+				RaceActionList record = New<RaceActionList>("Action", shifts.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count())), "ComboCount", combo);
 				RewardInfo reward = null;
-				LevelUpInfo up = null;
-				if (m.IsPlayerWin && !m.Withdraw) {
-					int coin = race == null ? 0 : race.RewardCoin;
-					int exp = race == null ? 0 : race.WinPoint;
-					up = Gain(w, a, New<UserInfo>("Coin", coin, "Charexp", exp));
-					z = Clear(a, m.ZoneId, race);
+				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
+				int compensation = 0;
+				UserInfo user = a.User;
+				MyGirlInfo unlocked = null;
+				if (win && race != null) {
+					// The race's credit, the boosters left turned to credit, its win points as
+					// experience; a level reached fills the tank
+					compensation = m.LeftBoost * (int)w.Rule("BoosterCoin");
+					delta = New<DeltaInfo>("Coin", race.RewardCoin + compensation, "Charexp", race.WinPoint);
+					LevelUpInfo up = Gain(w, a, New<UserInfo>("Coin", delta.Coin, "Charexp", delta.Charexp));
+					user = up == null ? a.User : With(a.User, "LevelUp", up);
 					DailyStep(w, a, "DQUEST_RACE");
-					race = Race(a, m.ZoneId, m.BattleId);
-					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", exp);
+					// The race is cleared (its reward waits on the map), its record the best grade
+					// it was won with (a bit each, SSS first)
+					int bestGrade = race.ClearRec.Flag > 0 ? Math.Min(grade, (int)Math.Log(race.ClearRec.Flag, 2)) : grade;
+					z = Clear(a, m.ZoneId, race);
+					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
+					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
+					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", delta.Charexp);
+					// A race for a girl unlocks her: she joins (state 7, unlocked) and her node is
+					// checked
+					if (race.HasUnlockGirlInfo && a.Girl(race.UnlockGirlInfo.Girlid) == null) {
+						unlocked = With(race.UnlockGirlInfo, "State", 7, "GirlItemSlotNum", 10);
+						a.Put(unlocked);
+						GNode node = New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked);
+						a.Rest = With(a.Rest, "Ggraph", With(a.Rest.Ggraph, "Gnode", a.Rest.Ggraph.GnodeList.Select(n => n.GirlInfo.Girlid == unlocked.Girlid ? node : n)));
+					}
 				}
-				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", m.IsPlayerWin, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", With(a.User, "LevelUp", up), "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
-					"MyCarInfo", a.Car(a.User.Currentcar), "MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord,
-					"MyMaxSpeed", m.LinearMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", m.RaceAction, "PropertySet", a.Rest.PropertySet));
+				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
+					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
+					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Track", IfSet(race, "Track"),
+					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
+					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
+					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
+					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
+					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
+					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
+					"PropertySet", a.Rest.PropertySet));
 				break;
 			}
 			case MsgRaceRewardReq m: {
@@ -1125,6 +1166,10 @@ namespace GameServer
 				if (race != null && race.FirstPlayReward) {
 					reward = New<RewardInfo>("ItemInfo", One(race.ItemInfo.Itemtype != 0 ? Give(a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null), "UserInfo", a.User);
 					race = With(race, "FirstPlayReward", false);
+				}
+				if (race != null) {
+					// The claimed clear is complete: the race can be raced again
+					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 				}

@@ -20,6 +20,7 @@ public class TrackBuilderTests
 	{
 		if (ResourceManager.Instance == null)
 			new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		TrackThemeTests.SceneLight();
 
 		TrackBuilderBase builder = BuilderForTheme(3);
 		Assert.IsType<TrackBuilder>(builder);
@@ -72,6 +73,55 @@ public class TrackBuilderTests
 					best = Mathf.Min(best, new Vector2(p.x - centre.x, p.z - centre.z).magnitude);
 				Assert.True(best < data.RoadWidth + 6f, "no road near distance " + d + " (nearest " + best + ")");
 			}
+		}
+	}
+}
+
+public class TrackThemeTests
+{
+	/// <summary>The battle scene's light, which the builders cast the props' shadows by.</summary>
+	public static void SceneLight()
+	{
+		if (GameObject.Find("Directional light") == null)
+			((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/DirectionalLight"))).name = "Directional light";
+	}
+
+	// The seed's track in each theme the seed's races use: 3 Euro, 0 California, 9 circuit, 10
+	// highway, 15 highway at night.
+	[Theory]
+	[InlineData(3)] [InlineData(0)] [InlineData(9)] [InlineData(10)] [InlineData(15)]
+	public void SeedTrackBuildsWithBuildingsAndProps(int theme)
+	{
+		if (ResourceManager.Instance == null)
+			new GameObject("ResourceManager").AddComponent<ResourceManager>();
+		SceneLight();
+		// A new light source manager, as each race scene has
+		Object.DestroyImmediate(GameObject.Find("LightSourceManager"));
+		((GameObject)Object.Instantiate(Resources.Load("Scenes/Battle/LightSourceManager"))).name = "LightSourceManager";
+		Engine.Frame();
+
+		GameServer.World world = GameServer.World.Load(System.IO.Path.Combine(System.AppContext.BaseDirectory, "seed.txt"));
+		TrackInfo track = world.Table<S_TrackTable>().TrackList[0];
+		object manager = RuntimeHelpers.GetUninitializedObject(typeof(BattleManager));
+		MethodInfo create = typeof(BattleManager).GetMethod("CreateTrackBuilder", BindingFlags.Instance | BindingFlags.NonPublic);
+		TrackBuilderBase builder = (TrackBuilderBase)create.Invoke(manager, new object[] { theme, 0 });
+		try
+		{
+			builder.Track.trackData.Set(track);
+			int percent = 0;
+			while (builder.BuildStep(ref percent)) { }
+
+			Assert.NotNull(builder.Track.goalTrigger);
+			// the drift region of its bend: its start and end triggers
+			Assert.Equal(2, builder.Track.driftActionTriggersList.Count);
+			Assert.NotEmpty(builder.TrackMeshGroup.GetComponentsInChildren<MeshFilter>(true));
+			// The theme's buildings and props along the road (placed under their track nodes)
+			Assert.Contains(builder.BuildingGroup.GetComponentsInChildren<Transform>(true), t => t.name != "BuildingGroup" && !t.name.StartsWith("TrackNode"));
+			Assert.Contains(builder.DecorationGroup.GetComponentsInChildren<Transform>(true), t => t.name != "Decorations" && !t.name.StartsWith("TrackNode"));
+		}
+		finally
+		{
+			Object.DestroyImmediate(builder.TrackRoot);
 		}
 	}
 }
