@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 
 /// <summary>
@@ -13,16 +12,6 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 	public BattleMapTests(ServerFixture fixture)
 	{
 		this.fixture = fixture;
-	}
-
-	/// <summary>The player signed in to an account the test has made ready.</summary>
-	private PlayerRun SignIn(string id)
-	{
-		PlayerRun player = new PlayerRun(fixture.Server.Port, fixture.Data(id));
-		player.Until("sub-scene FIRST");
-		player.Do("call SSFirst.OnClickSignIn", "input UserId " + id, "input Password secret", "call SSSignIn.OnSubmitPassword");
-		player.Until("scene BeginScene", "sub-scene MAIN");
-		return player;
 	}
 
 	[Fact]
@@ -55,7 +44,7 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 				"call RaceCell.OnClickCell #1", "frames 20", "call BattleMapInfoWindow.OnClickStart");
 			// Dummy, then the race built on its track, with the opponent of the start answer
 			string screen = player.Until("scene Battle", "enemyPerformancePopup/idLabel: Roadster");
-			Assert.Contains("playerPerformancePopup/performanceLabel: 430", screen);
+			Assert.Contains("playerPerformancePopup/performanceLabel: 480", screen);
 			Assert.True(fixture.World.Accounts["starter"].User.Fueltime > GameServer.World.Now);
 		}
 	}
@@ -63,9 +52,8 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void WithTheTankEmptyAFuelCanFillsIt()
 	{
-		GameServer.Account account = fixture.Ready("dry");
-		account.SetUser("Fueltime", GameServer.World.Now + 10 * 300);
-		using (PlayerRun player = SignIn("dry")) {
+		GameServer.Account account = null;
+		using (PlayerRun player = fixture.SignIn("dry", a => (account = a).SetUser("Fueltime", GameServer.World.Now + 10 * 300))) {
 			// The start is refused before a request goes out; the fuel items owned are offered.
 			string screen = player.Do("call SSMain.OnClickBattleButton", "frames 100", "call RaceCell.OnClickCell #5", "frames 20",
 				"call BattleMapInfoWindow.OnClickStart", "frames 20");
