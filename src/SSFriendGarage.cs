@@ -79,6 +79,7 @@ public class SSFriendGarage : SubScene
 				false,
 				false,
 				delegate(UIGirl _uiGirl) {					
+					girlObject = _uiGirl.gameObject;
 					_uiGirl.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
                     _uiGirl.transform.localPosition = new Vector3(320f, -225f, 0.0f);
     }));
