@@ -21,7 +21,8 @@ namespace Player
 			"                   the last takes the rest of the line);\n" +
 			"                   with a method that takes none, ARG picks the component by its object's name or path\n" +
 			"input NAME TEXT    set the text of the UIInput (or the value of the UISlider) on the active object NAME (a name or a path)\n" +
-			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels and the value of active sliders\n" +
+			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels, the value of\n" +
+			"                   active sliders and the clip of each sound playing\n" +
 			"quit";
 
 		static readonly MethodInfo s_subSceneName = typeof(SubSceneUIManager).GetMethod("GetSubSceneNameString", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -194,6 +195,11 @@ namespace Player
 			}
 			foreach (Object o in Object.FindObjectsOfType(typeof(UISlider)))
 				output.WriteLine("slider " + PathOf(((UISlider)o).transform) + ": " + ((UISlider)o).value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource)))
+			{
+				if (((AudioSource)o).isPlaying)
+					output.WriteLine("sound " + PathOf(((AudioSource)o).transform) + ": " + ((AudioSource)o).clip.name);
+			}
 			output.WriteLine("end");
 		}
 

@@ -91,7 +91,18 @@ public class ResourceManager : MonoBehaviour
 
 		public UnityEngine.Object Load (string name, Type type = null)
 		{
-				return LoadFromBundle (name, type) ?? Resources.Load (name, type ?? typeof(UnityEngine.Object));
+				return LoadFromBundle (name, type) ?? LoadFromResources (name, type);
+		}
+
+		/// <summary>What no bundle of the patch list holds comes from Resources; a listed bundle not
+		/// yet fetched (a voice not downloaded) gives nothing.</summary>
+		private UnityEngine.Object LoadFromResources (string name, Type type)
+		{
+				for (string bundleName = name; bundleName != string.Empty; bundleName = GetParentPath (bundleName)) {
+						if (assetName2BundleVersion.ContainsKey (bundleName))
+								return null;
+				}
+				return Resources.Load (name, type ?? typeof(UnityEngine.Object));
 		}
 	
 		public UnityEngine.Object[] LoadAll (string name, Type type)
@@ -107,7 +118,7 @@ public class ResourceManager : MonoBehaviour
 		public IEnumerator ILoadAsync (string name, Action<UnityEngine.Object, object> callback, bool usingUnityCache = false, object param = null, Type type = null)
 		{
 				// As Load: what no bundle holds comes from Resources
-				Action<UnityEngine.Object, object> loaded = (obj, p) => callback (obj ?? Resources.Load (name, type ?? typeof(UnityEngine.Object)), p);
+				Action<UnityEngine.Object, object> loaded = (obj, p) => callback (obj ?? LoadFromResources (name, type), p);
 				if(usingUnityCache)
 				{
 					yield return(StartCoroutine(ILoadFromBundle(name, loaded, param, type)));				

@@ -107,7 +107,7 @@ namespace UnityEngine
 	}
 
 	/// A bundle is a zip archive of assets in their plain form: <name>.txt or .bytes give a TextAsset,
-	/// other entries a blank placeholder of the asked art type.
+	/// other entries a blank placeholder of the asked art type (a .wav clip as long as its data).
 	public sealed class AssetBundle : Object
 	{
 		readonly Dictionary<string, byte[]> m_entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
@@ -157,6 +157,9 @@ namespace UnityEngine
 			{
 				var o = (Object)Activator.CreateInstance(type);
 				o.name = stem;
+				// A clip of a WAV file lasts its data at the header's byte rate (silent art is still as long)
+				byte[] data = m_entries[key];
+				if (o is AudioClip clip && ext == ".wav" && data.Length > 44) clip.length = (data.Length - 44) / (float)BitConverter.ToInt32(data, 28);
 				return o;
 			}
 			return null;

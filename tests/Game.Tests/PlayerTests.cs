@@ -31,8 +31,8 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			string screen = player.Until("scene BeginScene", "sub-scene MAIN");
 			Assert.Contains(Coins, screen);
 			Assert.True(File.Exists(Path.Combine(data, "Sound_Sfx")), "no patch");
-			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo20101_US")), "no pre-download voice");
-			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo20101_US")), "a voice fetched before it was asked for");
+			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo00001_EN")), "no pre-download voice");
+			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo00001_EN")), "a voice fetched before it was asked for");
 		}
 		int served;
 		lock (fixture.Web.Served)
