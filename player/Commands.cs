@@ -198,7 +198,7 @@ namespace Player
 			foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource)))
 			{
 				if (((AudioSource)o).isPlaying)
-					output.WriteLine("sound " + PathOf(((AudioSource)o).transform) + ": " + ((AudioSource)o).clip.name);
+					output.WriteLine("sound " + PathOf(((AudioSource)o).transform) + ": " + ((AudioSource)o).clip.name + " " + ((AudioSource)o).volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			output.WriteLine("end");
 		}

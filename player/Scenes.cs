@@ -67,6 +67,8 @@ namespace Player
 			Add("Scenes/BeginScene/EffectManager", "EffectManager", null);
 			Add("Scenes/BeginScene/MainScene3DObjects", "MainScene3DObjects", null);
 			Add("Scenes/BeginScene/UI3DMap", "UI3DMap", null);
+			// The music, found by name (GameObject.Find("InstanceOf_SingletonAudio"))
+			Add("Scenes/BeginScene/InstanceOf_SingletonAudio", "InstanceOf_SingletonAudio", null);
 			// Loads its sub-scenes, popup manager and loading dialog from Prefabs/
 			Add("Scenes/BeginScene/UI_mainScene", "UI_mainScene", null);
 		}

@@ -23,7 +23,8 @@ namespace UnityEngine
 	//   [path/]field[N]           the array or list field holds N elements
 	//   [path/]member = value     a value set in the prefab on the field of a component of the object at
 	//                             path (the root without one); member is a field, "field.sub" in a
-	//                             serializable class, "field[i]" an element. A plain value is a number,
+	//                             serializable class, "field[i]" an element (on an engine component
+	//                             a property too: an AudioSource's clip, loop). A plain value is a number,
 	//                             true/false, an enum member's name or a text; for a GameObject or
 	//                             Component field it is the path of another view (a prefab asset the
 	//                             code instantiates), or "./path" the object at that path in this view
@@ -43,7 +44,7 @@ namespace UnityEngine
 		const int ViewDepth = 3;
 
 		static readonly string[] s_artTypes = { "Texture", "Material", "AudioClip", "Shader", "Font", "Sprite", "UIAtlas", "UIFont" };
-		static readonly Dictionary<string, string> s_artFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+		internal static readonly Dictionary<string, string> s_artFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
 			{ ".png", "Texture2D" }, { ".jpg", "Texture2D" }, { ".tga", "Texture2D" }, { ".psd", "Texture2D" },
 			{ ".mat", "Material" }, { ".shader", "Shader" },

@@ -398,8 +398,15 @@ namespace UnityEngine
 					name = name.Substring(0, b);
 				}
 				FieldInfo f = FieldOf(obj.GetType(), name);
-				if (f == null) return false;
 				bool last = k == segs.Length - 1;
+				if (f == null)
+				{
+					// An engine component keeps what a prefab sets on it in properties (an AudioSource's clip)
+					PropertyInfo p = obj.GetType().Assembly == s_engine && index < 0 && last ? obj.GetType().GetProperty(name) : null;
+					if (p == null || !p.CanWrite) return false;
+					p.SetValue(obj, Convert(value, p.PropertyType));
+					return true;
+				}
 				Type t = f.FieldType;
 				if (index < 0)
 				{

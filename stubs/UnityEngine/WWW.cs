@@ -151,6 +151,9 @@ namespace UnityEngine
 		{
 			string ext = Path.GetExtension(key).ToLowerInvariant(), stem = Path.GetFileNameWithoutExtension(key);
 			type = type ?? typeof(Object);
+			// Asked for any object: the art its file's kind is (a .wav a clip, as Resources.Load gives)
+			string art;
+			if (type == typeof(Object) && Resources.s_artFiles.TryGetValue(ext, out art)) type = typeof(Object).Assembly.GetType("UnityEngine." + art);
 			if ((ext == ".txt" || ext == ".bytes") && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(m_entries[key]) { name = stem };
 			if (ext == ".png" && type.IsAssignableFrom(typeof(Texture2D))) { var t = new Texture2D(2, 2) { name = stem }; t.LoadImage(m_entries[key]); return t; }
 			if (type != typeof(Object) && !type.IsAbstract && !typeof(Component).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)

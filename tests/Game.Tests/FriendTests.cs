@@ -156,4 +156,22 @@ public class FriendTests : IClassFixture<ServerFixture>
 			a.Until("sub-scene MAIN", Popup + "FriendListPopup(Clone)/friendList/scrollView/FriendListCell(Clone)/nameLable: Lv.1 vic nick");
 		}
 	}
+
+	[Fact]
+	public void VisitsAFriendsGarageWithHisMainGirl()
+	{
+		fixture.Ready("wes").SetUser("MainGirl", 2);
+		using (PlayerRun a = fixture.SignIn("wyn")) {
+			MakeFriends("wyn", "wes");
+			a.Do("frames 50", "call MainsceneUIManager.GoToNextScene MYFRIEND");
+			a.Until("sub-scene MYFRIEND", "FriendCell(Clone)/nick: wes nick");
+			// Twice: the garage builds his main girl each visit and takes her down on leaving
+			for (int i = 0; i < 2; i++) {
+				a.Do("call FriendCell.OnClickVisit");
+				a.Until("sub-scene FRIENDGARAGE", "FRIENDGARAGE/labelD: wes nick");
+				a.Do("call SSFriendGarage.OnClickPrev");
+				a.Until("sub-scene MYFRIEND", "FriendCell(Clone)/nick: wes nick");
+			}
+		}
+	}
 }

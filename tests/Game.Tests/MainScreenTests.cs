@@ -74,6 +74,22 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void MainGirlGreetsThenShowsHerDateCoolDown()
+	{
+		// Bora the main girl, without a quest, cooling down after a date
+		using (PlayerRun player = fixture.SignIn("greet", a => {
+			a.SetUser("MainGirl", 2);
+			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.Where(q => q.Girlid != 2)));
+			a.Put(With(a.Girl(2), "DateCoolTime", GameServer.World.Now + 3600));
+		})) {
+			player.Until("ScriptManager/textLabel: Oh, it's you. Shall we go for a drive?", "gInfoNameLabel: Bora");
+			string screen = player.Do("call ScriptManager.OnClickNext", "frames 30");
+			Assert.DoesNotContain("ScriptManager/textLabel", screen);
+			Assert.Contains("dateWindow/dateCooltimeObject/dateCooltimeLabel: 0:59:", screen);
+		}
+	}
+
+	[Fact]
 	public void MailGiftsGoToTheAccountOneOrAll()
 	{
 		using (PlayerRun player = Main("mail")) {
@@ -211,7 +227,8 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = Main("option")) {
 			GameServer.Account a = Account("option");
 			player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20", "input soundSlider 0.25", "call OptionPopup.OnChangeSoundVolume",
-				"input voiceSlider 0.5", "call OptionPopup.OnChangeVoiceVolume", "call OptionPopup.OnClickPushToggle", "frames 20");
+				"input voiceSlider 0.5", "call OptionPopup.OnChangeVoiceVolume", "input raceVoiceSlider 0.75", "call OptionPopup.OnChangeRaceVoiceVolume",
+				"call OptionPopup.OnClickPushToggle", "frames 20");
 			Assert.Equal(2, a.User.OptionFlag & 2);
 
 			string screen = player.Do("call OptionPopup.OnClickCoupon", "input textField NOPE", "call OptionPopup.OnClickCouponOk", "frames 20");
@@ -231,6 +248,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			string screen = player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20");
 			Assert.Contains("OptionPopup(Clone)/soundSlider: 0.25", screen);
 			Assert.Contains("OptionPopup(Clone)/voiceSlider: 0.5", screen);
+			Assert.Contains("OptionPopup(Clone)/raceVoiceSlider: 0.75", screen);
 		}
 	}
 
