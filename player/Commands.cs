@@ -197,7 +197,7 @@ namespace Player
 				output.WriteLine("slider " + PathOf(((UISlider)o).transform) + ": " + ((UISlider)o).value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource)))
 			{
-				if (((AudioSource)o).isPlaying)
+				if (((AudioSource)o).isPlaying && ((AudioSource)o).clip != null)
 					output.WriteLine("sound " + PathOf(((AudioSource)o).transform) + ": " + ((AudioSource)o).clip.name + " " + ((AudioSource)o).volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 			}
 			output.WriteLine("end");
