@@ -25,8 +25,8 @@ namespace Player
 			"gui CAPTION        tap the button of the immediate-mode GUI (OnGUI) with that caption, in the next frame\n" +
 			"touch N            N fingers held and moving on the screen (the first holds the mouse button); touch 0 lifts them\n" +
 			"scene NAME         load the scene NAME, as the editor opens a scene (objects kept over loads stay)\n" +
-			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels, the value of active sliders\n" +
-			"                   and the texts of the last OnGUI pass\n" +
+			"screen             print the scene, sub-scenes, open popups, the input with the focus, the text of active labels, the value of active sliders,\n" +
+			"                   the clip of each sound playing and the texts of the last OnGUI pass\n" +
 			"quit";
 
 		static readonly MethodInfo s_subSceneName = typeof(SubSceneUIManager).GetMethod("GetSubSceneNameString", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -211,6 +211,11 @@ namespace Player
 			}
 			foreach (Object o in Object.FindObjectsOfType(typeof(UISlider)))
 				output.WriteLine("slider " + PathOf(((UISlider)o).transform) + ": " + ((UISlider)o).value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource)))
+			{
+				if (((AudioSource)o).isPlaying && ((AudioSource)o).clip != null)
+					output.WriteLine("sound " + PathOf(((AudioSource)o).transform) + ": " + ((AudioSource)o).clip.name + " " + ((AudioSource)o).volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+			}
 			foreach (string text in GUI.shown)
 				output.WriteLine("gui " + text);
 			output.WriteLine("end");

@@ -107,7 +107,7 @@ namespace UnityEngine
 	}
 
 	/// A bundle is a zip archive of assets in their plain form: <name>.txt or .bytes give a TextAsset,
-	/// other entries a blank placeholder of the asked art type.
+	/// other entries a blank placeholder of the asked art type (a .wav clip as long as its data).
 	public sealed class AssetBundle : Object
 	{
 		readonly Dictionary<string, byte[]> m_entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
@@ -151,12 +151,18 @@ namespace UnityEngine
 		{
 			string ext = Path.GetExtension(key).ToLowerInvariant(), stem = Path.GetFileNameWithoutExtension(key);
 			type = type ?? typeof(Object);
+			// Asked for any object: the art its file's kind is (a .wav a clip, as Resources.Load gives)
+			string art;
+			if (type == typeof(Object) && Resources.s_artFiles.TryGetValue(ext, out art)) type = typeof(Object).Assembly.GetType("UnityEngine." + art);
 			if ((ext == ".txt" || ext == ".bytes") && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(m_entries[key]) { name = stem };
 			if (ext == ".png" && type.IsAssignableFrom(typeof(Texture2D))) { var t = new Texture2D(2, 2) { name = stem }; t.LoadImage(m_entries[key]); return t; }
 			if (type != typeof(Object) && !type.IsAbstract && !typeof(Component).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				var o = (Object)Activator.CreateInstance(type);
 				o.name = stem;
+				// A clip of a WAV file lasts its data at the header's byte rate (silent art is still as long)
+				byte[] data = m_entries[key];
+				if (o is AudioClip clip && ext == ".wav" && data.Length > 44) clip.length = (data.Length - 44) / (float)BitConverter.ToInt32(data, 28);
 				return o;
 			}
 			return null;
