@@ -44,7 +44,8 @@ public class CollectionTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = DateTests.SignInChanged(fixture, "replayer", a => {
 			RaceZoneInfo z = a.Zone(1);
-			a.Put(With(z, "Race", z.RaceList.Concat(new[] { New<RaceInfo>("RaceId", 9, "ZoneId", 1, "RaceIndex", 11, "State", 1) })));
+			// Race 1-1 (index 11) raced
+			a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceIndex == 11 ? With(r, "State", 1) : r)));
 			a.Rest = With(a.Rest, "Collections", New<Collections>("Collection", new[] { 2001 }));
 		})) {
 			player.Do("call SSMain.OnClickCollectionButton");

@@ -18,8 +18,8 @@ public class RaceTests : IClassFixture<ServerFixture>
 	/// </summary>
 	private static readonly string[] Well = {
 		"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
-		"frames 630", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
-		"frames 267", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",
+		"frames 624", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
+		"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",
 	};
 
 	public RaceTests(ServerFixture fixture)
