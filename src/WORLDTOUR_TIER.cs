@@ -3,5 +3,5 @@
 /// </summary>
 public enum WORLDTOUR_TIER
 {
-	UNRANK = 0,
+	UNRANK = 6,
 }

@@ -13,8 +13,8 @@ public sealed class TourResult : PBMessage<TourResult, TourResult.Builder>
 	[PBField(10)] public CarInfo MyCarInfo => Get<CarInfo>();
 	[PBField(11)] public RaceActionList MyActionlist => Get<RaceActionList>();
 	[PBField(12)] public RaceActionList OppActionlist => Get<RaceActionList>();
-	[PBField(13)] public int MyTimeRecord => Get<int>();
-	[PBField(14)] public int OppTimeRecord => Get<int>();
+	[PBField(13)] public double MyTimeRecord => Get<double>();
+	[PBField(14)] public double OppTimeRecord => Get<double>();
 
 	public sealed class Builder : PBBuilder<TourResult, Builder>
 	{

@@ -1,7 +1,9 @@
 // Stand-in for the game's server: the answer to each request the game sends, built from the state.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Google.ProtocolBuffers;
 using static GameServer.Msg;
 
@@ -371,6 +373,89 @@ namespace GameServer
 
 		private static bool NameFree(World w, string name) => name.Length > 0 && !w.Accounts.Values.Any(x => x.User.Charname == name);
 
+		// World tour: a season is a calendar month of the server clock (SeasonId counts the months); tiers go
+		// from 5 up to 1 by rank points, 6 is unranked until the placement races (WorldTourPlacement) are run.
+
+		/// <summary>
+		/// The account's world tour of this season: a record of an earlier season with races becomes the
+		/// result whose reward waits (WorldTourResult, MyWorldTourResult) and a new record starts unranked;
+		/// on a new day the fight tickets fill up to the day's free ones.
+		/// </summary>
+		private static void Tour(World w, Account a)
+		{
+			DateTime now = DateTime.UtcNow, month = new DateTime(now.Year, now.Month, 1, 0, 0, 0, DateTimeKind.Utc);
+			WorldTourInfo season = New<WorldTourInfo>("IsPreSeason", w.Rule("WorldTourPreSeason") > 0 ? (object)true : null, "Month", now.Month,
+				"Year", now.Year, "Season", 1, "SeasonId", now.Year * 12 + now.Month - 1, "EndDate", (int)(World.Now + (month.AddMonths(1) - now).TotalSeconds));
+			WorldTourRecord r = a.Rest.MyWorldTour;
+			if (!a.Rest.HasMyWorldTour || a.Rest.WorldTour.SeasonId != season.SeasonId) {
+				WorldTourInfo old = a.Rest.WorldTour;
+				if (r.WinCount + r.LoseCount > 0)
+					a.Rest = With(a.Rest, "MyWorldTourResult", r, "WorldTourResult", New<WorldTourResult>("IsPreSeason", Opt(old.HasIsPreSeason, old.IsPreSeason),
+						"Month", old.Month, "Year", old.Year, "Season", old.Season));
+				r = New<WorldTourRecord>("RankTier", 6, "RankTierGrade", (int)w.Rule("WorldTourPlacement"));
+			}
+			double day = Math.Floor(World.Now / 86400);
+			if (Prop(a, "FIGHT_TICKET").Tvalue < day) {
+				SetProp(a, With(Prop(a, "FIGHT_TICKET"), "Tvalue", day));
+				a.SetUser("FightTicket", Math.Max(a.User.FightTicket, (int)VConst(w, "fightRaceDailyFreeTicket")));
+			}
+			a.Rest = With(a.Rest, "WorldTour", season, "MyWorldTour", Ranked(w, a, r));
+		}
+
+		/// <summary>
+		/// The record's rank points besides the races' (appeal: the passenger's familiarity, performance: the
+		/// car's figures, each over WorldTourPointDiv), its tier once placed (WorldTourTierStep points a tier up
+		/// from 5) and grade in the tier (WorldTourGradePoint points a grade), the tries its tickets leave and
+		/// the cash of a try's tickets.
+		/// </summary>
+		private static WorldTourRecord Ranked(World w, Account a, WorldTourRecord r)
+		{
+			CarAttributes car = a.Car(a.User.Currentcar)?.Attributes ?? new CarAttributes();
+			int div = Math.Max(1, (int)w.Rule("WorldTourPointDiv")), need = Math.Max(1, (int)VConst(w, "fightRaceNeededTicket"));
+			r = With(r, "CharmPoint", (a.Girl(a.User.PassengerGirl)?.Familiarity ?? 0) / div,
+				"CarPoint", (car.AttribMaxSpd + car.AttribAcc + car.AttribStability + car.AttribDrift) / div,
+				"LeftTry", a.User.FightTicket / need, "TryCost", New<Cost>("Cash", (long)w.Rule("FightTicketCash") * need));
+			if (r.RankTier == 6)
+				return r;
+			int points = r.PvpPoint + r.CharmPoint + r.CarPoint, step = Math.Max(1, (int)w.Rule("WorldTourTierStep")), up = Math.Min(4, points / step);
+			return With(r, "RankTier", 5 - up, "RankTierGrade", 1 + (points - up * step) / Math.Max(1, (int)w.Rule("WorldTourGradePoint")));
+		}
+
+		/// <summary>
+		/// A world tour race run against the match's opponent: won or lost by the times (a withdrawal loses),
+		/// the match's rank points won or lost, its sponsor bonus paid on a win, the racer's start and drift
+		/// counts, a placement race counted, the race kept in the history.
+		/// </summary>
+		private static WorldTourRecord TourRace(World w, Account a, MsgBattleMatchResult match, MsgBattleStartAns start, MsgBattleResultReq m, bool win, RaceActionList record)
+		{
+			WorldTourRecord r = a.Rest.MyWorldTour;
+			RacerStat s = r.BackupRacerStat;
+			IList<RaceAction> acts = m.RaceAction.ActionList;
+			Func<RaceActionType, int> count = t => acts.Count(x => x.Action == (int)t);
+			CarAttributes opp = match.OpponentCarInfo.Attributes;
+			int bonus = win ? match.MatchReward.SponsorBonus : 0, points = win ? match.MatchReward.WinRacePoint : -Math.Min(r.PvpPoint, match.MatchReward.LoseRacePoint);
+			a.SetUser("Coin", a.User.Coin + bonus);
+			TourResult race = New<TourResult>("Result", win ? 1 : 2, "TourType", match.MatchTourType, "DeltaSponsorBonus", bonus, "DeltaPvpPoint", points,
+				"OppUserId", match.OpponentUserInfo, "OpponentRankTier", match.OpponentRecord.RankTier,
+				"OpponentCarInfo", With(match.OpponentCarInfo, "Attributes", With(opp, "Total", opp.AttribMaxSpd + opp.AttribAcc + opp.AttribStability + opp.AttribDrift)),
+				"Visit", match.MatchTourType == 2 ? null : New<VisitInfo>("UserInfo", New<UserInfo>("Charname", match.OpponentUserInfo.Charname)),
+				"TourDate", World.Now, "MyCarInfo", a.Car(a.User.Currentcar), "MyActionlist", record, "MyTimeRecord", m.TimeRecord,
+				"OppActionlist", New<RaceActionList>("Action", start.OpponentAction.ActionList
+					.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT)
+					.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count()))), "OppTimeRecord", m.OpponentTimeRecord);
+			bool placed = r.RankTier == 6 && r.RankTierGrade <= 1;
+			r = With(r, "PvpPoint", r.PvpPoint + points, "SponsorBonus", r.SponsorBonus + bonus, "WinCount", r.WinCount + (win ? 1 : 0),
+				"LoseCount", r.LoseCount + (win ? 0 : 1), "RankTier", placed ? 5 : r.RankTier, "RankTierGrade", r.RankTier == 6 ? r.RankTierGrade - 1 : r.RankTierGrade,
+				"BackupRacerStat", New<RacerStat>("StartCnt", s.StartCnt + 1, "PerfectStartCnt", s.PerfectStartCnt + Math.Min(1, count(RaceActionType.RAT_START_BOOST)),
+					"DriftActionCnt", s.DriftActionCnt + record.ActionList.Sum(x => x.Count), "MissCnt", s.MissCnt + count(RaceActionType.RAT_MISS_SHIFT),
+					"BadCnt", s.BadCnt + count(RaceActionType.RAT_BAD_SHIFT), "GoodCnt", s.GoodCnt + count(RaceActionType.RAT_GOOD_SHIFT),
+					"GreatCnt", s.GreatCnt + count(RaceActionType.RAT_GREAT_SHIFT), "PerfectCnt", s.PerfectCnt + count(RaceActionType.RAT_PERFECT_SHIFT)),
+				"TourHistory", New<TourHistory>("TourResult", new[] { race }.Concat(r.TourHistory.TourResultList), "Version", r.TourHistory.Version + 1));
+			a.Ghost = m.RaceAction;
+			a.Rest = With(a.Rest, "MyWorldTour", r = Ranked(w, a, r));
+			return r;
+		}
+
 		private static readonly HashSet<Type> beforeLogin = new HashSet<Type> {
 			typeof(MsgSyncTime), typeof(MsgJoinInReq), typeof(MsgSignInReq), typeof(MsgAuthReq), typeof(MsgLoginReq),
 			typeof(MsgReconnectReq), typeof(MsgReloginReq), typeof(MsgPrevLoginInfoReq), typeof(MsgPingAns) };
@@ -437,6 +522,7 @@ namespace GameServer
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				DayGifts gift = NewDay(w, n);
+				Tour(w, n);
 				o.Add(With(n.UserData(), "Daygift", gift));
 				break;
 			}
@@ -1105,9 +1191,10 @@ namespace GameServer
 					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				MsgBattleMatchResult match = m.RaceType == (int)EnumRaceType.WORLD_CHALLENGE ? c.Match : null;
 				// Won by the records: the player finished, before the opponent or with the opponent
 				// still on the track (no time); a hired driver's race is won as sent.
-				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && race != null && m.TimeRecord > 0
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && (race != null || match != null) && m.TimeRecord > 0
 					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
 				// The drift record: the count of each grade, the longest run of good or better, and the
 				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
@@ -1121,6 +1208,13 @@ namespace GameServer
 				RewardInfo reward = null;
 				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
 				int compensation = 0;
+				WorldTourRecord tour = null;
+				if (match != null) {
+					tour = TourRace(w, a, match, c.MatchRace, m, win, record);
+					int bonus = tour.TourHistory.GetTourResult(0).DeltaSponsorBonus;
+					delta = New<DeltaInfo>("Coin", bonus, "SponsorBonus", bonus, "Charexp", 0);
+					c.Match = null;
+				}
 				UserInfo user = a.User;
 				MyGirlInfo unlocked = null;
 				if (win && race != null) {
@@ -1149,14 +1243,15 @@ namespace GameServer
 				}
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
 					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
-					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Track", IfSet(race, "Track"),
+					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", match?.OpponentCarInfo ?? IfSet(race, "OpponentCarInfo"),
+					"Track", match == null ? IfSet(race, "Track") : IfSet(c.MatchRace, "Track"),
 					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
 					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
 					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
 					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
 					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
 					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
-					"PropertySet", a.Rest.PropertySet));
+					"PropertySet", a.Rest.PropertySet, "MyWorldTour", tour, "OpponentUserInfo", match?.OpponentUserInfo));
 				break;
 			}
 			case MsgRaceRewardReq m: {
@@ -1194,24 +1289,95 @@ namespace GameServer
 				break;
 			}
 			case MsgBattleMatchReq m: {
-				// Another account is the opponent; with none the match runs out at its end time.
-				Account b = w.Accounts.Values.Where(x => x != a && x.Cars.Count > 0).OrderBy(x => Guid.NewGuid()).FirstOrDefault();
+				// A battle takes the fight tickets; a new opponent in the same match (one found, not raced) its coin
+				Tour(w, a);
+				int need = (int)VConst(w, "fightRaceNeededTicket"), retry = (int)w.Rule("WorldTourRetryCoin");
+				bool again = c.Match != null;
+				if (again ? a.User.Coin < retry : a.User.FightTicket < need) {
+					o.Add(New<MsgBattleMatchAns>("Result", again ? (int)ResAck.Types.ResAckCode.INSUFFICIENT_COIN : Fail, "UserInfo", a.User));
+					break;
+				}
+				// The opponent: another account (raced as its last world tour race, a ghost) or a seeded racer
+				// (a bot), not the one found before, of my tier or else the nearest
+				int tier = a.Rest.MyWorldTour.RankTier;
+				KeyValuePair<MsgBattleMatchResult, RaceActionList> pick = w.Accounts.Values.Where(x => x != a && x.Cars.Count > 0).Select(x => {
+					Tour(w, x);
+					return new KeyValuePair<MsgBattleMatchResult, RaceActionList>(New<MsgBattleMatchResult>("OpponentUserInfo", x.User,
+						"OpponentRecord", x.Rest.MyWorldTour, "OpponentCarInfo", x.Car(x.User.Currentcar) ?? x.Cars[0], "MatchTourType", 0), x.Ghost);
+				}).Concat(w.Racers.Values.Select(x => new KeyValuePair<MsgBattleMatchResult, RaceActionList>(With(x, "MatchTourType", 2), null)))
+					.Where(x => !again || x.Key.OpponentUserInfo.Charname != c.Match.OpponentUserInfo.Charname)
+					.OrderBy(x => Math.Abs(x.Key.OpponentRecord.RankTier - tier)).ThenBy(x => Guid.NewGuid()).FirstOrDefault();
+				MsgBattleMatchResult opp = pick.Key;
+				if (opp == null) {
+					o.Add(New<MsgBattleMatchAns>("Result", Fail, "UserInfo", a.User));
+					break;
+				}
+				a.SetUser("Coin", a.User.Coin - (again ? retry : 0), "FightTicket", a.User.FightTicket - (again ? 0 : need));
+				a.Rest = With(a.Rest, "MyWorldTour", Ranked(w, a, a.Rest.MyWorldTour));
+				// A better tier (a lower number) is worth more points won and costs fewer lost
+				int diff = (tier - opp.OpponentRecord.RankTier) * (int)w.Rule("WorldTourTierPoint");
+				double at = World.Now + w.Rule("WorldTourStartTime");
+				c.Match = opp = With(opp, "BattleStartTime", at, "MatchReward", New<MatchReward>(
+					"SponsorBonus", (int)w.Rule("WorldTourSponsorBonus") * Math.Max(1, Grade(w, opp.OpponentCarInfo)),
+					"WinRacePoint", Math.Max(1, (int)w.Rule("WorldTourWinPoint") + diff), "LoseRacePoint", Math.Max(1, (int)w.Rule("WorldTourLosePoint") - diff)));
+				// The race, on one of the tracks of my races, starts at the start time
+				TrackInfo[] tracks = a.Zones.SelectMany(z => z.RaceList).Where(r => r.HasTrack).Select(r => r.Track).ToArray();
+				TrackInfo track = tracks.Length == 0 ? null : tracks[Draw.Next(tracks.Length)];
 				o.Add(New<MsgBattleMatchAns>("Result", 1, "MatchEndTime", World.Now + w.Rule("MatchTime"), "UserInfo", a.User,
-					"Track", w.Tracks.Values.FirstOrDefault()));
-				if (b != null)
-					o.Add(New<MsgBattleMatchResult>("OpponentUserInfo", b.User, "OpponentCarInfo", b.Car(b.User.Currentcar) ?? b.Cars[0],
-						"OpponentRecord", Opt(b.Rest.HasMyWorldTour, b.Rest.MyWorldTour), "BattleStartTime", World.Now + 3));
+					"Track", track, "RetryCost", New<Cost>("Coin", retry)));
+				o.Add(opp);
+				MsgBattleStartAns start = c.MatchRace = New<MsgBattleStartAns>("Result", OK, "RaceType", (int)EnumRaceType.WORLD_CHALLENGE, "UserInfo", a.User,
+					"MyCarInfo", a.Car(a.User.Currentcar), "Track", track, "OpponentCarInfo", opp.OpponentCarInfo, "OpponentName", opp.OpponentUserInfo.Charname,
+					"OpponentUserInfo", opp.OpponentUserInfo, "OpponentAction", pick.Value, "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
+					"NitroReadyNum", (int)w.Rule("RaceBoosters"));
+				c.MatchStart?.Dispose();
+				c.MatchStart = new Timer(_ => {
+					try {
+						c.Send(start);
+					} catch (IOException) {
+					} catch (ObjectDisposedException) {
+					}
+				}, null, (int)(w.Rule("WorldTourStartTime") * 1000), Timeout.Infinite);
 				break;
 			}
 			case MsgStopMatchReq m:
+				// The race to come is called off; the tickets stay spent
+				c.MatchStart?.Dispose();
+				c.Match = null;
 				o.Add(New<MsgStopMatchAns>("UserInfo", a.User, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
 				break;
 			case MsgOpenWorldTourReq m:
-				o.Add(New<MsgOpenWorldTourAns>("WorldTour", a.Rest.WorldTour, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
+				Tour(w, a);
+				o.Add(New<MsgOpenWorldTourAns>("WorldTour", a.Rest.WorldTour, "MyWorldTour", a.Rest.MyWorldTour,
+					"MyWorldTourResult", Opt(a.Rest.HasMyWorldTourResult, a.Rest.MyWorldTourResult), "WorldTourResult", Opt(a.Rest.HasMyWorldTourResult, a.Rest.WorldTourResult)));
 				break;
-			case MsgWorldTourRewardReq m:
-				o.Add(New<MsgWorldTourRewardAns>("UserInfo", a.User, "RewardInfo", Grant(a, w.Reward("worldtour"))));
+			case MsgWorldTourRewardReq m: {
+				// The last season's reward, once: a pre-season's free cash and coin (VConst FreeWorldTourReward*),
+				// else the rewards of S_BattleTable for the season (in their cycle) and the tier reached
+				RewardInfo r = null;
+				if (a.Rest.HasMyWorldTourResult) {
+					WorldTourResult season = a.Rest.WorldTourResult;
+					List<S_WorldTourReward> table = w.Table<S_BattleTable>().WorldTourRewardList.ToList();
+					int cycle = (season.Year * 12 + season.Month - 1) % Math.Max(1, table.Select(x => x.Season).DefaultIfEmpty(1).Max()) + 1;
+					List<CarInfo> cars = new List<CarInfo>();
+					List<ItemInfo> items = new List<ItemInfo>();
+					if (season.IsPreSeason)
+						a.SetUser("Cash", a.User.Cash + (long)VConst(w, "FreeWorldTourRewardCash"), "Coin", a.User.Coin + (long)VConst(w, "FreeWorldTourRewardCoin"));
+					else foreach (S_WorldTourReward x in table.Where(x => x.Season == cycle && x.Rank == a.Rest.MyWorldTourResult.RankTier)) {
+						S_Car car = w.Table<S_Cars>().CarList.FirstOrDefault(s => s.Id == x.Reward);
+						if (x.Rid == 2 || x.Rid == 3)
+							a.SetUser("Cash", a.User.Cash + (x.Rid == 2 ? x.Amount : 0), "Coin", a.User.Coin + (x.Rid == 3 ? x.Amount : 0));
+						else if (car != null)
+							cars.Add(NewCar(a, car, null));
+						else
+							items.AddRange(Give(w, a, x.Reward, x.Amount));
+					}
+					a.Rest = a.Rest.ToBuilder().ClearMyWorldTourResult().ClearWorldTourResult().Build();
+					r = New<RewardInfo>("UserInfo", a.User, "CarInfo", cars, "ItemInfo", items);
+				}
+				o.Add(New<MsgWorldTourRewardAns>("UserInfo", a.User, "RewardInfo", r));
 				break;
+			}
 			case MsgGetWRaceInfoReq m:
 				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", a.Rest.WraceSet, "MyWRaceRec", a.Rest.MyWRaceRec));
 				break;

@@ -141,6 +141,11 @@ namespace GameServer
 		public Account Account;
 		/// <summary>The girl and the place (0: none) of the date in progress.</summary>
 		public int DateGirl, DatePlace;
+		/// <summary>The world tour opponent found and the race against it (its track, the opponent's race to
+		/// drive by), until the race is run or the match stopped, and the timer that starts the race.</summary>
+		public MsgBattleMatchResult Match;
+		public MsgBattleStartAns MatchRace;
+		public Timer MatchStart;
 
 		public Connection(World world, TcpClient client)
 		{

@@ -117,6 +117,8 @@ namespace GameServer
 		public HashSet<string> Coupons = new HashSet<string>();
 		public double LastLogin;
 		public bool Recommended;
+		/// <summary>The actions of the account's last world tour race, which an opponent races against.</summary>
+		public RaceActionList Ghost;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);
 		public ItemInfo Item(long itemid) => Items.FirstOrDefault(i => i.Itemid == itemid);
@@ -179,6 +181,8 @@ namespace GameServer
 		public readonly Dictionary<string, double> Rules = new Dictionary<string, double>();
 		public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
 		public readonly Dictionary<int, TrackInfo> Tracks = new Dictionary<int, TrackInfo>();
+		/// <summary>The seeded world tour racers by name: user info, record and car, as a match result gives them.</summary>
+		public readonly Dictionary<string, MsgBattleMatchResult> Racers = new Dictionary<string, MsgBattleMatchResult>();
 
 		/// <summary>Seconds since 1970-01-01 08:00 UTC, the clock of Session.GetSystemTime.</summary>
 		public static double Now => (DateTime.UtcNow - new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc)).TotalSeconds;
@@ -189,8 +193,10 @@ namespace GameServer
 		/// seed.txt: one message a line, "path Field=value ..." (a value with spaces in quotes, a list
 		/// as a,b,c). The path starts with a table name, "user" (the user data of a new account),
 		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
-		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
-		/// the password Passwd once the file is read, its other values set on its user info).
+		/// amounts it adds), "rule" (numbers of the game's rules), "account.ID" (an account made with
+		/// the password Passwd once the file is read, its other values set on its user info;
+		/// "account.ID.Field ..." a field of the rest of its user data) or "racer.NAME" (a world tour
+		/// racer, the fields of its match result).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -201,7 +207,7 @@ namespace GameServer
 					w.Tables[name] = (IMessageLite)Activator.CreateInstance(t);
 			}
 			int n = 0;
-			List<KeyValuePair<string, Dictionary<string, string>>> accounts = new List<KeyValuePair<string, Dictionary<string, string>>>();
+			List<KeyValuePair<string[], Dictionary<string, string>>> accounts = new List<KeyValuePair<string[], Dictionary<string, string>>>();
 			foreach (string raw in File.ReadLines(file)) {
 				++n;
 				string line = raw.Trim();
@@ -223,7 +229,9 @@ namespace GameServer
 						foreach (KeyValuePair<string, string> kv in values)
 							w.Rules[kv.Key] = double.Parse(kv.Value, CultureInfo.InvariantCulture);
 					else if (path[0] == "account")
-						accounts.Add(new KeyValuePair<string, Dictionary<string, string>>(path[1], values));
+						accounts.Add(new KeyValuePair<string[], Dictionary<string, string>>(rest, values));
+					else if (path[0] == "racer")
+						w.Racers[path[1]] = (MsgBattleMatchResult)Msg.Apply(w.Racers.TryGetValue(path[1], out MsgBattleMatchResult r) ? r : new MsgBattleMatchResult(), rest.Skip(1).ToArray(), 0, values);
 					else {
 						if (!w.Tables.ContainsKey(path[0]))
 							w.Tables[path[0]] = (IMessageLite)Activator.CreateInstance(typeof(MsgDispatch).Assembly.GetType(path[0], true));
@@ -233,8 +241,13 @@ namespace GameServer
 					Console.Error.WriteLine(file + ":" + n + ": skipped: " + e.Message);
 				}
 			}
-			foreach (KeyValuePair<string, Dictionary<string, string>> acc in accounts) {
-				Account a = w.Join(acc.Key, acc.Value["Passwd"], acc.Key);
+			foreach (KeyValuePair<string[], Dictionary<string, string>> acc in accounts) {
+				if (acc.Key.Length > 1) {
+					Account b = w.Accounts[acc.Key[0]];
+					b.Rest = (MsgUserData)Msg.Apply(b.Rest, acc.Key.Skip(1).ToArray(), 0, acc.Value);
+					continue;
+				}
+				Account a = w.Join(acc.Key[0], acc.Value["Passwd"], acc.Key[0]);
 				acc.Value.Remove("Passwd");
 				a.User = (UserInfo)Msg.Apply(a.User, new string[0], 0, acc.Value);
 			}
