@@ -751,17 +751,28 @@ namespace GameServer
 				S_Item s = it == null ? null : ItemType(w, it.Itemtype);
 				S_StoreItem box = s == null || s.Category != (int)S_Item.Types.ITEM_CATEGORY.IC_GACHA ? null
 					: w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.Id.ToString() == s.Resources);
-				// A box needs the free part slots its store item names, as the inventory checks
-				if (it == null || Math.Max(1, it.StackNum) < n || box != null && box.PartSlotNeed > FreePartSlots(w, a)) {
+				// A gift goes to the girl asked, a familiarity gift (no girl asked) to the main girl
+				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid) ?? (s != null && s.Category == (int)S_Item.Types.ITEM_CATEGORY.IC_GIFT_NORMAL ? a.Girl(a.User.MainGirl) : null);
+				// A box needs the free part slots its store item names, as the inventory checks; an
+				// upgrade gift a girl whose limit is expanded, as the girl list shows them
+				if (it == null || Math.Max(1, it.StackNum) < n || box != null && box.PartSlotNeed > FreePartSlots(w, a)
+					|| s != null && s.Category == (int)S_Item.Types.ITEM_CATEGORY.IC_GIFT_GIRL_UPGRADE && (g == null || g.Rarity <= SGirl(w, g.Girlid).Rarity)) {
 					o.Add(New<MsgUseItemAns>("Result", Fail, "RequestedItem", m.Item));
 					break;
 				}
 				// What it does, as its static data says: a gift to a girl raises her familiarity, fuel
 				// (category 605) fills Param a use, a box gives the item group of its store item.
-				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
 				RewardInfo reward = null;
-				if (g != null)
+				object rating = null;
+				if (g != null) {
 					a.Put(g = With(g, "Familiarity", g.Familiarity + n * (int)w.Rule("GiftFamiliarity"), "DeltaFamiliarity", n * (int)w.Rule("GiftFamiliarity")));
+					// Her reaction (3 normal): the girl item its Resources names made for her 5, for
+					// anyone (GirlId 0, or none named) 3, for another girl 1
+					int made;
+					IMessageLite gi = int.TryParse(s?.Resources, out made) ? w.Entry("S_GirlTable", "GirlItemInfo", "Id", made) : null;
+					made = gi == null ? 0 : (int)Get(gi, "GirlId");
+					rating = made == 0 ? 3 : made == g.Girlid ? 5 : 1;
+				}
 				else if (s != null && s.Category == 605)
 					AddFuel(w, a, n * s.Param);
 				else if (box != null) {
@@ -776,7 +787,7 @@ namespace GameServer
 					a.Items.RemoveAll(x => x.Itemid == it.Itemid);
 				else
 					a.Put(it);
-				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", asked, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g, "RewardInfo", reward));
+				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", asked, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g, "RewardInfo", reward, "Rating", rating));
 				break;
 			}
 			case MsgSellGirlItemReq m: {

@@ -226,4 +226,22 @@ public class GirlTests : IClassFixture<ServerFixture>
 			Assert.Contains("messageLabel: girl_expansion_max_alert", player.Do("call SSFittingRoom.OnClickGirlExpansionMax", "frames 5"));
 		}
 	}
+
+	[Fact]
+	public void GivesHerRosesFromTheInventory()
+	{
+		// Ara's limit expanded: the girl list of the gift shows her
+		using (PlayerRun player = fixture.SignIn("girls-rose", a => a.Put(With(a.Girl(1), "Rarity", 2)))) {
+			player.Do("call SSMain.OnClickItemButton");
+			player.Until("sub-scene INVENTORY");
+			Assert.Contains("itemNameLabel: Rose", player.Do("call InvenItem.OnClick #3"));
+			Assert.Contains("GiftGirlCell(Clone)/girlNameLabel: Ara", player.Do("call SSInventory.OnClickUseItem", "frames 20"));
+			// Both of the stack
+			player.Do("call GiftGirlCell.OnClickSelect", "call StackGiftPopup.OnPressCountUp", "call StackGiftPopup.OnRelease", "call StackGiftPopup.OnClickOk");
+			player.Until("popup ExGiftToGirlPopup", "giftNameLabel: Rose", "textLabel: A rose, for me? I love it!");
+			Assert.Equal(20, Girl("girls-rose", 1).Familiarity);
+			Assert.DoesNotContain(fixture.World.Accounts["girls-rose"].Items, x => x.Itemtype == 47001);
+			Assert.DoesNotContain("popup ExGiftToGirlPopup", player.Do("call ScriptManager.OnClickNext", "frames 100"));
+		}
+	}
 }
