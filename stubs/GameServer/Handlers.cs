@@ -321,6 +321,9 @@ namespace GameServer
 			return off;
 		}
 
+		/// <summary>The track of a match's race: MatchTrack in the theme MatchTheme.</summary>
+		private static TrackInfo MatchTrack(World w) => New<TrackInfo>("TrackId", (int)w.Rule("MatchTrack"), "Thema", (int)w.Rule("MatchTheme"));
+
 		private static RaceInfo Race(Account a, int zoneid, int raceid)
 		{
 			RaceZoneInfo z = a.Zone(zoneid);
@@ -1105,9 +1108,11 @@ namespace GameServer
 					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				// A match's race (the world race's) is against the opponent of the match
+				MsgBattleMatchResult match = m.RaceType == (int)EnumRaceType.WORLD_CHALLENGE ? c.Match : null;
 				// Won by the records: the player finished, before the opponent or with the opponent
 				// still on the track (no time); a hired driver's race is won as sent.
-				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && race != null && m.TimeRecord > 0
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && (race != null || match != null) && m.TimeRecord > 0
 					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
 				// The drift record: the count of each grade, the longest run of good or better, and the
 				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
@@ -1147,9 +1152,26 @@ namespace GameServer
 						a.Rest = With(a.Rest, "Ggraph", With(a.Rest.Ggraph, "Gnode", a.Rest.Ggraph.GnodeList.Select(n => n.GirlInfo.Girlid == unlocked.Girlid ? node : n)));
 					}
 				}
+				WorldTourRecord tour = null;
+				if (match != null) {
+					// Counted once: a win or a loss and its rank points; a win's sponsor bonus paid in credit
+					MatchReward p = match.MatchReward;
+					tour = a.Rest.MyWorldTour;
+					tour = With(tour, "WinCount", tour.WinCount + (win ? 1 : 0), "LoseCount", tour.LoseCount + (win ? 0 : 1),
+						"PvpPoint", tour.PvpPoint + (win ? p.WinRacePoint : -p.LoseRacePoint), "SponsorBonus", tour.SponsorBonus + (win ? p.SponsorBonus : 0));
+					a.Rest = With(a.Rest, "MyWorldTour", tour);
+					delta = New<DeltaInfo>("Coin", win ? p.SponsorBonus : 0, "SponsorBonus", win ? p.SponsorBonus : 0);
+					a.SetUser("Coin", a.User.Coin + delta.Coin);
+					user = a.User;
+					c.Match = null;
+				}
+				// The race run to its end is the record the account's car replays as an opponent
+				if (!m.Withdraw)
+					a.Record = m.RaceAction;
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
-					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Track", IfSet(race, "Track"),
+					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward, "MyWorldTour", tour,
+					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", match != null ? match.OpponentCarInfo : IfSet(race, "OpponentCarInfo"),
+					"OpponentUserInfo", match?.OpponentUserInfo, "Track", match != null ? MatchTrack(w) : IfSet(race, "Track"),
 					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
 					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
 					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
@@ -1194,16 +1216,43 @@ namespace GameServer
 				break;
 			}
 			case MsgBattleMatchReq m: {
-				// Another account is the opponent; with none the match runs out at its end time.
-				Account b = w.Accounts.Values.Where(x => x != a && x.Cars.Count > 0).OrderBy(x => Guid.NewGuid()).FirstOrDefault();
-				o.Add(New<MsgBattleMatchAns>("Result", 1, "MatchEndTime", World.Now + w.Rule("MatchTime"), "UserInfo", a.User,
-					"Track", w.Tracks.Values.FirstOrDefault()));
-				if (b != null)
-					o.Add(New<MsgBattleMatchResult>("OpponentUserInfo", b.User, "OpponentCarInfo", b.Car(b.User.Currentcar) ?? b.Cars[0],
-						"OpponentRecord", Opt(b.Rest.HasMyWorldTour, b.Rest.MyWorldTour), "BattleStartTime", World.Now + 3));
+				// A search takes the fight tickets the world race asks for, a new opponent while the race
+				// waits for its start MatchRetryCoin credit. The opponent: the account nearest my level
+				// with a race record (the one last shown after the others); with none the match runs out
+				// at its end time. The race starts MatchCountdown seconds after the match.
+				bool again = c.Waiting;
+				int tickets = (int)VConst(w, "fightRaceNeededTicket"), coin = (int)w.Rule("MatchRetryCoin");
+				Result r = again ? (a.User.Coin < coin ? Result.E_INSUFFICIENT_COIN : Result.E_SUCCESS) : a.User.FightTicket < tickets ? Result.E_NORMAL : Result.E_SUCCESS;
+				if (r != Result.E_SUCCESS) {
+					o.Add(New<MsgBattleMatchAns>("Result", (int)r, "UserInfo", a.User));
+					break;
+				}
+				a.SetUser("Coin", a.User.Coin - (again ? coin : 0), "FightTicket", a.User.FightTicket - (again ? 0 : tickets));
+				o.Add(New<MsgBattleMatchAns>("Result", OK, "MatchEndTime", World.Now + w.Rule("MatchTime"), "RetryCost", New<Cost>("Coin", coin),
+					"UserInfo", a.User, "Track", MatchTrack(w)));
+				Account b = w.Accounts.Values.Where(x => x != a && x.Record != null && x.Cars.Count > 0).OrderBy(x => x == c.Opponent)
+					.ThenBy(x => Math.Abs(x.User.Charlevel - a.User.Charlevel)).ThenBy(x => x.Id, StringComparer.Ordinal).FirstOrDefault();
+				c.Cancel();
+				c.Match = null;
+				if (b == null)
+					break;
+				// The reward: a win pays MatchBonus credit a level of the opponent and MatchWinPoint rank
+				// points, a loss takes MatchLosePoint of those I have
+				c.Opponent = b;
+				c.Match = New<MsgBattleMatchResult>("OpponentUserInfo", b.User, "OpponentCarInfo", b.Car(b.User.Currentcar) ?? b.Cars[0],
+					"OpponentRecord", b.Rest.MyWorldTour, "MatchReward", New<MatchReward>("SponsorBonus", (int)w.Rule("MatchBonus") * b.User.Charlevel,
+						"WinRacePoint", (int)w.Rule("MatchWinPoint"), "LoseRacePoint", Math.Min((int)w.Rule("MatchLosePoint"), a.Rest.MyWorldTour.PvpPoint)),
+					"BattleStartTime", World.Now + w.Rule("MatchCountdown"));
+				o.Add(c.Match);
+				c.Later(w.Rule("MatchCountdown"), () => new List<IMessageLite> { New<MsgBattleStartAns>("Result", OK, "RaceType", (int)EnumRaceType.WORLD_CHALLENGE,
+					"UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar), "Track", MatchTrack(w), "OpponentCarInfo", c.Match.OpponentCarInfo,
+					"OpponentUserInfo", c.Match.OpponentUserInfo, "OpponentName", c.Match.OpponentUserInfo.Charname, "OpponentAction", c.Opponent.Record,
+					"Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl), "NitroReadyNum", (int)w.Rule("RaceBoosters")) });
 				break;
 			}
 			case MsgStopMatchReq m:
+				c.Cancel();
+				c.Match = null;
 				o.Add(New<MsgStopMatchAns>("UserInfo", a.User, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
 				break;
 			case MsgOpenWorldTourReq m:

@@ -141,6 +141,10 @@ namespace GameServer
 		public Account Account;
 		/// <summary>The girl and the place (0: none) of the date in progress.</summary>
 		public int DateGirl, DatePlace;
+		/// <summary>The match found (its opponent, whose record his car replays, and its reward), kept until its race's result.</summary>
+		public MsgBattleMatchResult Match;
+		public Account Opponent;
+		private Timer later;
 
 		public Connection(World world, TcpClient client)
 		{
@@ -191,6 +195,8 @@ namespace GameServer
 			} catch (Exception e) {
 				Console.Error.WriteLine(e);
 			} finally {
+				lock (world)
+					Cancel();
 				if (Account != null && Account.Online == this)
 					Account.Online = null;
 				client.Close();
@@ -227,6 +233,42 @@ namespace GameServer
 			}
 			foreach (IMessageLite a in answers)
 				Send(a);
+		}
+
+		/// <summary>Whether messages wait to be sent by Later.</summary>
+		public bool Waiting => later != null;
+
+		/// <summary>
+		/// Sends what answers gives (from the state then) after seconds, as the server does on its own (a
+		/// match's race starts at its time), unless Cancel comes first; one such wait at a time. Called,
+		/// and answers made, under the world's lock.
+		/// </summary>
+		public void Later(double seconds, Func<List<IMessageLite>> answers)
+		{
+			Cancel();
+			Timer t = null;
+			t = later = new Timer(_ => {
+				List<IMessageLite> o;
+				lock (world) {
+					if (later != t)
+						return;
+					later = null;
+					o = answers();
+				}
+				try {
+					foreach (IMessageLite m in o)
+						Send(m);
+				} catch (IOException) {
+				} catch (ObjectDisposedException) {
+				}
+			}, null, TimeSpan.FromSeconds(Math.Max(0, seconds)), Timeout.InfiniteTimeSpan);
+		}
+
+		public void Cancel()
+		{
+			if (later != null)
+				later.Dispose();
+			later = null;
 		}
 
 		/// <summary>A frame as PBConn.SendMsgOfTag writes it: tag, size, MsgHead (no bytes), body.</summary>

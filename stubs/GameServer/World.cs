@@ -117,6 +117,8 @@ namespace GameServer
 		public HashSet<string> Coupons = new HashSet<string>();
 		public double LastLogin;
 		public bool Recommended;
+		/// <summary>The actions of its last race run to the end, which its car replays as a match's opponent (none: never raced).</summary>
+		public RaceActionList Record;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);
 		public ItemInfo Item(long itemid) => Items.FirstOrDefault(i => i.Itemid == itemid);
@@ -190,7 +192,8 @@ namespace GameServer
 		/// as a,b,c). The path starts with a table name, "user" (the user data of a new account),
 		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
 		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
-		/// the password Passwd once the file is read, its other values set on its user info).
+		/// the password Passwd once the file is read, its other values set on its user info; "account.ID.Action"
+		/// adds an action to the record of its last race).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -201,7 +204,7 @@ namespace GameServer
 					w.Tables[name] = (IMessageLite)Activator.CreateInstance(t);
 			}
 			int n = 0;
-			List<KeyValuePair<string, Dictionary<string, string>>> accounts = new List<KeyValuePair<string, Dictionary<string, string>>>();
+			List<KeyValuePair<string[], Dictionary<string, string>>> accounts = new List<KeyValuePair<string[], Dictionary<string, string>>>();
 			foreach (string raw in File.ReadLines(file)) {
 				++n;
 				string line = raw.Trim();
@@ -223,7 +226,7 @@ namespace GameServer
 						foreach (KeyValuePair<string, string> kv in values)
 							w.Rules[kv.Key] = double.Parse(kv.Value, CultureInfo.InvariantCulture);
 					else if (path[0] == "account")
-						accounts.Add(new KeyValuePair<string, Dictionary<string, string>>(path[1], values));
+						accounts.Add(new KeyValuePair<string[], Dictionary<string, string>>(path, values));
 					else {
 						if (!w.Tables.ContainsKey(path[0]))
 							w.Tables[path[0]] = (IMessageLite)Activator.CreateInstance(typeof(MsgDispatch).Assembly.GetType(path[0], true));
@@ -233,8 +236,13 @@ namespace GameServer
 					Console.Error.WriteLine(file + ":" + n + ": skipped: " + e.Message);
 				}
 			}
-			foreach (KeyValuePair<string, Dictionary<string, string>> acc in accounts) {
-				Account a = w.Join(acc.Key, acc.Value["Passwd"], acc.Key);
+			foreach (KeyValuePair<string[], Dictionary<string, string>> acc in accounts) {
+				if (acc.Key.Length > 2) {
+					Account r = w.Accounts[acc.Key[1]];
+					r.Record = (RaceActionList)Msg.Apply(r.Record ?? new RaceActionList(), acc.Key.Skip(2).ToArray(), 0, acc.Value);
+					continue;
+				}
+				Account a = w.Join(acc.Key[1], acc.Value["Passwd"], acc.Key[1]);
 				acc.Value.Remove("Passwd");
 				a.User = (UserInfo)Msg.Apply(a.User, new string[0], 0, acc.Value);
 			}
