@@ -118,8 +118,8 @@ public class BattleMapInfoWindow : MonoBehaviour
     [SerializeField] private UILabel costLabel2;
 
     private UIGirl unlockGirl;
-    private int zoneID;
-    private RaceInfo raceInfo;
+    protected int zoneID;
+    protected RaceInfo raceInfo;
     private SSBattleMap battleMap;
     private bool bCallSubdriver;
 
@@ -1338,7 +1338,7 @@ public class BattleMapInfoWindow : MonoBehaviour
         }
     }
 
-    private void OnClickStart()
+    protected virtual void OnClickStart()
     {
         bool TRUE = true;
 
@@ -1623,7 +1623,7 @@ public class BattleMapInfoWindow : MonoBehaviour
 
     private void StartRace(RaceInfo raceInfo)
     {
-        EnumRaceType raceType = EnumRaceType.NORMAL_RACE;
+        EnumRaceType raceType = SSEventRace.IsEventRace(zoneID) ? EnumRaceType.EVENT_CHALLENGE : EnumRaceType.NORMAL_RACE;
 
         // The info window is closed before the tutorial branches, so an early return from them
         // still leaves the map without this window.

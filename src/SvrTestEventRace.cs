@@ -285,7 +285,9 @@ public class SvrTestEventRace : SubType
 			RaceInfo raceInfo = GetRaceInfo(currentRaceCell.GetIndex());
 			if (raceZoneInfo != null && raceInfo != null)
 			{
-				// Race type 6 is sent as a fixed value for this screen.
+				// Race type 6 is sent as a fixed value for this screen. The race's result comes back to the
+				// event map of this zone, as after a race started from the event list.
+				SSEventRace.selectedZoneId = raceZoneInfo.ZoneId;
 				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(6).SetZoneId(raceZoneInfo.ZoneId).SetBattleId(raceInfo.RaceId).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10.0f, delegate(){GameData.Instance.NetworkTimeout(false);});
 			}

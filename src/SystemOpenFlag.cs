@@ -5,5 +5,5 @@ public enum SystemOpenFlag : long
 {
 	BATTLE_RACE = 1 << 0,
 	MAIN_BATTLE_TUTORIAL = 1 << 1,
-	EVENT_RACE = 1 << 2,
+	EVENT_RACE = 1 << 12,
 }

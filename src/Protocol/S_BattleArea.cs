@@ -31,8 +31,8 @@ public sealed class S_BattleArea : PBMessage<S_BattleArea, S_BattleArea.Builder>
 	{
 		public enum EnumBattleType
 		{
-			EVENT = 0,
-			Event = 1,
+			EVENT = 2,
+			Event = EVENT,
 		}
 	}
 

@@ -76,7 +76,7 @@ namespace GameServer
 		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
 		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
 		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
-		/// mail when it is full.
+		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets.
 		/// </summary>
 		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
 		{
@@ -97,8 +97,11 @@ namespace GameServer
 			foreach (KeyValuePair<int, int> p in got) {
 				S_Car car = p.Key < 20000 ? w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == p.Key) : null;
 				bool coin = p.Key == (int)InsideEnums.ITEM_CATEGORY.COIN;
+				S_Item ticket = ItemType(w, p.Key);
 				if (coin || p.Key == (int)InsideEnums.ITEM_CATEGORY.CASH)
 					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
+				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER)
+					a.SetUser("EventRaceTicket", a.User.EventRaceTicket + p.Value * Math.Max(1, ticket.Param));
 				else if (car != null && a.Cars.Count < a.User.GarageSize)
 					cars.Add(NewCar(a, car, null));
 				else if (car != null)
@@ -207,6 +210,9 @@ namespace GameServer
 				SetProp(a, With(Prop(a, "DQUEST"), "Nvalue", 1, "Tvalue", (day + 1) * 86400));
 				foreach (string n in DailySteps)
 					SetProp(a, With(Prop(a, n), "Nvalue", 0));
+				// The event races' tries of the day start again
+				foreach (RaceZoneInfo z in w.NewUser.RaceZones.RaceZoneList.Where(z => z.LeftTryCount > 0 && a.Zone(z.ZoneId) != null))
+					a.Put(With(a.Zone(z.ZoneId), "LeftTryCount", z.LeftTryCount));
 				if (a.Rest.HasEventdata)
 					a.Rest = With(a.Rest, "Eventdata", New<EventDatas>("EventData", a.Rest.Eventdata.EventDataList.Select(e => With(e, "EventTime", (day + 1) * 86400))));
 			}
@@ -341,6 +347,22 @@ namespace GameServer
 			return z;
 		}
 
+		/// <summary>
+		/// The event zones on the server's clock: each one's rewards by its points (the S_EventRaceReward
+		/// of its area, state 1 when reached); a zone whose time has passed closes (time 0, "ready" to the
+		/// game) with the rewards it reached waiting to be received.
+		/// </summary>
+		private static void Events(World w, Account a)
+		{
+			foreach (RaceZoneInfo z in a.Zones.Where(x => x.HasExpireTime).ToList()) {
+				RaceZoneInfo e = With(z, "RewardInfo", w.Table<S_BattleTable>().EventRaceRewardList.Where(r => r.ZoneId == z.ZoneId + 50000)
+					.Select(r => New<EventRaceRewardInfo>("RewardId", r.RewardId, "State", r.Point <= z.CurrentPoint ? 1 : 0)));
+				if (z.ExpireTime > 0 && z.ExpireTime <= World.Now)
+					e = With(e, "ExpireTime", 0.0, "RewardToReceive", e.RewardInfoList.Where(r => r.State == 1));
+				a.Put(e);
+			}
+		}
+
 		private static Account Find(World w, FriendInfo f)
 		{
 			Account b;
@@ -437,6 +459,7 @@ namespace GameServer
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				DayGifts gift = NewDay(w, n);
+				Events(w, n);
 				o.Add(With(n.UserData(), "Daygift", gift));
 				break;
 			}
@@ -1091,6 +1114,17 @@ namespace GameServer
 					o.Add(New<MsgBattleStartAns>("Result", (int)Result.E_NO_OIL));
 					break;
 				}
+				// An event race: its zone open, a try left today and its tickets, all taken at the start
+				RaceZoneInfo ez = m.RaceType == (int)EnumRaceType.EVENT_CHALLENGE ? a.Zone(m.ZoneId) : null;
+				int tickets = ez == null ? 0 : ((S_BattleArea)w.Entry("S_BattleTable", "BattleArea", "Id", m.ZoneId + 50000))?.NeedTicket ?? 0;
+				if (ez != null && (ez.ExpireTime <= World.Now || ez.LeftTryCount <= 0 || a.User.EventRaceTicket < tickets)) {
+					o.Add(New<MsgBattleStartAns>("Result", (int)(a.User.EventRaceTicket < tickets ? EnumResult.EVENT_RACE_NOT_ENOUGH_TICKET : EnumResult.EVENT_RACE_TODAY_END)));
+					break;
+				}
+				if (ez != null) {
+					a.SetUser("EventRaceTicket", a.User.EventRaceTicket - tickets);
+					a.Put(With(ez, "LeftTryCount", ez.LeftTryCount - 1));
+				}
 				UseFuel(w, a, need);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
@@ -1137,6 +1171,8 @@ namespace GameServer
 					z = Clear(a, m.ZoneId, race);
 					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
 					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
+					Events(w, a);
+					z = a.Zone(m.ZoneId);
 					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", delta.Charexp);
 					// A race for a girl unlocks her: she joins (state 7, unlocked) and her node is
 					// checked
@@ -1178,17 +1214,24 @@ namespace GameServer
 			}
 			case MsgBattleClearReq m:
 				Clear(a, m.ZoneId, Race(a, m.ZoneId, m.RaceId));
+				Events(w, a);
 				o.Add(New<MsgBattleClearAns>("UserInfo", a.User, "RaceZoneList", One(a.Zone(m.ZoneId))));
 				break;
 			case MsgRefreshEventRaceReq m:
+				Events(w, a);
 				o.Add(New<MsgRefreshEventRaceAns>("UpdateData", New<UpdateData>("UserInfo", a.User, "RaceZone", a.Zones)));
 				break;
 			case MsgEventRaceRewardReq m: {
+				// The rewards waiting in a closed zone, each given once: their items and amounts in the table
 				RaceZoneInfo z = a.Zone(m.ZoneId);
 				RewardInfo r = null;
-				if (z != null && z.ClearCount > 0) {
-					r = Grant(a, w.Reward("eventrace"));
-					a.Put(z = With(z, "ClearCount", 0));
+				if (z != null && z.RewardToReceiveCount > 0) {
+					List<ItemInfo> items = new List<ItemInfo>();
+					foreach (S_EventRaceReward t in z.RewardToReceiveList.Select(x => w.Table<S_BattleTable>().EventRaceRewardList.FirstOrDefault(t => t.ZoneId == m.ZoneId + 50000 && t.RewardId == x.RewardId)))
+						for (int i = 0; t != null && i < t.ItemIdList.Count; i++)
+							Reward(a, t.ItemIdList[i], t.AmountList[i], items);
+					a.Put(z = With(z, "RewardToReceive", new EventRaceRewardInfo[0]));
+					r = New<RewardInfo>("ItemInfo", items, "UserInfo", a.User);
 				}
 				o.Add(New<MsgEventRaceRewardAns>("UserInfo", a.User, "RewardInfo", r, "RaceZoneList", One(z)));
 				break;

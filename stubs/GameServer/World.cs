@@ -290,7 +290,9 @@ namespace GameServer
 				Id = id, Passwd = passwd, AuthString = NewToken(),
 				User = Msg.With(u.UserInfo, "Charname", name),
 				Cars = u.Cars.CarInfoList.ToList(), Items = u.Items.ItemInfoList.ToList(),
-				Girls = u.MyGirls.MyGirlInfoList.ToList(), Zones = u.RaceZones.RaceZoneList.ToList(),
+				Girls = u.MyGirls.MyGirlInfoList.ToList(),
+				// An event zone's ExpireTime in the seed counts from the join too
+				Zones = u.RaceZones.RaceZoneList.Select(z => z.ExpireTime == 0 ? z : Msg.With(z, "ExpireTime", Now + z.ExpireTime)).ToList(),
 				GirlItems = u.GirlItems.GirlItemInfoList.ToList(), Mails = u.MailBox.MailList.ToList(),
 				// A spot sale's ExipreTime in the seed counts from the join
 				Rest = Msg.With(u, "SpotSale", u.SpotSaleList.Select(x => Msg.With(x, "ExipreTime", Now + x.ExipreTime))),
