@@ -54,6 +54,7 @@ public class HUD : MonoBehaviour
 	public float distanceBarLength = 400f;
 	public GameObject girlCutIn;
 	public GameObject girlSmileCutIn;
+	public GameObject rankPanel;
 
 	private GameObject buttonCallbackTarget;
 	private float boosterCharge;
@@ -127,6 +128,8 @@ public class HUD : MonoBehaviour
 		SetRaceTimeLabel(0, 0f);
 		Show(girlCutIn, false);
 		Show(girlSmileCutIn, false);
+		// A solo race (time attack) has no opponent to rank against
+		Show(rankPanel, !BattleManager.Instance.IsSoloRace);
 	}
 
 	public void SetBooster(int count)
@@ -351,7 +354,7 @@ public class HUD : MonoBehaviour
 			MsgBattleStartAns start = GameData.Instance.battleStart;
 			if (choice == 1)
 			{
-				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(start.RaceType).SetZoneId(start.ZoneId).SetBattleId(start.BattleId).Build());
+				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(start.RaceType).SetZoneId(start.ZoneId).SetBattleId(start.BattleId).SetWRaceId(start.WRaceId).SetBuffFlag(start.BuffFlag).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });
 			}
 			else if (choice == 2)

@@ -8,12 +8,12 @@ public sealed class RacePreset : PBMessage<RacePreset, RacePreset.Builder>
 	{
 		public enum PresetType
 		{
-			betaNormal = 0,
-			betaJunior = 1,
-			betaBeginner = 2,
-			betaExpert = 3,
-			betaMaster = 4,
-			betaChampion = 5,
+			betaNormal = 11,
+			betaJunior = 21,
+			betaBeginner = 31,
+			betaExpert = 41,
+			betaMaster = 51,
+			betaChampion = 61,
 		}
 	}
 

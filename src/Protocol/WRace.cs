@@ -15,25 +15,27 @@ public sealed class WRace : PBMessage<WRace, WRace.Builder>
 
 	public static class Types
 	{
+		// The league ids, from 1; the older names are aliases of a value after its first name, the one
+		// ToString gives (the text keys "weeklyrace_1_rookie" ...)
 		public enum EnumWRaceType
 		{
-			beginner = 0,
-			junior = 1,
-			normal = 2,
-			expert = 3,
-			master = 4,
-			champion = 5,
-			WRACE_B = 6,
-			WRACE_BP = 7,
-			WRACE_P = 8,
-			WRACE_PA = 9,
-			WRACE_INFINITE = 10,
-			WRACE1_ROOKIE = 11,
-			WRACE2_INOOB = 12,
-			WRACE3_LEGEND = 13,
-			WRACE4_BEGIN_ADVENTURE = 14,
-			WRACE5_CHALLENGE_WORLD = 15,
-			WRACE6_CLEAR_ALL = 16,
+			WRACE1_ROOKIE = 1,
+			beginner = 1,
+			WRACE_B = 1,
+			WRACE2_INOOB = 2,
+			junior = 2,
+			WRACE_BP = 2,
+			WRACE3_LEGEND = 3,
+			normal = 3,
+			WRACE_P = 3,
+			WRACE4_BEGIN_ADVENTURE = 4,
+			expert = 4,
+			WRACE_PA = 4,
+			WRACE5_CHALLENGE_WORLD = 5,
+			master = 5,
+			WRACE6_CLEAR_ALL = 6,
+			champion = 6,
+			WRACE_INFINITE = 6,
 		}
 	}
 

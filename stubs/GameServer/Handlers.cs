@@ -341,6 +341,69 @@ namespace GameServer
 			return z;
 		}
 
+		// The weekly race: this week's leagues and their rounds are the seed's (user.WraceSet), each
+		// account's records its own (MyWRaceRec: the best time of a race id), ranked over the accounts
+
+		/// <summary>
+		/// The week now (a week the rule WRaceWeek, in seconds): once one has ended, the ranking of its
+		/// records becomes each racer's result, its reward waiting, and the records start again.
+		/// </summary>
+		private static void Week(World w)
+		{
+			if (w.WRaceEnd > World.Now)
+				return;
+			if (w.WRaceEnd > 0) {
+				WRaceSet last = Ranking(w);
+				Dictionary<Account, MyWRaceRec> places = w.Accounts.Values.Where(x => x.Rest.MyWRaceRec.MyRankCount > 0).ToDictionary(a => a, a => Mine(w, a));
+				foreach (KeyValuePair<Account, MyWRaceRec> p in places)
+					p.Key.Rest = With(p.Key.Rest, "WraceResult", last, "MyWRaceResult", p.Value, "MyWRaceRec", new MyWRaceRec());
+			}
+			double week = Math.Max(1, w.Rule("WRaceWeek"));
+			w.WSeason = (int)Math.Floor(World.Now / week);
+			w.WRaceEnd = (w.WSeason + 1) * week;
+		}
+
+		/// <summary>The records of a race id, the fastest first.</summary>
+		private static List<KeyValuePair<Account, float>> Times(World w, int id) =>
+			w.Accounts.Values.SelectMany(a => a.Rest.MyWRaceRec.MyRankList.Where(r => r.WRaceId == id).Select(r => new KeyValuePair<Account, float>(a, r.TimeRecord)))
+				.OrderBy(t => t.Value).ToList();
+
+		/// <summary>This week's races, each with its ranking.</summary>
+		private static WRaceSet Ranking(World w) =>
+			New<WRaceSet>("EndDate", w.WRaceEnd, "WSeasonId", w.WSeason, "WRace", w.NewUser.WraceSet.WRaceList.Select(r => With(r, "WSeasonId", w.WSeason,
+				"Rank", Times(w, r.WRaceId).Select((t, i) => New<WRank>("UserName", t.Key.User.Charname, "TimeRecord", t.Value, "Rank", i + 1, "Visit", Visit(t.Key))))));
+
+		/// <summary>An account's place in each race of the week (a race it has no record of: the race id alone).</summary>
+		private static MyWRaceRec Mine(World w, Account a) =>
+			New<MyWRaceRec>("MyRank", w.NewUser.WraceSet.WRaceList.Select(r => {
+				List<KeyValuePair<Account, float>> times = Times(w, r.WRaceId);
+				int i = times.FindIndex(t => t.Key == a);
+				return i < 0 ? New<MyWRank>("WRaceId", r.WRaceId)
+					: New<MyWRank>("WRaceId", r.WRaceId, "TimeRecord", times[i].Value, "Rank", i + 1, "RankPercent", (i + 1f) / times.Count);
+			}));
+
+		/// <summary>Keeps a better time of a race id; once every round of a league (id league*10+round) has a
+		/// time, the league's record is their sum.</summary>
+		private static void Record(World w, Account a, int id, float time)
+		{
+			List<MyWRank> recs = a.Rest.MyWRaceRec.MyRankList.ToList();
+			MyWRank old = recs.FirstOrDefault(r => r.WRaceId == id);
+			if (old != null && old.TimeRecord <= time)
+				return;
+			recs.Remove(old);
+			recs.Add(New<MyWRank>("WRaceId", id, "TimeRecord", time));
+			WRace league = w.NewUser.WraceSet.WRaceList.FirstOrDefault(r => r.WRaceChildList.Contains(id));
+			if (league != null) {
+				List<MyWRank> rounds = recs.Where(r => league.WRaceChildList.Contains(r.WRaceId)).ToList();
+				recs.RemoveAll(r => r.WRaceId == league.WRaceId);
+				if (rounds.Count == league.Cnt)
+					recs.Add(New<MyWRank>("WRaceId", league.WRaceId, "TimeRecord", rounds.Sum(r => r.TimeRecord)));
+			}
+			a.Rest = With(a.Rest, "MyWRaceRec", New<MyWRaceRec>("MyRank", recs));
+		}
+
+		private static VisitInfo Visit(Account b) => New<VisitInfo>("UserInfo", New<UserInfo>("Charname", b.User.Charname));
+
 		private static Account Find(World w, FriendInfo f)
 		{
 			Account b;
@@ -353,7 +416,7 @@ namespace GameServer
 			return New<FriendInfo>("UserId", New<UserId>("Charid", b.Id), "Charlevel", b.User.Charlevel, "Charname", b.User.Charname,
 				"CarInfo", b.Car(b.User.Currentcar), "MainGirl", b.User.MainGirl, "LastLoginTime", b.LastLogin,
 				"TotalFamiliarity", b.Girls.Sum(g => g.Familiarity), "GiftCoolTime", me.GiftTime.TryGetValue(b.Id, out t) ? t : 0.0,
-				"State", b.Online != null ? 1 : 0, "Visit", New<VisitInfo>("UserInfo", New<UserInfo>("Charname", b.User.Charname)));
+				"State", b.Online != null ? 1 : 0, "Visit", Visit(b));
 		}
 
 		/// <summary>The gifts given today: the count starts again each day.</summary>
@@ -437,7 +500,8 @@ namespace GameServer
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				DayGifts gift = NewDay(w, n);
-				o.Add(With(n.UserData(), "Daygift", gift));
+				Week(w);
+				o.Add(With(n.UserData(), "Daygift", gift, "WraceSet", Ranking(w), "MyWRaceRec", Mine(w, n)));
 				break;
 			}
 			case MsgReconnectReq m: {
@@ -633,10 +697,14 @@ namespace GameServer
 				o.Add(New<MsgDisassembleCarAns>("RemovedCarID", m.CarIDList, "ItemInfo", items));
 				break;
 			}
-			case MsgChangeRacePresetReq m:
-				a.Rest = With(a.Rest, "RacePresetSet", m.RacePresetSet);
-				o.Add(New<MsgChangeRacePresetAns>("RacePresetSet", m.RacePresetSet));
+			case MsgChangeRacePresetReq m: {
+				// The presets sent take the places of those of their types (the game keeps the others)
+				HashSet<int> types = new HashSet<int>(m.RacePresetSet.RacePresetList.Select(p => p.PresetType));
+				a.Rest = With(a.Rest, "RacePresetSet", Take(With(a.Rest.RacePresetSet, "RacePreset", a.Rest.RacePresetSet.RacePresetList.Where(p => !types.Contains(p.PresetType))
+					.Concat(m.RacePresetSet.RacePresetList)), m.RacePresetSet, "RacePresetNormal1Name", "RacePresetNormal2Name", "RacePresetNormal3Name"));
+				o.Add(New<MsgChangeRacePresetAns>("RacePresetSet", a.Rest.RacePresetSet));
 				break;
+			}
 
 			// Parts and items
 			case MsgEquipPartsReq m: {
@@ -1083,6 +1151,26 @@ namespace GameServer
 			}
 
 			// Races
+			case MsgBattleStartReq m when m.RaceType == (int)EnumRaceType.WEEKLY_CHALLENGE: {
+				// A weekly race: its round's track against the clock (race mode 2), in the car and with the
+				// girl of its league's setting (preset league*10+1, a round's its own id); it takes the versus
+				// tickets and the coin of the buffs chosen (flag bits 1, 2, 4)
+				Week(w);
+				WRace r = w.NewUser.WraceSet.WRaceList.FirstOrDefault(x => x.WRaceId == m.WRaceId);
+				RacePreset p = a.Rest.RacePresetSet.RacePresetList.LastOrDefault(x => x.PresetType == (m.WRaceId < 10 ? m.WRaceId * 10 + 1 : m.WRaceId));
+				CarInfo car = p == null ? null : a.Car(p.Carid);
+				int tickets = (int)VConst(w, "fightRaceNeededTicket");
+				long coin = new[] { "raceBuffPreventMissCoin", "raceBuffGoodUpgradeCoin", "raceBuffGoodChainBoostCoin" }.Where((n, i) => (m.BuffFlag & 1 << i) != 0).Sum(n => (long)VConst(w, n));
+				if (r == null || car == null || a.User.FightTicket < tickets || !a.Pay(0, coin)) {
+					o.Add(New<MsgError>("ErrorCode", Fail, "ErrorText", "The weekly race can't start"));
+					break;
+				}
+				a.SetUser("FightTicket", a.User.FightTicket - tickets);
+				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", car,
+					"RaceInfo", New<RaceInfo>("RaceMode", (int)RaceInfo.Types.EnumRaceMode.TIME_ATTACK, "TimeLimit", w.Rule("WRaceTimeLimit"), "Track", r.Track),
+					"Track", r.Track, "Passenger", p.Girlid > 0 ? (object)p.Girlid : null, "NitroReadyNum", (int)w.Rule("RaceBoosters")));
+				break;
+			}
 			case MsgBattleStartReq m: {
 				// The race takes the fuel the car burns (CarInfo.FuelConsume, one at least).
 				CarInfo mine = a.Car(a.User.Currentcar);
@@ -1105,10 +1193,16 @@ namespace GameServer
 					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				// A weekly race is one of this week's (its time a record)
+				bool weekly = m.RaceType == (int)EnumRaceType.WEEKLY_CHALLENGE && w.NewUser.WraceSet.WRaceList.Any(r => r.WRaceId == m.WRaceId);
 				// Won by the records: the player finished, before the opponent or with the opponent
 				// still on the track (no time); a hired driver's race is won as sent.
-				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && race != null && m.TimeRecord > 0
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && (race != null || weekly) && m.TimeRecord > 0
 					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
+				if (weekly && win) {
+					Week(w);
+					Record(w, a, m.WRaceId, (float)m.TimeRecord);
+				}
 				// The drift record: the count of each grade, the longest run of good or better, and the
 				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
 				List<RaceAction> shifts = m.RaceAction.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
@@ -1156,7 +1250,7 @@ namespace GameServer
 					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
 					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
 					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
-					"PropertySet", a.Rest.PropertySet));
+					"PropertySet", a.Rest.PropertySet, "WraceSet", weekly ? Ranking(w) : null, "MyWRaceRec", weekly ? Mine(w, a) : null));
 				break;
 			}
 			case MsgRaceRewardReq m: {
@@ -1213,11 +1307,29 @@ namespace GameServer
 				o.Add(New<MsgWorldTourRewardAns>("UserInfo", a.User, "RewardInfo", Grant(a, w.Reward("worldtour"))));
 				break;
 			case MsgGetWRaceInfoReq m:
-				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", a.Rest.WraceSet, "MyWRaceRec", a.Rest.MyWRaceRec));
+				Week(w);
+				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", Ranking(w), "MyWRaceRec", Mine(w, a)));
 				break;
-			case MsgWRaceRewardReq m:
-				o.Add(New<MsgWRaceRewardAns>("UserInfo", a.User, "RewardInfo", Grant(a, w.Reward("wrace"))));
+			case MsgWRaceRewardReq m: {
+				// Last week's reward, once: for each race of the result, the rewards of the table for that
+				// week (the season's place in the table's weeks), the race and the rank reached (the entries
+				// of the highest rank not below it)
+				RewardInfo reward = null;
+				if (a.Rest.HasWraceResult && a.Rest.WraceResult.WSeasonId == m.WSeasonId) {
+					List<S_WeeklyRaceReward> table = w.Table<S_BattleTable>().WeeklyRaceRewardList.ToList();
+					int week = m.WSeasonId % table.Select(x => x.Week).DefaultIfEmpty(1).Max() + 1;
+					List<ItemInfo> items = new List<ItemInfo>();
+					foreach (MyWRank mine in a.Rest.MyWRaceResult.MyRankList.Where(x => x.HasRank)) {
+						List<S_WeeklyRaceReward> rows = table.Where(x => x.Week == week && x.WRaceId == mine.WRaceId && x.Rank <= mine.Rank).ToList();
+						foreach (S_WeeklyRaceReward x in rows.Where(x => x.Rank == rows.Max(y => y.Rank)))
+							Reward(a, x.Reward, x.Amount, items);
+					}
+					a.Rest = a.Rest.ToBuilder().ClearWraceResult().ClearMyWRaceResult().Build();
+					reward = New<RewardInfo>("UserInfo", a.User, "ItemInfo", items);
+				}
+				o.Add(New<MsgWRaceRewardAns>("UserInfo", a.User, "RewardInfo", reward));
 				break;
+			}
 			case MsgUploadTrackReq m:
 				w.Tracks[m.Track.TrackId] = m.Track;
 				o.Add(new MsgUploadTrackAns());

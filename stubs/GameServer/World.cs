@@ -179,6 +179,9 @@ namespace GameServer
 		public readonly Dictionary<string, double> Rules = new Dictionary<string, double>();
 		public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
 		public readonly Dictionary<int, TrackInfo> Tracks = new Dictionary<int, TrackInfo>();
+		/// <summary>The weekly race's week: its season (WSeasonId) and the time it ends (0 before the first look at it).</summary>
+		public int WSeason;
+		public double WRaceEnd;
 
 		/// <summary>Seconds since 1970-01-01 08:00 UTC, the clock of Session.GetSystemTime.</summary>
 		public static double Now => (DateTime.UtcNow - new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc)).TotalSeconds;
