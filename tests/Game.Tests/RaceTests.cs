@@ -16,7 +16,7 @@ public class RaceTests : IClassFixture<ServerFixture>
 	/// that the needle stands in the start window at the start, a booster just before the bend, the
 	/// drift pressed where the bend begins and released where it ends, the other booster after it.
 	/// </summary>
-	private static readonly string[] Well = {
+	internal static readonly string[] Well = {
 		"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
 		"frames 624", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
 		"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",

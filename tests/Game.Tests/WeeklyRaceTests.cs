@@ -45,9 +45,7 @@ public class WeeklyRaceTests : IClassFixture<ServerFixture>
 			player.Until("scene Battle", "playerPerformancePopup/performanceLabel: 480");
 			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation");
 			if (well)
-				player.Do("frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
-					"frames 624", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
-					"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true");
+				player.Do(RaceTests.Well);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
 			player.Do("call BS_RESULT.OnClickOk");
 			player.Until("sub-scene WEEKLY_RACE", "WeeklyRaceRankingCell(Clone)/nameLabel: " + id);
