@@ -1,9 +1,7 @@
 // Stand-in for the game's server: the answer to each request the game sends, built from the state.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using Google.ProtocolBuffers;
 using static GameServer.Msg;
 
@@ -78,7 +76,7 @@ namespace GameServer
 		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
 		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
 		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
-		/// mail when it is full.
+		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets.
 		/// </summary>
 		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
 		{
@@ -99,8 +97,11 @@ namespace GameServer
 			foreach (KeyValuePair<int, int> p in got) {
 				S_Car car = p.Key < 20000 ? w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == p.Key) : null;
 				bool coin = p.Key == (int)InsideEnums.ITEM_CATEGORY.COIN;
+				S_Item ticket = ItemType(w, p.Key);
 				if (coin || p.Key == (int)InsideEnums.ITEM_CATEGORY.CASH)
 					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
+				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER)
+					a.SetUser("EventRaceTicket", a.User.EventRaceTicket + p.Value * Math.Max(1, ticket.Param));
 				else if (car != null && a.Cars.Count < a.User.GarageSize)
 					cars.Add(NewCar(a, car, null));
 				else if (car != null)
@@ -209,6 +210,9 @@ namespace GameServer
 				SetProp(a, With(Prop(a, "DQUEST"), "Nvalue", 1, "Tvalue", (day + 1) * 86400));
 				foreach (string n in DailySteps)
 					SetProp(a, With(Prop(a, n), "Nvalue", 0));
+				// The event races' tries of the day start again
+				foreach (RaceZoneInfo z in w.NewUser.RaceZones.RaceZoneList.Where(z => z.LeftTryCount > 0 && a.Zone(z.ZoneId) != null))
+					a.Put(With(a.Zone(z.ZoneId), "LeftTryCount", z.LeftTryCount));
 				if (a.Rest.HasEventdata)
 					a.Rest = With(a.Rest, "Eventdata", New<EventDatas>("EventData", a.Rest.Eventdata.EventDataList.Select(e => With(e, "EventTime", (day + 1) * 86400))));
 			}
@@ -323,6 +327,9 @@ namespace GameServer
 			return off;
 		}
 
+		/// <summary>The track of a match's race: MatchTrack in the theme MatchTheme.</summary>
+		private static TrackInfo MatchTrack(World w) => New<TrackInfo>("TrackId", (int)w.Rule("MatchTrack"), "Thema", (int)w.Rule("MatchTheme"));
+
 		private static RaceInfo Race(Account a, int zoneid, int raceid)
 		{
 			RaceZoneInfo z = a.Zone(zoneid);
@@ -343,6 +350,85 @@ namespace GameServer
 			return z;
 		}
 
+		/// <summary>
+		/// The event zones on the server's clock: each one's rewards by its points (the S_EventRaceReward
+		/// of its area, state 1 when reached); a zone whose time has passed closes (time 0, "ready" to the
+		/// game) with the rewards it reached waiting to be received.
+		/// </summary>
+		private static void Events(World w, Account a)
+		{
+			foreach (RaceZoneInfo z in a.Zones.Where(x => x.HasExpireTime).ToList()) {
+				RaceZoneInfo e = With(z, "RewardInfo", w.Table<S_BattleTable>().EventRaceRewardList.Where(r => r.ZoneId == z.ZoneId + 50000)
+					.Select(r => New<EventRaceRewardInfo>("RewardId", r.RewardId, "State", r.Point <= z.CurrentPoint ? 1 : 0)));
+				if (z.ExpireTime > 0 && z.ExpireTime <= World.Now)
+					e = With(e, "ExpireTime", 0.0, "RewardToReceive", e.RewardInfoList.Where(r => r.State == 1));
+				a.Put(e);
+			}
+		}
+
+		// The weekly race: this week's leagues and their rounds are the seed's (user.WraceSet), each
+		// account's records its own (MyWRaceRec: the best time of a race id), ranked over the accounts
+
+		/// <summary>
+		/// The week now (a week the rule WRaceWeek, in seconds): once one has ended, the ranking of its
+		/// records becomes each racer's result, its reward waiting, and the records start again.
+		/// </summary>
+		private static void Week(World w)
+		{
+			if (w.WRaceEnd > World.Now)
+				return;
+			if (w.WRaceEnd > 0) {
+				WRaceSet last = Ranking(w);
+				Dictionary<Account, MyWRaceRec> places = w.Accounts.Values.Where(x => x.Rest.MyWRaceRec.MyRankCount > 0).ToDictionary(a => a, a => Mine(w, a));
+				foreach (KeyValuePair<Account, MyWRaceRec> p in places)
+					p.Key.Rest = With(p.Key.Rest, "WraceResult", last, "MyWRaceResult", p.Value, "MyWRaceRec", new MyWRaceRec());
+			}
+			double week = Math.Max(1, w.Rule("WRaceWeek"));
+			w.WSeason = (int)Math.Floor(World.Now / week);
+			w.WRaceEnd = (w.WSeason + 1) * week;
+		}
+
+		/// <summary>The records of a race id, the fastest first.</summary>
+		private static List<KeyValuePair<Account, float>> Times(World w, int id) =>
+			w.Accounts.Values.SelectMany(a => a.Rest.MyWRaceRec.MyRankList.Where(r => r.WRaceId == id).Select(r => new KeyValuePair<Account, float>(a, r.TimeRecord)))
+				.OrderBy(t => t.Value).ToList();
+
+		/// <summary>This week's races, each with its ranking.</summary>
+		private static WRaceSet Ranking(World w) =>
+			New<WRaceSet>("EndDate", w.WRaceEnd, "WSeasonId", w.WSeason, "WRace", w.NewUser.WraceSet.WRaceList.Select(r => With(r, "WSeasonId", w.WSeason,
+				"Rank", Times(w, r.WRaceId).Select((t, i) => New<WRank>("UserName", t.Key.User.Charname, "TimeRecord", t.Value, "Rank", i + 1, "Visit", Visit(t.Key))))));
+
+		/// <summary>An account's place in each race of the week (a race it has no record of: the race id alone).</summary>
+		private static MyWRaceRec Mine(World w, Account a) =>
+			New<MyWRaceRec>("MyRank", w.NewUser.WraceSet.WRaceList.Select(r => {
+				List<KeyValuePair<Account, float>> times = Times(w, r.WRaceId);
+				int i = times.FindIndex(t => t.Key == a);
+				return i < 0 ? New<MyWRank>("WRaceId", r.WRaceId)
+					: New<MyWRank>("WRaceId", r.WRaceId, "TimeRecord", times[i].Value, "Rank", i + 1, "RankPercent", (i + 1f) / times.Count);
+			}));
+
+		/// <summary>Keeps a better time of a race id; once every round of a league (id league*10+round) has a
+		/// time, the league's record is their sum.</summary>
+		private static void Record(World w, Account a, int id, float time)
+		{
+			List<MyWRank> recs = a.Rest.MyWRaceRec.MyRankList.ToList();
+			MyWRank old = recs.FirstOrDefault(r => r.WRaceId == id);
+			if (old != null && old.TimeRecord <= time)
+				return;
+			recs.Remove(old);
+			recs.Add(New<MyWRank>("WRaceId", id, "TimeRecord", time));
+			WRace league = w.NewUser.WraceSet.WRaceList.FirstOrDefault(r => r.WRaceChildList.Contains(id));
+			if (league != null) {
+				List<MyWRank> rounds = recs.Where(r => league.WRaceChildList.Contains(r.WRaceId)).ToList();
+				recs.RemoveAll(r => r.WRaceId == league.WRaceId);
+				if (rounds.Count == league.Cnt)
+					recs.Add(New<MyWRank>("WRaceId", league.WRaceId, "TimeRecord", rounds.Sum(r => r.TimeRecord)));
+			}
+			a.Rest = With(a.Rest, "MyWRaceRec", New<MyWRaceRec>("MyRank", recs));
+		}
+
+		private static VisitInfo Visit(Account b) => New<VisitInfo>("UserInfo", New<UserInfo>("Charname", b.User.Charname));
+
 		private static Account Find(World w, FriendInfo f)
 		{
 			Account b;
@@ -355,7 +441,7 @@ namespace GameServer
 			return New<FriendInfo>("UserId", New<UserId>("Charid", b.Id), "Charlevel", b.User.Charlevel, "Charname", b.User.Charname,
 				"CarInfo", b.Car(b.User.Currentcar), "MainGirl", b.User.MainGirl, "LastLoginTime", b.LastLogin,
 				"TotalFamiliarity", b.Girls.Sum(g => g.Familiarity), "GiftCoolTime", me.GiftTime.TryGetValue(b.Id, out t) ? t : 0.0,
-				"State", b.Online != null ? 1 : 0, "Visit", New<VisitInfo>("UserInfo", New<UserInfo>("Charname", b.User.Charname)));
+				"State", b.Online != null ? 1 : 0, "Visit", Visit(b));
 		}
 
 		/// <summary>The gifts given today: the count starts again each day.</summary>
@@ -378,8 +464,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The account's world tour of this season: a record of an earlier season with races becomes the
-		/// result whose reward waits (WorldTourResult, MyWorldTourResult) and a new record starts unranked;
-		/// on a new day the fight tickets fill up to the day's free ones.
+		/// result whose reward waits (WorldTourResult, MyWorldTourResult) and a new record starts unranked
+		/// (a seeded racer's record, of no season yet, is kept).
 		/// </summary>
 		private static void Tour(World w, Account a)
 		{
@@ -387,17 +473,12 @@ namespace GameServer
 			WorldTourInfo season = New<WorldTourInfo>("IsPreSeason", w.Rule("WorldTourPreSeason") > 0 ? (object)true : null, "Month", now.Month,
 				"Year", now.Year, "Season", 1, "SeasonId", now.Year * 12 + now.Month - 1, "EndDate", (int)(World.Now + (month.AddMonths(1) - now).TotalSeconds));
 			WorldTourRecord r = a.Rest.MyWorldTour;
-			if (!a.Rest.HasMyWorldTour || a.Rest.WorldTour.SeasonId != season.SeasonId) {
+			if (!a.Rest.HasMyWorldTour || a.Rest.HasWorldTour && a.Rest.WorldTour.SeasonId != season.SeasonId) {
 				WorldTourInfo old = a.Rest.WorldTour;
 				if (r.WinCount + r.LoseCount > 0)
 					a.Rest = With(a.Rest, "MyWorldTourResult", r, "WorldTourResult", New<WorldTourResult>("IsPreSeason", Opt(old.HasIsPreSeason, old.IsPreSeason),
 						"Month", old.Month, "Year", old.Year, "Season", old.Season));
 				r = New<WorldTourRecord>("RankTier", 6, "RankTierGrade", (int)w.Rule("WorldTourPlacement"));
-			}
-			double day = Math.Floor(World.Now / 86400);
-			if (Prop(a, "FIGHT_TICKET").Tvalue < day) {
-				SetProp(a, With(Prop(a, "FIGHT_TICKET"), "Tvalue", day));
-				a.SetUser("FightTicket", Math.Max(a.User.FightTicket, (int)VConst(w, "fightRaceDailyFreeTicket")));
 			}
 			a.Rest = With(a.Rest, "WorldTour", season, "MyWorldTour", Ranked(w, a, r));
 		}
@@ -426,7 +507,7 @@ namespace GameServer
 		/// the match's rank points won or lost, its sponsor bonus paid on a win, the racer's start and drift
 		/// counts, a placement race counted, the race kept in the history.
 		/// </summary>
-		private static WorldTourRecord TourRace(World w, Account a, MsgBattleMatchResult match, MsgBattleStartAns start, MsgBattleResultReq m, bool win, RaceActionList record)
+		private static WorldTourRecord TourRace(World w, Account a, MsgBattleMatchResult match, RaceActionList opponent, MsgBattleResultReq m, bool win, RaceActionList record)
 		{
 			WorldTourRecord r = a.Rest.MyWorldTour;
 			RacerStat s = r.BackupRacerStat;
@@ -440,7 +521,7 @@ namespace GameServer
 				"OpponentCarInfo", With(match.OpponentCarInfo, "Attributes", With(opp, "Total", opp.AttribMaxSpd + opp.AttribAcc + opp.AttribStability + opp.AttribDrift)),
 				"Visit", match.MatchTourType == 2 ? null : New<VisitInfo>("UserInfo", New<UserInfo>("Charname", match.OpponentUserInfo.Charname)),
 				"TourDate", World.Now, "MyCarInfo", a.Car(a.User.Currentcar), "MyActionlist", record, "MyTimeRecord", m.TimeRecord,
-				"OppActionlist", New<RaceActionList>("Action", start.OpponentAction.ActionList
+				"OppActionlist", New<RaceActionList>("Action", opponent.ActionList
 					.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT)
 					.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count()))), "OppTimeRecord", m.OpponentTimeRecord);
 			bool placed = r.RankTier == 6 && r.RankTierGrade <= 1;
@@ -451,7 +532,6 @@ namespace GameServer
 					"BadCnt", s.BadCnt + count(RaceActionType.RAT_BAD_SHIFT), "GoodCnt", s.GoodCnt + count(RaceActionType.RAT_GOOD_SHIFT),
 					"GreatCnt", s.GreatCnt + count(RaceActionType.RAT_GREAT_SHIFT), "PerfectCnt", s.PerfectCnt + count(RaceActionType.RAT_PERFECT_SHIFT)),
 				"TourHistory", New<TourHistory>("TourResult", new[] { race }.Concat(r.TourHistory.TourResultList), "Version", r.TourHistory.Version + 1));
-			a.Ghost = m.RaceAction;
 			a.Rest = With(a.Rest, "MyWorldTour", r = Ranked(w, a, r));
 			return r;
 		}
@@ -522,8 +602,10 @@ namespace GameServer
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				DayGifts gift = NewDay(w, n);
+				Events(w, n);
+				Week(w);
 				Tour(w, n);
-				o.Add(With(n.UserData(), "Daygift", gift));
+				o.Add(With(n.UserData(), "Daygift", gift, "WraceSet", Ranking(w), "MyWRaceRec", Mine(w, n)));
 				break;
 			}
 			case MsgReconnectReq m: {
@@ -719,10 +801,14 @@ namespace GameServer
 				o.Add(New<MsgDisassembleCarAns>("RemovedCarID", m.CarIDList, "ItemInfo", items));
 				break;
 			}
-			case MsgChangeRacePresetReq m:
-				a.Rest = With(a.Rest, "RacePresetSet", m.RacePresetSet);
-				o.Add(New<MsgChangeRacePresetAns>("RacePresetSet", m.RacePresetSet));
+			case MsgChangeRacePresetReq m: {
+				// The presets sent take the places of those of their types (the game keeps the others)
+				HashSet<int> types = new HashSet<int>(m.RacePresetSet.RacePresetList.Select(p => p.PresetType));
+				a.Rest = With(a.Rest, "RacePresetSet", Take(With(a.Rest.RacePresetSet, "RacePreset", a.Rest.RacePresetSet.RacePresetList.Where(p => !types.Contains(p.PresetType))
+					.Concat(m.RacePresetSet.RacePresetList)), m.RacePresetSet, "RacePresetNormal1Name", "RacePresetNormal2Name", "RacePresetNormal3Name"));
+				o.Add(New<MsgChangeRacePresetAns>("RacePresetSet", a.Rest.RacePresetSet));
 				break;
+			}
 
 			// Parts and items
 			case MsgEquipPartsReq m: {
@@ -837,17 +923,28 @@ namespace GameServer
 				S_Item s = it == null ? null : ItemType(w, it.Itemtype);
 				S_StoreItem box = s == null || s.Category != (int)S_Item.Types.ITEM_CATEGORY.IC_GACHA ? null
 					: w.Table<S_ItemTable>().StoreItemList.FirstOrDefault(x => x.Id.ToString() == s.Resources);
-				// A box needs the free part slots its store item names, as the inventory checks
-				if (it == null || Math.Max(1, it.StackNum) < n || box != null && box.PartSlotNeed > FreePartSlots(w, a)) {
+				// A gift goes to the girl asked, a familiarity gift (no girl asked) to the main girl
+				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid) ?? (s != null && s.Category == (int)S_Item.Types.ITEM_CATEGORY.IC_GIFT_NORMAL ? a.Girl(a.User.MainGirl) : null);
+				// A box needs the free part slots its store item names, as the inventory checks; an
+				// upgrade gift a girl whose limit is expanded, as the girl list shows them
+				if (it == null || Math.Max(1, it.StackNum) < n || box != null && box.PartSlotNeed > FreePartSlots(w, a)
+					|| s != null && s.Category == (int)S_Item.Types.ITEM_CATEGORY.IC_GIFT_GIRL_UPGRADE && (g == null || g.Rarity <= SGirl(w, g.Girlid).Rarity)) {
 					o.Add(New<MsgUseItemAns>("Result", Fail, "RequestedItem", m.Item));
 					break;
 				}
 				// What it does, as its static data says: a gift to a girl raises her familiarity, fuel
 				// (category 605) fills Param a use, a box gives the item group of its store item.
-				MyGirlInfo g = a.Girl(m.GirlInfo.Girlid);
 				RewardInfo reward = null;
-				if (g != null)
+				object rating = null;
+				if (g != null) {
 					a.Put(g = With(g, "Familiarity", g.Familiarity + n * (int)w.Rule("GiftFamiliarity"), "DeltaFamiliarity", n * (int)w.Rule("GiftFamiliarity")));
+					// Her reaction (3 normal): the girl item its Resources names made for her 5, for
+					// anyone (GirlId 0, or none named) 3, for another girl 1
+					int made;
+					IMessageLite gi = int.TryParse(s?.Resources, out made) ? w.Entry("S_GirlTable", "GirlItemInfo", "Id", made) : null;
+					made = gi == null ? 0 : (int)Get(gi, "GirlId");
+					rating = made == 0 ? 3 : made == g.Girlid ? 5 : 1;
+				}
 				else if (s != null && s.Category == 605)
 					AddFuel(w, a, n * s.Param);
 				else if (box != null) {
@@ -862,7 +959,7 @@ namespace GameServer
 					a.Items.RemoveAll(x => x.Itemid == it.Itemid);
 				else
 					a.Put(it);
-				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", asked, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g, "RewardInfo", reward));
+				o.Add(New<MsgUseItemAns>("Result", OK, "RequestedItem", asked, "ItemInfo", new[] { it }, "UserInfo", a.User, "GirlInfo", g, "RewardInfo", reward, "Rating", rating));
 				break;
 			}
 			case MsgSellGirlItemReq m: {
@@ -1169,6 +1266,26 @@ namespace GameServer
 			}
 
 			// Races
+			case MsgBattleStartReq m when m.RaceType == (int)EnumRaceType.WEEKLY_CHALLENGE: {
+				// A weekly race: its round's track against the clock (race mode 2), in the car and with the
+				// girl of its league's setting (preset league*10+1, a round's its own id); it takes the versus
+				// tickets and the coin of the buffs chosen (flag bits 1, 2, 4)
+				Week(w);
+				WRace r = w.NewUser.WraceSet.WRaceList.FirstOrDefault(x => x.WRaceId == m.WRaceId);
+				RacePreset p = a.Rest.RacePresetSet.RacePresetList.LastOrDefault(x => x.PresetType == (m.WRaceId < 10 ? m.WRaceId * 10 + 1 : m.WRaceId));
+				CarInfo car = p == null ? null : a.Car(p.Carid);
+				int tickets = (int)VConst(w, "fightRaceNeededTicket");
+				long coin = new[] { "raceBuffPreventMissCoin", "raceBuffGoodUpgradeCoin", "raceBuffGoodChainBoostCoin" }.Where((n, i) => (m.BuffFlag & 1 << i) != 0).Sum(n => (long)VConst(w, n));
+				if (r == null || car == null || a.User.FightTicket < tickets || !a.Pay(0, coin)) {
+					o.Add(New<MsgError>("ErrorCode", Fail, "ErrorText", "The weekly race can't start"));
+					break;
+				}
+				a.SetUser("FightTicket", a.User.FightTicket - tickets);
+				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", car,
+					"RaceInfo", New<RaceInfo>("RaceMode", (int)RaceInfo.Types.EnumRaceMode.TIME_ATTACK, "TimeLimit", w.Rule("WRaceTimeLimit"), "Track", r.Track),
+					"Track", r.Track, "Passenger", p.Girlid > 0 ? (object)p.Girlid : null, "NitroReadyNum", (int)w.Rule("RaceBoosters")));
+				break;
+			}
 			case MsgBattleStartReq m: {
 				// The race takes the fuel the car burns (CarInfo.FuelConsume, one at least).
 				CarInfo mine = a.Car(a.User.Currentcar);
@@ -1176,6 +1293,17 @@ namespace GameServer
 				if (Fuel(w, a) < need) {
 					o.Add(New<MsgBattleStartAns>("Result", (int)Result.E_NO_OIL));
 					break;
+				}
+				// An event race: its zone open, a try left today and its tickets, all taken at the start
+				RaceZoneInfo ez = m.RaceType == (int)EnumRaceType.EVENT_CHALLENGE ? a.Zone(m.ZoneId) : null;
+				int tickets = ez == null ? 0 : ((S_BattleArea)w.Entry("S_BattleTable", "BattleArea", "Id", m.ZoneId + 50000))?.NeedTicket ?? 0;
+				if (ez != null && (ez.ExpireTime <= World.Now || ez.LeftTryCount <= 0 || a.User.EventRaceTicket < tickets)) {
+					o.Add(New<MsgBattleStartAns>("Result", (int)(a.User.EventRaceTicket < tickets ? EnumResult.EVENT_RACE_NOT_ENOUGH_TICKET : EnumResult.EVENT_RACE_TODAY_END)));
+					break;
+				}
+				if (ez != null) {
+					a.SetUser("EventRaceTicket", a.User.EventRaceTicket - tickets);
+					a.Put(With(ez, "LeftTryCount", ez.LeftTryCount - 1));
 				}
 				UseFuel(w, a, need);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
@@ -1191,11 +1319,18 @@ namespace GameServer
 					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
+				// A match's race (the world race's) is against the opponent of the match
 				MsgBattleMatchResult match = m.RaceType == (int)EnumRaceType.WORLD_CHALLENGE ? c.Match : null;
+				// A weekly race is one of this week's (its time a record)
+				bool weekly = m.RaceType == (int)EnumRaceType.WEEKLY_CHALLENGE && w.NewUser.WraceSet.WRaceList.Any(r => r.WRaceId == m.WRaceId);
 				// Won by the records: the player finished, before the opponent or with the opponent
 				// still on the track (no time); a hired driver's race is won as sent.
-				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && (race != null || match != null) && m.TimeRecord > 0
+				bool win = m.IsSubDriver ? m.IsPlayerWin : !m.Withdraw && (race != null || match != null || weekly) && m.TimeRecord > 0
 					&& (m.OpponentTimeRecord <= 0 || m.TimeRecord < m.OpponentTimeRecord);
+				if (weekly && win) {
+					Week(w);
+					Record(w, a, m.WRaceId, (float)m.TimeRecord);
+				}
 				// The drift record: the count of each grade, the longest run of good or better, and the
 				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
 				List<RaceAction> shifts = m.RaceAction.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
@@ -1208,13 +1343,6 @@ namespace GameServer
 				RewardInfo reward = null;
 				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
 				int compensation = 0;
-				WorldTourRecord tour = null;
-				if (match != null) {
-					tour = TourRace(w, a, match, c.MatchRace, m, win, record);
-					int bonus = tour.TourHistory.GetTourResult(0).DeltaSponsorBonus;
-					delta = New<DeltaInfo>("Coin", bonus, "SponsorBonus", bonus, "Charexp", 0);
-					c.Match = null;
-				}
 				UserInfo user = a.User;
 				MyGirlInfo unlocked = null;
 				if (win && race != null) {
@@ -1231,6 +1359,8 @@ namespace GameServer
 					z = Clear(a, m.ZoneId, race);
 					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
 					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
+					Events(w, a);
+					z = a.Zone(m.ZoneId);
 					reward = New<RewardInfo>("UserInfo", a.User, "Charexp", delta.Charexp);
 					// A race for a girl unlocks her: she joins (state 7, unlocked) and her node is
 					// checked
@@ -1241,17 +1371,29 @@ namespace GameServer
 						a.Rest = With(a.Rest, "Ggraph", With(a.Rest.Ggraph, "Gnode", a.Rest.Ggraph.GnodeList.Select(n => n.GirlInfo.Girlid == unlocked.Girlid ? node : n)));
 					}
 				}
+				WorldTourRecord tour = null;
+				if (match != null) {
+					// Counted once (see TourRace); a win's sponsor bonus paid in credit
+					tour = TourRace(w, a, match, c.Opponent.Record, m, win, record);
+					int bonus = tour.TourHistory.GetTourResult(0).DeltaSponsorBonus;
+					delta = New<DeltaInfo>("Coin", bonus, "SponsorBonus", bonus);
+					user = a.User;
+					c.Match = null;
+				}
+				// The race run to its end is the record the account's car replays as an opponent
+				if (!m.Withdraw)
+					a.Record = m.RaceAction;
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward,
-					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", match?.OpponentCarInfo ?? IfSet(race, "OpponentCarInfo"),
-					"Track", match == null ? IfSet(race, "Track") : IfSet(c.MatchRace, "Track"),
+					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward, "MyWorldTour", tour,
+					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", match != null ? match.OpponentCarInfo : IfSet(race, "OpponentCarInfo"),
+					"OpponentUserInfo", match?.OpponentUserInfo, "Track", match != null ? MatchTrack(w) : IfSet(race, "Track"),
 					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
 					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
 					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
 					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
 					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
 					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
-					"PropertySet", a.Rest.PropertySet, "MyWorldTour", tour, "OpponentUserInfo", match?.OpponentUserInfo));
+					"PropertySet", a.Rest.PropertySet, "WraceSet", weekly ? Ranking(w) : null, "MyWRaceRec", weekly ? Mine(w, a) : null));
 				break;
 			}
 			case MsgRaceRewardReq m: {
@@ -1273,76 +1415,69 @@ namespace GameServer
 			}
 			case MsgBattleClearReq m:
 				Clear(a, m.ZoneId, Race(a, m.ZoneId, m.RaceId));
+				Events(w, a);
 				o.Add(New<MsgBattleClearAns>("UserInfo", a.User, "RaceZoneList", One(a.Zone(m.ZoneId))));
 				break;
 			case MsgRefreshEventRaceReq m:
+				Events(w, a);
 				o.Add(New<MsgRefreshEventRaceAns>("UpdateData", New<UpdateData>("UserInfo", a.User, "RaceZone", a.Zones)));
 				break;
 			case MsgEventRaceRewardReq m: {
+				// The rewards waiting in a closed zone, each given once: their items and amounts in the table
 				RaceZoneInfo z = a.Zone(m.ZoneId);
 				RewardInfo r = null;
-				if (z != null && z.ClearCount > 0) {
-					r = Grant(a, w.Reward("eventrace"));
-					a.Put(z = With(z, "ClearCount", 0));
+				if (z != null && z.RewardToReceiveCount > 0) {
+					List<ItemInfo> items = new List<ItemInfo>();
+					foreach (S_EventRaceReward t in z.RewardToReceiveList.Select(x => w.Table<S_BattleTable>().EventRaceRewardList.FirstOrDefault(t => t.ZoneId == m.ZoneId + 50000 && t.RewardId == x.RewardId)))
+						for (int i = 0; t != null && i < t.ItemIdList.Count; i++)
+							Reward(a, t.ItemIdList[i], t.AmountList[i], items);
+					a.Put(z = With(z, "RewardToReceive", new EventRaceRewardInfo[0]));
+					r = New<RewardInfo>("ItemInfo", items, "UserInfo", a.User);
 				}
 				o.Add(New<MsgEventRaceRewardAns>("UserInfo", a.User, "RewardInfo", r, "RaceZoneList", One(z)));
 				break;
 			}
 			case MsgBattleMatchReq m: {
-				// A battle takes the fight tickets; a new opponent in the same match (one found, not raced) its coin
+				// A search takes the fight tickets the world race asks for, a new opponent while the race
+				// waits for its start MatchRetryCoin credit. The opponent: the account with a race record
+				// nearest my tier, then my level (the one last shown after the others); with none the match
+				// runs out at its end time. The race starts MatchCountdown seconds after the match.
+				bool again = c.Waiting;
 				Tour(w, a);
-				int need = (int)VConst(w, "fightRaceNeededTicket"), retry = (int)w.Rule("WorldTourRetryCoin");
-				bool again = c.Match != null;
-				if (again ? a.User.Coin < retry : a.User.FightTicket < need) {
-					o.Add(New<MsgBattleMatchAns>("Result", again ? (int)ResAck.Types.ResAckCode.INSUFFICIENT_COIN : Fail, "UserInfo", a.User));
+				int tickets = (int)VConst(w, "fightRaceNeededTicket"), coin = (int)w.Rule("MatchRetryCoin");
+				Result r = again ? (a.User.Coin < coin ? Result.E_INSUFFICIENT_COIN : Result.E_SUCCESS) : a.User.FightTicket < tickets ? Result.E_NORMAL : Result.E_SUCCESS;
+				if (r != Result.E_SUCCESS) {
+					o.Add(New<MsgBattleMatchAns>("Result", (int)r, "UserInfo", a.User));
 					break;
 				}
-				// The opponent: another account (raced as its last world tour race, a ghost) or a seeded racer
-				// (a bot), not the one found before, of my tier or else the nearest
-				int tier = a.Rest.MyWorldTour.RankTier;
-				KeyValuePair<MsgBattleMatchResult, RaceActionList> pick = w.Accounts.Values.Where(x => x != a && x.Cars.Count > 0).Select(x => {
-					Tour(w, x);
-					return new KeyValuePair<MsgBattleMatchResult, RaceActionList>(New<MsgBattleMatchResult>("OpponentUserInfo", x.User,
-						"OpponentRecord", x.Rest.MyWorldTour, "OpponentCarInfo", x.Car(x.User.Currentcar) ?? x.Cars[0], "MatchTourType", 0), x.Ghost);
-				}).Concat(w.Racers.Values.Select(x => new KeyValuePair<MsgBattleMatchResult, RaceActionList>(With(x, "MatchTourType", 2), null)))
-					.Where(x => !again || x.Key.OpponentUserInfo.Charname != c.Match.OpponentUserInfo.Charname)
-					.OrderBy(x => Math.Abs(x.Key.OpponentRecord.RankTier - tier)).ThenBy(x => Guid.NewGuid()).FirstOrDefault();
-				MsgBattleMatchResult opp = pick.Key;
-				if (opp == null) {
-					o.Add(New<MsgBattleMatchAns>("Result", Fail, "UserInfo", a.User));
-					break;
-				}
-				a.SetUser("Coin", a.User.Coin - (again ? retry : 0), "FightTicket", a.User.FightTicket - (again ? 0 : need));
+				a.SetUser("Coin", a.User.Coin - (again ? coin : 0), "FightTicket", a.User.FightTicket - (again ? 0 : tickets));
 				a.Rest = With(a.Rest, "MyWorldTour", Ranked(w, a, a.Rest.MyWorldTour));
-				// A better tier (a lower number) is worth more points won and costs fewer lost
-				int diff = (tier - opp.OpponentRecord.RankTier) * (int)w.Rule("WorldTourTierPoint");
-				double at = World.Now + w.Rule("WorldTourStartTime");
-				c.Match = opp = With(opp, "BattleStartTime", at, "MatchReward", New<MatchReward>(
-					"SponsorBonus", (int)w.Rule("WorldTourSponsorBonus") * Math.Max(1, Grade(w, opp.OpponentCarInfo)),
-					"WinRacePoint", Math.Max(1, (int)w.Rule("WorldTourWinPoint") + diff), "LoseRacePoint", Math.Max(1, (int)w.Rule("WorldTourLosePoint") - diff)));
-				// The race, on one of the tracks of my races, starts at the start time
-				TrackInfo[] tracks = a.Zones.SelectMany(z => z.RaceList).Where(r => r.HasTrack).Select(r => r.Track).ToArray();
-				TrackInfo track = tracks.Length == 0 ? null : tracks[Draw.Next(tracks.Length)];
-				o.Add(New<MsgBattleMatchAns>("Result", 1, "MatchEndTime", World.Now + w.Rule("MatchTime"), "UserInfo", a.User,
-					"Track", track, "RetryCost", New<Cost>("Coin", retry)));
-				o.Add(opp);
-				MsgBattleStartAns start = c.MatchRace = New<MsgBattleStartAns>("Result", OK, "RaceType", (int)EnumRaceType.WORLD_CHALLENGE, "UserInfo", a.User,
-					"MyCarInfo", a.Car(a.User.Currentcar), "Track", track, "OpponentCarInfo", opp.OpponentCarInfo, "OpponentName", opp.OpponentUserInfo.Charname,
-					"OpponentUserInfo", opp.OpponentUserInfo, "OpponentAction", pick.Value, "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
-					"NitroReadyNum", (int)w.Rule("RaceBoosters"));
-				c.MatchStart?.Dispose();
-				c.MatchStart = new Timer(_ => {
-					try {
-						c.Send(start);
-					} catch (IOException) {
-					} catch (ObjectDisposedException) {
-					}
-				}, null, (int)(w.Rule("WorldTourStartTime") * 1000), Timeout.Infinite);
+				o.Add(New<MsgBattleMatchAns>("Result", OK, "MatchEndTime", World.Now + w.Rule("MatchTime"), "RetryCost", New<Cost>("Coin", coin),
+					"UserInfo", a.User, "Track", MatchTrack(w)));
+				List<Account> racers = w.Accounts.Values.Where(x => x != a && x.Record != null && x.Cars.Count > 0).ToList();
+				racers.ForEach(x => Tour(w, x));
+				Account b = racers.OrderBy(x => x == c.Opponent).ThenBy(x => Math.Abs(x.Rest.MyWorldTour.RankTier - a.Rest.MyWorldTour.RankTier))
+					.ThenBy(x => Math.Abs(x.User.Charlevel - a.User.Charlevel)).ThenBy(x => x.Id, StringComparer.Ordinal).FirstOrDefault();
+				c.Cancel();
+				c.Match = null;
+				if (b == null)
+					break;
+				// The reward: a win pays MatchBonus credit a level of the opponent and MatchWinPoint rank
+				// points, a loss takes MatchLosePoint of those I have
+				c.Opponent = b;
+				c.Match = New<MsgBattleMatchResult>("OpponentUserInfo", b.User, "OpponentCarInfo", b.Car(b.User.Currentcar) ?? b.Cars[0],
+					"OpponentRecord", b.Rest.MyWorldTour, "MatchReward", New<MatchReward>("SponsorBonus", (int)w.Rule("MatchBonus") * b.User.Charlevel,
+						"WinRacePoint", (int)w.Rule("MatchWinPoint"), "LoseRacePoint", Math.Min((int)w.Rule("MatchLosePoint"), a.Rest.MyWorldTour.PvpPoint)),
+					"BattleStartTime", World.Now + w.Rule("MatchCountdown"));
+				o.Add(c.Match);
+				c.Later(w.Rule("MatchCountdown"), () => new List<IMessageLite> { New<MsgBattleStartAns>("Result", OK, "RaceType", (int)EnumRaceType.WORLD_CHALLENGE,
+					"UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar), "Track", MatchTrack(w), "OpponentCarInfo", c.Match.OpponentCarInfo,
+					"OpponentUserInfo", c.Match.OpponentUserInfo, "OpponentName", c.Match.OpponentUserInfo.Charname, "OpponentAction", c.Opponent.Record,
+					"Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl), "NitroReadyNum", (int)w.Rule("RaceBoosters")) });
 				break;
 			}
 			case MsgStopMatchReq m:
-				// The race to come is called off; the tickets stay spent
-				c.MatchStart?.Dispose();
+				c.Cancel();
 				c.Match = null;
 				o.Add(New<MsgStopMatchAns>("UserInfo", a.User, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
 				break;
@@ -1379,11 +1514,29 @@ namespace GameServer
 				break;
 			}
 			case MsgGetWRaceInfoReq m:
-				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", a.Rest.WraceSet, "MyWRaceRec", a.Rest.MyWRaceRec));
+				Week(w);
+				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", Ranking(w), "MyWRaceRec", Mine(w, a)));
 				break;
-			case MsgWRaceRewardReq m:
-				o.Add(New<MsgWRaceRewardAns>("UserInfo", a.User, "RewardInfo", Grant(a, w.Reward("wrace"))));
+			case MsgWRaceRewardReq m: {
+				// Last week's reward, once: for each race of the result, the rewards of the table for that
+				// week (the season's place in the table's weeks), the race and the rank reached (the entries
+				// of the highest rank not below it)
+				RewardInfo reward = null;
+				if (a.Rest.HasWraceResult && a.Rest.WraceResult.WSeasonId == m.WSeasonId) {
+					List<S_WeeklyRaceReward> table = w.Table<S_BattleTable>().WeeklyRaceRewardList.ToList();
+					int week = m.WSeasonId % table.Select(x => x.Week).DefaultIfEmpty(1).Max() + 1;
+					List<ItemInfo> items = new List<ItemInfo>();
+					foreach (MyWRank mine in a.Rest.MyWRaceResult.MyRankList.Where(x => x.HasRank)) {
+						List<S_WeeklyRaceReward> rows = table.Where(x => x.Week == week && x.WRaceId == mine.WRaceId && x.Rank <= mine.Rank).ToList();
+						foreach (S_WeeklyRaceReward x in rows.Where(x => x.Rank == rows.Max(y => y.Rank)))
+							Reward(a, x.Reward, x.Amount, items);
+					}
+					a.Rest = a.Rest.ToBuilder().ClearWraceResult().ClearMyWRaceResult().Build();
+					reward = New<RewardInfo>("UserInfo", a.User, "ItemInfo", items);
+				}
+				o.Add(New<MsgWRaceRewardAns>("UserInfo", a.User, "RewardInfo", reward));
 				break;
+			}
 			case MsgUploadTrackReq m:
 				w.Tracks[m.Track.TrackId] = m.Track;
 				o.Add(new MsgUploadTrackAns());

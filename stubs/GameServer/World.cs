@@ -117,8 +117,8 @@ namespace GameServer
 		public HashSet<string> Coupons = new HashSet<string>();
 		public double LastLogin;
 		public bool Recommended;
-		/// <summary>The actions of the account's last world tour race, which an opponent races against.</summary>
-		public RaceActionList Ghost;
+		/// <summary>The actions of its last race run to the end, which its car replays as a match's opponent (none: never raced).</summary>
+		public RaceActionList Record;
 
 		public CarInfo Car(int carid) => Cars.FirstOrDefault(c => c.Carid == carid);
 		public ItemInfo Item(long itemid) => Items.FirstOrDefault(i => i.Itemid == itemid);
@@ -181,8 +181,9 @@ namespace GameServer
 		public readonly Dictionary<string, double> Rules = new Dictionary<string, double>();
 		public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
 		public readonly Dictionary<int, TrackInfo> Tracks = new Dictionary<int, TrackInfo>();
-		/// <summary>The seeded world tour racers by name: user info, record and car, as a match result gives them.</summary>
-		public readonly Dictionary<string, MsgBattleMatchResult> Racers = new Dictionary<string, MsgBattleMatchResult>();
+		/// <summary>The weekly race's week: its season (WSeasonId) and the time it ends (0 before the first look at it).</summary>
+		public int WSeason;
+		public double WRaceEnd;
 
 		/// <summary>Seconds since 1970-01-01 08:00 UTC, the clock of Session.GetSystemTime.</summary>
 		public static double Now => (DateTime.UtcNow - new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc)).TotalSeconds;
@@ -193,10 +194,10 @@ namespace GameServer
 		/// seed.txt: one message a line, "path Field=value ..." (a value with spaces in quotes, a list
 		/// as a,b,c). The path starts with a table name, "user" (the user data of a new account),
 		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
-		/// amounts it adds), "rule" (numbers of the game's rules), "account.ID" (an account made with
-		/// the password Passwd once the file is read, its other values set on its user info;
-		/// "account.ID.Field ..." a field of the rest of its user data) or "racer.NAME" (a world tour
-		/// racer, the fields of its match result).
+		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
+		/// the password Passwd once the file is read, its other values set on its user info; "account.ID.Action"
+		/// adds an action to the record of its last race, "account.ID.Field ..." sets a field of the rest of
+		/// its user data).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -229,9 +230,7 @@ namespace GameServer
 						foreach (KeyValuePair<string, string> kv in values)
 							w.Rules[kv.Key] = double.Parse(kv.Value, CultureInfo.InvariantCulture);
 					else if (path[0] == "account")
-						accounts.Add(new KeyValuePair<string[], Dictionary<string, string>>(rest, values));
-					else if (path[0] == "racer")
-						w.Racers[path[1]] = (MsgBattleMatchResult)Msg.Apply(w.Racers.TryGetValue(path[1], out MsgBattleMatchResult r) ? r : new MsgBattleMatchResult(), rest.Skip(1).ToArray(), 0, values);
+						accounts.Add(new KeyValuePair<string[], Dictionary<string, string>>(path, values));
 					else {
 						if (!w.Tables.ContainsKey(path[0]))
 							w.Tables[path[0]] = (IMessageLite)Activator.CreateInstance(typeof(MsgDispatch).Assembly.GetType(path[0], true));
@@ -242,12 +241,15 @@ namespace GameServer
 				}
 			}
 			foreach (KeyValuePair<string[], Dictionary<string, string>> acc in accounts) {
-				if (acc.Key.Length > 1) {
-					Account b = w.Accounts[acc.Key[0]];
-					b.Rest = (MsgUserData)Msg.Apply(b.Rest, acc.Key.Skip(1).ToArray(), 0, acc.Value);
+				if (acc.Key.Length > 2) {
+					Account r = w.Accounts[acc.Key[1]];
+					if (acc.Key[2] == "Action")
+						r.Record = (RaceActionList)Msg.Apply(r.Record ?? new RaceActionList(), acc.Key.Skip(2).ToArray(), 0, acc.Value);
+					else
+						r.Rest = (MsgUserData)Msg.Apply(r.Rest, acc.Key.Skip(2).ToArray(), 0, acc.Value);
 					continue;
 				}
-				Account a = w.Join(acc.Key[0], acc.Value["Passwd"], acc.Key[0]);
+				Account a = w.Join(acc.Key[1], acc.Value["Passwd"], acc.Key[1]);
 				acc.Value.Remove("Passwd");
 				a.User = (UserInfo)Msg.Apply(a.User, new string[0], 0, acc.Value);
 			}
@@ -303,7 +305,9 @@ namespace GameServer
 				Id = id, Passwd = passwd, AuthString = NewToken(),
 				User = Msg.With(u.UserInfo, "Charname", name),
 				Cars = u.Cars.CarInfoList.ToList(), Items = u.Items.ItemInfoList.ToList(),
-				Girls = u.MyGirls.MyGirlInfoList.ToList(), Zones = u.RaceZones.RaceZoneList.ToList(),
+				Girls = u.MyGirls.MyGirlInfoList.ToList(),
+				// An event zone's ExpireTime in the seed counts from the join too
+				Zones = u.RaceZones.RaceZoneList.Select(z => z.ExpireTime == 0 ? z : Msg.With(z, "ExpireTime", Now + z.ExpireTime)).ToList(),
 				GirlItems = u.GirlItems.GirlItemInfoList.ToList(), Mails = u.MailBox.MailList.ToList(),
 				// A spot sale's ExipreTime in the seed counts from the join
 				Rest = Msg.With(u, "SpotSale", u.SpotSaleList.Select(x => Msg.With(x, "ExipreTime", Now + x.ExipreTime))),
