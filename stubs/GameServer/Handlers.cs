@@ -473,7 +473,7 @@ namespace GameServer
 			WorldTourInfo season = New<WorldTourInfo>("IsPreSeason", w.Rule("WorldTourPreSeason") > 0 ? (object)true : null, "Month", now.Month,
 				"Year", now.Year, "Season", 1, "SeasonId", now.Year * 12 + now.Month - 1, "EndDate", (int)(World.Now + (month.AddMonths(1) - now).TotalSeconds));
 			WorldTourRecord r = a.Rest.MyWorldTour;
-			if (!a.Rest.HasMyWorldTour || a.Rest.HasWorldTour && a.Rest.WorldTour.SeasonId != season.SeasonId) {
+			if (!a.Rest.HasMyWorldTour || a.Rest.WorldTour.SeasonId != 0 && a.Rest.WorldTour.SeasonId != season.SeasonId) {
 				WorldTourInfo old = a.Rest.WorldTour;
 				if (r.WinCount + r.LoseCount > 0)
 					a.Rest = With(a.Rest, "MyWorldTourResult", r, "WorldTourResult", New<WorldTourResult>("IsPreSeason", Opt(old.HasIsPreSeason, old.IsPreSeason),
