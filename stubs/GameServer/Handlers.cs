@@ -459,6 +459,83 @@ namespace GameServer
 
 		private static bool NameFree(World w, string name) => name.Length > 0 && !w.Accounts.Values.Any(x => x.User.Charname == name);
 
+		// World tour: a season is a calendar month of the server clock (SeasonId counts the months); tiers go
+		// from 5 up to 1 by rank points, 6 is unranked until the placement races (WorldTourPlacement) are run.
+
+		/// <summary>
+		/// The account's world tour of this season: a record of an earlier season with races becomes the
+		/// result whose reward waits (WorldTourResult, MyWorldTourResult) and a new record starts unranked
+		/// (a seeded racer's record, of no season yet, is kept).
+		/// </summary>
+		private static void Tour(World w, Account a)
+		{
+			DateTime now = DateTime.UtcNow, month = new DateTime(now.Year, now.Month, 1, 0, 0, 0, DateTimeKind.Utc);
+			WorldTourInfo season = New<WorldTourInfo>("IsPreSeason", w.Rule("WorldTourPreSeason") > 0 ? (object)true : null, "Month", now.Month,
+				"Year", now.Year, "Season", 1, "SeasonId", now.Year * 12 + now.Month - 1, "EndDate", (int)(World.Now + (month.AddMonths(1) - now).TotalSeconds));
+			WorldTourRecord r = a.Rest.MyWorldTour;
+			if (!a.Rest.HasMyWorldTour || a.Rest.WorldTour.SeasonId != 0 && a.Rest.WorldTour.SeasonId != season.SeasonId) {
+				WorldTourInfo old = a.Rest.WorldTour;
+				if (r.WinCount + r.LoseCount > 0)
+					a.Rest = With(a.Rest, "MyWorldTourResult", r, "WorldTourResult", New<WorldTourResult>("IsPreSeason", Opt(old.HasIsPreSeason, old.IsPreSeason),
+						"Month", old.Month, "Year", old.Year, "Season", old.Season));
+				r = New<WorldTourRecord>("RankTier", 6, "RankTierGrade", (int)w.Rule("WorldTourPlacement"));
+			}
+			a.Rest = With(a.Rest, "WorldTour", season, "MyWorldTour", Ranked(w, a, r));
+		}
+
+		/// <summary>
+		/// The record's rank points besides the races' (appeal: the passenger's familiarity, performance: the
+		/// car's figures, each over WorldTourPointDiv), its tier once placed (WorldTourTierStep points a tier up
+		/// from 5) and grade in the tier (WorldTourGradePoint points a grade), the tries its tickets leave and
+		/// the cash of a try's tickets.
+		/// </summary>
+		private static WorldTourRecord Ranked(World w, Account a, WorldTourRecord r)
+		{
+			CarAttributes car = a.Car(a.User.Currentcar)?.Attributes ?? new CarAttributes();
+			int div = Math.Max(1, (int)w.Rule("WorldTourPointDiv")), need = Math.Max(1, (int)VConst(w, "fightRaceNeededTicket"));
+			r = With(r, "CharmPoint", (a.Girl(a.User.PassengerGirl)?.Familiarity ?? 0) / div,
+				"CarPoint", (car.AttribMaxSpd + car.AttribAcc + car.AttribStability + car.AttribDrift) / div,
+				"LeftTry", a.User.FightTicket / need, "TryCost", New<Cost>("Cash", (long)w.Rule("FightTicketCash") * need));
+			if (r.RankTier == 6)
+				return r;
+			int points = r.PvpPoint + r.CharmPoint + r.CarPoint, step = Math.Max(1, (int)w.Rule("WorldTourTierStep")), up = Math.Min(4, points / step);
+			return With(r, "RankTier", 5 - up, "RankTierGrade", 1 + (points - up * step) / Math.Max(1, (int)w.Rule("WorldTourGradePoint")));
+		}
+
+		/// <summary>
+		/// A world tour race run against the match's opponent: won or lost by the times (a withdrawal loses),
+		/// the match's rank points won or lost, its sponsor bonus paid on a win, the racer's start and drift
+		/// counts, a placement race counted, the race kept in the history.
+		/// </summary>
+		private static WorldTourRecord TourRace(World w, Account a, MsgBattleMatchResult match, RaceActionList opponent, MsgBattleResultReq m, bool win, RaceActionList record)
+		{
+			WorldTourRecord r = a.Rest.MyWorldTour;
+			RacerStat s = r.BackupRacerStat;
+			IList<RaceAction> acts = m.RaceAction.ActionList;
+			Func<RaceActionType, int> count = t => acts.Count(x => x.Action == (int)t);
+			CarAttributes opp = match.OpponentCarInfo.Attributes;
+			int bonus = win ? match.MatchReward.SponsorBonus : 0, points = win ? match.MatchReward.WinRacePoint : -Math.Min(r.PvpPoint, match.MatchReward.LoseRacePoint);
+			a.SetUser("Coin", a.User.Coin + bonus);
+			TourResult race = New<TourResult>("Result", win ? 1 : 2, "TourType", match.MatchTourType, "DeltaSponsorBonus", bonus, "DeltaPvpPoint", points,
+				"OppUserId", match.OpponentUserInfo, "OpponentRankTier", match.OpponentRecord.RankTier,
+				"OpponentCarInfo", With(match.OpponentCarInfo, "Attributes", With(opp, "Total", opp.AttribMaxSpd + opp.AttribAcc + opp.AttribStability + opp.AttribDrift)),
+				"Visit", match.MatchTourType == 2 ? null : New<VisitInfo>("UserInfo", New<UserInfo>("Charname", match.OpponentUserInfo.Charname)),
+				"TourDate", World.Now, "MyCarInfo", a.Car(a.User.Currentcar), "MyActionlist", record, "MyTimeRecord", m.TimeRecord,
+				"OppActionlist", New<RaceActionList>("Action", opponent.ActionList
+					.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT)
+					.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count()))), "OppTimeRecord", m.OpponentTimeRecord);
+			bool placed = r.RankTier == 6 && r.RankTierGrade <= 1;
+			r = With(r, "PvpPoint", r.PvpPoint + points, "SponsorBonus", r.SponsorBonus + bonus, "WinCount", r.WinCount + (win ? 1 : 0),
+				"LoseCount", r.LoseCount + (win ? 0 : 1), "RankTier", placed ? 5 : r.RankTier, "RankTierGrade", r.RankTier == 6 ? r.RankTierGrade - 1 : r.RankTierGrade,
+				"BackupRacerStat", New<RacerStat>("StartCnt", s.StartCnt + 1, "PerfectStartCnt", s.PerfectStartCnt + Math.Min(1, count(RaceActionType.RAT_START_BOOST)),
+					"DriftActionCnt", s.DriftActionCnt + record.ActionList.Sum(x => x.Count), "MissCnt", s.MissCnt + count(RaceActionType.RAT_MISS_SHIFT),
+					"BadCnt", s.BadCnt + count(RaceActionType.RAT_BAD_SHIFT), "GoodCnt", s.GoodCnt + count(RaceActionType.RAT_GOOD_SHIFT),
+					"GreatCnt", s.GreatCnt + count(RaceActionType.RAT_GREAT_SHIFT), "PerfectCnt", s.PerfectCnt + count(RaceActionType.RAT_PERFECT_SHIFT)),
+				"TourHistory", New<TourHistory>("TourResult", new[] { race }.Concat(r.TourHistory.TourResultList), "Version", r.TourHistory.Version + 1));
+			a.Rest = With(a.Rest, "MyWorldTour", r = Ranked(w, a, r));
+			return r;
+		}
+
 		private static readonly HashSet<Type> beforeLogin = new HashSet<Type> {
 			typeof(MsgSyncTime), typeof(MsgJoinInReq), typeof(MsgSignInReq), typeof(MsgAuthReq), typeof(MsgLoginReq),
 			typeof(MsgReconnectReq), typeof(MsgReloginReq), typeof(MsgPrevLoginInfoReq), typeof(MsgPingAns) };
@@ -527,6 +604,7 @@ namespace GameServer
 				DayGifts gift = NewDay(w, n);
 				Events(w, n);
 				Week(w);
+				Tour(w, n);
 				o.Add(With(n.UserData(), "Daygift", gift, "WraceSet", Ranking(w), "MyWRaceRec", Mine(w, n)));
 				break;
 			}
@@ -1295,14 +1373,10 @@ namespace GameServer
 				}
 				WorldTourRecord tour = null;
 				if (match != null) {
-					// Counted once: a win or a loss and its rank points; a win's sponsor bonus paid in credit
-					MatchReward p = match.MatchReward;
-					tour = a.Rest.MyWorldTour;
-					tour = With(tour, "WinCount", tour.WinCount + (win ? 1 : 0), "LoseCount", tour.LoseCount + (win ? 0 : 1),
-						"PvpPoint", tour.PvpPoint + (win ? p.WinRacePoint : -p.LoseRacePoint), "SponsorBonus", tour.SponsorBonus + (win ? p.SponsorBonus : 0));
-					a.Rest = With(a.Rest, "MyWorldTour", tour);
-					delta = New<DeltaInfo>("Coin", win ? p.SponsorBonus : 0, "SponsorBonus", win ? p.SponsorBonus : 0);
-					a.SetUser("Coin", a.User.Coin + delta.Coin);
+					// Counted once (see TourRace); a win's sponsor bonus paid in credit
+					tour = TourRace(w, a, match, c.Opponent.Record, m, win, record);
+					int bonus = tour.TourHistory.GetTourResult(0).DeltaSponsorBonus;
+					delta = New<DeltaInfo>("Coin", bonus, "SponsorBonus", bonus);
 					user = a.User;
 					c.Match = null;
 				}
@@ -1365,10 +1439,11 @@ namespace GameServer
 			}
 			case MsgBattleMatchReq m: {
 				// A search takes the fight tickets the world race asks for, a new opponent while the race
-				// waits for its start MatchRetryCoin credit. The opponent: the account nearest my level
-				// with a race record (the one last shown after the others); with none the match runs out
-				// at its end time. The race starts MatchCountdown seconds after the match.
+				// waits for its start MatchRetryCoin credit. The opponent: the account with a race record
+				// nearest my tier, then my level (the one last shown after the others); with none the match
+				// runs out at its end time. The race starts MatchCountdown seconds after the match.
 				bool again = c.Waiting;
+				Tour(w, a);
 				int tickets = (int)VConst(w, "fightRaceNeededTicket"), coin = (int)w.Rule("MatchRetryCoin");
 				Result r = again ? (a.User.Coin < coin ? Result.E_INSUFFICIENT_COIN : Result.E_SUCCESS) : a.User.FightTicket < tickets ? Result.E_NORMAL : Result.E_SUCCESS;
 				if (r != Result.E_SUCCESS) {
@@ -1376,9 +1451,12 @@ namespace GameServer
 					break;
 				}
 				a.SetUser("Coin", a.User.Coin - (again ? coin : 0), "FightTicket", a.User.FightTicket - (again ? 0 : tickets));
+				a.Rest = With(a.Rest, "MyWorldTour", Ranked(w, a, a.Rest.MyWorldTour));
 				o.Add(New<MsgBattleMatchAns>("Result", OK, "MatchEndTime", World.Now + w.Rule("MatchTime"), "RetryCost", New<Cost>("Coin", coin),
 					"UserInfo", a.User, "Track", MatchTrack(w)));
-				Account b = w.Accounts.Values.Where(x => x != a && x.Record != null && x.Cars.Count > 0).OrderBy(x => x == c.Opponent)
+				List<Account> racers = w.Accounts.Values.Where(x => x != a && x.Record != null && x.Cars.Count > 0).ToList();
+				racers.ForEach(x => Tour(w, x));
+				Account b = racers.OrderBy(x => x == c.Opponent).ThenBy(x => Math.Abs(x.Rest.MyWorldTour.RankTier - a.Rest.MyWorldTour.RankTier))
 					.ThenBy(x => Math.Abs(x.User.Charlevel - a.User.Charlevel)).ThenBy(x => x.Id, StringComparer.Ordinal).FirstOrDefault();
 				c.Cancel();
 				c.Match = null;
@@ -1404,11 +1482,37 @@ namespace GameServer
 				o.Add(New<MsgStopMatchAns>("UserInfo", a.User, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
 				break;
 			case MsgOpenWorldTourReq m:
-				o.Add(New<MsgOpenWorldTourAns>("WorldTour", a.Rest.WorldTour, "MyWorldTour", Opt(a.Rest.HasMyWorldTour, a.Rest.MyWorldTour)));
+				Tour(w, a);
+				o.Add(New<MsgOpenWorldTourAns>("WorldTour", a.Rest.WorldTour, "MyWorldTour", a.Rest.MyWorldTour,
+					"MyWorldTourResult", Opt(a.Rest.HasMyWorldTourResult, a.Rest.MyWorldTourResult), "WorldTourResult", Opt(a.Rest.HasMyWorldTourResult, a.Rest.WorldTourResult)));
 				break;
-			case MsgWorldTourRewardReq m:
-				o.Add(New<MsgWorldTourRewardAns>("UserInfo", a.User, "RewardInfo", Grant(a, w.Reward("worldtour"))));
+			case MsgWorldTourRewardReq m: {
+				// The last season's reward, once: a pre-season's free cash and coin (VConst FreeWorldTourReward*),
+				// else the rewards of S_BattleTable for the season (in their cycle) and the tier reached
+				RewardInfo r = null;
+				if (a.Rest.HasMyWorldTourResult) {
+					WorldTourResult season = a.Rest.WorldTourResult;
+					List<S_WorldTourReward> table = w.Table<S_BattleTable>().WorldTourRewardList.ToList();
+					int cycle = (season.Year * 12 + season.Month - 1) % Math.Max(1, table.Select(x => x.Season).DefaultIfEmpty(1).Max()) + 1;
+					List<CarInfo> cars = new List<CarInfo>();
+					List<ItemInfo> items = new List<ItemInfo>();
+					if (season.IsPreSeason)
+						a.SetUser("Cash", a.User.Cash + (long)VConst(w, "FreeWorldTourRewardCash"), "Coin", a.User.Coin + (long)VConst(w, "FreeWorldTourRewardCoin"));
+					else foreach (S_WorldTourReward x in table.Where(x => x.Season == cycle && x.Rank == a.Rest.MyWorldTourResult.RankTier)) {
+						S_Car car = w.Table<S_Cars>().CarList.FirstOrDefault(s => s.Id == x.Reward);
+						if (x.Rid == 2 || x.Rid == 3)
+							a.SetUser("Cash", a.User.Cash + (x.Rid == 2 ? x.Amount : 0), "Coin", a.User.Coin + (x.Rid == 3 ? x.Amount : 0));
+						else if (car != null)
+							cars.Add(NewCar(a, car, null));
+						else
+							items.AddRange(Give(w, a, x.Reward, x.Amount));
+					}
+					a.Rest = a.Rest.ToBuilder().ClearMyWorldTourResult().ClearWorldTourResult().Build();
+					r = New<RewardInfo>("UserInfo", a.User, "CarInfo", cars, "ItemInfo", items);
+				}
+				o.Add(New<MsgWorldTourRewardAns>("UserInfo", a.User, "RewardInfo", r));
 				break;
+			}
 			case MsgGetWRaceInfoReq m:
 				Week(w);
 				o.Add(New<MsgGetWRaceInfoAns>("WraceSet", Ranking(w), "MyWRaceRec", Mine(w, a)));

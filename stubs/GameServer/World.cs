@@ -196,7 +196,8 @@ namespace GameServer
 		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
 		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
 		/// the password Passwd once the file is read, its other values set on its user info; "account.ID.Action"
-		/// adds an action to the record of its last race).
+		/// adds an action to the record of its last race, "account.ID.Field ..." sets a field of the rest of
+		/// its user data).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -242,7 +243,10 @@ namespace GameServer
 			foreach (KeyValuePair<string[], Dictionary<string, string>> acc in accounts) {
 				if (acc.Key.Length > 2) {
 					Account r = w.Accounts[acc.Key[1]];
-					r.Record = (RaceActionList)Msg.Apply(r.Record ?? new RaceActionList(), acc.Key.Skip(2).ToArray(), 0, acc.Value);
+					if (acc.Key[2] == "Action")
+						r.Record = (RaceActionList)Msg.Apply(r.Record ?? new RaceActionList(), acc.Key.Skip(2).ToArray(), 0, acc.Value);
+					else
+						r.Rest = (MsgUserData)Msg.Apply(r.Rest, acc.Key.Skip(2).ToArray(), 0, acc.Value);
 					continue;
 				}
 				Account a = w.Join(acc.Key[1], acc.Value["Passwd"], acc.Key[1]);
