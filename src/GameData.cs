@@ -631,6 +631,8 @@ public partial class GameData : MetaData
 
 	public void ApplyTutorialStep(long completion)
 	{
+		// The tutorial steps the server keeps (it sets some on the answer to a step's last action)
+		user = user.ToBuilder().SetUserInfo(user.UserInfo.ToBuilder().SetCompletion(completion).Build()).Build();
 	}
 
 	public void ApplyItemInfo(IList<ItemInfo> itemList)

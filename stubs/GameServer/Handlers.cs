@@ -327,6 +327,17 @@ namespace GameServer
 			return z == null ? null : z.RaceList.FirstOrDefault(r => r.RaceId == raceid);
 		}
 
+		/// <summary>Keeps tutorial steps done (bits of Completion) that the game leaves to the server: the step of
+		/// the tutorial whose last action the request is.</summary>
+		private static void Step(Account a, long steps) => a.SetUser("Completion", a.User.Completion | steps);
+
+		/// <summary>The tutorial race is a story race once its step is done.</summary>
+		private static void EndTutorialRace(Account a)
+		{
+			if ((a.User.Completion & (long)EnumCompletion.TUTORIAL_RACESTART) != 0)
+				a.Zones = a.Zones.Select(z => With(z, "Race", z.RaceList.Select(r => With(r, "IsTutorialRace", false)))).ToList();
+		}
+
 		/// <summary>Counts a won race in its zone.</summary>
 		private static RaceZoneInfo Clear(Account a, int zoneid, RaceInfo race)
 		{
@@ -433,6 +444,7 @@ namespace GameServer
 				c.Account = n;
 				n.Online = c;
 				n.LastLogin = World.Now;
+				EndTutorialRace(n);
 				GiveCount(n);
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
@@ -482,6 +494,9 @@ namespace GameServer
 			case MsgSelectPassengerReq m:
 				if (m.Passenger == 0 || a.Girl(m.Passenger) != null)
 					a.SetUser("PassengerGirl", m.Passenger);
+				// A passenger chosen ends the passenger tutorial (its opening on race 12, then the choice)
+				if (a.Girl(m.Passenger) != null)
+					Step(a, (long)EnumCompletion.GIRL_SELECT_TUTORIAL | (long)EnumCompletion.CHECK_PASSANGER);
 				o.Add(New<MsgSelectPassengerAns>("UserInfo", a.User));
 				break;
 			case MsgNotifyReq m:
@@ -593,6 +608,7 @@ namespace GameServer
 					have -= need;
 				a.Put(car = With(car, "UpgradeLevel", level, "CarExp", level < max ? have : 0));
 				Remove(a, new[] { src });
+				Step(a, (long)EnumCompletion.INTRCSHOWROOMBIDCARSHOP);
 				o.Add(New<MsgUpgradeCarAns>("UserInfo", a.User, "ResultCarInfo", car, "NormalDeltaExp", exp[0], "BonusDeltaExp", exp[1]));
 				break;
 			}
@@ -829,8 +845,11 @@ namespace GameServer
 					r = (int)Result.E_INSUFFICIENT_CASH;	// bought with real money: paid through the platform, never here
 				else if (!a.Pay((long)s.PriceCash * count, s.PriceCoin * count))
 					r = (int)(a.User.Cash < (long)s.PriceCash * count ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN);
-				else
+				else {
 					Deliver(w, a, s, count, cars, items);
+					// The store tutorial ends with its purchase
+					Step(a, (long)EnumCompletion.OPEN_SHOP);
+				}
 				RewardInfo reward = r != OK ? null : New<RewardInfo>("CarInfo", cars, "ItemInfo", items.Values, "UserInfo", a.User);
 				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "UserInfo", a.User, "RewardInfo", reward,
 					"TransactionId", m.HspItemInfoList.Count > 0 ? m.TransactionId : null, "HspItemInfo", m.HspItemInfoList));
@@ -955,8 +974,10 @@ namespace GameServer
 				o.Add(New<MsgUpdateGirlMemoryAns>("UserInfo", a.User, "GirlMemorySet", m.GirlMemorySet));
 				break;
 			case MsgGetGirlMemoryRewardReq m: {
-				// A girl's memory whose reward waits (COMPLETE) gives it once and is marked taken (GOT).
+				// A girl's memory whose reward waits (COMPLETE) gives it once and is marked taken (GOT); the
+				// memory tutorial ends with it.
 				List<ItemInfo> items = new List<ItemInfo>();
+				Step(a, (long)EnumCompletion.CMP_READY_MEMORIAL);
 				foreach (GirlMemory req in m.GirlMemorySet.GirlMemoryList)
 					foreach (MemoryState want in req.MemoryList) {
 						GirlMemory gm = a.Rest.GirlMemorySet.GirlMemoryList.FirstOrDefault(x => x.Girlid == req.Girlid);
@@ -1048,6 +1069,9 @@ namespace GameServer
 					: m.DatePlace == 0 ? 1
 					: s.HasTicketid ? ((ticket = TakeOne(a, s.Ticketid)) != null ? 1 : Fail)
 					: a.Pay(0, price == null || price.ValueCount == 0 ? 0 : (long)price.GetValue(0)) ? 1 : 3;
+				// A date started ends the date tutorials (the main screen's date button, the first date)
+				if (r == 1)
+					Step(a, (long)EnumCompletion.MAINGIRL_DATE_MEMORY | (long)EnumCompletion.CS_TEXT_TUTORIAL_1);
 				o.Add(New<MsgDateStartAns>("Result", r, "UserInfo", a.User, "DatePlace", m.DatePlace != 0 ? (object)m.DatePlace : null,
 					"StartOption", 0, "ItemInfo", One(ticket)));
 				if (r == 1) {
@@ -1092,7 +1116,9 @@ namespace GameServer
 					break;
 				}
 				UseFuel(w, a, need);
-				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
+				// The prologue (race type 7, sent at the login of an account whose Completion is 1) runs on the
+				// first story race's track against its opponent
+				RaceInfo race = m.RaceType == 7 ? a.Zones.SelectMany(z => z.RaceList).FirstOrDefault() : Race(a, m.ZoneId, m.BattleId);
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
 					"WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar),
 					"RaceInfo", race, "Track", IfSet(race, "Track"), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
@@ -1101,8 +1127,13 @@ namespace GameServer
 			}
 			case MsgBattleResultReq m: {
 				// The tutorial race run to its end is its step done (the game sends no step for it)
-				if (m.RaceType == (int)EnumRaceType.TUTORIAL_RACE && !m.Withdraw)
-					a.SetUser("Completion", a.User.Completion | (long)EnumCompletion.TUTORIAL_RACESTART);
+				if (m.RaceType == (int)EnumRaceType.TUTORIAL_RACE && !m.Withdraw) {
+					Step(a, (long)EnumCompletion.TUTORIAL_RACESTART);
+					EndTutorialRace(a);
+				}
+				// The prologue's end is the intro battle done; its closing script plays then
+				if (m.RaceType == 7)
+					Step(a, (long)UserComplete.CompleteIntroBattle);
 				RaceInfo race = Race(a, m.ZoneId, m.BattleId);
 				RaceZoneInfo z = a.Zone(m.ZoneId);
 				// Won by the records: the player finished, before the opponent or with the opponent
@@ -1156,20 +1187,24 @@ namespace GameServer
 					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
 					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
 					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
-					"PropertySet", a.Rest.PropertySet));
+					"PropertySet", a.Rest.PropertySet, "CallScript", m.RaceType == 7 ? Scripts(w, 0, "Race_Prologue_End")?.CallScriptList : null));
 				break;
 			}
 			case MsgRaceRewardReq m: {
 				// The first-play reward of a race, once.
 				RaceInfo race = Race(a, m.ZoneId, m.RaceId);
 				RewardInfo reward = null;
+				// The first race's reward taken ends the tutorial of its information (the race cell tapped)
+				if (race != null && race.ZoneId == 1 && race.RaceIndex == 11)
+					Step(a, (long)EnumCompletion.TUTORIAL_INFORMATIONRACE);
 				if (race != null && race.FirstPlayReward) {
 					reward = New<RewardInfo>("ItemInfo", One(race.ItemInfo.Itemtype != 0 ? Give(a, race.ItemInfo.Itemtype, Math.Max(1, race.ItemInfo.StackNum)) : null), "UserInfo", a.User);
 					race = With(race, "FirstPlayReward", false);
 				}
 				if (race != null) {
-					// The claimed clear is complete: the race can be raced again
-					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE);
+					// The claimed clear is complete: the race can be raced again; it has been played (bit 16,
+					// which the tutorials read)
+					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE | 16);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 				}

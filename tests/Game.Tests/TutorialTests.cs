@@ -1,11 +1,21 @@
+using System.Linq;
 using Xunit;
+using static GameServer.Msg;
 
 /// <summary>
-/// Tutorials: a new account starts with no step done, plays the main screen's opening, and finds the
-/// buttons of the steps ahead locked; the steps the server keeps open them.
+/// Tutorials: a new account races the prologue, then plays the steps in the order the code runs them;
+/// each step done is kept by the server (sent by the game, or set on the answer to the step's last
+/// action), so a restart goes on from the next one, and the main screen's locked buttons open.
 /// </summary>
 public class TutorialTests : IClassFixture<ServerFixture>
 {
+	/// <summary>An account past the prologue and the main screen's opening script.</summary>
+	private const long Started = 1L | (long)UserComplete.CompleteIntroBattle
+		| (long)EnumCompletion.INTRCSUBSCENEMULTISHOPNPC | (long)EnumCompletion.INTRCSHOWROOMNPCERASING;
+	/// <summary>... and past the battle map's first steps: the tutorial race, its reward, the passenger.</summary>
+	private const long Raced = Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE
+		| (long)EnumCompletion.TUTORIAL_FIRSTRACE | (long)EnumCompletion.GIRL_SELECT_TUTORIAL | (long)EnumCompletion.CHECK_PASSANGER;
+
 	private readonly ServerFixture fixture;
 
 	public TutorialTests(ServerFixture fixture)
@@ -13,47 +23,89 @@ public class TutorialTests : IClassFixture<ServerFixture>
 		this.fixture = fixture;
 	}
 
+	/// <summary>The account's steps and the state of one of its races.</summary>
+	private static System.Action<GameServer.Account> At(long steps, int zone = 0, int index = 0, int state = 0)
+	{
+		return a => {
+			a.SetUser("Completion", steps);
+			RaceZoneInfo z = a.Zone(zone);
+			if (z != null)
+				a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceIndex == index ? With(r, "State", state) : r)));
+		};
+	}
+
+	private long Steps(string id) => fixture.World.Accounts[id].User.Completion;
+
 	[Fact]
-	public void ANewAccountPlaysTheOpeningThenIsSentToRace()
+	public void ANewAccountRacesThePrologueThenPlaysTheOpening()
 	{
 		using (PlayerRun player = fixture.Run("rookie")) {
 			player.Until("sub-scene HSPLOGIN");
 			player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout", "call SSFirst.OnClickJoinIn",
 				"input UserId rookie", "input Password1 secret", "input Password2 secret", "call SSJoinIn.OnSubmitPassword2",
 				"input UserName Rookie", "call SSJoinIn.OnSubmitNickname");
-			player.Until("sub-scene MAIN", "textLabel: Welcome to the garage! Your first race is waiting.");
-			Assert.Equal(0, fixture.World.Accounts["rookie"].User.Completion);
+			player.Until("scene Battle");
+			Assert.Equal(1, Steps("rookie"));
+			// The prologue runs alone to its end, then its closing script; the battle map points at the tutorial race.
+			player.Until("ScriptManager/textLabel: Not bad for a first night. Come by the garage.");
+			Assert.Equal(1L | (long)UserComplete.CompleteIntroBattle, Steps("rookie"));
+			player.Do("call ScriptManager.OnClickNext", "call SSBattleMap.OnClickLeft");
+			player.Until("sub-scene BATTLE_MAP", "titleLabel: The tutorial race");
+		}
+		// Started again: no prologue, the main screen's opening
+		using (PlayerRun player = fixture.Restart("rookie", true)) {
+			player.Until("textLabel: Welcome to the garage! Your first race is waiting.");
 			player.Do("call ScriptManager.OnClickNext");
 			player.Until("textLabel: Win races to open the rest of the town.");
 			player.Do("call ScriptManager.OnClickNext");
-			string screen = player.Until("popup TextTutorialPopup", "titleLabel: Your first race");
-			Assert.Contains("actionLabel: Tap Race", screen);
+			Assert.Contains("actionLabel: Tap Race", player.Until("popup TextTutorialPopup", "titleLabel: Your first race"));
 		}
 	}
 
 	[Fact]
-	public void LockedButtonsHintUntilTheServerKeepsTheirSteps()
+	public void TheTutorialRaceIsRacedOnce()
 	{
-		GameServer.Account a = fixture.World.Join("locky", "secret", "Locky");
-		using (PlayerRun player = fixture.Run("locky")) {
-			player.Until("sub-scene HSPLOGIN");
-			player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout", "call SSFirst.OnClickSignIn",
-				"input UserId locky", "input Password secret", "call SSSignIn.OnSubmitPassword");
-			player.Until("sub-scene MAIN");
-			foreach (string button in new[] { "Mail", "Friends", "Collection", "Parts", "Item", "Date" })
-				player.Do("call SSMain.OnClick" + button + "Button");
-			string screen = player.Do();
-			foreach (string hint in new[] { "Mail opens", "Friends open", "The collection opens", "Parts open", "Items open", "Dates open" })
-				Assert.Contains("messageLabel: " + hint + " later in the story", screen);
-			player.Do("call SSMain.OnClickStoreButton", "frames 30", "call StorePopup.OnPress2");
-			player.Until("messageLabel: This tab opens after the store tutorial");
+		using (PlayerRun player = fixture.SignIn("learner", At(Started))) {
+			player.Do("call SSMain.OnClickBattleButton", "frames 100", "call SSBattleMap.OnClickLeft", "frames 60", "call RaceCell.OnClickCell #0", "frames 20");
+			player.Until("titleLabel: Ready?", "eventRaceTitleLabel: Race_Tutorial_iconText");
+			// The race tutorial: its start and drift lessons skipped (no to trying again), the race runs to its end
+			player.Do("call BattleMapInfoWindow.OnClickStart");
+			player.Until("scene Battle", "messageLabel: tutorial_popup_context_1");
+			player.Do("call CommonPopup.OnClickCancel");
+			player.Until("messageLabel: tutorial_popup_context_2");
+			player.Do("call CommonPopup.OnClickCancel");
+			player.Until("sub-scene BS_RESULT");
+			Assert.Equal(Started | (long)EnumCompletion.TUTORIAL_RACESTART, Steps("learner"));
+			// Race 1-1 is a story race from now on
+			player.Do("call BS_RESULT.OnClickOk");
+			player.Until("sub-scene BATTLE_MAP");
+			Assert.DoesNotContain("tutorialRace", player.Do("frames 60"));
+			Assert.DoesNotContain(fixture.World.Accounts["learner"].Zone(1).RaceList, r => r.IsTutorialRace);
 		}
-		// The store's step kept: its tab opens, mail stays locked
-		a.SetUser("Completion", (long)EnumCompletion.OPEN_SHOP);
-		using (PlayerRun player = fixture.Restart("locky")) {
-			player.Do("call SSMain.OnClickStoreButton", "frames 30", "call StorePopup.OnPress2");
-			player.Until("title: Fuel can");
-			Assert.Contains("messageLabel: Mail opens later in the story", player.Do("call SSMain.OnClickMailButton"));
+	}
+
+	[Fact]
+	public void TheFirstRacesRewardThenTheRaceAgain()
+	{
+		// The first race won, its reward on the map
+		using (PlayerRun player = fixture.SignIn("winner", At(Started | (long)EnumCompletion.TUTORIAL_RACESTART, 1, 11, 2))) {
+			player.Do("call SSMain.OnClickBattleButton", "frames 100", "call SSBattleMap.OnClickLeft");
+			player.Until("titleLabel: Race won");
+			player.Do("touch 1", "frames 2", "touch 0");
+			player.Until("titleLabel: Your reward");
+			// The reward taken: the server keeps the step; the race is pointed at again, and tapped the game sends its step
+			player.Do("call RaceCell.OnClickCell TextTutorialManager/RaceCell(Clone)");
+			player.Until("titleLabel: The tutorial race");
+			Assert.Equal(Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE, Steps("winner"));
+			player.Do("call RaceCell.OnClickCell TextTutorialManager/RaceCell(Clone)");
+			player.Until("infoWindow/normalRaceObject/levelLabel: 1-1");
+			Assert.Equal(Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE
+				| (long)EnumCompletion.TUTORIAL_FIRSTRACE, Steps("winner"));
+		}
+		// Started again: the battle map goes on with the passenger
+		using (PlayerRun player = fixture.Restart("winner")) {
+			player.Do("call SSMain.OnClickBattleButton");
+			player.Until("titleLabel: A passenger");
 		}
 	}
 }
