@@ -108,4 +108,67 @@ public class TutorialTests : IClassFixture<ServerFixture>
 			player.Until("titleLabel: A passenger");
 		}
 	}
+
+	[Fact]
+	public void ThePassengerChosenOpensHerButton()
+	{
+		const long before = Raced & ~((long)EnumCompletion.GIRL_SELECT_TUTORIAL | (long)EnumCompletion.CHECK_PASSANGER);
+		using (PlayerRun player = fixture.SignIn("rider", At(before))) {
+			player.Do("call SSMain.OnClickBattleButton");
+			player.Until("titleLabel: A passenger");
+			// Its lock opens (an animation), then the button is tapped
+			player.Do("frames 60", "call BattleMapGirlWindow.OnClickSelectPassenger");
+			player.Until("popup PassengerSelectPopup", "titleLabel: Choose her");
+			player.Do("call PassengerSelectCell.OnClickSelect #0", "call TwoButtonCommonPopup.OnClickOk", "frames 30");
+			Assert.Equal(Raced, Steps("rider"));
+			Assert.Equal(1, fixture.World.Accounts["rider"].User.PassengerGirl);
+		}
+		// Started again: her button opens the list at once
+		using (PlayerRun player = fixture.Restart("rider")) {
+			string screen = player.Do("call SSMain.OnClickBattleButton", "frames 100", "call BattleMapGirlWindow.OnClickSelectPassenger", "frames 30");
+			Assert.Contains("popup PassengerSelectPopup", screen);
+			Assert.DoesNotContain("popup TextTutorialPopup", screen);
+		}
+	}
+
+	[Fact]
+	public void TheItemButtonOpensAfterTheThirdRace()
+	{
+		using (PlayerRun player = fixture.SignIn("holder", At(Raced, 1, 13, 2))) {
+			Assert.Contains("actionLabel: Tap Items", player.Until("popup TextTutorialPopup", "titleLabel: Items"));
+			player.Do("call SSMain.OnClickItemButton");
+			player.Until("sub-scene INVENTORY");
+			Assert.Equal(Raced | (long)EnumCompletion.INTRCSHOWROOMAVATAR, Steps("holder"));
+		}
+		using (PlayerRun player = fixture.Restart("holder")) {
+			Assert.Contains("messageLabel: Mail opens later in the story", player.Do("call SSMain.OnClickMailButton"));
+			player.Do("call SSMain.OnClickItemButton");
+			player.Until("sub-scene INVENTORY");
+		}
+	}
+
+	[Fact]
+	public void TheDateButtonOpensWithTheFirstDate()
+	{
+		// Race 1-4 taken: her date script, the date button unlocked and pointed at
+		using (PlayerRun player = fixture.SignIn("dater", At(Raced, 1, 14, 5))) {
+			player.Until("textLabel: You race well. Take me out some time?");
+			player.Do("call ScriptManager.OnClickNext", "frames 60", "call QuestPopup.OnClickOk", "call SSMain.OnClickDateButton");
+			// Her first date: from the girls' screen to the date map's page 4, the pool party, then the department store
+			player.Until("sub-scene GIRLMAIN", "openGirlInfo/openGirlAgeLabel: 21age");
+			player.Do("frames 100", "call SSGirlMain.OnClickDateStart");
+			player.Until("sub-scene DATE_MAP", "textLabel: You want to go out with me? Sure!");
+			player.Do("call ScriptManager.OnClickNext");
+			player.Until("TextTutorialManager/44233/nameLabel: Pool party");
+			player.Do("call DateCell.OnClickCell 44233");
+			player.Until("textLabel: A pool party? Let me find a swimsuit first.");
+			player.Do("call ScriptManager.OnClickNext", "frames 60", "call SSDateMap.OnClickDept", "frames 60");
+			Assert.Equal(Raced | (long)EnumCompletion.MAINGIRL_DATE_MEMORY | (long)EnumCompletion.CS_TEXT_TUTORIAL_1, Steps("dater"));
+		}
+		// Started again: the date button opens the girls' screen
+		using (PlayerRun player = fixture.Restart("dater")) {
+			player.Do("call SSMain.OnClickDateButton");
+			player.Until("sub-scene GIRLMAIN");
+		}
+	}
 }
