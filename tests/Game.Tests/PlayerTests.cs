@@ -28,12 +28,14 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			// The first start asks for push messages, signs in with the platform, patches, logs in.
 			player.Until("sub-scene HSPLOGIN", "popup CommonPopup");
 			player.Do("call CommonPopup.OnClickOk");
-			string screen = player.Until("scene BeginScene", "sub-scene MAIN");
-			Assert.Contains(Coins, screen);
+			// A new account races the prologue (TutorialTests)
+			player.Until("scene Battle");
 			Assert.True(File.Exists(Path.Combine(data, "Sound_Sfx")), "no patch");
 			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo00001_EN")), "no pre-download voice");
 			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo00001_EN")), "a voice fetched before it was asked for");
 		}
+		lock (server.World)
+			Assert.Single(server.World.Accounts.Values, a => a.MemberNo != null).SetUser("Completion", -1L);
 		int served;
 		lock (fixture.Web.Served)
 			served = fixture.Web.Served.Count;
@@ -65,11 +67,13 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			Assert.False(server.World.Accounts.ContainsKey("racer1"));
 
 			player.Do("input UserName Racer One", "call SSJoinIn.OnSubmitNickname");
-			screen = player.Until("scene BeginScene", "sub-scene MAIN");
+			// A new account races the prologue (TutorialTests)
+			player.Until("scene Battle");
 			Assert.True(server.World.Accounts.ContainsKey("racer1"));
 			Assert.True(File.Exists(Path.Combine(data, "S_Cars.pb")), "no data patch");
-			Assert.Contains(Coins, screen);
 		}
+		lock (server.World)
+			server.World.Accounts["racer1"].SetUser("Completion", -1L);
 		using (PlayerRun player = fixture.Run("racer1")) {
 			// The developers' login screen shows the saved account.
 			player.Until("sub-scene HSPLOGIN");

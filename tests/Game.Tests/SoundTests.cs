@@ -20,10 +20,14 @@ public class SoundTests : IClassFixture<ServerFixture>
 	/// and makes the account, which has then played the tutorials; on the main screen of a second start.</summary>
 	private PlayerRun Member(string name)
 	{
+		// A new member races the prologue first (TutorialTests); made by an earlier test, it is past it
+		bool made;
+		lock (fixture.World)
+			made = fixture.World.Accounts.Values.Any(a => a.MemberNo != null);
 		using (PlayerRun player = fixture.Run(name)) {
 			player.Until("sub-scene HSPLOGIN", "popup CommonPopup");
 			player.Do("call CommonPopup.OnClickOk");
-			player.Until("scene BeginScene", "sub-scene MAIN");
+			player.Until(made ? "sub-scene MAIN" : "scene Battle");
 		}
 		lock (fixture.World)
 			fixture.World.Accounts.Values.Single(a => a.MemberNo != null).SetUser("Completion", -1L);
