@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 using static GameServer.Msg;
+using static TutorialTests;
 
 /// <summary>
 /// Tutorials: a new account races the prologue, then plays the steps in the order the code runs them;
@@ -10,10 +11,10 @@ using static GameServer.Msg;
 public class TutorialTests : IClassFixture<ServerFixture>
 {
 	/// <summary>An account past the prologue and the main screen's opening script.</summary>
-	private const long Started = 1L | (long)UserComplete.CompleteIntroBattle
+	internal const long Started = 1L | (long)UserComplete.CompleteIntroBattle
 		| (long)EnumCompletion.INTRCSUBSCENEMULTISHOPNPC | (long)EnumCompletion.INTRCSHOWROOMNPCERASING;
 	/// <summary>... and past the battle map's first steps: the tutorial race, its reward, the passenger.</summary>
-	private const long Raced = Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE
+	internal const long Raced = Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE
 		| (long)EnumCompletion.TUTORIAL_FIRSTRACE | (long)EnumCompletion.GIRL_SELECT_TUTORIAL | (long)EnumCompletion.CHECK_PASSANGER;
 
 	private readonly ServerFixture fixture;
@@ -24,7 +25,7 @@ public class TutorialTests : IClassFixture<ServerFixture>
 	}
 
 	/// <summary>The account's steps and the state of one of its races.</summary>
-	private static System.Action<GameServer.Account> At(long steps, int zone = 0, int index = 0, int state = 0)
+	internal static System.Action<GameServer.Account> At(long steps, int zone = 0, int index = 0, int state = 0)
 	{
 		return a => {
 			a.SetUser("Completion", steps);
@@ -108,6 +109,21 @@ public class TutorialTests : IClassFixture<ServerFixture>
 			player.Until("titleLabel: A passenger");
 		}
 	}
+
+}
+
+/// <summary>The main screen's buttons that tutorial steps open (a class apart from TutorialTests, so that
+/// the two run side by side).</summary>
+public class TutorialButtonTests : IClassFixture<ServerFixture>
+{
+	private readonly ServerFixture fixture;
+
+	public TutorialButtonTests(ServerFixture fixture)
+	{
+		this.fixture = fixture;
+	}
+
+	private long Steps(string id) => fixture.World.Accounts[id].User.Completion;
 
 	[Fact]
 	public void ThePassengerChosenOpensHerButton()
