@@ -9,6 +9,7 @@ using Xunit;
 /// download, loaded by GameData when the session's data patch ends, then looked up as the
 /// screens do.
 /// </summary>
+[Collection("Engine")]
 public class GameDataTests : IDisposable
 {
 	private readonly string data = Path.Combine(Path.GetTempPath(), "gamedata-test-" + Guid.NewGuid().ToString("N"));

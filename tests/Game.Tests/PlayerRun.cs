@@ -88,14 +88,16 @@ public class ServerFixture : IDisposable
 	public string Data(string name) => Path.Combine(root, name);
 
 	/// <summary>A new account on the server (password "secret"), every tutorial step done, already in play
-	/// today (its attendance taken).</summary>
+	/// today (its attendance taken). Made under the world's lock, as the server changes it.</summary>
 	public GameServer.Account Ready(string id)
 	{
-		GameServer.Account a = World.Join(id, "secret", id + " nick");
-		a.SetUser("Completion", -1L);
-		a.Rest = GameServer.Msg.With(a.Rest, "PropertySet", GameServer.Msg.New<CharPropertySet>("Property",
-			new[] { GameServer.Msg.New<CharProperty>("PropertyName", "ATTEND", "Tvalue", Math.Floor(GameServer.World.Now / 86400)) }));
-		return a;
+		lock (World) {
+			GameServer.Account a = World.Join(id, "secret", id + " nick");
+			a.SetUser("Completion", -1L);
+			a.Rest = GameServer.Msg.With(a.Rest, "PropertySet", GameServer.Msg.New<CharPropertySet>("Property",
+				new[] { GameServer.Msg.New<CharProperty>("PropertyName", "ATTEND", "Tvalue", Math.Floor(GameServer.World.Now / 86400)) }));
+			return a;
+		}
 	}
 
 	/// <summary>A run of the player with the data folder of the account name.</summary>
@@ -109,9 +111,11 @@ public class ServerFixture : IDisposable
 	/// shows over the main screen closed unless asked to stay.</summary>
 	public PlayerRun SignIn(string id, Action<GameServer.Account> prepare = null, bool showTheDay = false)
 	{
-		GameServer.Account account = Ready(id);
-		if (prepare != null)
-			prepare(account);
+		lock (World) {
+			GameServer.Account account = Ready(id);
+			if (prepare != null)
+				prepare(account);
+		}
 		PlayerRun player = Run(id);
 		player.Until("sub-scene HSPLOGIN");
 		player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout", "call SSFirst.OnClickSignIn",

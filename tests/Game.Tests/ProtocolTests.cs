@@ -9,6 +9,7 @@ using Xunit;
 /// SessionEventHandler. The ping handler answers through Session.Instance._, whose _send is
 /// caught here, so each answer shows which ping reached its OnDispatch.
 /// </summary>
+[Collection("Engine")]
 public class ProtocolTests
 {
 	/// <summary>Keeps what PBConn would put on the socket.</summary>

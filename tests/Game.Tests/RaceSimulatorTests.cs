@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
 
+[Collection("Engine")]
 public class RaceSimulatorTests
 {
 	class PhaseLog : IRaceEventListener

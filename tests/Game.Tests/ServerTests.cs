@@ -6,14 +6,15 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The engine stand-in's objects, Session.Instance and the settings are global: tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 /// <summary>
 /// The stand-in server (stubs/GameServer) on a free loopback port, reached through
 /// ServerInfo.hostName/port by the game's own Session and PBConn: connection and key exchange, the
 /// data patch, time sync, then a join-in as SSJoinIn sends it. The checks read the game's state.
 /// </summary>
+// The engine stand-in's objects, Session.Instance and the settings are global: the tests that run the
+// engine in this process share the collection "Engine" and run one at a time; the player's tests run
+// beside them, each player in a process of its own.
+[Collection("Engine")]
 public class ServerTests
 {
 	/// <summary>Runs engine frames until the condition holds.</summary>

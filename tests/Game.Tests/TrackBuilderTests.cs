@@ -5,6 +5,7 @@ using Brivavel;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class TrackBuilderTests
 {
 	// BattleManager picks the builder from the track's theme; theme 3 is the first European one.
@@ -77,6 +78,7 @@ public class TrackBuilderTests
 	}
 }
 
+[Collection("Engine")]
 public class TrackThemeTests
 {
 	/// <summary>The battle scene's light, which the builders cast the props' shadows by.</summary>
