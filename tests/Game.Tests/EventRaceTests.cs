@@ -96,10 +96,8 @@ public class EventRaceTests : IClassFixture<ServerFixture>
 			player.Do("call RaceCell.OnClickCell #0", "frames 20", "call EventRaceBattleMapInfoWindow.OnClickStart");
 			player.Until("scene Battle", "enemyPerformancePopup/idLabel: Street Coupe");
 			// Raced as RaceTests races well
-			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation",
-				"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
-				"frames 624", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
-				"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true");
+			player.Do(RaceTests.PastTheCamera);
+			player.Do(RaceTests.Well);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
 			player.Do("call BS_RESULT.OnClickGetBonus", "frames 50", "call StoreResultPopup.OnClickCancel");
 			// Back on the event's map, its points up

@@ -44,10 +44,8 @@ public class MatchTests : IClassFixture<ServerFixture>
 
 			// The race starts at the countdown's end; raced well, it is won against his two boosters
 			player.Until("scene Battle", "enemyPerformancePopup/idLabel");
-			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation",
-				"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
-				"frames 624", "call BoosterButton.OnPress true", "frames 9", "call BattleManager.OnDriftButton true false",
-				"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true");
+			player.Do(RaceTests.PastTheCamera);
+			player.Do(RaceTests.Well);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
 			Assert.Contains("SponsorObject/WinLabel: 200", player.Do("call ResultTab.ClickTab TOTAL", "frames 5"));
 			Assert.Contains("OppUsedNitroLabel: 2", player.Do("call ResultTab.ClickTab JUDGE", "frames 5"));

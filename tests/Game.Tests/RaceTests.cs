@@ -11,6 +11,11 @@ public class RaceTests : IClassFixture<ServerFixture>
 {
 	private readonly ServerFixture fixture;
 
+	/// <summary>The ready camera's two clips ended (their end event: blank clips carry none).</summary>
+	internal static readonly string[] PastTheCamera = {
+		"frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation",
+	};
+
 	/// <summary>
 	/// A good race's taps, in frames after the ready camera's clips end: the start button held so
 	/// that the needle stands in the start window at the start, a booster just before the bend, the
@@ -33,8 +38,7 @@ public class RaceTests : IClassFixture<ServerFixture>
 		player.Do("call SSMain.OnClickBattleButton", "frames 100", "call SSBattleMap.OnClickLeft", "frames 60",
 			"call RaceCell.OnClickCell #4", "frames 20", "call BattleMapInfoWindow.OnClickStart");
 		player.Until("scene Battle", "enemyPerformancePopup/idLabel: Street Coupe");
-		// The ready camera's two clips end (their end event: blank clips carry none).
-		player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation");
+		player.Do(PastTheCamera);
 	}
 
 	private string Race(string id, bool well)

@@ -43,7 +43,7 @@ public class WeeklyRaceTests : IClassFixture<ServerFixture>
 			ToTheSetting(player);
 			player.Do("call WeeklyRaceDetailWindow.OnClickReady2Race");
 			player.Until("scene Battle", "playerPerformancePopup/performanceLabel: 480");
-			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation");
+			player.Do(RaceTests.PastTheCamera);
 			if (well)
 				player.Do(RaceTests.Well);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");

@@ -61,7 +61,7 @@ public class WorldTourTests : IClassFixture<ServerFixture>
 			Assert.Contains("pointLoseLabel: 10", match);
 			// Raced idle: lost
 			player.Until("scene Battle", "enemyPerformancePopup/idLabel");
-			player.Do("frames 100", "call CameraAnimationEvent.OnEndCameraAnimation", "frames 5", "call CameraAnimationEvent.OnEndCameraAnimation");
+			player.Do(RaceTests.PastTheCamera);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
 			player.Do("call BS_RESULT.OnClickOk");
 			Assert.Contains("worldTourMyRace2Label: 2 lost", player.Until("scene BeginScene", "sub-scene WORLD_RACE", "worldTourGradeLabel"));
