@@ -513,6 +513,14 @@ namespace GameServer
 			return With(r, "RankTier", 5 - up, "RankTierGrade", 1 + (points - up * step) / Math.Max(1, (int)w.Rule("WorldTourGradePoint")));
 		}
 
+		/// <summary>The drifts among a race's actions (graded miss to perfect), in order.</summary>
+		private static List<RaceAction> Shifts(RaceActionList actions) =>
+			actions.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
+
+		/// <summary>The count of each grade of the drifts.</summary>
+		private static IEnumerable<RaceAction> Counts(List<RaceAction> shifts) =>
+			shifts.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count()));
+
 		/// <summary>
 		/// A world tour race run against the match's opponent: won or lost by the times (a withdrawal loses),
 		/// the match's rank points won or lost, its sponsor bonus paid on a win, the racer's start and drift
@@ -530,11 +538,9 @@ namespace GameServer
 			TourResult race = New<TourResult>("Result", win ? 1 : 2, "TourType", match.MatchTourType, "DeltaSponsorBonus", bonus, "DeltaPvpPoint", points,
 				"OppUserId", match.OpponentUserInfo, "OpponentRankTier", match.OpponentRecord.RankTier,
 				"OpponentCarInfo", With(match.OpponentCarInfo, "Attributes", With(opp, "Total", opp.AttribMaxSpd + opp.AttribAcc + opp.AttribStability + opp.AttribDrift)),
-				"Visit", match.MatchTourType == 2 ? null : New<VisitInfo>("UserInfo", New<UserInfo>("Charname", match.OpponentUserInfo.Charname)),
+				"Visit", New<VisitInfo>("UserInfo", New<UserInfo>("Charname", match.OpponentUserInfo.Charname)),
 				"TourDate", World.Now, "MyCarInfo", a.Car(a.User.Currentcar), "MyActionlist", record, "MyTimeRecord", m.TimeRecord,
-				"OppActionlist", New<RaceActionList>("Action", opponent.ActionList
-					.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT)
-					.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count()))), "OppTimeRecord", m.OpponentTimeRecord);
+				"OppActionlist", New<RaceActionList>("Action", Counts(Shifts(opponent))), "OppTimeRecord", m.OpponentTimeRecord);
 			bool placed = r.RankTier == 6 && r.RankTierGrade <= 1;
 			r = With(r, "PvpPoint", r.PvpPoint + points, "SponsorBonus", r.SponsorBonus + bonus, "WinCount", r.WinCount + (win ? 1 : 0),
 				"LoseCount", r.LoseCount + (win ? 0 : 1), "RankTier", placed ? 5 : r.RankTier, "RankTierGrade", r.RankTier == 6 ? r.RankTierGrade - 1 : r.RankTierGrade,
@@ -1364,13 +1370,13 @@ namespace GameServer
 				}
 				// The drift record: the count of each grade, the longest run of good or better, and the
 				// clear grade (SSS 0 .. B 4) from the share of great and perfect drifts.
-				List<RaceAction> shifts = m.RaceAction.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
+				List<RaceAction> shifts = Shifts(m.RaceAction);
 				int combo = 0, run = 0;
 				foreach (RaceAction x in shifts)
 					combo = Math.Max(combo, run = x.Action >= (int)RaceActionType.RAT_GOOD_SHIFT ? run + 1 : 0);
 				double best = shifts.Count(x => x.Action >= (int)RaceActionType.RAT_GREAT_SHIFT) / (double)Math.Max(1, shifts.Count);
 				int grade = best >= 0.9 ? 0 : best >= 0.7 ? 1 : best >= 0.5 ? 2 : best >= 0.3 ? 3 : 4;
-				RaceActionList record = New<RaceActionList>("Action", shifts.GroupBy(x => x.Action).Select(g => New<RaceAction>("Action", g.Key, "Count", g.Count())), "ComboCount", combo);
+				RaceActionList record = New<RaceActionList>("Action", Counts(shifts), "ComboCount", combo);
 				RewardInfo reward = null;
 				DeltaInfo delta = New<DeltaInfo>("Coin", 0, "Charexp", 0);
 				int compensation = 0;
