@@ -8,7 +8,7 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message); Application.CallLog(Convert.ToString(message), "", LogType.Log); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); Application.CallLog(Convert.ToString(message), "", LogType.Warning); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); Application.CallLog(Convert.ToString(message), "", LogType.Error); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); Application.CallLog(exception.Message, exception.StackTrace ?? "", LogType.Exception); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); Application.CallLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
 		public static void DebugBreak() { }
 	}
 
