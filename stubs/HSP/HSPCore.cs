@@ -1,6 +1,7 @@
-// Stand-in for the HSP platform SDK (HSPCore): sign-in, sign-out and account mapping answered on this machine with a local member number, so the game's own sign-in code runs.
+// Stand-in for the HSP platform SDK (HSPCore): sign-in, sign-out and account mapping answered on this machine with a member number kept in the data folder, so the game's own sign-in code runs.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 public class HSPCore
 {
@@ -77,7 +78,7 @@ public class HSPCore
 		return instance;
 	}
 
-	/// <summary>Signs in with the given provider: the account is this machine's, its member number made locally.</summary>
+	/// <summary>Signs in with the given provider: the account is the data folder's, its member number kept there.</summary>
 	public void Login(HSPOAuthProviderType provider, HSPLoginCB callback, object reserved = null)
 	{
 		HSPLoginType type;
@@ -116,13 +117,16 @@ public class HSPCore
 			callback.OnLogin(result, result.IsSuccess());
 	}
 
-	/// <summary>A member number that stays the same for one user of this machine and one provider.</summary>
+	/// <summary>The member number of one provider, kept in the data folder (Application.persistentDataPath): made new for a new folder.</summary>
 	static long LocalMemberNo(HSPLoginType type)
 	{
-		uint hash = 2166136261;
-		foreach (char c in Environment.UserName + "/" + type)
-			hash = (hash ^ c) * 16777619;
-		return 100000000L + hash % 900000000L;
+		string file = Path.Combine(UnityEngine.Application.persistentDataPath, "HSPMember_" + type + ".txt");
+		long no;
+		if (File.Exists(file) && long.TryParse(File.ReadAllText(file), out no))
+			return no;
+		no = Random.Shared.NextInt64(100000000L, 1000000000L);
+		File.WriteAllText(file, no.ToString());
+		return no;
 	}
 
 	public void Logout(HSPLogoutCB callback)

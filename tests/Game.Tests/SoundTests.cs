@@ -16,21 +16,21 @@ public class SoundTests : IClassFixture<ServerFixture>
 		this.fixture = fixture;
 	}
 
-	/// <summary>The platform's member (one a machine) in a new data folder: the first start fetches the patch
-	/// and makes the account, which has then played the tutorials; on the main screen of a second start.</summary>
+	/// <summary>The platform's member of a new data folder: the first start fetches the patch and makes the
+	/// account, which has then played the tutorials; on the main screen of a second start.</summary>
 	private PlayerRun Member(string name)
 	{
-		// A new member races the prologue first (TutorialTests); made by an earlier test, it is past it
-		bool made;
+		// A new member races the prologue first (TutorialTests)
+		string[] members;
 		lock (fixture.World)
-			made = fixture.World.Accounts.Values.Any(a => a.MemberNo != null);
+			members = fixture.World.Accounts.Values.Where(a => a.MemberNo != null).Select(a => a.Id).ToArray();
 		using (PlayerRun player = fixture.Run(name)) {
 			player.Until("sub-scene HSPLOGIN", "popup CommonPopup");
 			player.Do("call CommonPopup.OnClickOk");
-			player.Until(made ? "sub-scene MAIN" : "scene Battle");
+			player.Until("scene Battle");
 		}
 		lock (fixture.World)
-			fixture.World.Accounts.Values.Single(a => a.MemberNo != null).SetUser("Completion", -1L);
+			fixture.World.Accounts.Values.Single(a => a.MemberNo != null && !members.Contains(a.Id)).SetUser("Completion", -1L);
 		PlayerRun again = fixture.Run(name);
 		again.Until("scene BeginScene", "sub-scene MAIN", "gInfoNameLabel: Ara");
 		ServerFixture.PastTheDay(again);
