@@ -459,22 +459,6 @@ public abstract class PBBuilder<TMsg, TBuilder> : GeneratedBuilderLite<TMsg, TBu
 		return new TBuilder().MergeFrom(msg);
 	}
 
-	/// <summary>Sets a field by name, for callers that hold no typed setter for it.</summary>
-	public TBuilder SetField(string name, object value)
-	{
-		PBFieldInfo f = Field(name, 0);
-		msg.values.Set(f, f.Coerce(value));
-		return This;
-	}
-
-	/// <summary>Adds to a repeated field by name, for callers that hold no typed adder for it.</summary>
-	public TBuilder AddField(string name, object value)
-	{
-		PBFieldInfo f = Field(name, 0);
-		msg.values.List(f).Add(f.Coerce(value));
-		return This;
-	}
-
 	/// <summary>Called from a Set* method.</summary>
 	protected TBuilder Set<T>(T value, [CallerMemberName] string name = null)
 	{

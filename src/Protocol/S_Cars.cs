@@ -15,6 +15,5 @@ public sealed class S_Cars : PBMessage<S_Cars, S_Cars.Builder>
 
 	public sealed class Builder : PBBuilder<S_Cars, Builder>
 	{
-		public Builder AddCar(S_Car v) => Add(v);
 	}
 }

@@ -22,8 +22,6 @@ namespace GameServer
 		private readonly string patchList;
 		/// <summary>The reports posted to the collector, in order (their JSON bodies).</summary>
 		public readonly List<string> Reports = new List<string>();
-		/// <summary>The paths of the files served, in order.</summary>
-		public readonly List<string> Served = new List<string>();
 		public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
 		/// <summary>Serves root (web/: patch/bundles.txt lists "NAME VERSION" a line, the bundle NAME
@@ -93,11 +91,7 @@ namespace GameServer
 						Console.WriteLine("logncrash: " + report);
 						Answer(s, 200, Encoding.UTF8.GetBytes("{\"isSuccessful\":true}"));
 					} else if (request[0] == "GET") {
-						byte[] data = Get(path);
-						if (data != null)
-							lock (Served)
-								Served.Add(path);
-						Answer(s, data);
+						Answer(s, Get(path));
 					}
 					else
 						Answer(s, 405, new byte[0]);

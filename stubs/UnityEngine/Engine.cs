@@ -3,7 +3,7 @@
 // The start (player/) runs the game with:
 //   Application.RegisterScene("Entry", () => { ...build root objects... });   // one per scene, index = order
 //   Engine.LoadScene("Entry");      // load the first scene now (later loads go through Application.LoadLevel)
-//   Engine.Frame();                 // one frame; Engine.Frames(n) for n frames
+//   Engine.Frame();                 // one frame
 //   Engine.hasQuit                  // true once Application.Quit was handled (OnApplicationQuit sent)
 // A frame advances Time by Engine.frameTime (scaled by Time.timeScale), then runs, as Unity does:
 // pending Start calls, FixedUpdate (per fixed step), Update, Invoke and
@@ -33,11 +33,6 @@ namespace UnityEngine
 		static Phase s_phase = Phase.Idle;
 
 		internal enum Phase { Idle, Start, Fixed, Update, Late, EndOfFrame }
-
-		public static void Frames(int count)
-		{
-			for (int i = 0; i < count && !hasQuit; i++) Frame();
-		}
 
 		public static void Frame()
 		{

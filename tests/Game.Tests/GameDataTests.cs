@@ -36,28 +36,28 @@ public class GameDataTests : IDisposable
 	{
 		Session session = sessionObject.AddComponent<Session>();
 		GameData gameData = gameDataObject.AddComponent<GameData>();
-		Engine.Frames(1);
+		Engine.Frame();
 		Assert.Null(gameData.GetCarType(101));
 
-		S_Cars table = S_Cars.CreateBuilder()
-			.AddCar(S_Car.CreateBuilder().SetId(101).SetField("Name", "car_coupe").SetField("Grade", 1).Build())
-			.AddCar(S_Car.CreateBuilder().SetId(102).SetField("Name", "car_roadster").SetField("Grade", 2).Build())
-			.Build();
+		S_Cars table = GameServer.Msg.New<S_Cars>("CarList", new[] {
+			GameServer.Msg.New<S_Car>("Id", 101, "Name", "car_coupe", "Grade", 1),
+			GameServer.Msg.New<S_Car>("Id", 102, "Name", "car_roadster", "Grade", 2) });
 		byte[] bytes = table.ToByteArray();
 
 		// The session waits for the patch; the server then sends the file in two chunks.
 		session.curState = Session.SN_State.DataUpdating;
 		gameData.StartLoading();
 		SessionEventHandler handler = session.dispatch;
-		handler.OnDispatch(MsgStartData.CreateBuilder().SetField("Name", "S_Cars").SetField("Size", bytes.Length).Build());
+		handler.OnDispatch(GameServer.Msg.New<MsgStartData>("Name", "S_Cars", "Size", bytes.Length));
 		int half = bytes.Length / 2;
-		handler.OnDispatch(MsgData.CreateBuilder().SetField("Name", "S_Cars").SetField("Data", ByteString.CopyFrom(bytes, 0, half)).Build());
-		handler.OnDispatch(MsgData.CreateBuilder().SetField("Name", "S_Cars").SetField("Data", ByteString.CopyFrom(bytes, half, bytes.Length - half)).Build());
-		handler.OnDispatch(MsgEndData.CreateBuilder().SetField("Name", "S_Cars").Build());
+		handler.OnDispatch(GameServer.Msg.New<MsgData>("Name", "S_Cars", "Data", ByteString.CopyFrom(bytes, 0, half)));
+		handler.OnDispatch(GameServer.Msg.New<MsgData>("Name", "S_Cars", "Data", ByteString.CopyFrom(bytes, half, bytes.Length - half)));
+		handler.OnDispatch(GameServer.Msg.New<MsgEndData>("Name", "S_Cars"));
 		Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(data, "S_Cars.pb")));
 
-		handler.OnDispatch(MsgDataPatchEnd.CreateBuilder().SetField("Result", (int)Result.E_SUCCESS).Build());
-		Engine.Frames(2);
+		handler.OnDispatch(GameServer.Msg.New<MsgDataPatchEnd>("Result", (int)Result.E_SUCCESS));
+		for (int i = 0; i < 2; i++)
+			Engine.Frame();
 
 		Assert.Equal(Session.SN_State.DataReady, session.curState);
 		Assert.True(gameData.IsLoaded);

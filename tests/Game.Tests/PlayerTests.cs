@@ -36,14 +36,12 @@ public class PlayerTests : IClassFixture<ServerFixture>
 		}
 		lock (server.World)
 			Assert.Single(server.World.Accounts.Values, a => a.MemberNo != null).SetUser("Completion", -1L);
-		int served;
-		lock (fixture.Web.Served)
-			served = fixture.Web.Served.Count;
+		string[] bundles = Directory.GetFiles(data, "Sound_*");
+		DateTime[] fetched = Array.ConvertAll(bundles, File.GetLastWriteTimeUtc);
 		using (PlayerRun player = fixture.Run("platform")) {
 			// The same member again: the patch has nothing left to fetch.
 			Assert.Contains(Coins, player.Until("scene BeginScene", "sub-scene MAIN"));
-			lock (fixture.Web.Served)
-				Assert.DoesNotContain(fixture.Web.Served.GetRange(served, fixture.Web.Served.Count - served), p => p.EndsWith(".zip"));
+			Assert.Equal(fetched, Array.ConvertAll(bundles, File.GetLastWriteTimeUtc));
 		}
 		Assert.Single(server.World.Accounts.Values, a => a.MemberNo != null);
 	}
