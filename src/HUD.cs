@@ -61,7 +61,6 @@ public class HUD : MonoBehaviour
 	private int boosterCount;
 	private int combo;
 	private int cutInGirlId;
-	private List<float> driftRegionFractions = new List<float>();
 
 	public void SetButtonCallbackTarget(GameObject target)
 	{
@@ -93,15 +92,12 @@ public class HUD : MonoBehaviour
 	/// </summary>
 	public void MakeDriftRegions(TrackData data)
 	{
-		driftRegionFractions.Clear();
 		if (data == null || data.Length <= 0f)
 			return;
 		foreach (Brivavel.DriftArea area in data.DriftRegions)
 		{
 			float from = Mathf.Clamp01(area.Start / data.Length);
 			float to = Mathf.Clamp01(area.End / data.Length);
-			driftRegionFractions.Add(from);
-			driftRegionFractions.Add(to);
 			if (driftRegionTemplate == null)
 				continue;
 			GameObject mark = (GameObject)Object.Instantiate(driftRegionTemplate.gameObject);

@@ -48,11 +48,6 @@ public class PatchManager
 
 	private readonly List<Bundle> bundles = new List<Bundle>();
 
-	public static bool IsSmoothLoading
-	{
-		get { return smoothLoadingCount > 0; }
-	}
-
 	public static void EnterSmoothLoading()
 	{
 		++smoothLoadingCount;

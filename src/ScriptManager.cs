@@ -56,8 +56,6 @@ public class ScriptManager : MonoBehaviour
 
 	/// <summary>The background the CHANGE command set last.</summary>
 	public string Background { get; private set; }
-	/// <summary>The text shown now, empty between speech lines.</summary>
-	public string CurrentText { get; private set; }
 
 	public bool IsProcessing
 	{
@@ -69,7 +67,6 @@ public class ScriptManager : MonoBehaviour
 		instance = this;
 		defaultDepth = panel.depth;
 		girlLayer = gameObject.layer;
-		CurrentText = string.Empty;
 		swallowTouchObject.SetActive(false);
 	}
 
@@ -189,7 +186,6 @@ public class ScriptManager : MonoBehaviour
 			ScriptLine line = lines.Dequeue();
 			yield return StartCoroutine(PlayLine(line));
 		}
-		CurrentText = string.Empty;
 		textLabel.text = string.Empty;
 		nameLabel.text = string.Empty;
 		if (hideAtEnd)
@@ -210,7 +206,6 @@ public class ScriptManager : MonoBehaviour
 		switch (line.command)
 		{
 			case TEXT:
-				CurrentText = line.text;
 				textLabel.text = line.text;
 				if (line.script != null)
 				{
@@ -341,13 +336,6 @@ public class ScriptManager : MonoBehaviour
 		waitingForTap = false;
 	}
 
-	/// <summary>The girl standing at a place (L, R or M); 0 when none.</summary>
-	public int GetGirlAt(string place)
-	{
-		UIGirl girl;
-		return girlsOnStage.TryGetValue(place, out girl) ? girl.girlID : 0;
-	}
-
 	/// <summary>Drops the queue and stops playing.</summary>
 	public void Reset()
 	{
@@ -357,7 +345,6 @@ public class ScriptManager : MonoBehaviour
 		isProcessing = false;
 		isServerScript = false;
 		onFinish = null;
-		CurrentText = string.Empty;
 		textLabel.text = string.Empty;
 		nameLabel.text = string.Empty;
 		hideTopBarUntilEnd = false;

@@ -7,6 +7,5 @@ public sealed class S_AchievementTable : PBMessage<S_AchievementTable, S_Achieve
 
 	public sealed class Builder : PBBuilder<S_AchievementTable, Builder>
 	{
-		public Builder AddAchievement(S_Achievement v) => Add(v);
 	}
 }

@@ -11,6 +11,5 @@ public sealed class S_GirlTable : PBMessage<S_GirlTable, S_GirlTable.Builder>
 
 	public sealed class Builder : PBBuilder<S_GirlTable, Builder>
 	{
-		public Builder AddGirlInfo(S_GirlInfo v) => Add(v);
 	}
 }

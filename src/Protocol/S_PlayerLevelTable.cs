@@ -9,6 +9,5 @@ public sealed class S_PlayerLevelTable : PBMessage<S_PlayerLevelTable, S_PlayerL
 
 	public sealed class Builder : PBBuilder<S_PlayerLevelTable, Builder>
 	{
-		public Builder AddLevel(S_PlayerLevel v) => Add(v);
 	}
 }

@@ -9,8 +9,5 @@ public sealed class S_TextTable : PBMessage<S_TextTable, S_TextTable.Builder>
 
 	public sealed class Builder : PBBuilder<S_TextTable, Builder>
 	{
-		public Builder AddGameText(S_Text v) => Add(v);
-		public Builder AddContentText(S_Text v) => Add(v);
-		public Builder AddForbidden(string v) => Add(v);
 	}
 }

@@ -7,6 +7,5 @@ public sealed class S_TrackTable : PBMessage<S_TrackTable, S_TrackTable.Builder>
 
 	public sealed class Builder : PBBuilder<S_TrackTable, Builder>
 	{
-		public Builder AddTrack(TrackInfo v) => Add(v);
 	}
 }

@@ -13,7 +13,6 @@ public sealed class VConst : PBMessage<VConst, VConst.Builder>
 	public sealed class Builder : PBBuilder<VConst, Builder>
 	{
 		public Builder SetName(string v) => Set(v);
-		public Builder AddValue(double v) => Add(v);
 		public Builder SetText(string v) => Set(v);
 	}
 }

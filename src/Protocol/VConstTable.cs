@@ -6,6 +6,5 @@ public sealed class VConstTable : PBMessage<VConstTable, VConstTable.Builder>
 
 	public sealed class Builder : PBBuilder<VConstTable, Builder>
 	{
-		public Builder AddVconst(VConst v) => Add(v);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIInput, a text field that keeps its value, shows it on its label and runs onChange / onSubmit
+// Stand-in for NGUI: UIInput, a text field that keeps its value, shows it on its label and runs onChange
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,13 +9,12 @@ public class UIInput : MonoBehaviour
 
 	/// <summary>The input that has the focus, if any.</summary>
 	public static UIInput selection;
-	/// <summary>The input whose onChange or onSubmit is running.</summary>
+	/// <summary>The input whose onChange is running.</summary>
 	public static UIInput current;
 
 	public UILabel label;
 	public KeyboardType keyboardType = KeyboardType.Default;
 	public int characterLimit;
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mValue = "";
@@ -63,12 +62,6 @@ public class UIInput : MonoBehaviour
 	void Awake()
 	{
 		if (mDefaultText == null && label != null) mDefaultText = label.text;
-	}
-
-	/// <summary>The typed text is done (the Enter key): runs onSubmit.</summary>
-	public void Submit()
-	{
-		Run(onSubmit);
 	}
 
 	void OnSelect(bool selected) { isSelected = selected; }

@@ -32,17 +32,11 @@ namespace Google.ProtocolBuffers
 		}
 
 		public int Length { get { return bytes.Length; } }
-		public bool IsEmpty { get { return bytes.Length == 0; } }
 		public byte this[int i] { get { return bytes[i]; } }
 
 		public byte[] ToByteArray()
 		{
 			return (byte[])bytes.Clone();
-		}
-
-		public string ToStringUtf8()
-		{
-			return Encoding.UTF8.GetString(bytes);
 		}
 
 		public void WriteTo(System.IO.Stream s)

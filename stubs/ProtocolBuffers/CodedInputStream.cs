@@ -88,8 +88,6 @@ namespace Google.ProtocolBuffers
 		public ulong ReadUInt64() { return ReadRawVarint64(); }
 		public bool ReadBool() { return ReadRawVarint64() != 0; }
 		public int ReadEnum() { return ReadInt32(); }
-		public uint ReadFixed32() { return BitConverter.ToUInt32(ReadRawBytes(4), 0); }
-		public ulong ReadFixed64() { return BitConverter.ToUInt64(ReadRawBytes(8), 0); }
 		public float ReadFloat() { return BitConverter.ToSingle(ReadRawBytes(4), 0); }
 		public double ReadDouble() { return BitConverter.ToDouble(ReadRawBytes(8), 0); }
 		public string ReadString() { return Encoding.UTF8.GetString(ReadRawBytes(ReadInt32())); }

@@ -32,7 +32,6 @@ namespace Google.ProtocolBuffers
 			output.Flush();
 		}
 
-		public void WriteRawByte(byte b) { pending.WriteByte(b); }
 		public void WriteRawBytes(byte[] b) { pending.Write(b, 0, b.Length); }
 		public void WriteRawBytes(byte[] b, int offset, int length) { pending.Write(b, offset, length); }
 
@@ -88,6 +87,5 @@ namespace Google.ProtocolBuffers
 		}
 
 		public static int ComputeRawVarint32Size(uint v) { return ComputeRawVarint64Size(v); }
-		public static int ComputeInt32SizeNoTag(int v) { return ComputeRawVarint64Size((ulong)(long)v); }
 	}
 }

@@ -96,7 +96,6 @@ namespace UnityEngine
 			Vector3 a = ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), b = ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane + 1f));
 			return new Ray(a, b - a);
 		}
-		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 
 		/// Rendering draws nothing; a camera that clears to a colour leaves its target filled with it.
 		public void Render()

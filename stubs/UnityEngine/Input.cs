@@ -12,7 +12,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 		static readonly bool[] s_mouseHeld = new bool[3], s_mouseDown = new bool[3];
-		static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		static Touch[] s_touches = new Touch[0];
 
 		public static Vector3 mousePosition { get; set; }
@@ -26,7 +25,8 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 		public static bool GetMouseButton(int button) { return s_mouseHeld[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_mouseDown[button]; }
-		public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
+		// The player moves no axis (a phone has no mouse wheel or stick): each reads 0, as at rest.
+		public static float GetAxis(string axisName) { return 0f; }
 
 		public static void SetKey(KeyCode key, bool pressed)
 		{
@@ -38,7 +38,6 @@ namespace UnityEngine
 			if (pressed && !s_mouseHeld[button]) s_mouseDown[button] = true;
 			s_mouseHeld[button] = pressed;
 		}
-		public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
 		public static void SetTouches(params Touch[] touches) { s_touches = touches ?? new Touch[0]; }
 
 		internal static void EndFrame()
