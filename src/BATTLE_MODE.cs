@@ -16,7 +16,7 @@ public enum BATTLE_MODE
   NITRO,
   /** 프롤로그 */
   PROLOGUE,
+  BONUS = 8,
   /** 배틀모드 카운트 */
-  COUNT,
-  BONUS,
+  COUNT = 7,
 }

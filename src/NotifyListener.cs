@@ -139,7 +139,7 @@ public class NotifyListener : IListener
 
     public void SelectiveNotify(int listenType)
     {
-        // Types at or above MAX are ignored.
+        // Types at or above COUNT are ignored.
         if (listenType < (int)NOTIFY_TYPE.COUNT)
         {
             ListenProc notifyProc = GetNotifyProc(listenType);

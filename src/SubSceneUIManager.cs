@@ -103,7 +103,7 @@ public abstract class SubSceneUIManager : MonoBehaviour
 		subSceneParam = param;
 
 		prevScene = (currentScene == null) ? (int)SUB_SCENES.EMPTY : currentScene.sceneType;
-		// With no previous scene, MYSTOREHOUSE becomes the scene to go back to.
+		// With no previous scene, INVENTORY becomes the scene to go back to.
 		prevScene = prevScene == (int)SUB_SCENES.EMPTY ? (int)SUB_SCENES.INVENTORY : prevScene;
 
 		if(currentScene != null)

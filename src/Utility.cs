@@ -47,7 +47,7 @@ public static class Utility
 		}
 	}
 
-	/// The first object under root (depth first, root itself not included) whose name matches, or null.
+	/// <summary>The first object under root (depth first, root itself not included) whose name matches, or null.</summary>
 	public static GameObject FindChildObjectByName(GameObject root, string name, FIND_CHILD_OBJECT_OPTION option = FIND_CHILD_OBJECT_OPTION.EQUAL)
 	{
 		if (root == null)
@@ -57,7 +57,7 @@ public static class Utility
 		return found.Count > 0 ? found[0] : null;
 	}
 
-	/// Every object under root whose name matches, depth first.
+	/// <summary>Every object under root whose name matches, depth first.</summary>
 	public static GameObject[] FindChildObjectsByName(GameObject root, string name, FIND_CHILD_OBJECT_OPTION option = FIND_CHILD_OBJECT_OPTION.EQUAL)
 	{
 		List<GameObject> found = new List<GameObject>();
@@ -66,8 +66,10 @@ public static class Utility
 		return found.ToArray();
 	}
 
+	/// <summary>
 	/// Destroys at once the direct children of parent, only those whose name starts with prefix when
 	/// one is given, so a builder can put new ones of the same names in their place right away.
+	/// </summary>
 	public static void DestroyChildren(GameObject parent, string prefix = null)
 	{
 		if (parent == null)
@@ -89,8 +91,10 @@ public static class Utility
 		return all.Length > 0 ? all[0] : default(T);
 	}
 
+	/// <summary>
 	/// Materials loaded from a bundle carry a copy of their shader; this points them at the running
 	/// shader of the same name.
+	/// </summary>
 	public static void ReassignShader(Material material)
 	{
 		if (material == null || material.shader == null)
@@ -111,7 +115,7 @@ public static class Utility
 		}
 	}
 
-	/// The same for a prefab: its shared materials, so that no instance copies are made.
+	/// <summary>The same for a prefab: its shared materials, so that no instance copies are made.</summary>
 	public static void ReassignShaderUseSharedMaterial(GameObject go)
 	{
 		if (go == null)
@@ -123,7 +127,7 @@ public static class Utility
 		}
 	}
 
-	/// A byte count as a short text: "512 B", "1.5 KB", "12.3 MB", "1.02 GB".
+	/// <summary>A byte count as a short text: "512 B", "1.5 KB", "12.3 MB", "1.02 GB".</summary>
 	public static string GetFileSize(double bytes)
 	{
 		string[] units = { "B", "KB", "MB", "GB", "TB" };
@@ -139,7 +143,7 @@ public static class Utility
 		return bytes.ToString(format, CultureInfo.InvariantCulture) + " " + units[unit];
 	}
 
-	/// The language of the device, from the user interface culture of the process.
+	/// <summary>The language of the device, from the user interface culture of the process.</summary>
 	public static SystemLanguage GetApplicationSystemLanguage()
 	{
 		switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
@@ -157,9 +161,11 @@ public static class Utility
 		return a.x * b.y - a.y * b.x;
 	}
 
+	/// <summary>
 	/// Where p lies inside the ground quad p0 p1 p2 p3 (corners in turn, on the x-z plane), by inverse
 	/// bilinear interpolation: x runs 0..1 from the edge p0-p1 to the edge p3-p2, y from the edge
 	/// p0-p3 to the edge p1-p2.
+	/// </summary>
 	public static Vector2 InterpolateQuadrilateralUV(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p)
 	{
 		Vector2 a = new Vector2(p0.x, p0.z);
