@@ -321,11 +321,11 @@ public partial class GameData : MetaData
 
 	public bool GetIsRaceZoneCleared(int zoneID)
 	{
-		// A zone the account doesn't hold is not cleared.
-		foreach (RaceZoneInfo raceZone in user.RaceZones.RaceZoneList)
+		// Zone ids start at 1, while the stored list starts at 0.
+		RaceZoneInfo raceZone = user.RaceZones.GetRaceZone(zoneID - 1);
+		if (raceZone != null)
 		{
-			if (raceZone.ZoneId == zoneID)
-				return raceZone.State > 2;
+			return raceZone.State > 2;
 		}
 		return false;
 	}

@@ -4,7 +4,7 @@ public sealed class RaceZones : PBMessage<RaceZones, RaceZones.Builder>
 {
 	[PBField(1)] public IList<RaceZoneInfo> RaceZoneList => Get<IList<RaceZoneInfo>>();
 	public int RaceZoneCount => RaceZoneList.Count;
-	public RaceZoneInfo GetRaceZone(int i) => RaceZoneList[i];
+	public RaceZoneInfo GetRaceZone(int i) => i < RaceZoneList.Count ? RaceZoneList[i] : null;
 
 	public sealed class Builder : PBBuilder<RaceZones, Builder>
 	{
