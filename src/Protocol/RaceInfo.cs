@@ -89,7 +89,7 @@ public sealed class RaceInfo : PBMessage<RaceInfo, RaceInfo.Builder>
 			TimeAttack = 5,
 			Normal = 1,
 			Time = 7,
-			STORY = 8,
+			STORY = 1,
 		}
 	}
 
