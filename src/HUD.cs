@@ -338,7 +338,8 @@ public class HUD : MonoBehaviour
 	/// <summary>
 	/// Pauses the race and opens the menu: go on, race again (a new start of the same race) or
 	/// give up (the race is withdrawn and the game goes back to the main scene). BattleManager
-	/// closes it again on the back key.
+	/// closes it again on the back key. Race type 4, a match's race, is never paused from the
+	/// menu (as BattleManager has it) and has no start outside its match.
 	/// </summary>
 	public void OnClickMenuButton()
 	{
@@ -346,13 +347,16 @@ public class HUD : MonoBehaviour
 		BattleManager bm = BattleManager.Instance;
 		if (bm == null)
 			return;
-		bm.TogglePause();
+		MsgBattleStartAns start = GameData.Instance.battleStart;
+		bool pause = start != null && start.RaceType != 4;
+		if (pause)
+			bm.TogglePause();
 		PopupManager.GetInstance().AddThreeButtonCommonPopup("battle_menu_title", "battle_menu_resume", "battle_menu_retry", "battle_menu_giveup", (choice) =>
 		{
 			isMenuButtonState = false;
-			bm.TogglePause();
-			MsgBattleStartAns start = GameData.Instance.battleStart;
-			if (choice == 1)
+			if (pause)
+				bm.TogglePause();
+			if (choice == 1 && pause)
 			{
 				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(start.RaceType).SetZoneId(start.ZoneId).SetBattleId(start.BattleId).SetWRaceId(start.WRaceId).SetBuffFlag(start.BuffFlag).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });

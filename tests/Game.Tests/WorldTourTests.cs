@@ -77,6 +77,25 @@ public class WorldTourTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void AWorldRaceGoesOnThroughItsMenu()
+	{
+		// Unranked, so that, raced, it is no opponent of the Gold tests' tier
+		using (PlayerRun player = fixture.SignIn("goer", a => a.SetUser("SystemOpenFlag", 3L))) {
+			ToTheWorldRace(player);
+			player.Do("call SSWorldRace.OnClickBattle");
+			player.Until("scene Battle", "enemyPerformancePopup/idLabel");
+			player.Do(RaceTests.PastTheCamera);
+			// A match's race is not paused by its menu: its clock runs on, and on after "go on"
+			string menu = player.Do("frames 200", "call HUD.OnClickMenuButton", "frames 10");
+			Assert.Contains("popup LoginConPopup", menu);
+			Func<string, string> clock = screen => System.Text.RegularExpressions.Regex.Match(screen, "raceTimeLabel: .*").Value;
+			Assert.NotEqual(clock(menu), clock(player.Do("frames 50")));
+			player.Do("call LoginConPopup.OnClickFirst");
+			player.Until("sub-scene BS_RESULT");
+		}
+	}
+
+	[Fact]
 	public void LastSeasonsRewardIsTakenOnceAndTheShopOpens()
 	{
 		DateTime last = DateTime.UtcNow.AddMonths(-1);
