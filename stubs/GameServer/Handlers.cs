@@ -201,7 +201,8 @@ namespace GameServer
 		/// <summary>
 		/// At login: on a new day the daily quest starts again (DQUEST 1, its steps 0, Tvalue the end of the
 		/// day) and the event buffs run to the end of the day; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
-		/// and gives AttendItemNum of the item AttendItem; the DayGifts of that day, else null.
+		/// and gives AttendItemNum of the item AttendItem, and the day's free fight tickets up to their number
+		/// (VConst fightRaceDailyFreeTicket); the DayGifts of that day, else null.
 		/// </summary>
 		private static DayGifts NewDay(World w, Account a)
 		{
@@ -220,6 +221,7 @@ namespace GameServer
 			if (at.Tvalue >= day)
 				return null;
 			SetProp(a, at = With(at, "Nvalue", at.Nvalue % Math.Max(1, (int)w.Rule("AttendDays")) + 1, "Tvalue", day));
+			a.SetUser("FightTicket", Math.Max(a.User.FightTicket, (int)VConst(w, "fightRaceDailyFreeTicket")));
 			int item = (int)w.Rule("AttendItem");
 			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", item == 0 ? null : new[] { With(Give(a, item, Math.Max(1, (int)w.Rule("AttendItemNum"))), "StackNum", Math.Max(1, (int)w.Rule("AttendItemNum"))) });
 		}
@@ -347,17 +349,28 @@ namespace GameServer
 				a.Zones = a.Zones.Select(z => With(z, "Race", z.RaceList.Select(r => With(r, "IsTutorialRace", false)))).ToList();
 		}
 
-		/// <summary>Counts a won race in its zone.</summary>
-		private static RaceZoneInfo Clear(Account a, int zoneid, RaceInfo race)
+		/// <summary>
+		/// Counts a won race in its zone: the race after it opens; the zone's progress is the share of
+		/// its races won, and a story zone done (progress 100, which the game reads as startable; not an
+		/// event zone, which has its time) opens the next locked zone (given in opened, else null).
+		/// </summary>
+		private static RaceZoneInfo Clear(Account a, int zoneid, RaceInfo race, out RaceZoneInfo opened)
 		{
+			opened = null;
 			RaceZoneInfo z = a.Zone(zoneid);
 			if (z == null || race == null)
 				return z;
-			// State bit 2: cleared, as the race cells read it
+			// State bit 2: cleared, as the race cells read it; the race of the next RaceIndex loses its
+			// lock (bit 8, whose notice asks to win this one: "Win race 1-3 first" on 1-4)
 			race = With(race, "ClearRec", New<ClearInfo>("Flag", 1, "Grade", race.ClearRec.Grade + 1), "State", race.State | 2);
-			z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r), "ClearCount", z.ClearCount + 1,
-				"CurrentPoint", z.CurrentPoint + race.WinPoint, "DeltaProgress", race.WinPoint);
+			List<RaceInfo> races = z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r.RaceIndex != race.RaceIndex + 1 ? r
+				: With(r, "State", r.State & ~(int)RaceInfo.Types.EnumRaceState.RACE_LOCKED)).ToList();
+			z = With(z, "Race", races, "ClearCount", z.ClearCount + 1, "CurrentPoint", z.CurrentPoint + race.WinPoint, "DeltaProgress", race.WinPoint,
+				"Progress", 100 * races.Count(r => r.ClearRec.Flag > 0) / races.Count);
 			a.Put(z);
+			opened = z.Progress < 100 || z.HasExpireTime ? null : a.Zones.SkipWhile(x => x.ZoneId != zoneid).FirstOrDefault(x => x.Locked);
+			if (opened != null)
+				a.Put(opened = With(opened, "Locked", false));
 			return z;
 		}
 
@@ -516,6 +529,22 @@ namespace GameServer
 		/// <summary>The drifts among a race's actions (graded miss to perfect), in order.</summary>
 		private static List<RaceAction> Shifts(RaceActionList actions) =>
 			actions.ActionList.Where(x => x.Action >= (int)RaceActionType.RAT_MISS_SHIFT && x.Action <= (int)RaceActionType.RAT_PERFECT_SHIFT).ToList();
+
+		/// <summary>A car's figures as its race runs them (FinalAttr): its own, its mastery's, its part sets' and its parts'.</summary>
+		private static CarAttributes Final(Account a, CarInfo car)
+		{
+			List<CarAttributes> all = new[] { car.Attributes, car.MasteryAttr }.Concat(car.CarEffectList.Select(e => e.EAttr))
+				.Concat(a.Items.Where(x => x.Equipcarid == car.Carid && x.Equipindex > 0).Select(x => x.Attributes)).ToList();
+			return New<CarAttributes>("AttribMaxSpd", all.Sum(x => x.AttribMaxSpd), "AttribAcc", all.Sum(x => x.AttribAcc),
+				"AttribStability", all.Sum(x => x.AttribStability), "AttribDrift", all.Sum(x => x.AttribDrift), "AttribCommon", all.Sum(x => x.AttribCommon));
+		}
+
+		/// <summary>
+		/// An opponent's top speed in a race, in m/s: the limit the game's race model puts on it for his
+		/// figure (his top speed on the straights, his stability in the drifts), a share of 2500 of the way
+		/// between the model's limits in km/h.
+		/// </summary>
+		private static float TopSpeed(int figure, double from, double to) => (float)((from + (to - from) * figure / 2500d) / 3.6);
 
 		/// <summary>The count of each grade of the drifts.</summary>
 		private static IEnumerable<RaceAction> Counts(List<RaceAction> shifts) =>
@@ -1317,6 +1346,14 @@ namespace GameServer
 				break;
 			}
 			case MsgBattleStartReq m: {
+				// The prologue (race type 7, sent at the login of an account whose Completion is 1) runs on the
+				// first story race's track against its opponent; a race not in the zone named, or locked
+				// (state bit 8, or its zone), doesn't start
+				RaceInfo race = m.RaceType == 7 ? a.Zones.SelectMany(z => z.RaceList).FirstOrDefault() : Race(a, m.ZoneId, m.BattleId);
+				if (race == null || (race.State & (int)RaceInfo.Types.EnumRaceState.RACE_LOCKED) != 0 || a.Zone(m.ZoneId)?.Locked == true) {
+					o.Add(New<MsgError>("ErrorCode", Fail, "ErrorText", "No such race open"));
+					break;
+				}
 				// The race takes the fuel the car burns (CarInfo.FuelConsume, one at least).
 				CarInfo mine = a.Car(a.User.Currentcar);
 				int need = Math.Max(1, mine == null ? 0 : mine.FuelConsume);
@@ -1336,9 +1373,6 @@ namespace GameServer
 					a.Put(With(ez, "LeftTryCount", ez.LeftTryCount - 1));
 				}
 				UseFuel(w, a, need);
-				// The prologue (race type 7, sent at the login of an account whose Completion is 1) runs on the
-				// first story race's track against its opponent
-				RaceInfo race = m.RaceType == 7 ? a.Zones.SelectMany(z => z.RaceList).FirstOrDefault() : Race(a, m.ZoneId, m.BattleId);
 				o.Add(New<MsgBattleStartAns>("Result", OK, "RaceType", m.RaceType, "ZoneId", m.ZoneId, "BattleId", m.BattleId,
 					"WRaceId", m.WRaceId, "BuffFlag", m.BuffFlag, "UserInfo", a.User, "MyCarInfo", a.Car(a.User.Currentcar),
 					"RaceInfo", race, "Track", IfSet(race, "Track"), "OpponentCarInfo", IfSet(race, "OpponentCarInfo"), "Passenger", Opt(a.User.HasPassengerGirl, a.User.PassengerGirl),
@@ -1382,6 +1416,7 @@ namespace GameServer
 				int compensation = 0;
 				UserInfo user = a.User;
 				MyGirlInfo unlocked = null;
+				RaceZoneInfo opened = null;
 				if (win && race != null) {
 					// The race's credit, the boosters left turned to credit, its win points as
 					// experience; a level reached fills the tank
@@ -1393,7 +1428,7 @@ namespace GameServer
 					// The race is cleared (its reward waits on the map), its record the best grade
 					// it was won with (a bit each, SSS first)
 					int bestGrade = race.ClearRec.Flag > 0 ? Math.Min(grade, (int)Math.Log(race.ClearRec.Flag, 2)) : grade;
-					z = Clear(a, m.ZoneId, race);
+					z = Clear(a, m.ZoneId, race, out opened);
 					race = With(Race(a, m.ZoneId, m.BattleId), "State", race.State | (int)RaceInfo.Types.EnumRaceState.CLEAR, "ClearRec", New<ClearInfo>("Flag", 1 << bestGrade, "Grade", bestGrade));
 					a.Put(z = With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 					Events(w, a);
@@ -1420,14 +1455,22 @@ namespace GameServer
 				// The race run to its end is the record the account's car replays as an opponent
 				if (!m.Withdraw)
 					a.Record = m.RaceAction;
+				// A win trains the car: WinMastery mastery, up to its capacity
+				CarInfo car = a.Car(a.User.Currentcar);
+				int mastery = win && car != null ? Math.Max(0, Math.Min((int)w.Rule("WinMastery"), car.MasteryCapacity - car.Mastery)) : 0;
+				if (mastery > 0)
+					a.Put(car = With(car, "Mastery", car.Mastery + mastery));
+				CarInfo opponent = match != null ? match.OpponentCarInfo : (CarInfo)IfSet(race, "OpponentCarInfo");
 				o.Add(New<MsgBattleResultAns>("RaceType", m.RaceType, "IsPlayerWin", win, "Withdraw", m.Withdraw ? (object)true : null,
-					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", One(z), "RewardInfo", reward, "MyWorldTour", tour,
-					"MyCarInfo", a.Car(a.User.Currentcar), "OpponentCarInfo", match != null ? match.OpponentCarInfo : IfSet(race, "OpponentCarInfo"),
+					"IsSubDriver", m.IsSubDriver, "UserInfo", user, "Race", race, "RaceZoneList", new[] { z, opened }.Where(x => x != null), "RewardInfo", reward,
+					"MyWorldTour", tour, "MyCarInfo", car == null ? null : With(car, "FinalAttr", Final(a, car), "DeltaMastery", mastery), "OpponentCarInfo", opponent,
+					"OppMaxSpeed", opponent == null ? null : (object)TopSpeed(opponent.Attributes.AttribMaxSpd, RaceSimulator.maxSpeedLimitBegin, RaceSimulator.maxSpeedLimitEnd),
+					"OppMaxDriftSpeed", opponent == null ? null : (object)TopSpeed(opponent.Attributes.AttribStability, RaceSimulator.maxDriftSpeedLimitBegin, RaceSimulator.maxDriftSpeedLimitEnd),
 					"OpponentUserInfo", match?.OpponentUserInfo, "Track", match != null ? MatchTrack(w) : IfSet(race, "Track"),
 					"ClearRec", win ? New<ClearInfo>("Grade", grade) : null, "DeltaInfo", delta, "BoostCompensation", compensation,
 					"MyTimeRecord", m.TimeRecord, "OpponentTimeRecord", m.OpponentTimeRecord, "MyMaxSpeed", m.LinearMaxSpeed,
 					"MyMaxDriftSpeed", m.CornerMaxSpeed, "LeftBoost", m.LeftBoost, "RaceAction", record,
-					"RetryFuel", Math.Max(1, a.Car(a.User.Currentcar) == null ? 0 : a.Car(a.User.Currentcar).FuelConsume),
+					"RetryFuel", Math.Max(1, car == null ? 0 : car.FuelConsume),
 					"NewGirl", unlocked == null ? null : (object)unlocked.Girlid, "UnlockGirlInfo", unlocked,
 					"GgraphPatch", unlocked == null ? null : New<GGraph>("Gnode", One(New<GNode>("State", (int)GNode.Types.EnumGNodeState.Checked, "GirlInfo", unlocked))),
 					"PropertySet", a.Rest.PropertySet, "WraceSet", weekly ? Ranking(w) : null, "MyWRaceRec", weekly ? Mine(w, a) : null,
@@ -1446,20 +1489,23 @@ namespace GameServer
 					race = With(race, "FirstPlayReward", false);
 				}
 				if (race != null) {
-					// The claimed clear is complete: the race can be raced again; it has been played (bit 16,
-					// which the tutorials read)
-					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE | 16);
+					// The claimed clear is complete: the race can be raced again (RACE_REMATCH, which shows its
+					// start); it has been played (bit 16, which the tutorials read)
+					race = With(race, "State", race.State & ~(int)RaceInfo.Types.EnumRaceState.CLEAR | (int)RaceInfo.Types.EnumRaceState.COMPLETE | 16
+						| (int)RaceInfo.Types.EnumRaceState.RACE_REMATCH);
 					RaceZoneInfo z = a.Zone(m.ZoneId);
 					a.Put(With(z, "Race", z.RaceList.Select(r => r.RaceId == race.RaceId ? race : r)));
 				}
 				o.Add(New<MsgRaceRewardAns>("UserInfo", a.User, "Race", race, "RewardInfo", reward, "RaceZoneList", One(a.Zone(m.ZoneId))));
 				break;
 			}
-			case MsgBattleClearReq m:
-				Clear(a, m.ZoneId, Race(a, m.ZoneId, m.RaceId));
+			case MsgBattleClearReq m: {
+				RaceZoneInfo opened;
+				Clear(a, m.ZoneId, Race(a, m.ZoneId, m.RaceId), out opened);
 				Events(w, a);
-				o.Add(New<MsgBattleClearAns>("UserInfo", a.User, "RaceZoneList", One(a.Zone(m.ZoneId))));
+				o.Add(New<MsgBattleClearAns>("UserInfo", a.User, "RaceZoneList", new[] { a.Zone(m.ZoneId), opened }.Where(x => x != null)));
 				break;
+			}
 			case MsgRefreshEventRaceReq m:
 				Events(w, a);
 				o.Add(New<MsgRefreshEventRaceAns>("UpdateData", New<UpdateData>("UserInfo", a.User, "RaceZone", a.Zones)));

@@ -3,7 +3,7 @@ using Xunit;
 /// <summary>
 /// The battle map as a new user plays it: the race zones and their races, a race picked and
 /// started, the fuel it takes (stubs/GameServer/seed.txt: zone 1 Downtown with races 1-1 to 1-5,
-/// 1-4 locked, zone 2 Harbor with an instant race, zone 3 locked).
+/// 1-4 locked, zone 2 Harbor with an instant race, locked until zone 1 is won, zone 3 locked).
 /// </summary>
 public class BattleMapTests : IClassFixture<ServerFixture>
 {
@@ -17,7 +17,7 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ListsTheZonesAndRacesAndRefusesALockedRace()
 	{
-		using (PlayerRun player = fixture.SignIn("mapper")) {
+		using (PlayerRun player = fixture.SignIn("mapper", a => a.Put(GameServer.Msg.With(a.Zone(2), "Locked", false)))) {
 			// The map opens on the last zone open to the account; the left button goes to the first.
 			Assert.Contains("mapTitleLabel: Harbor", player.Do("call SSMain.OnClickBattleButton", "frames 100"));
 			string screen = player.Do("call SSBattleMap.OnClickLeft", "frames 60", "call RaceCell.OnClickCell #0", "frames 20");
@@ -55,7 +55,7 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 		GameServer.Account account = null;
 		using (PlayerRun player = fixture.SignIn("dry", a => (account = a).SetUser("Fueltime", GameServer.World.Now + 10 * 300))) {
 			// The start is refused before a request goes out; the fuel items owned are offered.
-			string screen = player.Do("call SSMain.OnClickBattleButton", "frames 100", "call RaceCell.OnClickCell #5", "frames 20",
+			string screen = player.Do("call SSMain.OnClickBattleButton", "frames 100", "call RaceCell.OnClickCell #1", "frames 20",
 				"call BattleMapInfoWindow.OnClickStart", "frames 20");
 			Assert.Contains("popup FuelUsePopup", screen);
 			Assert.Contains("countLabel: X 3", screen);

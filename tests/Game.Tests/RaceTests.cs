@@ -93,6 +93,31 @@ public class RaceTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void AWinOpensTheNextRaceAndATakenClearRacesAgain()
+	{
+		using (PlayerRun player = fixture.SignIn("opener")) {
+			// The map of a new account: zone 1, its race 1-4 locked until 1-3 is won
+			Assert.Contains("lockedLabel: Win race 1-3 first", player.Do("call SSMain.OnClickBattleButton", "frames 100", "call RaceCell.OnClickCell #3", "frames 20"));
+			player.Do("call RaceCell.OnClickCell #2", "frames 20", "call BattleMapInfoWindow.OnClickStart");
+			player.Until("scene Battle", "enemyPerformancePopup/idLabel: Roadster");
+			player.Do(PastTheCamera);
+			player.Do(Well);
+			// Won: the result shows the figures the car raced with and the mastery it gained
+			string result = player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
+			Assert.Contains("playerCarPerformanceLabel: 480", result);
+			Assert.Contains("playerMasteryDeltaLabel: +7", result);
+			player.Do("call BS_RESULT.OnClickGetBonus", "frames 50", "call StoreResultPopup.OnClickCancel");
+			player.Until("sub-scene BATTLE_MAP", "mapTitleLabel: Downtown");
+			string next = player.Do("call RaceCell.OnClickCell #3", "frames 20");
+			Assert.DoesNotContain("lockedLabel", next);
+			Assert.Contains("startButton/fuelLabel: 1", next);
+			// 1-3's clear taken, it starts again
+			player.Do("call RaceCell.OnClickCell #2", "frames 100");
+			Assert.Contains("startButton/fuelLabel: 1", player.Do("call RaceCell.OnClickCell #2", "frames 20"));
+		}
+	}
+
+	[Fact]
 	public void TheMenuRacesAgainOrGivesUp()
 	{
 		using (PlayerRun player = fixture.SignIn("quitter")) {
