@@ -210,6 +210,8 @@ public class ScriptManager : MonoBehaviour
 				if (line.script != null)
 				{
 					S_GirlInfo girl = GameData.Instance.GetSGirlInfo(line.script.Id);
+					// Her memory of this script opens, or gains the scene of its familiarity level.
+					GameData.Instance.UpdateGirlMemory(line.script.Id, line.script.ScriptName, line.script.FamiliarityLv);
 					nameLabel.text = girl != null ? GameData.Instance.GetContentText(girl.Name) : string.Empty;
 					if (focusedGirl != null && line.script.HasParameter1)
 						focusedGirl.SetFace(line.script.Parameter1);

@@ -1158,10 +1158,29 @@ namespace GameServer
 				o.Add(New<MsgUpdateMyGirlInfoAns>("UpdateGirlInfo", One(g)));
 				break;
 			}
-			case MsgUpdateGirlMemoryReq m:
-				a.Rest = With(a.Rest, "GirlMemorySet", m.GirlMemorySet);
-				o.Add(New<MsgUpdateGirlMemoryAns>("UserInfo", a.User, "GirlMemorySet", m.GirlMemorySet));
+			case MsgUpdateGirlMemoryReq m: {
+				// A memory of her table opened by a script joins her others, its reward waiting (COMPLETE), at the
+				// place of the date under way (its replay's background); one she has keeps its state and adds the
+				// scenes (FmFlag bits) sent. The answer is the whole set.
+				GirlMemorySet set = a.Rest.GirlMemorySet;
+				foreach (GirlMemory req in m.GirlMemorySet.GirlMemoryList) {
+					GirlMemory gm = set.GirlMemoryList.FirstOrDefault(x => x.Girlid == req.Girlid) ?? New<GirlMemory>("Girlid", req.Girlid);
+					foreach (MemoryState want in req.MemoryList) {
+						IMessageLite s = w.Entry("S_GirlMemoryTable", "GirlMemory", "Id", want.Id);
+						if (a.Girl(req.Girlid) == null || s == null || (int)Get(s, "GirlId") != req.Girlid)
+							continue;
+						MemoryState st = gm.MemoryList.FirstOrDefault(x => x.Id == want.Id);
+						gm = With(gm, "Memory", st == null ? gm.MemoryList.Append(With(want, "RewardState", (int)MemoryState.State.COMPLETE,
+							"DatePlace", c.DatePlace != 0 ? (object)c.DatePlace : null))
+							: gm.MemoryList.Select(x => x == st ? With(st, "FmFlag", st.FmFlag | want.FmFlag) : x));
+					}
+					set = With(set, "GirlMemory", set.GirlMemoryList.Any(x => x.Girlid == gm.Girlid)
+						? set.GirlMemoryList.Select(x => x.Girlid == gm.Girlid ? gm : x) : set.GirlMemoryList.Append(gm));
+				}
+				a.Rest = With(a.Rest, "GirlMemorySet", set);
+				o.Add(New<MsgUpdateGirlMemoryAns>("UserInfo", a.User, "GirlMemorySet", set));
 				break;
+			}
 			case MsgGetGirlMemoryRewardReq m: {
 				// A girl's memory whose reward waits (COMPLETE) gives it once and is marked taken (GOT); the
 				// memory tutorial ends with it.

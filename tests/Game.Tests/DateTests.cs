@@ -57,6 +57,25 @@ public class DateTests : IClassFixture<ServerFixture>
 		}
 	}
 
+	[Fact]
+	public void ADateOpensHerMemoryOfItsScript()
+	{
+		using (PlayerRun player = fixture.SignIn("memories")) {
+			OpenDateMap(player);
+			player.Do("call DateCell.OnClickCell 41001");
+			player.Until(Text + "The park is so green today.");
+			player.Do("call ScriptManager.OnClickNext");
+			player.Until(Text + "Let's sit on that bench.");
+			// Her memory of the park's script: its reward waiting, its first scene open, her others kept
+			GirlMemory gm = fixture.World.Accounts["memories"].Rest.GirlMemorySet.GirlMemoryList.Single(x => x.Girlid == 1);
+			MemoryState st = gm.MemoryList.Single(x => x.Id == 103);
+			Assert.Equal((int)MemoryState.State.COMPLETE, st.RewardState);
+			Assert.Equal(1, st.FmFlag);
+			Assert.Equal(41001, st.DatePlace);
+			Assert.Equal(new[] { 101, 102, 502, 103 }, gm.MemoryList.Select(x => x.Id));
+		}
+	}
+
 	/// <summary>The player again on an account changed while away.</summary>
 	internal static PlayerRun SignInChanged(ServerFixture fixture, string id, System.Action<GameServer.Account> change) => fixture.SignIn(id, change);
 
