@@ -37,7 +37,7 @@ public class EventDelegate
 		mMethodName = methodName;
 	}
 
-	/// <summary>Calls the delegate, or the target's parameterless method of that name; false when there is nothing to call.</summary>
+	/// <summary>Calls the delegate, or the target's method of that name whose parameters all have defaults (with those values); false when there is nothing to call.</summary>
 	public bool Execute()
 	{
 		if (mCallback != null)
@@ -50,13 +50,14 @@ public class EventDelegate
 		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
 		MethodInfo mi = null;
 		for (Type t = mTarget.GetType(); t != null && mi == null; t = t.BaseType)
-			mi = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+			mi = Array.Find(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly),
+				m => m.Name == mMethodName && Array.TrueForAll(m.GetParameters(), p => p.HasDefaultValue));
 		if (mi == null)
 		{
 			Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName + "()");
 			return false;
 		}
-		mi.Invoke(mTarget, null);
+		mi.Invoke(mTarget, Array.ConvertAll(mi.GetParameters(), p => p.DefaultValue));
 		return true;
 	}
 

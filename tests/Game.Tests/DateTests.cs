@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using Xunit;
 
@@ -105,11 +107,15 @@ public class DateTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void ASulkingGirlOpensWithTheDateNotice()
+	public void ASulkingGirlOpensWithTheDateNoticeWhichCloses()
 	{
 		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
 			OpenDateMap(player, "Hmph. Fine, let's go.");
 			Assert.Contains("DateNotice(Clone)/messageLabel: She is sulking: this date counts for less", player.Until("popup DateNotice"));
+			// Its time over, it fades out and closes
+			Stopwatch clock = Stopwatch.StartNew();
+			while (player.Do("frames 10").Contains("popup DateNotice"))
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "the date notice stays");
 		}
 	}
 }
