@@ -66,9 +66,9 @@ public class FuelCreditGoldPanel : MonoBehaviour
 
 	void Update()
 	{
-		// Fuel refills with time, so the count is read again every frame.
-		if (fuelLabel != null && HasUser())
-			fuelLabel.text = GameData.Instance.GetCurrentFuel() + "/" + GameData.Instance.user.UserInfo.Fuelvalue;
+		// Fuel refills with time, and an answer may change the money without an event (a coupon's
+		// reward), so the bar is read again every frame.
+		Refresh();
 		// Time to the next unit: each unit takes fuelFillTime, the last one ends at Fueltime.
 		if (fuelTimeLabel != null && HasUser())
 		{
