@@ -198,6 +198,38 @@ namespace GameServer
 		private static void PutQuest(Account a, QuestInfo old, QuestInfo q) =>
 			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.SelectMany(x => x == old ? (q == null ? new QuestInfo[0] : new[] { q }) : new[] { x })));
 
+		/// <summary>Opens (state bit 0 cleared) the account's locked date places whose UnlockCond, a player level, it has reached.</summary>
+		private static void OpenPlaces(Account a) =>
+			a.Rest = With(a.Rest, "DateZone", With(a.Rest.DateZone, "Place", a.Rest.DateZone.PlaceList.Select(p =>
+				(p.State & 1) != 0 && p.UnlockCond <= a.User.Charlevel ? With(p, "State", p.State & ~1) : p)));
+
+		/// <summary>What an achievement's Condition counts on the account: 101 the races won (cleared), 201 the cars owned.</summary>
+		private static readonly Dictionary<int, Func<Account, int>> AchievementCounts = new Dictionary<int, Func<Account, int>> {
+			[101] = a => a.Zones.Sum(z => z.RaceList.Count(r => (r.State & (int)RaceInfo.Types.EnumRaceState.CLEAR) != 0)),
+			[201] = a => a.Cars.Count,
+		};
+
+		/// <summary>
+		/// The progress of the achievements not reached yet (State 1, or none) whose condition is counted: the count
+		/// (up to the goal, Value1), reached (State 2, its reward waiting) at the goal. The states that changed.
+		/// </summary>
+		private static List<MyMemoryState> Achievements(World w, Account a)
+		{
+			List<MyMemoryState> changed = new List<MyMemoryState>();
+			foreach (S_Achievement s in w.Table<S_AchievementTable>().AchievementList) {
+				MyMemoryState st = a.Rest.MyMemorySet.MemoryList.FirstOrDefault(x => x.Id == s.Index);
+				Func<Account, int> count;
+				if (!AchievementCounts.TryGetValue(s.Condition, out count) || (st != null && st.State != (int)E_MemoryState.Get))
+					continue;
+				int n = Math.Min(count(a), s.Value1);
+				if (st != null && st.Count == n && n < s.Value1)
+					continue;
+				changed.Add(New<MyMemoryState>("Id", s.Index, "Count", n, "State", (int)(n < s.Value1 ? E_MemoryState.Get : E_MemoryState.DisplayRewardButton)));
+				a.Rest = With(a.Rest, "MyMemorySet", New<MyMemorySet>("Memory", a.Rest.MyMemorySet.MemoryList.Where(x => x.Id != s.Index).Append(changed.Last()).OrderBy(x => x.Id)));
+			}
+			return changed;
+		}
+
 		/// <summary>
 		/// At login: on a new day the daily quest starts again (DQUEST 1, its steps 0, Tvalue the end of the
 		/// day) and the event buffs run to the end of the day; the attendance counts the day (ATTEND: days in the round of AttendDays, Tvalue the day)
@@ -620,6 +652,8 @@ namespace GameServer
 				// The game takes result 0 as a good login.
 				o.Add(New<MsgLoginAns>("Result", 0, "SessionInfo", New<SessionInfo>("Accountid", n.Id), "DeviceSetting", w.Device));
 				DayGifts gift = NewDay(w, n);
+				Achievements(w, n);
+				OpenPlaces(n);
 				Events(w, n);
 				Week(w);
 				Tour(w, n);
@@ -659,9 +693,10 @@ namespace GameServer
 				o.Add(New<MsgNicknameAvailableCkeckAns>("Result", NameFree(w, m.Name) ? OK : (int)Result.E_DUPLICATED_ID, "Name", m.Name));
 				break;
 			case MsgSetNicknameReq m: {
+				// A nickname changed once: its completion bit hides the option's button
 				bool ok = NameFree(w, m.Name);
 				if (ok)
-					a.SetUser("Charname", m.Name);
+					a.SetUser("Charname", m.Name, "Completion", a.User.Completion | (long)EnumCompletion.Nickname);
 				o.Add(New<MsgSetNicknameAns>("Result", ok ? OK : (int)Result.E_DUPLICATED_ID, "UserInfo", a.User));
 				break;
 			}
@@ -673,9 +708,13 @@ namespace GameServer
 					Step(a, (long)EnumCompletion.GIRL_SELECT_TUTORIAL | (long)EnumCompletion.CHECK_PASSANGER);
 				o.Add(New<MsgSelectPassengerAns>("UserInfo", a.User));
 				break;
-			case MsgNotifyReq m:
-				o.Add(New<MsgNotifyEvent>("UserInfo", a.User, "NotifyInfo", New<NotifyInfo>("InvitationCount", a.Invitations.Count), "MailBox", a.Box(), "PropertySet", a.Rest.PropertySet));
+			case MsgNotifyReq m: {
+				// With the achievements whose progress changed (those reached show their banner)
+				List<MyMemoryState> done = Achievements(w, a);
+				o.Add(New<MsgNotifyEvent>("UserInfo", a.User, "NotifyInfo", New<NotifyInfo>("InvitationCount", a.Invitations.Count), "MailBox", a.Box(), "PropertySet", a.Rest.PropertySet,
+					"Memoryset", done.Count == 0 ? null : New<MyMemorySet>("Memory", done)));
 				break;
+			}
 			case MsgCheatReq m:
 				// Developer commands: INITDB starts the account afresh from the seed.
 				if (m.Cmd == "INITDB") {
@@ -985,19 +1024,22 @@ namespace GameServer
 				break;
 			}
 			case MsgSellGirlItemReq m: {
+				// An unsellable costume (SellPrice -1) stays; one sold comes off the girl who wears it (slots -1).
 				List<GirlItemInfo> sold = new List<GirlItemInfo>();
+				MyGirlInfo worn = null;
+				string[] slots = { "DressSlot", "SpecialDressSlot", "AccessorySlot1", "AccessorySlot2", "AccessorySlot3", "AccessorySlot4" };
 				foreach (long id in m.ItemidList) {
 					GirlItemInfo gi = a.GirlItems.FirstOrDefault(x => x.ItemId == id);
-					if (gi == null)
+					IMessageLite s = gi == null ? null : w.Entry("S_GirlTable", "GirlItemInfo", "Id", gi.ItemType);
+					if (gi == null || (s != null && (int)Get(s, "SellPrice") < 0))
 						continue;
 					a.GirlItems.Remove(gi);
-					IMessageLite s = w.Entry("S_GirlTable", "GirlItemInfo", "Id", gi.ItemType);
-					if (s != null && (int)Get(s, "SellPrice") < 0)
-						continue;
 					a.SetUser("Coin", a.User.Coin + (s == null ? 0 : (int)Get(s, "SellPrice")));
 					sold.Add(With(gi, "StackNum", 0));
+					foreach (MyGirlInfo g in a.Girls.Where(g => slots.Any(n => (long)Get(g, n) == id)).ToList())
+						a.Put(worn = With(g, slots.Where(n => (long)Get(g, n) == id).SelectMany(n => new object[] { n, -1L }).ToArray()));
 				}
-				o.Add(New<MsgDeleteGirlItemAns>("GirlItemInfo", sold, "UserInfo", a.User));
+				o.Add(New<MsgDeleteGirlItemAns>("GirlItemInfo", sold, "UserInfo", a.User, "GirlInfo", worn));
 				break;
 			}
 
@@ -1085,7 +1127,10 @@ namespace GameServer
 				RewardInfo r = null;
 				if (dq.Nvalue == 2) {
 					SetProp(a, With(dq, "Nvalue", 3));
-					r = Grant(a, w.Reward("daily"));
+					UserInfo add = w.Reward("daily");
+					// Its money also as items (no item id: nothing goes to the inventory), which the result popup lists
+					r = add == null ? null : With(Grant(a, add), "ItemInfo", new[] { New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY, "DeltaNum", add.Coin),
+						New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.JEWEL, "DeltaNum", add.Cash) }.Where(x => x.DeltaNum != 0));
 				}
 				o.Add(New<MsgGetDailyQuestRewardAns>("RewardInfo", r, "PropertySet", a.Rest.PropertySet));
 				break;
@@ -1292,7 +1337,8 @@ namespace GameServer
 				break;
 			}
 			case MsgDateStopReq m: {
-				// The date's end: familiarity, the cool-down, the place among her dates, her closing script.
+				// The date's end: familiarity, the cool-down, the place among her dates, her closing script, the
+				// date places the player's level opens.
 				MyGirlInfo g = a.Girl(c.DateGirl);
 				int add = (int)w.Rule("DateFamiliarity");
 				if (g != null) {
@@ -1309,8 +1355,9 @@ namespace GameServer
 				a.Rest = With(a.Rest, "Collections", New<Collections>("Collection", a.Rest.Collections.CollectionList.Union(scenes)));
 				c.DateGirl = c.DatePlace = 0;
 				DailyStep(w, a, "DQUEST_DATE");
+				OpenPlaces(a);
 				o.Add(New<MsgDateResultAns>("UserInfo", a.User, "GirlInfo", g, "CallScript", end?.CallScriptList,
-					"NewCollections", New<Collections>("Collection", scenes), "PropertySet", a.Rest.PropertySet));
+					"NewCollections", New<Collections>("Collection", scenes), "PropertySet", a.Rest.PropertySet, "DateZone", a.Rest.DateZone));
 				break;
 			}
 
@@ -1675,11 +1722,13 @@ namespace GameServer
 			}
 			case MsgRecommendFriendReq m: {
 				Account b = w.Accounts.Values.FirstOrDefault(x => x != a && x.User.Charname == m.Charname);
-				if (b != null && !a.Recommended) {
+				// The popup reads 13 as done (the user exists), 14 as recommended before, any other as no such user
+				int r = a.Recommended ? 14 : b != null ? 13 : (int)Result.E_NORMAL;
+				if (r == 13) {
 					a.Recommended = true;
 					b.SetUser("RecommendedCount", b.User.RecommendedCount + 1);
 				}
-				o.Add(New<MsgRecommendFriendAns>("UserInfo", a.User, "Result", b != null ? Result.E_SUCCESS : Result.E_NORMAL));
+				o.Add(New<MsgRecommendFriendAns>("UserInfo", a.User, "Result", r));
 				break;
 			}
 			case MsgVisitReq m: {
