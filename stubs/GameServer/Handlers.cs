@@ -203,9 +203,9 @@ namespace GameServer
 			a.Rest = With(a.Rest, "DateZone", With(a.Rest.DateZone, "Place", a.Rest.DateZone.PlaceList.Select(p =>
 				(p.State & 1) != 0 && p.UnlockCond <= a.User.Charlevel ? With(p, "State", p.State & ~1) : p)));
 
-		/// <summary>What an achievement's Condition counts on the account: 101 the races won (cleared), 201 the cars owned.</summary>
+		/// <summary>What an achievement's Condition counts on the account: 101 the races won (a clear record), 201 the cars owned.</summary>
 		private static readonly Dictionary<int, Func<Account, int>> AchievementCounts = new Dictionary<int, Func<Account, int>> {
-			[101] = a => a.Zones.Sum(z => z.RaceList.Count(r => (r.State & (int)RaceInfo.Types.EnumRaceState.CLEAR) != 0)),
+			[101] = a => a.Zones.Sum(z => z.RaceList.Count(r => r.ClearRec.Flag > 0)),
 			[201] = a => a.Cars.Count,
 		};
 
