@@ -17,6 +17,7 @@ public class PatchManager
 	public const string GIRL_VOICE_DOWNLOAD_PREFS = "GirlVoiceDownload_";
 	private const string VOICE_BUNDLE_PREFIX = "Sound/Voice/vo";
 	private const string PRE_DOWNLOAD_VOICE_PREFIX = "Sound/Voice/PreDownload/";
+	private const string PATCH_LIST_PREFS = "PatchList";
 
 	/// <summary>The patch address (ending in "/"); the start points it at the file server.</summary>
 	public static string patchURL = string.Empty;
@@ -90,6 +91,7 @@ public class PatchManager
 			callback(false, www.error);
 			yield break;
 		}
+		PlayerPrefs.SetString(PATCH_LIST_PREFS, www.text);
 		foreach (string line in www.text.Split('\n'))
 		{
 			string[] words = line.Trim().Split(' ');
@@ -262,9 +264,13 @@ public class PatchManager
 		callback(true, "complete", 1f);
 	}
 
-	/// <summary>Whether the voice is one of the pre-download bundles (fetched with the patch).</summary>
+	/// <summary>Whether the voice is one of the pre-download bundles (fetched with the patch); before this
+	/// start's patch list is read (the greeting at the login), the list of the last patch.</summary>
 	public bool isPreDownloadVoice(string fileName)
 	{
+		if (bundles.Count == 0)
+			return Array.Exists(PlayerPrefs.GetString(PATCH_LIST_PREFS, string.Empty).Split('\n'),
+				line => line.StartsWith(PRE_DOWNLOAD_VOICE_PREFIX) && Array.IndexOf(line.Trim().Split(' '), fileName) >= 3);
 		return bundles.Exists(b => b.name.StartsWith(PRE_DOWNLOAD_VOICE_PREFIX) && b.assets.Contains(fileName));
 	}
 

@@ -20,7 +20,7 @@ public class CollectionTests : IClassFixture<ServerFixture>
 	public void ListsCarsCgsAndScenariosMarkedWithWhatTheAccountHas()
 	{
 		// The account has never had a roadster
-		using (PlayerRun player = fixture.SignIn("collector", a => a.Cars.RemoveAll(c => c.Cartype == 102))) {
+		using (PlayerRun player = fixture.SignIn("collector", a => a.Cars.RemoveAll(c => c.Cartype == 10002))) {
 			player.Do("call SSMain.OnClickCollectionButton");
 			// CG 3001 is always open; her scene opens with a date.
 			player.Until(Window + "girlWindow/storyOnNumLabel: (1/2)", Window + "girlWindow/girlOnNumLabel: (0/1)");

@@ -44,7 +44,7 @@ public class DateTests : IClassFixture<ServerFixture>
 			player.Until(Text + "Thank you, I had a good time.");
 			player.Do("call ScriptManager.OnClickNext");
 			player.Until("sub-scene MAIN");
-			MyGirlInfo g = a.Girl(1);
+			MyGirlInfo g = a.Girl(20101);
 			Assert.Equal(50, g.Familiarity);
 			Assert.True(g.DateCoolTime > GameServer.World.Now + 3000);
 			Assert.Equal(41001, g.DatingStateList.Single().Placeid);
@@ -88,7 +88,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ASulkingGirlOpensWithTheDateNotice()
 	{
-		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
+		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(20101), "Emotion", 1)))) {
 			OpenDateMap(player, "Hmph. Fine, let's go.");
 			Assert.Contains("DateNotice(Clone)/messageLabel: She is sulking: this date counts for less", player.Until("popup DateNotice"));
 		}

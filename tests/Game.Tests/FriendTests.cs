@@ -160,7 +160,7 @@ public class FriendTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void VisitsAFriendsGarageWithHisMainGirl()
 	{
-		fixture.Ready("wes").SetUser("MainGirl", 2);
+		fixture.Ready("wes").SetUser("MainGirl", 20102);
 		using (PlayerRun a = fixture.SignIn("wyn")) {
 			MakeFriends("wyn", "wes");
 			a.Do("frames 50", "call MainsceneUIManager.GoToNextScene MYFRIEND");

@@ -6,8 +6,8 @@ using static GameServer.Msg;
 
 /// <summary>
 /// The girl screens (GIRLMAIN, FITTING_ROOM and their popups) as a new user uses them from the main
-/// screen, against the stand-in server and its seed (girl 1 Ara is the main girl, 2 Bora is owned,
-/// 3 Chae and 4 Dami are locked, 5 to 11 unknown).
+/// screen, against the stand-in server and its seed (girl 20101 Ara is the main girl, 20102 Bora is owned,
+/// 20103 Chae and 20104 Dami are locked, 20105 to 20111 unknown).
 /// </summary>
 public class GirlTests : IClassFixture<ServerFixture>
 {
@@ -67,9 +67,9 @@ public class GirlTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = GirlList("girls-main")) {
 			player.Do("call GirlMainCell.OnClick #2", "frames 20", "call SSGirlMain.OnPressMainGirl", "frames 50");
-			Assert.Equal(1, fixture.World.Accounts["girls-main"].User.MainGirl);
+			Assert.Equal(20101, fixture.World.Accounts["girls-main"].User.MainGirl);
 			player.Do("call GirlMainCell.OnClick #1", "frames 20", "call SSGirlMain.OnPressMainGirl", "frames 50");
-			Assert.Equal(2, fixture.World.Accounts["girls-main"].User.MainGirl);
+			Assert.Equal(20102, fixture.World.Accounts["girls-main"].User.MainGirl);
 			player.Do("call SSGirlMain.OnClickBack");
 			Assert.Contains("gInfoNameLabel: Bora", player.Until("sub-scene MAIN", "gInfoNameLabel"));
 		}
@@ -102,7 +102,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void AGirlCoolingDownOffersToEndTheWait()
 	{
-		using (PlayerRun player = GirlList("girls-cooling", a => a.Put(With(a.Girl(1), "DateCoolTime", GameServer.World.Now + 3600)))) {
+		using (PlayerRun player = GirlList("girls-cooling", a => a.Put(With(a.Girl(20101), "DateCoolTime", GameServer.World.Now + 3600)))) {
 			Assert.Contains("dateCooltimeObject/dateCooltimeLabel: 0:59:", player.Do("frames 60"));
 			string screen = player.Do("call SSGirlMain.OnClickDateCooltime", "frames 10");
 			Assert.Contains("popup DateCooltimePopup", screen);
@@ -119,9 +119,9 @@ public class GirlTests : IClassFixture<ServerFixture>
 			Assert.Contains("itemNameLabel: Party dress", screen);
 			Assert.Contains("equipButton/caption: equip", screen);
 			Assert.Contains("unequipButton/caption: unequip", player.Do("call SSFittingRoom.OnClickEquip", "frames 50"));
-			Assert.Equal(2, Girl("girls-dress", 1).DressSlot);
+			Assert.Equal(2, Girl("girls-dress", 20101).DressSlot);
 			Assert.Contains("equipButton/caption: equip", player.Do("call SSFittingRoom.OnClickUnequip", "frames 50"));
-			Assert.Equal(-1, Girl("girls-dress", 1).DressSlot);
+			Assert.Equal(-1, Girl("girls-dress", 20101).DressSlot);
 		}
 	}
 
@@ -141,10 +141,10 @@ public class GirlTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = FittingRoom("girls-special")) {
 			player.Do("call SSFittingRoom.OnPressInventoryTab", "call FittingRoomInvenSlot.OnClickCell #1", "call SSFittingRoom.OnClickEquip", "frames 50");
-			Assert.Equal(3, Girl("girls-special", 1).SpecialDressSlot);
-			Assert.True(Girl("girls-special", 1).SpecialDressVisibleCheck);
+			Assert.Equal(3, Girl("girls-special", 20101).SpecialDressSlot);
+			Assert.True(Girl("girls-special", 20101).SpecialDressVisibleCheck);
 			player.Do("call SSFittingRoom.OnClickShowSpecialDress", "frames 50");
-			Assert.False(Girl("girls-special", 1).SpecialDressVisibleCheck);
+			Assert.False(Girl("girls-special", 20101).SpecialDressVisibleCheck);
 			string screen = player.Do("call SSFittingRoom.OnClickPortraitOn", "frames 20");
 			Assert.DoesNotContain("Fuel_Credit_Gold_Panel/creditLabel", screen);
 			Assert.DoesNotContain("itemNameLabel", screen);
@@ -200,7 +200,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 			string screen = player.Do("call SSGirlMain.OnClickGirlExpansion", "frames 30");
 			Assert.Contains("GirlExpansionCell(Clone)/gaugeLabel: 0/3", screen);
 			Assert.Contains("messageLabel: popup_unavailable_girl_expansion", player.Do("call GirlExpansionPopup.OnClickExpansion", "frames 10"));
-			Assert.Equal(1, Girl("girls-expand-no", 1).Rarity);
+			Assert.Equal(1, Girl("girls-expand-no", 20101).Rarity);
 			// Bora has no expansion in the table.
 			player.Do("call OneButtonCommonPopup.OnClickOk", "call GirlExpansionPopup.OnClickClose", "call GirlMainCell.OnClick #1", "frames 20");
 			Assert.Contains("expansionLockButton/caption: expansion locked", player.Do());
@@ -213,7 +213,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 	{
 		// Familiarity level 4, happy, her swimsuit given
 		using (PlayerRun player = FittingRoom("girls-expand", a => {
-			a.Put(With(a.Girl(1), "Familiarity", 600, "Emotion", (int)EnumEmotion.HAPPY));
+			a.Put(With(a.Girl(20101), "Familiarity", 600, "Emotion", (int)EnumEmotion.HAPPY));
 			a.GirlItems.Add(New<GirlItemInfo>("ItemId", 9L, "ItemType", 505, "StackNum", 1));
 		})) {
 			player.Do("call SSFittingRoom.OnClickGirlExpansion", "frames 30", "call GirlExpansionCell.OnClickClear", "frames 10");
@@ -221,7 +221,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 			player.Do("call GirlExpansionPopup.OnClickExpansion");
 			string screen = player.Until("expansionMaxButton/caption: expansion max");
 			Assert.Contains(Coins(5000), screen);
-			Assert.Equal(2, Girl("girls-expand", 1).Rarity);
+			Assert.Equal(2, Girl("girls-expand", 20101).Rarity);
 			Assert.Equal(15, fixture.World.Accounts["girls-expand"].User.Cash);
 			Assert.Contains("messageLabel: girl_expansion_max_alert", player.Do("call SSFittingRoom.OnClickGirlExpansionMax", "frames 5"));
 		}
@@ -231,7 +231,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 	public void GivesHerRosesFromTheInventory()
 	{
 		// Ara's limit expanded: the girl list of the gift shows her
-		using (PlayerRun player = fixture.SignIn("girls-rose", a => a.Put(With(a.Girl(1), "Rarity", 2)))) {
+		using (PlayerRun player = fixture.SignIn("girls-rose", a => a.Put(With(a.Girl(20101), "Rarity", 2)))) {
 			player.Do("call SSMain.OnClickItemButton");
 			player.Until("sub-scene INVENTORY");
 			Assert.Contains("itemNameLabel: Rose", player.Do("call InvenItem.OnClick #3"));
@@ -239,8 +239,8 @@ public class GirlTests : IClassFixture<ServerFixture>
 			// Both of the stack
 			player.Do("call GiftGirlCell.OnClickSelect", "call StackGiftPopup.OnPressCountUp", "call StackGiftPopup.OnRelease", "call StackGiftPopup.OnClickOk");
 			player.Until("popup ExGiftToGirlPopup", "giftNameLabel: Rose", "textLabel: A rose, for me? I love it!");
-			Assert.Equal(20, Girl("girls-rose", 1).Familiarity);
-			Assert.DoesNotContain(fixture.World.Accounts["girls-rose"].Items, x => x.Itemtype == 47001);
+			Assert.Equal(20, Girl("girls-rose", 20101).Familiarity);
+			Assert.DoesNotContain(fixture.World.Accounts["girls-rose"].Items, x => x.Itemtype == 67001);
 			Assert.DoesNotContain("popup ExGiftToGirlPopup", player.Do("call ScriptManager.OnClickNext", "frames 100"));
 		}
 	}

@@ -47,7 +47,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelTimeLabel: 4:", screen);
 			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
 			player.Do("call FuelUseCell.OnClickUse", "frames 20");
-			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 2001).StackNum);
+			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 63001).StackNum);
 			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 12/10");
 		}
 	}
@@ -78,9 +78,9 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	{
 		// Bora the main girl, without a quest, cooling down after a date
 		using (PlayerRun player = fixture.SignIn("greet", a => {
-			a.SetUser("MainGirl", 2);
-			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.Where(q => q.Girlid != 2)));
-			a.Put(With(a.Girl(2), "DateCoolTime", GameServer.World.Now + 3600));
+			a.SetUser("MainGirl", 20102);
+			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.Where(q => q.Girlid != 20102)));
+			a.Put(With(a.Girl(20102), "DateCoolTime", GameServer.World.Now + 3600));
 		})) {
 			player.Until("ScriptManager/textLabel: Oh, it's you. Shall we go for a drive?", "gInfoNameLabel: Bora");
 			string screen = player.Do("call ScriptManager.OnClickNext", "frames 30");
@@ -156,13 +156,13 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Equal(2, a.User.Charlevel);
 			Assert.Equal(10300, a.User.Coin);
 			Assert.Equal(20 + 2 + 5, a.User.Cash);
-			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 1);
+			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 201020101);
 			Assert.Contains("Fuel_Credit_Gold_Panel/levelLabel: Lv.2", screen);
 			Assert.DoesNotContain("quest_title_1", screen);
 
 			// The new quest, once seen, is not given again at the next login.
 			player.Do("call MainGirlQuestCell.OnPress false", "frames 20");
-			Assert.Equal(2, a.Rest.QuestSet.QuestList.Single(q => q.Girlid == 2).State);
+			Assert.Equal(2, a.Rest.QuestSet.QuestList.Single(q => q.Girlid == 20102).State);
 		}
 	}
 
@@ -199,7 +199,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			string screen = player.Until("popup AttendantEventPopup");
 			Assert.Contains("dayCountLabel: 1", screen);
 			Assert.Contains("rewardLabel: Fuel 1 x1", screen);
-			Assert.Equal(1, Account("attend").Items.Single(i => i.Itemtype == 45001).StackNum);
+			Assert.Equal(1, Account("attend").Items.Single(i => i.Itemtype == 65001).StackNum);
 		}
 		using (PlayerRun player = fixture.Restart("attend", true)) {
 			player.Until("popup NoticePopup");

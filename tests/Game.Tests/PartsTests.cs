@@ -132,7 +132,7 @@ public class PartsTests : IClassFixture<ServerFixture>
 			player.Until("popup StoreResultPopup", "StoreResultCell(Clone)/title: Sport tires", "numLabel: X5");
 			GameServer.Account a = fixture.World.Accounts["opener"];
 			Assert.Null(a.Item(6));
-			Assert.Equal(2, a.Items.Count(x => x.Itemtype == 3002));
+			Assert.Equal(2, a.Items.Count(x => x.Itemtype == 33002));
 		}
 	}
 

@@ -31,8 +31,8 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			// A new account races the prologue (TutorialTests)
 			player.Until("scene Battle");
 			Assert.True(File.Exists(Path.Combine(data, "Sound_Sfx")), "no patch");
-			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo00001_EN")), "no pre-download voice");
-			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo00001_EN")), "a voice fetched before it was asked for");
+			Assert.True(File.Exists(Path.Combine(data, "Sound_Voice_PreDownload_vo20101_EN")), "no pre-download voice");
+			Assert.False(File.Exists(Path.Combine(data, "Sound_Voice_vo20101_EN")), "a voice fetched before it was asked for");
 		}
 		lock (server.World)
 			Assert.Single(server.World.Accounts.Values, a => a.MemberNo != null).SetUser("Completion", -1L);

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Races run to their end from the player's taps (stubs/GameServer/seed.txt: race 1-5 on the
-/// Euro track, for girl 3, its win points a new account's first level). A race lasts about 22 s
+/// Euro track, for girl 20105, its win points a new account's first level). A race lasts about 22 s
 /// of game time, so these tests take as long.
 /// </summary>
 public class RaceTests : IClassFixture<ServerFixture>
@@ -85,8 +85,8 @@ public class RaceTests : IClassFixture<ServerFixture>
 
 		GameServer.Account ace = fixture.World.Accounts["ace"], idler = fixture.World.Accounts["idler"];
 		Assert.Equal(2, ace.User.Charlevel);
-		Assert.NotNull(ace.Girl(5));
-		Assert.Null(idler.Girl(5));
+		Assert.NotNull(ace.Girl(20105));
+		Assert.Null(idler.Girl(20105));
 		RaceInfo cleared = ace.Zone(1).RaceList.First(r => r.RaceId == 7), open = idler.Zone(1).RaceList.First(r => r.RaceId == 7);
 		Assert.NotEqual(0, cleared.State & (int)RaceInfo.Types.EnumRaceState.CLEAR);
 		Assert.Equal(0, open.State & (int)RaceInfo.Types.EnumRaceState.CLEAR);

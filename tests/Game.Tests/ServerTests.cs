@@ -69,7 +69,7 @@ public class ServerTests
 				Assert.Equal(server.Port, session.port);
 				Assert.True(data.IsLoaded);
 				Assert.True(File.Exists(XMLDataLoader.GetFileName("S_Cars.pb")));
-				Assert.Equal("Roadster", data.GetCarType(102).Name);
+				Assert.Equal("Roadster", data.GetCarType(10002).Name);
 				Assert.True(data.timeSyncReceived);
 				Assert.InRange(session.GetServerTime() - Session.GetSystemTime(), -5.0, 5.0);
 

@@ -41,19 +41,19 @@ public class SoundTests : IClassFixture<ServerFixture>
 	public void ATouchDownloadsHerVoiceThenItPlays()
 	{
 		using (PlayerRun player = Member("voice")) {
-			Assert.False(File.Exists(Path.Combine(fixture.Data("voice"), "Sound_Voice_vo00001_EN")));
-			// Her breast or hip: a voice of her bundle (Sound/Voice/vo00001/EN), not fetched yet
+			Assert.False(File.Exists(Path.Combine(fixture.Data("voice"), "Sound_Voice_vo20101_EN")));
+			// Her breast or hip: a voice of her bundle (Sound/Voice/vo20101/EN), not fetched yet
 			player.Do("call UIGirl.OnClickHip");
 			string screen = player.Until("popup VoiceDownloadPopup");
 			Assert.Contains("VoiceDownloadPopup(Clone)/downloadButton/sizeLabel: (", screen);
 			player.Do("call VoiceDownloadPopup.OnClickDownload");
-			screen = player.Until("sound SoundManager: vo00001_Touch_0");
+			screen = player.Until("sound SoundManager: vo20101_Touch_0");
 			Assert.DoesNotContain("popup VoiceDownloadPopup", screen);
-			Assert.True(File.Exists(Path.Combine(fixture.Data("voice"), "Sound_Voice_vo00001_EN")));
+			Assert.True(File.Exists(Path.Combine(fixture.Data("voice"), "Sound_Voice_vo20101_EN")));
 
 			// Fetched: the next touch plays at once
 			player.Do("frames 60");
-			Assert.Contains("sound SoundManager: vo00001_Touch_0", player.Do("call UIGirl.OnClickBreast", "frames 15"));
+			Assert.Contains("sound SoundManager: vo20101_Touch_0", player.Do("call UIGirl.OnClickBreast", "frames 15"));
 			Assert.DoesNotContain("popup VoiceDownloadPopup", player.Do());
 		}
 	}
@@ -68,7 +68,7 @@ public class SoundTests : IClassFixture<ServerFixture>
 			Assert.Contains("ChangeVoicePopup(Clone)/sizeLabel: (", screen);
 			player.Do("call ChangeVoicePopup.OnClickDownload");
 			player.Until("scene Entry");
-			Assert.True(File.Exists(Path.Combine(fixture.Data("korean"), "Sound_Voice_vo00001_KR")));
+			Assert.True(File.Exists(Path.Combine(fixture.Data("korean"), "Sound_Voice_vo20101_KR")));
 			player.Until("scene BeginScene", "sub-scene MAIN");
 		}
 		using (PlayerRun player = fixture.Run("korean")) {

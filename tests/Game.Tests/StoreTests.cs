@@ -20,8 +20,8 @@ public class StoreTests : IClassFixture<ServerFixture>
 
 	/// <summary>The gacha's prizes the account has (seed.txt: a roadster, 2 fuel cans, a nitro, a tire set), one a
 	/// draw, beyond a new account's roadster and three fuel cans.</summary>
-	private static int Draws(GameServer.Account a) => a.Cars.Count(c => c.Cartype == 102) - 1 + a.Mails.Count(m => m.Itemtype == 102)
-		+ (Stack(a, 2001) - 3) / 2 + Stack(a, 30001) + Stack(a, 30002);
+	private static int Draws(GameServer.Account a) => a.Cars.Count(c => c.Cartype == 10002) - 1 + a.Mails.Count(m => m.Itemtype == 10002)
+		+ (Stack(a, 63001) - 3) / 2 + Stack(a, 64001) + Stack(a, 64002);
 
 	/// <summary>A new account's player in the store popup, on the tab of the handler (OnPress2, ...), showing the text.</summary>
 	private PlayerRun InStore(string id, string tab, string shown)
@@ -45,7 +45,7 @@ public class StoreTests : IClassFixture<ServerFixture>
 			GameServer.Account a = Account("carbuyer");
 			// The new account's four cars and the one bought
 			Assert.Equal(5, a.Cars.Count);
-			Assert.Equal(102, a.Cars[4].Cartype);
+			Assert.Equal(10002, a.Cars[4].Cartype);
 			Assert.Equal(2, a.Cars[4].ColorIndex);
 			Assert.Equal(2, a.Cars[4].DecalIndex);
 			Assert.Equal(4000, a.User.Coin);
@@ -64,7 +64,7 @@ public class StoreTests : IClassFixture<ServerFixture>
 			player.Do("call SSCarStore.OnClickBuy", "frames 50");
 			GameServer.Account a = Account("goldcar");
 			// The new account's GT and the one bought
-			Assert.Equal(2, a.Cars.Count(c => c.Cartype == 103));
+			Assert.Equal(2, a.Cars.Count(c => c.Cartype == 10003));
 			Assert.Equal(5, a.User.Cash);
 		}
 	}
@@ -77,7 +77,7 @@ public class StoreTests : IClassFixture<ServerFixture>
 			player.Do("call MoneyUseConfirmPopup.OnClickOk");
 			string screen = player.Until("popup StoreResultPopup", "creditLabel: 9,500");
 			Assert.Contains("StoreResultCell(Clone)/title: Fuel can", screen);
-			Assert.Equal(4, Stack(Account("fuelbuyer"), 2001));
+			Assert.Equal(4, Stack(Account("fuelbuyer"), 63001));
 		}
 	}
 
@@ -119,7 +119,7 @@ public class StoreTests : IClassFixture<ServerFixture>
 			Assert.Contains("messageLabel: The purchase was not paid", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 5"));
 			GameServer.Account a = Account("payer");
 			Assert.Equal(20, a.User.Cash);
-			Assert.Equal(0, Stack(a, 30001) + Stack(a, 30002));
+			Assert.Equal(0, Stack(a, 64001) + Stack(a, 64002));
 		}
 	}
 }
