@@ -141,6 +141,9 @@ public class GarageTests : IClassFixture<ServerFixture>
 			GameServer.Account a = Account("wrecker");
 			Assert.Null(a.Car(3));
 			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 61006).StackNum);
+			// The cores in the inventory, the kind of item the table names
+			player.Do("call SSMyGarage.OnClickBack", "frames 60", "call SSMain.OnClickItemButton");
+			Assert.Contains("INVENTORY(Clone)/itemNameLabel: Core", player.Until("sub-scene INVENTORY", "itemNameLabel"));
 		}
 	}
 

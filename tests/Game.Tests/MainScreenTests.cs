@@ -113,6 +113,18 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void MailOfAnItemIsTakenWithTheGarageFull()
+	{
+		// A fuel can is no car (its type in the items' range): a full garage doesn't refuse it
+		using (PlayerRun player = fixture.SignIn("mail-full", a => a.SetUser("GarageSize", 4))) {
+			GameServer.Account a = Account("mail-full");
+			player.Do("call SSMain.OnClickMailButton", "frames 30", "call MailPopup.OnClickGet", "frames 30");
+			Assert.Empty(a.Mails);
+			Assert.Equal(4, a.Items.Single(i => i.Itemtype == 63001).StackNum);
+		}
+	}
+
+	[Fact]
 	public void NoticesComeFromTheServerAndStayClosedWhenAsked()
 	{
 		using (PlayerRun player = fixture.SignIn("notice", showTheDay: true)) {
