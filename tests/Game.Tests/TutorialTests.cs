@@ -137,7 +137,7 @@ public class TutorialButtonTests : IClassFixture<ServerFixture>
 			player.Until("popup PassengerSelectPopup", "titleLabel: Choose her");
 			player.Do("call PassengerSelectCell.OnClickSelect #0", "call TwoButtonCommonPopup.OnClickOk", "frames 30");
 			Assert.Equal(Raced, Steps("rider"));
-			Assert.Equal(1, fixture.World.Accounts["rider"].User.PassengerGirl);
+			Assert.Equal(20101, fixture.World.Accounts["rider"].User.PassengerGirl);
 		}
 		// Started again: her button opens the list at once
 		using (PlayerRun player = fixture.Restart("rider")) {
