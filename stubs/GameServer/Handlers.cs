@@ -65,10 +65,21 @@ namespace GameServer
 		{
 			CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot,
 				"ColorTable", s.ColorTable, "ColorIndex", chosen != null && chosen.HasColorIndex ? chosen.ColorIndex : s.ColorIndex,
-				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1);
+				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1, "Attributes", Figures(s, 1));
 			a.Put(car);
 			return car;
 		}
+
+		/// <summary>A car type's figures at a level: each grows by the type's UpgradeFactor a level (the collection shows them nine levels up).</summary>
+		private static CarAttributes Figures(S_Car s, int level)
+		{
+			Func<int, int> at = v => (int)(v + s.UpgradeFactor * (level - 1));
+			return New<CarAttributes>("AttribMaxSpd", at(s.Attributes.AttribMaxSpd), "AttribAcc", at(s.Attributes.AttribAcc),
+				"AttribStability", at(s.Attributes.AttribStability), "AttribDrift", at(s.Attributes.AttribDrift));
+		}
+
+		/// <summary>A car type on sale: one with a price (the car store shows its PriceCash, else its PriceCoin).</summary>
+		private static bool OnSale(S_Car s) => IfSet(s, "PriceCash") != null || IfSet(s, "PriceCoin") != null;
 
 		private static readonly Random Draw = new Random();
 
@@ -756,12 +767,12 @@ namespace GameServer
 
 			// Cars
 			case MsgCarListReq m:
-				o.Add(New<MsgCarListAns>("Version", m.Version, "CarInfo", w.Table<S_Cars>().CarList.Select(s =>
+				o.Add(New<MsgCarListAns>("Version", m.Version, "CarInfo", w.Table<S_Cars>().CarList.Where(OnSale).Select(s =>
 					New<CarInfo>("Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot, "ColorTable", s.ColorTable, "ColorIndex", s.ColorIndex))));
 				break;
 			case MsgBuyCarReq m: {
 				S_Car s = w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == m.CarInfo.Cartype);
-				if (s == null || a.Cars.Count >= a.User.GarageSize) {
+				if (s == null || !OnSale(s) || a.Cars.Count >= a.User.GarageSize) {
 					o.Add(New<MsgBuyCarAns>("Result", Fail));
 				} else if (!a.Pay(s.PriceCash, s.PriceCoin)) {
 					o.Add(New<MsgBuyCarAns>("Result", (int)(a.User.Cash < s.PriceCash ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN)));
@@ -836,7 +847,7 @@ namespace GameServer
 				break;
 			}
 			case MsgUpgradeCarReq m: {
-				// The source car goes into the target's exp, levels taken from S_CarLevel up to maxUpgradeLevel.
+				// The source car goes into the target's exp, levels taken from S_CarLevel up to maxUpgradeLevel; the figures of the level.
 				CarInfo car = a.Car(m.TargetCarid), src = a.Car(m.SourceCarid);
 				int max = (int)VConst(w, "maxUpgradeLevel");
 				if (car == null || !Spare(a, src) || car.Carid == src.Carid || car.UpgradeLevel >= max
@@ -848,7 +859,8 @@ namespace GameServer
 				int level = car.UpgradeLevel, have = car.CarExp + exp.Sum();
 				for (int need; level < max && (need = LevelExp(w, With(car, "UpgradeLevel", level))) > 0 && have >= need; level++)
 					have -= need;
-				a.Put(car = With(car, "UpgradeLevel", level, "CarExp", level < max ? have : 0));
+				a.Put(car = With(car, "UpgradeLevel", level, "CarExp", level < max ? have : 0,
+					"Attributes", Figures(w.Table<S_Cars>().CarList.First(s => s.Id == car.Cartype), level)));
 				Remove(a, new[] { src });
 				Step(a, (long)EnumCompletion.INTRCSHOWROOMBIDCARSHOP);
 				o.Add(New<MsgUpgradeCarAns>("UserInfo", a.User, "ResultCarInfo", car, "NormalDeltaExp", exp[0], "BonusDeltaExp", exp[1]));
@@ -1140,11 +1152,9 @@ namespace GameServer
 					// Coin, cash, exp and social point are amounts (ITEM_ID_GENERATE_BASE)
 					if (mail.Itemtype >= (int)ITEM_ID_GENERATE_BASE.MONEY && mail.Itemtype <= 61004)
 						up = Gain(w, a, New<UserInfo>(new[] { "Coin", "Cash", "Charexp", "SocialPoint" }[mail.Itemtype - (int)ITEM_ID_GENERATE_BASE.MONEY], n)) ?? up;
-					else if (s != null) {
-						CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot, "ColorTable", s.ColorTable, "ColorIndex", s.ColorIndex);
-						a.Put(car);
-						cars.Add(car);
-					} else
+					else if (s != null)
+						cars.Add(NewCar(a, s, null));
+					else
 						items.Add(Give(a, mail.Itemtype, n));
 				}
 				o.Add(New<MsgGetMailItemAns>("UserInfo", With(a.User, "LevelUp", up), "MailBox", a.Box(), "ItemInfo", items, "CarInfo", cars));

@@ -56,6 +56,22 @@ public class GarageTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void AnUpgradedCarsFiguresGrowByItsType()
+	{
+		// The roadster (510, UpgradeFactor 1.5) with 300 exp takes the GT's 300: two levels, each figure 3 up
+		using (PlayerRun player = fixture.SignIn("tuner", a => a.Put(GameServer.Msg.With(a.Car(3), "CarExp", 300)))) {
+			Garage(player);
+			player.Do("call GarageCell.OnClickCell 3", "call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 4", "call SSMyGarage.OnClickStart",
+				"call MoneyUseConfirmPopup.OnClickOk", "frames 50", "call CarUpgradeResult.OnClickSkip");
+			string screen = player.Until("afterValueLabel: 522", Cells + "3/levelLabel: Lv.3");
+			Assert.Contains("beforeValueLabel: 510", screen);
+			Assert.Contains(Cells + "3/performanceLabel: 522", screen);
+			CarAttributes f = Account("tuner").Car(3).Attributes;
+			Assert.Equal(new[] { 153, 133, 123, 113 }, new[] { f.AttribMaxSpd, f.AttribAcc, f.AttribStability, f.AttribDrift });
+		}
+	}
+
+	[Fact]
 	public void UpgradeWantsTheCredit()
 	{
 		fixture.SignIn("poor").Dispose();
