@@ -971,7 +971,8 @@ namespace GameServer
 				int exp = used.Sum(x => PartLevel(w, Part(w, x.Itemtype), x.ItemLevel)?.MixExp ?? 0);
 				int cost = (exp * 2 + 9) / 10 * 10;
 				if (p == null || used.Count == 0 || !a.Pay(0, cost)) {
-					o.Add(New<MsgCombinePartsAns>("Result", p == null || used.Count == 0 ? Fail : (int)Result.E_INSUFFICIENT_COIN, "UserInfo", a.User));
+					// The car without its set bonuses: the game adds those sent to the ones it holds, and a level changes none
+				o.Add(New<MsgCombinePartsAns>("Result", p == null || used.Count == 0 ? Fail : (int)Result.E_INSUFFICIENT_COIN, "UserInfo", a.User));
 					break;
 				}
 				used.ForEach(x => a.Items.Remove(x));
@@ -981,8 +982,9 @@ namespace GameServer
 					exp -= l.Exp;
 				a.Put(it = With(it, "PrevItemLevel", it.ItemLevel, "ItemLevel", level, "ItemExp", level < p.LevelMax ? exp : 0, "Attributes", PartAttributes(p, level)));
 				DailyStep(w, a, "DQUEST_PARTSUP");
+				// The car without its set bonuses: the game adds those sent to the ones it holds, and a level changes none
 				o.Add(New<MsgCombinePartsAns>("Result", OK, "Consumed", used.Select(x => With(x, "StackNum", 0)), "Upgraded", it, "UserInfo", a.User,
-					"CarInfo", a.Car(it.Equipcarid), "PropertySet", a.Rest.PropertySet));
+					"CarInfo", a.Car(it.Equipcarid)?.ToBuilder().ClearCarEffect().Build(), "PropertySet", a.Rest.PropertySet));
 				break;
 			}
 			case MsgExpandSlotReq m: {

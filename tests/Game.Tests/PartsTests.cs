@@ -81,6 +81,22 @@ public class PartsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void APartUpgradedOnTheCarKeepsItsSetBonus()
+	{
+		using (PlayerRun player = Parts("setKeeper")) {
+			// The Sport tires beside the Turbo kit (their set adds 10 top speed and 10 acceleration) take the Street tires
+			player.Do("call InvenItem.OnClick #1", "call SSMyParts.OnClickEquip partsSelectLargeObject");
+			player.Until("carInfoPartsPerformanceLabel: +145");
+			player.Do("call InvenItem.OnClick #1", "call SSMyParts.OnClickUpgrade", "frames 5", "call InvenItem.OnClick #2", "frames 5", "call SSMyParts.OnClickUpgradeStart");
+			player.Until("popup PartsUpgradeResultPopup", Coins(9760));
+			player.Do("call PartsUpgradeResultPopup.OnClickOk", "call SSMyParts.OnClickBack");
+			string screen = player.Until("carInfoPartsPerformanceLabel: +151");
+			Assert.Contains("carInfoPartsMaxSpeedLabel: +50", screen);
+			Assert.Contains("carInfoPartsAccelerationLabel: +40", screen);
+		}
+	}
+
+	[Fact]
 	public void SellsOnePartThenSeveral()
 	{
 		using (PlayerRun player = Parts("seller")) {
