@@ -971,8 +971,7 @@ namespace GameServer
 				int exp = used.Sum(x => PartLevel(w, Part(w, x.Itemtype), x.ItemLevel)?.MixExp ?? 0);
 				int cost = (exp * 2 + 9) / 10 * 10;
 				if (p == null || used.Count == 0 || !a.Pay(0, cost)) {
-					// The car without its set bonuses: the game adds those sent to the ones it holds, and a level changes none
-				o.Add(New<MsgCombinePartsAns>("Result", p == null || used.Count == 0 ? Fail : (int)Result.E_INSUFFICIENT_COIN, "UserInfo", a.User));
+					o.Add(New<MsgCombinePartsAns>("Result", p == null || used.Count == 0 ? Fail : (int)Result.E_INSUFFICIENT_COIN, "UserInfo", a.User));
 					break;
 				}
 				used.ForEach(x => a.Items.Remove(x));
@@ -1106,17 +1105,10 @@ namespace GameServer
 				int r = OK;
 				List<CarInfo> cars = new List<CarInfo>();
 				Dictionary<long, ItemInfo> items = new Dictionary<long, ItemInfo>();
-				if (m.HspItemInfoList.Count > 0) {
-					// The delivery of what the platform has been paid for (only a test records a paid purchase)
-					foreach (HspItemInfo paid in m.HspItemInfoList) {
-						S_StoreItem p = t.StoreItemList.FirstOrDefault(x => x.HasAosProductId && x.AosProductId == paid.ItemId);
-						if (p != null)
-							Deliver(w, a, p, 1, cars, items);
-					}
-				} else if (s == null)
+				if (m.HspItemInfoList.Count > 0 || s != null && (s.PriceRealMoney > 0 || s.PriceRealMoneyInt > 0))
+					r = (int)Result.E_INSUFFICIENT_CASH;	// bought with real money (its delivery too): paid through the platform, never here
+				else if (s == null)
 					r = Fail;
-				else if (s.PriceRealMoney > 0 || s.PriceRealMoneyInt > 0)
-					r = (int)Result.E_INSUFFICIENT_CASH;	// bought with real money: paid through the platform, never here
 				else if (!a.Pay((long)s.PriceCash * count, s.PriceCoin * count))
 					r = (int)(a.User.Cash < (long)s.PriceCash * count ? Result.E_INSUFFICIENT_CASH : Result.E_INSUFFICIENT_COIN);
 				else {
@@ -1125,8 +1117,7 @@ namespace GameServer
 					Step(a, (long)EnumCompletion.OPEN_SHOP);
 				}
 				RewardInfo reward = r != OK ? null : New<RewardInfo>("CarInfo", cars, "ItemInfo", items.Values, "UserInfo", a.User);
-				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "UserInfo", a.User, "RewardInfo", reward,
-					"TransactionId", m.HspItemInfoList.Count > 0 ? m.TransactionId : null, "HspItemInfo", m.HspItemInfoList));
+				o.Add(New<MsgBuyProductAns>("Result", r, "StoreItemId", m.StoreItemId, "Buycount", count, "UserInfo", a.User, "RewardInfo", reward));
 				break;
 			}
 			case MsgUseCouponReq m: {
