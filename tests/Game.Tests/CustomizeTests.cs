@@ -30,10 +30,10 @@ public class CustomizeTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = fixture.SignIn("painter")) {
 			Customize(player);
 			player.Do("call CarCustomizeColorCell.OnClickCell #1", "call SSCarCustomize.OnClickColorChange", "call CommonPopup.OnClickOk");
-			player.Until("messageLabel: popup_customize_changed", "numColorItemLabel: 0");
+			player.Until("messageLabel: Changed", "numColorItemLabel: 0");
 			Assert.Equal(2, Car("painter").ColorIndex);
 			// No paint left
-			Assert.Contains("messageLabel: popup_nocolor_message", player.Do("call CarCustomizeColorCell.OnClickCell #0", "call SSCarCustomize.OnClickColorChange"));
+			Assert.Contains("messageLabel: You have no [FFEB04]Paint grade 1[-] left.", player.Do("call CarCustomizeColorCell.OnClickCell #0", "call SSCarCustomize.OnClickColorChange"));
 			Assert.Equal(2, Car("painter").ColorIndex);
 		}
 	}
@@ -44,7 +44,7 @@ public class CustomizeTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = fixture.SignIn("decorator")) {
 			Customize(player);
 			player.Do("call SSCarCustomize.OnClickTab DecalTabButton", "call CarCustomizeDecalCell.OnClickCell #1", "call SSCarCustomize.OnClickDecalChange", "call CommonPopup.OnClickOk");
-			player.Until("popup_customize_changed");
+			player.Until("messageLabel: Changed");
 			Assert.Equal(1, Car("decorator").DecalIndex);
 			Assert.Contains("decalChangeCostLabel: 5", player.Do("call CarCustomizeDecalCell.OnClickCell #2"));
 			player.Do("call SSCarCustomize.OnClickDecalChange", "call MoneyUseConfirmPopup.OnClickOk");
@@ -62,7 +62,7 @@ public class CustomizeTests : IClassFixture<ServerFixture>
 			player.Do("call MoneyUseConfirmPopup.OnClickOk", "input plateInput AB", "call SSCarCustomize.OnInputText");
 			Assert.Contains("messageLabel: carplate_popup_type_length", player.Do("call SSCarCustomize.OnClickPlateChangeOk"));
 			player.Do("call SSCarCustomize.OnClickPlateChangeAgain", "input plateInput RACER7", "call SSCarCustomize.OnInputText", "call SSCarCustomize.OnClickPlateChangeOk");
-			player.Until("creditLabel: 9,800", "popup_customize_changed");
+			player.Until("creditLabel: 9,800", "messageLabel: Changed");
 			Assert.Equal("RACER7", Car("plater").PlateName);
 		}
 	}

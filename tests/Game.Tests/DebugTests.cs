@@ -16,7 +16,7 @@ public class DebugTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = fixture.SignIn("debugscreens")) {
 			// A script of the static data, for the girl picked, played through the script manager
 			player.Do("call MainsceneUIManager.GoToNextScene SCRIPTTEST");
-			player.Until("sub-scene SCRIPTTEST", "nameLabel: Bora[2]");
+			player.Until("sub-scene SCRIPTTEST", "nameLabel: Bora[20102]");
 			string screen = player.Do("call ScriptTestCell.OnClickCell #1", "call UIButtonToggle.OnClick tab2",
 				"call ScriptPlayCell.OnClickCell Date_Start", "frames 20");
 			Assert.Contains("ScriptManager/textLabel: Oh, a date? Let's go.", screen);

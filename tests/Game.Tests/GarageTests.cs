@@ -77,7 +77,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			Assert.Contains("popup CombinationPopup", player.Do("call SSMyGarage.OnClickCombine"));
 			player.Do("call CombinationPopup.OnClickCancel", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart", "call MoneyUseConfirmPopup.OnClickOk");
 			player.Until("popup SkipButtonPopup");
-			Assert.Contains("StoreResultCell(Clone)/title: Street Coupe car_postfix_1", player.Do("call SkipButtonPopup.OnClickSkip", "frames 10"));
+			Assert.Contains("StoreResultCell(Clone)/title: Street Coupe Plus", player.Do("call SkipButtonPopup.OnClickSkip", "frames 10"));
 			GameServer.Account a = Account("combiner");
 			Assert.Equal(2, a.Car(1).Grade);
 			Assert.Null(a.Car(2));
@@ -167,7 +167,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Do("call GirlWindow.OnClickSelectPassenger");
 			player.Do("call PassengerSelectCell.OnClickSelect #1", "call TwoButtonCommonPopup.OnClickOk");
 			player.Until("girlWindow/girlNameLabel: Bora");
-			Assert.Equal(2, Account("driver").User.PassengerGirl);
+			Assert.Equal(20102, Account("driver").User.PassengerGirl);
 		}
 	}
 

@@ -50,7 +50,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 			string screen = player.Do("call GirlMainCell.OnClick #2", "frames 20");
 			Assert.Contains("nameLabel: Chae", screen);
 			Assert.Contains("lockGirlInfo/lockGirlJobLabel: Student", screen);
-			Assert.Contains("GirlUnlockConditionCell(Clone)/textLabel: girl_unlock_condition_1", screen);
+			Assert.Contains("GirlUnlockConditionCell(Clone)/textLabel: Meet [FFCCFF]Ara[-] first", screen);
 			Assert.Contains("popup UnknownGirlPopup", player.Do("call SSGirlMain.OnClickLockGirlDetail", "frames 10"));
 			player.Do("call UnknownGirlPopup.OnClickClose", "call GirlMainCell.OnClick #4", "frames 20");
 			Assert.Contains("popup UnknownGirlPopup", player.Do("call SSGirlMain.OnClickUnknownDetail", "frames 10"));
@@ -199,7 +199,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = GirlList("girls-expand-no")) {
 			string screen = player.Do("call SSGirlMain.OnClickGirlExpansion", "frames 30");
 			Assert.Contains("GirlExpansionCell(Clone)/gaugeLabel: 0/3", screen);
-			Assert.Contains("messageLabel: popup_unavailable_girl_expansion", player.Do("call GirlExpansionPopup.OnClickExpansion", "frames 10"));
+			Assert.Contains("messageLabel: Her conditions are not met yet", player.Do("call GirlExpansionPopup.OnClickExpansion", "frames 10"));
 			Assert.Equal(1, Girl("girls-expand-no", 20101).Rarity);
 			// Bora has no expansion in the table.
 			player.Do("call OneButtonCommonPopup.OnClickOk", "call GirlExpansionPopup.OnClickClose", "call GirlMainCell.OnClick #1", "frames 20");

@@ -36,7 +36,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			// A full tank takes no fuel item.
 			screen = player.Do("call FuelCreditGoldPanel.OnClickFuel", "frames 20", "call FuelUseCell.OnClickUse", "frames 5");
 			Assert.Contains("popup FuelUsePopup", screen);
-			Assert.Contains("popup_refill_fuel_already_max", screen);
+			Assert.Contains("Your tank is already full", screen);
 		}
 		// Three units short: a fuel can of five units (three from the seed) fills it, two over the tank
 		GameServer.Account a = Account("profile");
@@ -129,18 +129,18 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = fixture.SignIn("notice", showTheDay: true)) {
 			string screen = player.Until("popup NoticePopup");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			Assert.Contains("reopenLabel: Hide for a day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 20");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_forever", screen);
+			Assert.Contains("reopenLabel: Hide for good", screen);
 			// Never again
 			Assert.DoesNotContain("popup NoticePopup", player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20"));
 		}
 		using (PlayerRun player = fixture.Restart("notice", true)) {
 			string screen = player.Until("popup NoticePopup");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			Assert.Contains("reopenLabel: Hide for a day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 30");
 			Assert.DoesNotContain("popup NoticePopup", screen);
-			Assert.DoesNotContain("notice_popup_reviewing_forever", screen);
+			Assert.DoesNotContain("Hide for good", screen);
 		}
 	}
 
@@ -168,9 +168,9 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Equal(2, a.User.Charlevel);
 			Assert.Equal(10300, a.User.Coin);
 			Assert.Equal(20 + 2 + 5, a.User.Cash);
-			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 201020101);
+			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 20101);
 			Assert.Contains("Fuel_Credit_Gold_Panel/levelLabel: Lv.2", screen);
-			Assert.DoesNotContain("quest_title_1", screen);
+			Assert.DoesNotContain("Winning streak", screen);
 
 			// The new quest, once seen, is not given again at the next login.
 			player.Do("call MainGirlQuestCell.OnPress false", "frames 20");
@@ -244,17 +244,17 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Equal(2, a.User.OptionFlag & 2);
 
 			string screen = player.Do("call OptionPopup.OnClickCoupon", "input textField NOPE", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_error_invalid", screen);
+			Assert.Contains("messageLabel: No such coupon", screen);
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "input textField WELCOME", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_success", screen);
+			Assert.Contains("messageLabel: Coupon taken: its reward is yours", screen);
 			Assert.Equal(11000, a.User.Coin);
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_error_used", screen);
+			Assert.Contains("messageLabel: This coupon has been used", screen);
 			Assert.Equal(11000, a.User.Coin);
 
 			// Not signed in to the platform: no account to map to
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickGoogle", "frames 20");
-			Assert.Contains("messageLabel: login_fail_message", screen);
+			Assert.Contains("messageLabel: Signing in failed. Try again later.", screen);
 		}
 		using (PlayerRun player = Again("option")) {
 			string screen = player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20");

@@ -37,6 +37,18 @@ public class TutorialTests : IClassFixture<ServerFixture>
 
 	private long Steps(string id) => fixture.World.Accounts[id].User.Completion;
 
+	/// <summary>Runs the race tutorial until the screen shows what is wanted, a lesson's line tapped away as a user does.</summary>
+	private static void Lessons(PlayerRun player, string wanted)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		string screen;
+		while (!(screen = player.Do("frames 10")).Contains(wanted)) {
+			if (screen.Contains("ScriptManager/textLabel:"))
+				player.Do("call ScriptManager.OnClickNext");
+			Assert.True(clock.Elapsed < System.TimeSpan.FromSeconds(60), "not on the screen: " + wanted + "\n" + screen);
+		}
+	}
+
 	[Fact]
 	public void ANewAccountRacesThePrologueThenPlaysTheOpening()
 	{
@@ -68,14 +80,15 @@ public class TutorialTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = fixture.SignIn("learner", At(Started))) {
 			player.Do("call SSMain.OnClickBattleButton", "frames 100", "call SSBattleMap.OnClickLeft", "frames 60", "call RaceCell.OnClickCell #0", "frames 20");
-			player.Until("titleLabel: Ready?", "eventRaceTitleLabel: Race_Tutorial_iconText");
-			// The race tutorial: its start and drift lessons skipped (no to trying again), the race runs to its end
+			player.Until("titleLabel: Ready?", "eventRaceTitleLabel: Tutorial");
+			// The race tutorial: its lessons read, its start and drift skipped (no to trying again), the race runs to its end
 			player.Do("call BattleMapInfoWindow.OnClickStart");
-			player.Until("scene Battle", "messageLabel: tutorial_popup_context_1");
+			player.Until("scene Battle", "ScriptManager/textLabel: Your first race! I'll talk you through it.");
+			Lessons(player, "messageLabel: Not a perfect start. Try it again?");
 			player.Do("call CommonPopup.OnClickCancel");
-			player.Until("messageLabel: tutorial_popup_context_2");
+			Lessons(player, "messageLabel: The drift was missed. Try it again?");
 			player.Do("call CommonPopup.OnClickCancel");
-			player.Until("sub-scene BS_RESULT");
+			Lessons(player, "sub-scene BS_RESULT");
 			Assert.Equal(Started | (long)EnumCompletion.TUTORIAL_RACESTART, Steps("learner"));
 			// Race 1-1 is a story race from now on
 			player.Do("call BS_RESULT.OnClickOk");
@@ -125,6 +138,18 @@ public class TutorialButtonTests : IClassFixture<ServerFixture>
 
 	private long Steps(string id) => fixture.World.Accounts[id].User.Completion;
 
+	/// <summary>Runs the race tutorial until the screen shows what is wanted, a lesson's line tapped away as a user does.</summary>
+	private static void Lessons(PlayerRun player, string wanted)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		string screen;
+		while (!(screen = player.Do("frames 10")).Contains(wanted)) {
+			if (screen.Contains("ScriptManager/textLabel:"))
+				player.Do("call ScriptManager.OnClickNext");
+			Assert.True(clock.Elapsed < System.TimeSpan.FromSeconds(60), "not on the screen: " + wanted + "\n" + screen);
+		}
+	}
+
 	[Fact]
 	public void ThePassengerChosenOpensHerButton()
 	{
@@ -137,7 +162,7 @@ public class TutorialButtonTests : IClassFixture<ServerFixture>
 			player.Until("popup PassengerSelectPopup", "titleLabel: Choose her");
 			player.Do("call PassengerSelectCell.OnClickSelect #0", "call TwoButtonCommonPopup.OnClickOk", "frames 30");
 			Assert.Equal(Raced, Steps("rider"));
-			Assert.Equal(1, fixture.World.Accounts["rider"].User.PassengerGirl);
+			Assert.Equal(20101, fixture.World.Accounts["rider"].User.PassengerGirl);
 		}
 		// Started again: her button opens the list at once
 		using (PlayerRun player = fixture.Restart("rider")) {
@@ -171,7 +196,7 @@ public class TutorialButtonTests : IClassFixture<ServerFixture>
 			player.Until("textLabel: You race well. Take me out some time?");
 			player.Do("call ScriptManager.OnClickNext", "frames 60", "call QuestPopup.OnClickOk", "call SSMain.OnClickDateButton");
 			// Her first date: from the girls' screen to the date map's page 4, the pool party, then the department store
-			player.Until("sub-scene GIRLMAIN", "openGirlInfo/openGirlAgeLabel: 21age");
+			player.Until("sub-scene GIRLMAIN", "openGirlInfo/openGirlAgeLabel: 21 years");
 			player.Do("frames 100", "call SSGirlMain.OnClickDateStart");
 			player.Until("sub-scene DATE_MAP", "textLabel: You want to go out with me? Sure!");
 			player.Do("call ScriptManager.OnClickNext");
