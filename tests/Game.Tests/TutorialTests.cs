@@ -138,18 +138,6 @@ public class TutorialButtonTests : IClassFixture<ServerFixture>
 
 	private long Steps(string id) => fixture.World.Accounts[id].User.Completion;
 
-	/// <summary>Runs the race tutorial until the screen shows what is wanted, a lesson's line tapped away as a user does.</summary>
-	private static void Lessons(PlayerRun player, string wanted)
-	{
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		string screen;
-		while (!(screen = player.Do("frames 10")).Contains(wanted)) {
-			if (screen.Contains("ScriptManager/textLabel:"))
-				player.Do("call ScriptManager.OnClickNext");
-			Assert.True(clock.Elapsed < System.TimeSpan.FromSeconds(60), "not on the screen: " + wanted + "\n" + screen);
-		}
-	}
-
 	[Fact]
 	public void ThePassengerChosenOpensHerButton()
 	{
