@@ -46,7 +46,7 @@ public class DateTests : IClassFixture<ServerFixture>
 			player.Until(Text + "Thank you, I had a good time.");
 			player.Do("call ScriptManager.OnClickNext");
 			player.Until("sub-scene MAIN");
-			MyGirlInfo g = a.Girl(1);
+			MyGirlInfo g = a.Girl(20101);
 			Assert.Equal(50, g.Familiarity);
 			Assert.True(g.DateCoolTime > GameServer.World.Now + 3000);
 			Assert.Equal(41001, g.DatingStateList.Single().Placeid);
@@ -69,7 +69,7 @@ public class DateTests : IClassFixture<ServerFixture>
 			player.Do("call ScriptManager.OnClickNext");
 			player.Until(Text + "Let's sit on that bench.");
 			// Her memory of the park's script: its reward waiting, its first scene open, her others kept
-			GirlMemory gm = fixture.World.Accounts["memories"].Rest.GirlMemorySet.GirlMemoryList.Single(x => x.Girlid == 1);
+			GirlMemory gm = fixture.World.Accounts["memories"].Rest.GirlMemorySet.GirlMemoryList.Single(x => x.Girlid == 20101);
 			MemoryState st = gm.MemoryList.Single(x => x.Id == 103);
 			Assert.Equal((int)MemoryState.State.COMPLETE, st.RewardState);
 			Assert.Equal(1, st.FmFlag);
@@ -109,7 +109,7 @@ public class DateTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ASulkingGirlOpensWithTheDateNoticeWhichCloses()
 	{
-		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(1), "Emotion", 1)))) {
+		using (PlayerRun player = SignInChanged(fixture, "sulky", a => a.Put(GameServer.Msg.With(a.Girl(20101), "Emotion", 1)))) {
 			OpenDateMap(player, "Hmph. Fine, let's go.");
 			Assert.Contains("DateNotice(Clone)/messageLabel: She is sulking: this date counts for less", player.Until("popup DateNotice"));
 			// Its time over, it fades out and closes

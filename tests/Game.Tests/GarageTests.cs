@@ -56,6 +56,22 @@ public class GarageTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void AnUpgradedCarsFiguresGrowByItsType()
+	{
+		// The roadster (510, UpgradeFactor 1.5) with 300 exp takes the GT's 300: two levels, each figure 3 up
+		using (PlayerRun player = fixture.SignIn("tuner", a => a.Put(GameServer.Msg.With(a.Car(3), "CarExp", 300)))) {
+			Garage(player);
+			player.Do("call GarageCell.OnClickCell 3", "call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 4", "call SSMyGarage.OnClickStart",
+				"call MoneyUseConfirmPopup.OnClickOk", "frames 50", "call CarUpgradeResult.OnClickSkip");
+			string screen = player.Until("afterValueLabel: 522", Cells + "3/levelLabel: Lv.3");
+			Assert.Contains("beforeValueLabel: 510", screen);
+			Assert.Contains(Cells + "3/performanceLabel: 522", screen);
+			CarAttributes f = Account("tuner").Car(3).Attributes;
+			Assert.Equal(new[] { 153, 133, 123, 113 }, new[] { f.AttribMaxSpd, f.AttribAcc, f.AttribStability, f.AttribDrift });
+		}
+	}
+
+	[Fact]
 	public void UpgradeWantsTheCredit()
 	{
 		fixture.SignIn("poor").Dispose();
@@ -77,7 +93,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			Assert.Contains("popup CombinationPopup", player.Do("call SSMyGarage.OnClickCombine"));
 			player.Do("call CombinationPopup.OnClickCancel", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart", "call MoneyUseConfirmPopup.OnClickOk");
 			player.Until("popup SkipButtonPopup");
-			Assert.Contains("StoreResultCell(Clone)/title: Street Coupe car_postfix_1", player.Do("call SkipButtonPopup.OnClickSkip", "frames 10"));
+			Assert.Contains("StoreResultCell(Clone)/title: Street Coupe Plus", player.Do("call SkipButtonPopup.OnClickSkip", "frames 10"));
 			GameServer.Account a = Account("combiner");
 			Assert.Equal(2, a.Car(1).Grade);
 			Assert.Null(a.Car(2));
@@ -141,6 +157,9 @@ public class GarageTests : IClassFixture<ServerFixture>
 			GameServer.Account a = Account("wrecker");
 			Assert.Null(a.Car(3));
 			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 61006).StackNum);
+			// The cores in the inventory, the kind of item the table names
+			player.Do("call SSMyGarage.OnClickBack", "frames 60", "call SSMain.OnClickItemButton");
+			Assert.Contains("INVENTORY(Clone)/itemNameLabel: Core", player.Until("sub-scene INVENTORY", "itemNameLabel"));
 		}
 	}
 
@@ -164,7 +183,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Do("call GirlWindow.OnClickSelectPassenger");
 			player.Do("call PassengerSelectCell.OnClickSelect #1", "call TwoButtonCommonPopup.OnClickOk");
 			player.Until("girlWindow/girlNameLabel: Bora");
-			Assert.Equal(2, Account("driver").User.PassengerGirl);
+			Assert.Equal(20102, Account("driver").User.PassengerGirl);
 		}
 	}
 

@@ -36,7 +36,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			// A full tank takes no fuel item.
 			screen = player.Do("call FuelCreditGoldPanel.OnClickFuel", "frames 20", "call FuelUseCell.OnClickUse", "frames 5");
 			Assert.Contains("popup FuelUsePopup", screen);
-			Assert.Contains("popup_refill_fuel_already_max", screen);
+			Assert.Contains("Your tank is already full", screen);
 		}
 		// Three units short: a fuel can of five units (three from the seed) fills it, two over the tank
 		GameServer.Account a = Account("profile");
@@ -47,7 +47,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Contains("Fuel_Credit_Gold_Panel/fuelTimeLabel: 4:", screen);
 			Assert.Contains("FuelUseCell(Clone)/countLabel: X 3", screen);
 			player.Do("call FuelUseCell.OnClickUse", "frames 20");
-			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 2001).StackNum);
+			Assert.Equal(2, a.Items.Single(i => i.Itemtype == 63001).StackNum);
 			player.Until("Fuel_Credit_Gold_Panel/fuelLabel: 12/10");
 		}
 	}
@@ -78,9 +78,9 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	{
 		// Bora the main girl, without a quest, cooling down after a date
 		using (PlayerRun player = fixture.SignIn("greet", a => {
-			a.SetUser("MainGirl", 2);
-			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.Where(q => q.Girlid != 2)));
-			a.Put(With(a.Girl(2), "DateCoolTime", GameServer.World.Now + 3600));
+			a.SetUser("MainGirl", 20102);
+			a.Rest = With(a.Rest, "QuestSet", New<QuestSet>("Quest", a.Rest.QuestSet.QuestList.Where(q => q.Girlid != 20102)));
+			a.Put(With(a.Girl(20102), "DateCoolTime", GameServer.World.Now + 3600));
 		})) {
 			player.Until("ScriptManager/textLabel: Oh, it's you. Shall we go for a drive?", "gInfoNameLabel: Bora");
 			string screen = player.Do("call ScriptManager.OnClickNext", "frames 30");
@@ -113,22 +113,34 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void MailOfAnItemIsTakenWithTheGarageFull()
+	{
+		// A fuel can is no car (its type in the items' range): a full garage doesn't refuse it
+		using (PlayerRun player = fixture.SignIn("mail-full", a => a.SetUser("GarageSize", 4))) {
+			GameServer.Account a = Account("mail-full");
+			player.Do("call SSMain.OnClickMailButton", "frames 30", "call MailPopup.OnClickGet", "frames 30");
+			Assert.Empty(a.Mails);
+			Assert.Equal(4, a.Items.Single(i => i.Itemtype == 63001).StackNum);
+		}
+	}
+
+	[Fact]
 	public void NoticesComeFromTheServerAndStayClosedWhenAsked()
 	{
 		using (PlayerRun player = fixture.SignIn("notice", showTheDay: true)) {
 			string screen = player.Until("popup NoticePopup");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			Assert.Contains("reopenLabel: Hide for a day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 20");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_forever", screen);
+			Assert.Contains("reopenLabel: Hide for good", screen);
 			// Never again
 			Assert.DoesNotContain("popup NoticePopup", player.Do("call NoticePopup.OnClickReopen", "call NoticePopup.OnClickCancel", "frames 20"));
 		}
 		using (PlayerRun player = fixture.Restart("notice", true)) {
 			string screen = player.Until("popup NoticePopup");
-			Assert.Contains("reopenLabel: notice_popup_reviewing_day", screen);
+			Assert.Contains("reopenLabel: Hide for a day", screen);
 			screen = player.Do("call NoticePopup.OnClickCancel", "frames 30");
 			Assert.DoesNotContain("popup NoticePopup", screen);
-			Assert.DoesNotContain("notice_popup_reviewing_forever", screen);
+			Assert.DoesNotContain("Hide for good", screen);
 		}
 	}
 
@@ -156,13 +168,13 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Equal(2, a.User.Charlevel);
 			Assert.Equal(10300, a.User.Coin);
 			Assert.Equal(20 + 2 + 5, a.User.Cash);
-			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 1);
+			Assert.DoesNotContain(a.Rest.QuestSet.QuestList, q => q.Girlid == 20101);
 			Assert.Contains("Fuel_Credit_Gold_Panel/levelLabel: Lv.2", screen);
-			Assert.DoesNotContain("quest_title_1", screen);
+			Assert.DoesNotContain("Winning streak", screen);
 
 			// The new quest, once seen, is not given again at the next login.
 			player.Do("call MainGirlQuestCell.OnPress false", "frames 20");
-			Assert.Equal(2, a.Rest.QuestSet.QuestList.Single(q => q.Girlid == 2).State);
+			Assert.Equal(2, a.Rest.QuestSet.QuestList.Single(q => q.Girlid == 20102).State);
 		}
 	}
 
@@ -199,7 +211,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			string screen = player.Until("popup AttendantEventPopup");
 			Assert.Contains("dayCountLabel: 1", screen);
 			Assert.Contains("rewardLabel: Fuel 1 x1", screen);
-			Assert.Equal(1, Account("attend").Items.Single(i => i.Itemtype == 45001).StackNum);
+			Assert.Equal(1, Account("attend").Items.Single(i => i.Itemtype == 65001).StackNum);
 		}
 		using (PlayerRun player = fixture.Restart("attend", true)) {
 			player.Until("popup NoticePopup");
@@ -232,17 +244,17 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			Assert.Equal(2, a.User.OptionFlag & 2);
 
 			string screen = player.Do("call OptionPopup.OnClickCoupon", "input textField NOPE", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_error_invalid", screen);
+			Assert.Contains("messageLabel: No such coupon", screen);
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "input textField WELCOME", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_success", screen);
+			Assert.Contains("messageLabel: Coupon taken: its reward is yours", screen);
 			Assert.Equal(11000, a.User.Coin);
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickCouponOk", "frames 20");
-			Assert.Contains("messageLabel: coupon_error_used", screen);
+			Assert.Contains("messageLabel: This coupon has been used", screen);
 			Assert.Equal(11000, a.User.Coin);
 
 			// Not signed in to the platform: no account to map to
 			screen = player.Do("call OneButtonCommonPopup.OnClickOk", "call OptionPopup.OnClickGoogle", "frames 20");
-			Assert.Contains("messageLabel: login_fail_message", screen);
+			Assert.Contains("messageLabel: Signing in failed. Try again later.", screen);
 		}
 		using (PlayerRun player = Again("option")) {
 			string screen = player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20");
