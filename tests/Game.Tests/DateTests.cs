@@ -74,7 +74,7 @@ public class DateTests : IClassFixture<ServerFixture>
 			Assert.Equal((int)MemoryState.State.COMPLETE, st.RewardState);
 			Assert.Equal(1, st.FmFlag);
 			Assert.Equal(41001, st.DatePlace);
-			Assert.Equal(new[] { 101, 102, 502, 103 }, gm.MemoryList.Select(x => x.Id));
+			Assert.Equal(new[] { 101, 102, 80502, 103 }, gm.MemoryList.Select(x => x.Id));
 		}
 	}
 

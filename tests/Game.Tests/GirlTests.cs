@@ -214,7 +214,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 		// Familiarity level 4, happy, her swimsuit given
 		using (PlayerRun player = FittingRoom("girls-expand", a => {
 			a.Put(With(a.Girl(20101), "Familiarity", 600, "Emotion", (int)EnumEmotion.HAPPY));
-			a.GirlItems.Add(New<GirlItemInfo>("ItemId", 9L, "ItemType", 505, "StackNum", 1));
+			a.GirlItems.Add(New<GirlItemInfo>("ItemId", 9L, "ItemType", 80505, "StackNum", 1));
 		})) {
 			player.Do("call SSFittingRoom.OnClickGirlExpansion", "frames 30", "call GirlExpansionCell.OnClickClear", "frames 10");
 			Assert.Contains("gaugeLabel: 3/3", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 50"));
