@@ -137,7 +137,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = fixture.SignIn("locker")) {
 			Garage(player);
 			player.Do("call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickLock");
-			player.Until("car_lock_notice");
+			player.Until("messageLabel: Locked: the car can't be sold");
 			Assert.True(Account("locker").Car(2).IsLocked);
 			player.Do("call SSMyGarage.OnClickMultiSell", "call GarageCell.OnClickCell 2", "call GarageCell.OnClickCell 3", "call SSMyGarage.OnClickMultiSell");
 			Assert.Contains("PriceLabel: 7,500", player.Do());
