@@ -49,7 +49,7 @@ public abstract class PBFieldInfo
 	public abstract IList NewList();
 	public abstract void Freeze(object list);
 
-	/// <summary>A value given by name (SetField) in the field's own type.</summary>
+	/// <summary>A value given by name (as the stand-in server builds its messages) in the field's own type.</summary>
 	public object Coerce(object v)
 	{
 		if (Type.IsEnum && !(v is Enum))
