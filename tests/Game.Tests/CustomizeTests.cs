@@ -60,7 +60,7 @@ public class CustomizeTests : IClassFixture<ServerFixture>
 			Customize(player);
 			Assert.Contains("moneyLabel: 200", player.Do("call SSCarCustomize.OnClickTab PlateTabButton", "call SSCarCustomize.OnClickPlateChange"));
 			player.Do("call MoneyUseConfirmPopup.OnClickOk", "input plateInput AB", "call SSCarCustomize.OnInputText");
-			Assert.Contains("messageLabel: carplate_popup_type_length", player.Do("call SSCarCustomize.OnClickPlateChangeOk"));
+			Assert.Contains("messageLabel: A plate has 3 to 12 letters", player.Do("call SSCarCustomize.OnClickPlateChangeOk"));
 			player.Do("call SSCarCustomize.OnClickPlateChangeAgain", "input plateInput RACER7", "call SSCarCustomize.OnInputText", "call SSCarCustomize.OnClickPlateChangeOk");
 			player.Until("creditLabel: 9,800", "messageLabel: Changed");
 			Assert.Equal("RACER7", Car("plater").PlateName);

@@ -225,7 +225,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = Main("event")) {
 			string screen = player.Do("call EventBuffIconArrayRoot.OnClickEventBuffIcon01", "call SSMain.OnClickEvent", "frames 10");
-			Assert.Contains("eventBuffTitleLabel: buff_infowindow_title_00", screen);
+			Assert.Contains("eventBuffTitleLabel: Event bonus", screen);
 			Assert.Contains("spotSaleButton/spotLeftTimeLabel: 59:", screen);
 			screen = player.Do("call SSMain.OnClickSpot", "frames 20");
 			Assert.Contains("NPUCell(Clone)/titleLable: Tire set", screen);
@@ -275,7 +275,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 			string screen = player.Do("call NickPopup.OnClickEnter", "frames 20");
 			Assert.DoesNotContain("popup TwoButtonCommonPopup", screen);
 			screen = player.Do("input input Taken", "call NickPopup.OnUIInput", "call NickPopup.OnClickEnter", "frames 20");
-			Assert.Contains("errorLabel: nickname_popup_type_duplicate", screen);
+			Assert.Contains("errorLabel: This nickname is taken", screen);
 			Assert.DoesNotContain("popup TwoButtonCommonPopup", screen);
 
 			screen = player.Do("input input Speedy", "call NickPopup.OnUIInput", "call NickPopup.OnClickEnter", "frames 20");
@@ -303,7 +303,7 @@ public class MainScreenTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = Main("back")) {
 			string screen = player.Do("call SSMain.OnClickAndroidBackButton", "frames 20");
-			Assert.Contains("titleLabel: exit_popup_title", screen);
+			Assert.Contains("titleLabel: Quit", screen);
 			Assert.DoesNotContain("popup", player.Do("call CommonPopup.OnClickCancel", "frames 20"));
 		}
 	}

@@ -80,7 +80,7 @@ public class MatchTests : IClassFixture<ServerFixture>
 			Assert.Contains("creditLabel: 0", again);
 			// No credit left: refused, the opponent stays
 			string refused = player.Do("call SSMatching.OnClickNewEnumy", "frames 10");
-			Assert.Contains("messageLabel: buy_coin", refused);
+			Assert.Contains("messageLabel: Not enough credits. Get some in the store?", refused);
 			Assert.Contains("enemyIdLabel: Night Fox", refused);
 			// Left before the race: back to the world race, the ticket spent
 			player.Do("call CommonPopup.OnClickCancel", "call SSMatching.OnClickBack", "call TwoButtonCommonPopup.OnClickOk");

@@ -162,7 +162,7 @@ public class PartsTests : IClassFixture<ServerFixture>
 			player.Do("call SSInventory.OnClickUseItem");
 			player.Until("numLabel: X2");
 			player.Do("call InvenItem.OnClick #1", "call SSInventory.OnClickUseItem");
-			Assert.Contains("TwoButtonCommonMPopup(Clone)/messageLabel: popup_no_slot_parts", player.Until("popup TwoButtonCommonPopup"));
+			Assert.Contains("TwoButtonCommonMPopup(Clone)/messageLabel: Your parts inventory is full", player.Until("popup TwoButtonCommonPopup"));
 			Assert.NotNull(a.Item(6));
 		}
 	}
