@@ -127,7 +127,7 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>Adds the money and exp of a seed reward ("reward.NAME" or "coupon.CODE").</summary>
+		/// <summary>Adds the money and exp of a reward (a coupon's, "coupon.CODE", or the daily quest's).</summary>
 		private static RewardInfo Grant(Account a, UserInfo add)
 		{
 			if (add == null)
@@ -269,13 +269,13 @@ namespace GameServer
 			return New<DayGifts>("DayCount", at.Nvalue, "ItemInfo", item == 0 ? null : new[] { With(Give(a, item, Math.Max(1, (int)w.Rule("AttendItemNum"))), "StackNum", Math.Max(1, (int)w.Rule("AttendItemNum"))) });
 		}
 
-		/// <summary>One more step of the daily quest (DailySteps); all at their rule NAME_MAX make it completable (DQUEST 2).</summary>
+		/// <summary>One more step of the daily quest (DailySteps); all at their VConst NAME_MAX, as its popup reads them, make it completable (DQUEST 2).</summary>
 		private static void DailyStep(World w, Account a, string name)
 		{
 			if (Prop(a, "DQUEST").Nvalue != 1)
 				return;
 			SetProp(a, With(Prop(a, name), "Nvalue", Prop(a, name).Nvalue + 1));
-			if (DailySteps.All(n => Prop(a, n).Nvalue >= w.Rule(n + "_MAX")))
+			if (DailySteps.All(n => Prop(a, n).Nvalue >= VConst(w, n + "_MAX")))
 				SetProp(a, With(Prop(a, "DQUEST"), "Nvalue", 2));
 		}
 
@@ -1159,9 +1159,10 @@ namespace GameServer
 				RewardInfo r = null;
 				if (dq.Nvalue == 2) {
 					SetProp(a, With(dq, "Nvalue", 3));
-					UserInfo add = w.Reward("daily");
-					// Its money also as items (no item id: nothing goes to the inventory), which the result popup lists
-					r = add == null ? null : With(Grant(a, add), "ItemInfo", new[] { New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY, "DeltaNum", add.Coin),
+					// The money its popup shows (VConst DQUEST_REWARD_*), also as items (no item id: nothing goes
+					// to the inventory), which the result popup lists
+					UserInfo add = New<UserInfo>("Coin", VConst(w, "DQUEST_REWARD_COIN"), "Cash", VConst(w, "DQUEST_REWARD_CASH"));
+					r = With(Grant(a, add), "ItemInfo", new[] { New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY, "DeltaNum", add.Coin),
 						New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.JEWEL, "DeltaNum", add.Cash) }.Where(x => x.DeltaNum != 0));
 				}
 				o.Add(New<MsgGetDailyQuestRewardAns>("RewardInfo", r, "PropertySet", a.Rest.PropertySet));

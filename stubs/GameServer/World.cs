@@ -176,7 +176,6 @@ namespace GameServer
 		public DeviceSettingInfo Device = new DeviceSettingInfo();
 		/// <summary>Coupon code, and reward name, to the user info amounts it adds.</summary>
 		public readonly Dictionary<string, UserInfo> Coupons = new Dictionary<string, UserInfo>();
-		public readonly Dictionary<string, UserInfo> Rewards = new Dictionary<string, UserInfo>();
 		/// <summary>Prices, times and amounts of the game's rules ("rule Name=value").</summary>
 		public readonly Dictionary<string, double> Rules = new Dictionary<string, double>();
 		public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
@@ -193,7 +192,7 @@ namespace GameServer
 		/// <summary>
 		/// seed.txt: one message a line, "path Field=value ..." (a value with spaces in quotes, a list
 		/// as a,b,c). The path starts with a table name, "user" (the user data of a new account),
-		/// "device" (the device settings sent at login), "coupon.CODE" or "reward.NAME" (user info
+		/// "device" (the device settings sent at login), "coupon.CODE" (user info
 		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
 		/// the password Passwd once the file is read, its other values set on its user info; "account.ID.Action"
 		/// adds an action to the record of its last race, "account.ID.Field ..." sets a field of the rest of
@@ -224,8 +223,8 @@ namespace GameServer
 						w.NewUser = (MsgUserData)Msg.Apply(w.NewUser, rest, 0, values);
 					else if (path[0] == "device")
 						w.Device = (DeviceSettingInfo)Msg.Apply(w.Device, rest, 0, values);
-					else if (path[0] == "coupon" || path[0] == "reward")
-						(path[0] == "coupon" ? w.Coupons : w.Rewards)[path[1]] = (UserInfo)Msg.Apply(new UserInfo(), new string[0], 0, values);
+					else if (path[0] == "coupon")
+						w.Coupons[path[1]] = (UserInfo)Msg.Apply(new UserInfo(), new string[0], 0, values);
 					else if (path[0] == "rule")
 						foreach (KeyValuePair<string, string> kv in values)
 							w.Rules[kv.Key] = double.Parse(kv.Value, CultureInfo.InvariantCulture);
@@ -260,12 +259,6 @@ namespace GameServer
 		{
 			double v;
 			return Rules.TryGetValue(name, out v) ? v : 0;
-		}
-
-		public UserInfo Reward(string name)
-		{
-			UserInfo v;
-			return Rewards.TryGetValue(name, out v) ? v : null;
 		}
 
 		/// <summary>The entry of a table's list whose key field has the value, by name.</summary>
