@@ -55,7 +55,8 @@ public class StoreTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ACarIsRefusedWithoutEnoughGold()
 	{
-		using (PlayerRun player = fixture.SignIn("goldcar")) {
+		// Room in the garage: only the gold stops the second
+		using (PlayerRun player = fixture.SignIn("goldcar", a => a.SetUser("GarageSize", 10))) {
 			player.Do("call MainsceneUIManager.GoToNextScene CARSTORE");
 			player.Until("sub-scene CARSTORE", "decalLabel: 2");
 			// The GT costs 15 gold of 20: once, not twice
