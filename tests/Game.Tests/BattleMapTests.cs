@@ -32,7 +32,7 @@ public class BattleMapTests : IClassFixture<ServerFixture>
 			// The instant race of the next zone
 			screen = player.Do("call SSBattleMap.OnClickRightInstanceRace", "frames 60");
 			Assert.Contains("mapTitleLabel: Harbor", screen);
-			Assert.Contains("instantRaceStartLabel: challenge!", screen);
+			Assert.Contains("instantRaceStartLabel: Race!", screen);
 		}
 	}
 

@@ -79,7 +79,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 		using (PlayerRun player = fixture.Restart("poor")) {
 			Garage(player);
 			player.Do("call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart");
-			Assert.Contains("messageLabel: buy_coin", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 20"));
+			Assert.Contains("messageLabel: Not enough credits. Go to the store?", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 20"));
 			Assert.Equal(1, Account("poor").Car(1).UpgradeLevel);
 			Assert.NotNull(Account("poor").Car(2));
 		}

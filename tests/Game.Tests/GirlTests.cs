@@ -204,7 +204,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 			// Bora has no expansion in the table.
 			player.Do("call OneButtonCommonPopup.OnClickOk", "call GirlExpansionPopup.OnClickClose", "call GirlMainCell.OnClick #1", "frames 20");
 			Assert.Contains("expansionLockButton/caption: expansion locked", player.Do());
-			Assert.Contains("messageLabel: prepare_for_update", player.Do("call SSGirlMain.OnClickGirlExpansionLock", "frames 5"));
+			Assert.Contains("messageLabel: Coming in a later update", player.Do("call SSGirlMain.OnClickGirlExpansionLock", "frames 5"));
 		}
 	}
 

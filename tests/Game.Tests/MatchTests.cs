@@ -34,7 +34,7 @@ public class MatchTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = fixture.SignIn("bob", Open)) {
 			// The main screen's multiplay button goes to no room yet
-			Assert.Contains("messageLabel: prepare_for_update", player.Do("call SSMain.OnClickMultiplay", "frames 2"));
+			Assert.Contains("messageLabel: Coming in a later update", player.Do("call SSMain.OnClickMultiplay", "frames 2"));
 			string match = ToTheMatch(player);
 			Assert.Contains("enemyIdLabel: Night Fox", match);
 			Assert.Contains("bonusLabel: 200", match);
@@ -80,7 +80,7 @@ public class MatchTests : IClassFixture<ServerFixture>
 			Assert.Contains("creditLabel: 0", again);
 			// No credit left: refused, the opponent stays
 			string refused = player.Do("call SSMatching.OnClickNewEnumy", "frames 10");
-			Assert.Contains("messageLabel: buy_coin", refused);
+			Assert.Contains("messageLabel: Not enough credits. Go to the store?", refused);
 			Assert.Contains("enemyIdLabel: Night Fox", refused);
 			// Left before the race: back to the world race, the ticket spent
 			player.Do("call CommonPopup.OnClickCancel", "call SSMatching.OnClickBack", "call TwoButtonCommonPopup.OnClickOk");

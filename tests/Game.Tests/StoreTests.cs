@@ -100,7 +100,7 @@ public class StoreTests : IClassFixture<ServerFixture>
 
 			// No gold left: the store offers the gold tab and sends nothing
 			player.Do("call StoreCell.ClickCell #1", "frames 5");
-			Assert.Contains("messageLabel: buy_cash", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 20"));
+			Assert.Contains("messageLabel: Not enough gold. Go to the store?", player.Do("call MoneyUseConfirmPopup.OnClickOk", "frames 20"));
 			Assert.Equal(11, Draws(a));
 		}
 	}
