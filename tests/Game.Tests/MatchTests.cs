@@ -34,7 +34,7 @@ public class MatchTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = fixture.SignIn("bob", Open)) {
 			// The main screen's multiplay button goes to no room yet
-			Assert.Contains("messageLabel: prepare_for_update", player.Do("call SSMain.OnClickMultiplay", "frames 2"));
+			Assert.Contains("messageLabel: Coming in a later update", player.Do("call SSMain.OnClickMultiplay", "frames 2"));
 			string match = ToTheMatch(player);
 			Assert.Contains("enemyIdLabel: Night Fox", match);
 			Assert.Contains("bonusLabel: 200", match);
