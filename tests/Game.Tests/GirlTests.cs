@@ -223,7 +223,7 @@ public class GirlTests : IClassFixture<ServerFixture>
 			Assert.Contains(Coins(5000), screen);
 			Assert.Equal(2, Girl("girls-expand", 20101).Rarity);
 			Assert.Equal(15, fixture.World.Accounts["girls-expand"].User.Cash);
-			Assert.Contains("messageLabel: girl_expansion_max_alert", player.Do("call SSFittingRoom.OnClickGirlExpansionMax", "frames 5"));
+			Assert.Contains("messageLabel: Her limit is expanded as far as it goes", player.Do("call SSFittingRoom.OnClickGirlExpansionMax", "frames 5"));
 		}
 	}
 
