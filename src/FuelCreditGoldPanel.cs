@@ -45,23 +45,10 @@ public class FuelCreditGoldPanel : MonoBehaviour
 
 	private GameObject backTarget;
 	private string backFunctionName;
-	private bool subscribed;
 
 	void OnEnable()
 	{
-		if (!subscribed && GameEvent.Instance != null)
-		{
-			GameEvent.Instance.onUserdataChange += Refresh;
-			subscribed = true;
-		}
 		Refresh();
-	}
-
-	void OnDisable()
-	{
-		if (subscribed && GameEvent.Instance != null)
-			GameEvent.Instance.onUserdataChange -= Refresh;
-		subscribed = false;
 	}
 
 	void Update()

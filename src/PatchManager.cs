@@ -87,14 +87,8 @@ public class PatchManager
 			yield break;
 		}
 		PlayerPrefs.SetString(PATCH_LIST_PREFS, www.text);
-		foreach (string line in www.text.Split('\n'))
+		foreach (Bundle bundle in Parse(www.text))
 		{
-			string[] words = line.Trim().Split(' ');
-			if (words.Length < 3)
-				continue;
-			Bundle bundle = new Bundle { name = words[0], version = int.Parse(words[1]), size = double.Parse(words[2]) };
-			for (int i = 3; i < words.Length; i++)
-				bundle.assets.Add(words[i]);
 			bundles.Add(bundle);
 			ResourceManager.Instance.AddBundleData(bundle.name, BundleURL(bundle), bundle.version);
 		}
@@ -102,6 +96,23 @@ public class PatchManager
 			totalDownloadFileSize += (ulong)bundle.size;
 		patchAvailable = totalDownloadFileSize > 0;
 		callback(true, "initialized");
+	}
+
+	/// <summary>The bundles of a patch list: "NAME VERSION SIZE ASSET..." a line.</summary>
+	private static List<Bundle> Parse(string patchList)
+	{
+		List<Bundle> list = new List<Bundle>();
+		foreach (string line in patchList.Split('\n'))
+		{
+			string[] words = line.Trim().Split(' ');
+			if (words.Length < 3)
+				continue;
+			Bundle bundle = new Bundle { name = words[0], version = int.Parse(words[1]), size = double.Parse(words[2]) };
+			for (int i = 3; i < words.Length; i++)
+				bundle.assets.Add(words[i]);
+			list.Add(bundle);
+		}
+		return list;
 	}
 
 	private static string BundleURL(Bundle bundle)
@@ -263,10 +274,8 @@ public class PatchManager
 	/// start's patch list is read (the greeting at the login), the list of the last patch.</summary>
 	public bool isPreDownloadVoice(string fileName)
 	{
-		if (bundles.Count == 0)
-			return Array.Exists(PlayerPrefs.GetString(PATCH_LIST_PREFS, string.Empty).Split('\n'),
-				line => line.StartsWith(PRE_DOWNLOAD_VOICE_PREFIX) && Array.IndexOf(line.Trim().Split(' '), fileName) >= 3);
-		return bundles.Exists(b => b.name.StartsWith(PRE_DOWNLOAD_VOICE_PREFIX) && b.assets.Contains(fileName));
+		List<Bundle> known = bundles.Count > 0 ? bundles : Parse(PlayerPrefs.GetString(PATCH_LIST_PREFS, string.Empty));
+		return known.Exists(b => b.name.StartsWith(PRE_DOWNLOAD_VOICE_PREFIX) && b.assets.Contains(fileName));
 	}
 
 	/// <summary>The girl id of a voice bundle "Sound/Voice/vo{girl id}/...".</summary>

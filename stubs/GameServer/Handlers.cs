@@ -73,10 +73,12 @@ namespace GameServer
 		/// <summary>A car type's figures at a level: each grows by the type's UpgradeFactor a level (the collection shows them nine levels up).</summary>
 		private static CarAttributes Figures(S_Car s, int level)
 		{
-			Func<int, int> at = v => (int)(v + s.UpgradeFactor * (level - 1));
-			return New<CarAttributes>("AttribMaxSpd", at(s.Attributes.AttribMaxSpd), "AttribAcc", at(s.Attributes.AttribAcc),
-				"AttribStability", at(s.Attributes.AttribStability), "AttribDrift", at(s.Attributes.AttribDrift));
+			return Each(s.Attributes, v => (int)(v + s.UpgradeFactor * (level - 1)));
 		}
+
+		/// <summary>The four figures, each turned by at.</summary>
+		private static CarAttributes Each(CarAttributes c, Func<int, int> at) =>
+			New<CarAttributes>("AttribMaxSpd", at(c.AttribMaxSpd), "AttribAcc", at(c.AttribAcc), "AttribStability", at(c.AttribStability), "AttribDrift", at(c.AttribDrift));
 
 		/// <summary>A car type on sale: one with a price (the car store shows its PriceCash, else its PriceCoin).</summary>
 		private static bool OnSale(S_Car s) => IfSet(s, "PriceCash") != null || IfSet(s, "PriceCoin") != null;
@@ -299,9 +301,7 @@ namespace GameServer
 		private static CarAttributes PartAttributes(S_Part p, int level)
 		{
 			float f = 0.13f * (level - 1) * (1f - (p.Grade - 1) * 0.172f);
-			Func<int, int> at = v => (int)Math.Floor(v + v * f);
-			return New<CarAttributes>("AttribMaxSpd", at(p.Attributes.AttribMaxSpd), "AttribAcc", at(p.Attributes.AttribAcc),
-				"AttribStability", at(p.Attributes.AttribStability), "AttribDrift", at(p.Attributes.AttribDrift));
+			return Each(p.Attributes, v => (int)Math.Floor(v + v * f));
 		}
 
 		/// <summary>The car with the bonuses (effect type 4) of the part sets on it: a set's total for that many pieces, split by its type's ratios.</summary>
