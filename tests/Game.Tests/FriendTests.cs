@@ -65,7 +65,7 @@ public class FriendTests : IClassFixture<ServerFixture>
 			a.Do("call FriendListPopup.OnClickCancel", "frames 20");
 			OpenFriends(a);
 			// Both are online: the list says so
-			a.Until("nameLable: Lv.1 bob nick", "connectLable: [5eea2f]friend_connection");
+			a.Until("nameLable: Lv.1 bob nick", "connectLable: [5eea2f]Online");
 			a.Do("call FriendListCell.OnClickDelete", "call TwoButtonCommonPopup.OnClickOk");
 			a.Until("friendList/countLable: (0/50)");
 			Assert.Empty(fixture.World.Accounts["bob"].Friends);
