@@ -65,10 +65,16 @@ namespace GameServer
 		{
 			CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot,
 				"ColorTable", s.ColorTable, "ColorIndex", chosen != null && chosen.HasColorIndex ? chosen.ColorIndex : s.ColorIndex,
-				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1, "Attributes", Figures(s, 1));
+				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1, "Attributes", Figures(s, 1), "MasteryCapacity", Capacity(s.Grade));
 			a.Put(car);
 			return car;
 		}
+
+		/// <summary>The game's own rules that its data holds (a grade's mastery capacity), on an instance no scene holds.</summary>
+		private static readonly GameData Game = new GameData();
+
+		/// <summary>The mastery a car of the grade holds, as the game computes it.</summary>
+		private static int Capacity(int grade) => Game.GetMasteryCapacity(New<S_Car>("Grade", grade));
 
 		/// <summary>A car type's figures at a level: each grows by the type's UpgradeFactor a level (the collection shows them nine levels up).</summary>
 		private static CarAttributes Figures(S_Car s, int level)
@@ -874,7 +880,8 @@ namespace GameServer
 					o.Add(New<MsgCombineCarAns>("UserInfo", a.User));
 					break;
 				}
-				a.Put(car = With(car, "Grade", Grade(w, car) + 1, "ExpansionLevel", car.ExpansionLevel + 1, "UpgradeLevel", 1, "CarExp", 0));
+				a.Put(car = With(car, "Grade", Grade(w, car) + 1, "ExpansionLevel", car.ExpansionLevel + 1, "UpgradeLevel", 1, "CarExp", 0,
+					"MasteryCapacity", Capacity(Grade(w, car) + 1)));
 				Remove(a, new[] { src });
 				o.Add(New<MsgCombineCarAns>("ResultCarInfo", car, "UserInfo", a.User));
 				break;

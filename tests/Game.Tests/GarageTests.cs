@@ -201,7 +201,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
 			string screen = player.Until("infoCarPerformance/performanceLabel: 390");
 			Assert.Contains("infoCarPerformance/masteryPerformanceLabel: 410 (+20)", screen);
-			Assert.Contains("infoCarPerformance/masteryLabel: 30/100", screen);
+			Assert.Contains("infoCarPerformance/masteryLabel: 30/60", screen);
 		}
 	}
 }

@@ -96,6 +96,13 @@ public class RaceTests : IClassFixture<ServerFixture>
 	public void AWinOpensTheNextRaceAndATakenClearRacesAgain()
 	{
 		using (PlayerRun player = fixture.SignIn("opener")) {
+			// Raced in the roadster (car 3, of grade 2: a mastery capacity of 120)
+			player.Do("call SSMain.OnClickCarListButton");
+			player.Until("sub-scene MYGARAGE", "cellRoot/4/levelLabel");
+			player.Do("call GarageCell.OnClickRide 3");
+			player.Until("cellRoot/3/inUseLabel: in use", "popup FuelTipPopup");
+			player.Do("call FuelTipPopup.OnClickClose", "call SSMyGarage.OnClickBack");
+			player.Until("sub-scene MAIN");
 			// The map of a new account: zone 1, its race 1-4 locked until 1-3 is won
 			Assert.Contains("lockedLabel: Win race 1-3 first", player.Do("call SSMain.OnClickBattleButton", "frames 100", "call RaceCell.OnClickCell #3", "frames 20"));
 			player.Do("call RaceCell.OnClickCell #2", "frames 20", "call BattleMapInfoWindow.OnClickStart");
@@ -104,8 +111,10 @@ public class RaceTests : IClassFixture<ServerFixture>
 			player.Do(Well);
 			// Won: the result shows the figures the car raced with and the mastery it gained
 			string result = player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
-			Assert.Contains("playerCarPerformanceLabel: 480", result);
+			Assert.Contains("playerCarPerformanceLabel: 510", result);
 			Assert.Contains("playerMasteryDeltaLabel: +7", result);
+			Assert.Contains("playerMasteryPercentLabel: 5%", result);
+			Assert.Equal(7, fixture.World.Accounts["opener"].Car(3).Mastery);
 			player.Do("call BS_RESULT.OnClickGetBonus", "frames 50", "call StoreResultPopup.OnClickCancel");
 			player.Until("sub-scene BATTLE_MAP", "mapTitleLabel: Downtown");
 			string next = player.Do("call RaceCell.OnClickCell #3", "frames 20");
