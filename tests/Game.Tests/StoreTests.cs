@@ -24,9 +24,9 @@ public class StoreTests : IClassFixture<ServerFixture>
 		+ (Stack(a, 63001) - 3) / 2 + Stack(a, 64001) + Stack(a, 64002);
 
 	/// <summary>A new account's player in the store popup, on the tab of the handler (OnPress2, ...), showing the text.</summary>
-	private PlayerRun InStore(string id, string tab, string shown)
+	private PlayerRun InStore(string id, string tab, string shown, System.Action<GameServer.Account> prepare = null)
 	{
-		PlayerRun player = fixture.SignIn(id);
+		PlayerRun player = fixture.SignIn(id, prepare);
 		player.Do("call SSMain.OnClickStoreButton", "frames 30", "call StorePopup." + tab);
 		player.Until(shown);
 		return player;
@@ -85,8 +85,8 @@ public class StoreTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void DrawsOneAndTenFromTheGachaThenLacksGold()
 	{
-		// The first tab: the monthly package's cell, then the boxes
-		using (PlayerRun player = InStore("gambler", "OnPress1", "title: Lucky box x10")) {
+		// The first tab: the monthly package's cell, then the boxes; room in the garage for every car they can give
+		using (PlayerRun player = InStore("gambler", "OnPress1", "title: Lucky box x10", a => a.SetUser("GarageSize", 16))) {
 			foreach (string cell in new[] { "#1", "#2" }) {
 				player.Do("call StoreCell.ClickCell " + cell, "frames 5");
 				// A car among the prizes plays the box opening first: skipped
