@@ -95,7 +95,8 @@ namespace GameServer
 		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
 		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
 		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
-		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets.
+		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets,
+		/// a versus ticket (EVENT_BATTLE_ENTER) its Param in fight tickets.
 		/// </summary>
 		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
 		{
@@ -121,6 +122,8 @@ namespace GameServer
 					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
 				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER)
 					a.SetUser("EventRaceTicket", a.User.EventRaceTicket + p.Value * Math.Max(1, ticket.Param));
+				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_BATTLE_ENTER)
+					a.SetUser("FightTicket", a.User.FightTicket + p.Value * Math.Max(1, ticket.Param));
 				else if (car != null && a.Cars.Count < a.User.GarageSize)
 					cars.Add(NewCar(a, car, null));
 				else if (car != null)

@@ -91,4 +91,23 @@ public class MatchTests : IClassFixture<ServerFixture>
 			Assert.Equal(0, dan.Rest.MyWorldTour.WinCount + dan.Rest.MyWorldTour.LoseCount);
 		}
 	}
+
+	[Fact]
+	public void AVersusTicketBoughtLetsAMatchStart()
+	{
+		using (PlayerRun player = fixture.SignIn("erin", a => { Open(a); a.SetUser("FightTicket", 0); })) {
+			player.Do("call SSMain.OnClickVSRace", "frames 60", "call SSVSRace.OnClickWorldRace");
+			player.Until("sub-scene WORLD_RACE");
+			// No ticket: the store is offered; its tickets tab sells five for 10 gold
+			player.Do("call SSWorldRace.OnClickBattle");
+			player.Until("messageLabel: No versus tickets left. Buy some?");
+			player.Do("call TwoButtonCommonPopup.OnClickOk", "frames 30", "call StorePopup.OnPress3");
+			player.Until("title: Versus tickets x5");
+			player.Do("call StoreCell.ClickCell #1", "frames 5", "call MoneyUseConfirmPopup.OnClickOk");
+			player.Until("popup StoreResultPopup", "ticketCountLabel: 5", "goldLabel: 10");
+			player.Do("call StoreResultPopup.OnClickCancel", "call StorePopup.OnClickCancel", "frames 20", "call SSWorldRace.OnClickBattle");
+			player.Until("sub-scene MATCHING", "enemyIdLabel");
+			Assert.Equal(4, fixture.World.Accounts["erin"].User.FightTicket);
+		}
+	}
 }
