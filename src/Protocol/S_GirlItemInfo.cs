@@ -21,26 +21,32 @@ public sealed class S_GirlItemInfo : PBMessage<S_GirlItemInfo, S_GirlItemInfo.Bu
 			GIRLITEM_CATEGORY_ACCESSORY = 1,
 		}
 
+		/// <summary>
+		/// The slots as the readers take them: the girl test scene lists 1-4 and 9 as dresses and the
+		/// rest as accessories; CommonFunction reads 1 as the basic dress, 2 the job dress, 3 the date
+		/// dress. The special dress (the race suit) is 9 under each name the girl windows use, the
+		/// accessories 5-8 for UIGirl and the fitting room alike.
+		/// </summary>
 		public enum GIRLITEM_SLOT
 		{
-			SPECIAL = 0,
-			SPECIALDRESSSLOT = 1,
-			PERSONALITY = 2,
+			SPECIAL = 9,
+			SPECIALDRESSSLOT = 9,
+			PERSONALITY = 9,
 			GIRLITEM_SLOT_DATE = 3,
-			GIRLITEM_SLOT_1 = 4,
-			GIRLITEM_SLOT_2 = 5,
-			GIRLITEM_SLOT_3 = 6,
-			GIRLITEM_SLOT_4 = 7,
-			COSTUME = 8,
+			GIRLITEM_SLOT_1 = 5,
+			GIRLITEM_SLOT_2 = 6,
+			GIRLITEM_SLOT_3 = 7,
+			GIRLITEM_SLOT_4 = 8,
+			COSTUME = 9,
 			SPECIALDRESS = 9,
-			SET = 10,
-			DRESS = 11,
-			SPECIAL_DRESS = 12,
-			ACCESSORY1 = 13,
-			ACCESSORY2 = 14,
-			ACCESSORY3 = 15,
-			ACCESSORY4 = 16,
-			LACE = 17,
+			SET = 2,
+			DRESS = 4,
+			SPECIAL_DRESS = 9,
+			ACCESSORY1 = 5,
+			ACCESSORY2 = 6,
+			ACCESSORY3 = 7,
+			ACCESSORY4 = 8,
+			LACE = 3,
 		}
 	}
 
