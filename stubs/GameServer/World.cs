@@ -304,6 +304,8 @@ namespace GameServer
 				GirlItems = u.GirlItems.GirlItemInfoList.ToList(), Mails = u.MailBox.MailList.ToList(),
 				// A spot sale's ExipreTime in the seed counts from the join
 				Rest = Msg.With(u, "SpotSale", u.SpotSaleList.Select(x => Msg.With(x, "ExipreTime", Now + x.ExipreTime))),
+				// Its making is its last login until it signs in (the friend screens show the time since)
+				LastLogin = Now,
 			};
 			Accounts[id] = a;
 			return a;
