@@ -65,10 +65,16 @@ namespace GameServer
 		{
 			CarInfo car = New<CarInfo>("Carid", a.NewCarId(), "Cartype", s.Id, "Grade", s.Grade, "SlotNum", s.Slot,
 				"ColorTable", s.ColorTable, "ColorIndex", chosen != null && chosen.HasColorIndex ? chosen.ColorIndex : s.ColorIndex,
-				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1, "Attributes", Figures(s, 1));
+				"DecalIndex", IfSet(chosen, "DecalIndex"), "UpgradeLevel", 1, "FuelConsume", 1, "Attributes", Figures(s, 1), "MasteryCapacity", Capacity(s.Grade));
 			a.Put(car);
 			return car;
 		}
+
+		/// <summary>The game's own rules that its data holds (a grade's mastery capacity), on an instance no scene holds.</summary>
+		private static readonly GameData Game = new GameData();
+
+		/// <summary>The mastery a car of the grade holds, as the game computes it.</summary>
+		private static int Capacity(int grade) => Game.GetMasteryCapacity(New<S_Car>("Grade", grade));
 
 		/// <summary>A car type's figures at a level: each grows by the type's UpgradeFactor a level (the collection shows them nine levels up).</summary>
 		private static CarAttributes Figures(S_Car s, int level)
@@ -89,7 +95,8 @@ namespace GameServer
 		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
 		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
 		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
-		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets.
+		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets,
+		/// a versus ticket (EVENT_BATTLE_ENTER) its Param in fight tickets.
 		/// </summary>
 		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
 		{
@@ -115,6 +122,8 @@ namespace GameServer
 					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
 				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER)
 					a.SetUser("EventRaceTicket", a.User.EventRaceTicket + p.Value * Math.Max(1, ticket.Param));
+				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_BATTLE_ENTER)
+					a.SetUser("FightTicket", a.User.FightTicket + p.Value * Math.Max(1, ticket.Param));
 				else if (car != null && a.Cars.Count < a.User.GarageSize)
 					cars.Add(NewCar(a, car, null));
 				else if (car != null)
@@ -874,7 +883,8 @@ namespace GameServer
 					o.Add(New<MsgCombineCarAns>("UserInfo", a.User));
 					break;
 				}
-				a.Put(car = With(car, "Grade", Grade(w, car) + 1, "ExpansionLevel", car.ExpansionLevel + 1, "UpgradeLevel", 1, "CarExp", 0));
+				a.Put(car = With(car, "Grade", Grade(w, car) + 1, "ExpansionLevel", car.ExpansionLevel + 1, "UpgradeLevel", 1, "CarExp", 0,
+					"MasteryCapacity", Capacity(Grade(w, car) + 1)));
 				Remove(a, new[] { src });
 				o.Add(New<MsgCombineCarAns>("ResultCarInfo", car, "UserInfo", a.User));
 				break;
