@@ -298,13 +298,14 @@ public class CarInGarage : MonoBehaviour
                             // carObject 에 추가
                             carObjects[ i ] = car;
 
-                            // UICar 에 data 추가
-                            UICar uiCar = car.AddComponent<UICar>( );
-                            uiCar.SetData( newData );
+                            car.AddComponent<UICar>( );
                         }
                     }
 
                     GameObject carGameObject = carObjects[ i ];
+
+                    // UICar 에 data 추가
+                    carGameObject.GetComponent<UICar>( ).SetData( newData );
 
                     // 차 위치 좌우대칭으로 배치       
                     SetCarPosition( carGameObject.transform, i, numOfCars );

@@ -199,9 +199,26 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Until("sub-scene SHOWROOM", "SHOWROOM(Clone)/girlNameLabel: Ara");
 			// A tap on the car in the 3D showroom
 			player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
-			string screen = player.Until("infoCarPerformance/performanceLabel: 390");
+			string screen = player.Until("infoCarPerformance/performanceLabel: 460");
 			Assert.Contains("infoCarPerformance/masteryPerformanceLabel: 410 (+20)", screen);
 			Assert.Contains("infoCarPerformance/masteryLabel: 30/100", screen);
+		}
+	}
+
+	[Fact]
+	public void TheShowroomShowsTheCarInUseAsUpgraded()
+	{
+		using (PlayerRun player = fixture.SignIn("polisher")) {
+			Garage(player);
+			player.Do("call GarageCell.OnClickExhibit 1");
+			player.Until(Cells + "1/exhibitLabel: exhibited");
+			player.Do("call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart", "call MoneyUseConfirmPopup.OnClickOk");
+			player.Until(Cells + "1/levelLabel: Lv.2");
+			player.Do("call SSMyGarage.OnClickShowroom");
+			player.Until("sub-scene SHOWROOM", "SHOWROOM(Clone)/girlNameLabel: Ara");
+			player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
+			string screen = player.Until("infoCarPerformance/performanceLabel: 464");
+			Assert.Contains("SHOWROOM(Clone)/infoLevelLabel: Lv.2", screen);
 		}
 	}
 }
