@@ -11,6 +11,7 @@ public class StackGiftPopup : StackSellPopup
 	{
 		girlID = _girlID;
 		SetData(itemInfo, _callBack);
+		titleLabel.text = GameData.Instance.GetContentText(sItem.Name) + GameData.Instance.GetGameText("would_you_wanna_give");
 	}
 
 	public int GetGirlID()

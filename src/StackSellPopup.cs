@@ -10,7 +10,7 @@ public class StackSellPopup : Popup
 	Action<int> popupCallback;
 	
 	UILabel capableLabel;
-	UILabel titleLabel;
+	protected UILabel titleLabel;
 	UILabel countLabel;
 	UILabel priceLabel;
 	
@@ -20,7 +20,7 @@ public class StackSellPopup : Popup
 	UILabel inputLabel;
 	
 	ItemInfo itemInfo = null;
-	S_Item sItem = null;
+	protected S_Item sItem = null;
 	
 	/// <summary>
 	/// Starts at 1 so the first price shown is one item's SellPrice; 0 is only reached by counting
