@@ -335,7 +335,8 @@ public class HUD : MonoBehaviour
 	/// Pauses the race and opens the menu: go on, race again (a new start of the same race) or
 	/// give up (the race is withdrawn and the game goes back to the main scene). BattleManager
 	/// closes it again on the back key. Race type 4, a match's race, is never paused from the
-	/// menu (as BattleManager has it) and has no start outside its match.
+	/// menu (as BattleManager has it) and has no start outside its match: its menu offers go on
+	/// and give up only.
 	/// </summary>
 	public void OnClickMenuButton()
 	{
@@ -347,12 +348,12 @@ public class HUD : MonoBehaviour
 		bool pause = start != null && start.RaceType != 4;
 		if (pause)
 			bm.TogglePause();
-		PopupManager.GetInstance().AddThreeButtonCommonPopup("battle_menu_title", "battle_menu_resume", "battle_menu_retry", "battle_menu_giveup", (choice) =>
+		System.Action<int> onChoice = (choice) =>
 		{
 			isMenuButtonState = false;
 			if (pause)
 				bm.TogglePause();
-			if (choice == 1 && pause)
+			if (choice == 1)
 			{
 				Session.Instance.Send(MsgBattleStartReq.CreateBuilder().SetRaceType(start.RaceType).SetZoneId(start.ZoneId).SetBattleId(start.BattleId).SetWRaceId(start.WRaceId).SetBuffFlag(start.BuffFlag).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });
@@ -362,7 +363,11 @@ public class HUD : MonoBehaviour
 				Session.Instance.Send(GameData.Instance.CreateBattleResultReq().SetWithdraw(true).Build());
 				LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, () => { GameData.Instance.NetworkTimeout(false); });
 			}
-		});
+		};
+		if (pause)
+			PopupManager.GetInstance().AddThreeButtonCommonPopup("battle_menu_title", "battle_menu_resume", "battle_menu_retry", "battle_menu_giveup", onChoice);
+		else
+			PopupManager.GetInstance().AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE.NONE, string.Empty, GameData.Instance.GetGameText("battle_menu_match"), GameData.Instance.GetGameText("battle_menu_giveup"), GameData.Instance.GetGameText("battle_menu_resume"), (giveUp) => onChoice(giveUp ? 2 : 0));
 	}
 
 	public void SetActiveMenuButton()

@@ -87,10 +87,10 @@ public class WorldTourTests : IClassFixture<ServerFixture>
 			player.Do(RaceTests.PastTheCamera);
 			// A match's race is not paused by its menu: its clock runs on, and on after "go on"
 			string menu = player.Do("frames 200", "call HUD.OnClickMenuButton", "frames 10");
-			Assert.Contains("popup LoginConPopup", menu);
+			Assert.Contains("TwoButtonCommonSPopup(Clone)/messageLabel: The race goes on", menu);
 			Func<string, string> clock = screen => System.Text.RegularExpressions.Regex.Match(screen, "raceTimeLabel: .*").Value;
 			Assert.NotEqual(clock(menu), clock(player.Do("frames 50")));
-			player.Do("call LoginConPopup.OnClickFirst");
+			player.Do("call TwoButtonCommonPopup.OnClickCancel");
 			player.Until("sub-scene BS_RESULT");
 		}
 	}
