@@ -408,7 +408,8 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in s_coroutines.ToArray())
 			{
-				if (co.m_owner == owner && !co.m_done && (which == null || which(co))) Finish(co);
+				// Stopped, not finished: as in Unity, a coroutine waiting on it is never resumed
+				if (co.m_owner == owner && !co.m_done && (which == null || which(co))) { co.m_done = true; s_coroutines.Remove(co); }
 			}
 		}
 
