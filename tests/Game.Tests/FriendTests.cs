@@ -91,7 +91,7 @@ public class FriendTests : IClassFixture<ServerFixture>
 			OpenFriends(c);
 			c.Do("call FriendListPopup.OnPress2");
 			c.Until("nameLable: Lv.1 ann nick");
-			Assert.Contains("Refuse the request of Lv.1 ann nick?", c.Do("call FriendRequestCell.OnClickDelete"));
+			Assert.Contains("Refuse this friend request (Lv.1 ann nick)?", c.Do("call FriendRequestCell.OnClickDelete"));
 			c.Do("call TwoButtonCommonPopup.OnClickOk");
 			c.Until("friendRequest/countLable: (0/50)");
 			Assert.Empty(fixture.World.Accounts["cy"].Invitations);
