@@ -67,11 +67,11 @@ public class TutorialTests : IClassFixture<ServerFixture>
 		}
 		// Started again: no prologue, the main screen's opening
 		using (PlayerRun player = fixture.Restart("rookie", true)) {
-			player.Until("textLabel: Welcome to the garage! Your first race is waiting.");
+			player.Until("textLabel: Welcome to the garage! The next race is waiting.");
 			player.Do("call ScriptManager.OnClickNext");
 			player.Until("textLabel: Win races to open the rest of the town.");
 			player.Do("call ScriptManager.OnClickNext");
-			Assert.Contains("actionLabel: Tap Race", player.Until("popup TextTutorialPopup", "titleLabel: Your first race"));
+			Assert.Contains("actionLabel: Tap Race", player.Until("popup TextTutorialPopup", "titleLabel: Time to race"));
 		}
 	}
 

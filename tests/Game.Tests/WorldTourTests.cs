@@ -40,11 +40,11 @@ public class WorldTourTests : IClassFixture<ServerFixture>
 	{
 		using (PlayerRun player = fixture.SignIn("gold", Gold())) {
 			string tour = ToTheWorldRace(player);
-			Assert.Contains("worldTourGradeLabel: Gold1", tour);
+			Assert.Contains("worldTourGradeLabel: Gold 1", tour);
 			Assert.Contains("worldTourMyRace3Label: 80% won", tour);
 			Assert.Contains("worldTourBattleLeftLabel: 2 tries left today", tour);
 			Assert.Contains("popup WorldTourHelpPopup", player.Do("call SSWorldRace.OnClickHelp", "frames 10"));
-			Assert.Contains("ticketDescLabel: 7 free fight tickets a day, up to 7",
+			Assert.Contains("ticketDescLabel: 7 free versus tickets a day, up to 7",
 				player.Do("call WorldTourHelpPopup.OnClickClose", "call SSWorldRace.OnClickTicketInfo", "frames 5"));
 		}
 	}
@@ -101,11 +101,11 @@ public class WorldTourTests : IClassFixture<ServerFixture>
 		DateTime last = DateTime.UtcNow.AddMonths(-1);
 		using (PlayerRun player = fixture.SignIn("winner", Gold(last.Year * 12 + last.Month - 1))) {
 			player.Do("call SSMain.OnClickVSRace", "frames 60", "call SSVSRace.OnClickWorldRace");
-			Assert.Contains("rankLabel: Gold1", player.Until("popup WorldTourRewardPopup", "rankPointLabel: 650"));
+			Assert.Contains("rankLabel: Gold 1", player.Until("popup WorldTourRewardPopup", "rankPointLabel: 650"));
 			player.Do("call WorldTourRewardPopup.OnClickGet");
 			Assert.Contains("StoreResultCell(Clone)/price: X 3", player.Until("popup StoreResultPopup", "goldLabel: 50"));
 			// This season starts unranked
-			Assert.Contains("worldTourGradeLabel: Unranked: 3 races to place", player.Do("call StoreResultPopup.OnClickCancel", "frames 10"));
+			Assert.Contains("worldTourGradeLabel: Unranked: 3 left to place", player.Do("call StoreResultPopup.OnClickCancel", "frames 10"));
 			Assert.Contains("tabLabel[2]: Tickets", player.Do("call SSWorldRace.OnClickShopOpen", "frames 10"));
 		}
 		using (PlayerRun player = fixture.Restart("winner"))
