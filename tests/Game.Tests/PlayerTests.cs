@@ -55,8 +55,8 @@ public class PlayerTests : IClassFixture<ServerFixture>
 			player.Until("sub-scene HSPLOGIN");
 			player.Do("call SSHSPLogin.OnClickChangLogin", "call SSMemberLogin.OnClickMemberLogout");
 			string screen = player.Until("sub-scene FIRST");
-			Assert.Contains("joinInBtnLabel: new user", screen);
-			Assert.Contains("signInBtnLabel: login", screen);
+			Assert.Contains("joinInBtnLabel: New user", screen);
+			Assert.Contains("signInBtnLabel: Sign in", screen);
 			player.Do("call SSFirst.OnClickJoinIn", "input UserId racer1", "input Password1 secret", "input Password2 secret");
 			// The nickname is empty: the screen sends nothing and puts the focus on it.
 			screen = player.Do("call SSJoinIn.OnSubmitPassword2", "frames 50");
