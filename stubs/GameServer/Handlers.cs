@@ -95,8 +95,8 @@ namespace GameServer
 		/// Adds count times what a store item holds: credit (item type 5) or gold (6) packs their amount, a
 		/// gacha Amount prizes drawn from its table (the StoreItemGroup entries of its GachaId), a package also
 		/// its group's entries, anything else the item. Item types below 20000 are cars: to the garage, by
-		/// mail when it is full; an event race ticket (an item of category EVENT_RACE_ENTER) its Param in tickets,
-		/// a versus ticket (EVENT_BATTLE_ENTER) its Param in fight tickets.
+		/// mail when it is full; a ticket item its tickets (Tickets). Credit, gold and tickets are listed as
+		/// amounts (Amount), one entry a type.
 		/// </summary>
 		private static void Deliver(World w, Account a, S_StoreItem s, int count, List<CarInfo> cars, Dictionary<long, ItemInfo> items)
 		{
@@ -117,13 +117,13 @@ namespace GameServer
 			foreach (KeyValuePair<int, int> p in got) {
 				S_Car car = p.Key < 20000 ? w.Table<S_Cars>().CarList.FirstOrDefault(x => x.Id == p.Key) : null;
 				bool coin = p.Key == (int)InsideEnums.ITEM_CATEGORY.COIN;
-				S_Item ticket = ItemType(w, p.Key);
-				if (coin || p.Key == (int)InsideEnums.ITEM_CATEGORY.CASH)
+				int listed = 0;
+				if (coin || p.Key == (int)InsideEnums.ITEM_CATEGORY.CASH) {
 					a.SetUser("Coin", a.User.Coin + (coin ? p.Value : 0), "Cash", a.User.Cash + (coin ? 0 : p.Value));
-				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER)
-					a.SetUser("EventRaceTicket", a.User.EventRaceTicket + p.Value * Math.Max(1, ticket.Param));
-				else if (ticket != null && ticket.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_BATTLE_ENTER)
-					a.SetUser("FightTicket", a.User.FightTicket + p.Value * Math.Max(1, ticket.Param));
+					listed = (int)(coin ? ITEM_ID_GENERATE_BASE.MONEY : ITEM_ID_GENERATE_BASE.JEWEL);
+				}
+				else if (Tickets(a, ItemType(w, p.Key), p.Value))
+					listed = p.Key;
 				else if (car != null && a.Cars.Count < a.User.GarageSize)
 					cars.Add(NewCar(a, car, null));
 				else if (car != null)
@@ -135,8 +135,27 @@ namespace GameServer
 						items[it.Itemid] = items.TryGetValue(it.Itemid, out before) ? With(it, "DeltaNum", before.DeltaNum + p.Value) : it;
 					}
 				}
+				ItemInfo sum;
+				if (listed != 0)
+					items[-listed] = Amount(listed, p.Value + (items.TryGetValue(-listed, out sum) ? sum.DeltaNum : 0));
 			}
 		}
+
+		/// <summary>
+		/// A ticket item gives count times its Param: an event race ticket (category EVENT_RACE_ENTER) in
+		/// tickets, a versus ticket (EVENT_BATTLE_ENTER) in fight tickets; false for any other item.
+		/// </summary>
+		private static bool Tickets(Account a, S_Item s, int count)
+		{
+			bool race = s != null && s.Category == (int)S_Item.Types.ITEM_CATEGORY.EVENT_RACE_ENTER;
+			if (!race && (s == null || s.Category != (int)S_Item.Types.ITEM_CATEGORY.EVENT_BATTLE_ENTER))
+				return false;
+			a.SetUser(race ? "EventRaceTicket" : "FightTicket", (race ? a.User.EventRaceTicket : a.User.FightTicket) + count * Math.Max(1, s.Param));
+			return true;
+		}
+
+		/// <summary>An amount given (credit 61001, gold 61002, a ticket item's tickets) as a reward lists it: its item type, the amount as DeltaNum, no item id (it goes in no inventory).</summary>
+		private static ItemInfo Amount(int itemtype, int amount) => New<ItemInfo>("Itemtype", itemtype, "DeltaNum", amount);
 
 		/// <summary>Adds the money and exp of a reward (a coupon's, "coupon.CODE", or the daily quest's).</summary>
 		private static RewardInfo Grant(Account a, UserInfo add)
@@ -168,7 +187,7 @@ namespace GameServer
 				? New<ScriptSet>("CallScript", new[] { New<CallScript>("Name", name, "Girlid", girlid, "FmLevel", -1) }) : null;
 
 
-		/// <summary>A memory's or achievement's reward: coin (61001), cash (61002), exp (61003) or an item.</summary>
+		/// <summary>A memory's or achievement's reward: coin (61001), cash (61002), exp (61003) or an item; coin and cash listed as amounts.</summary>
 		private static void Reward(Account a, int kind, int amount, List<ItemInfo> items)
 		{
 			if (kind == 61001 || kind == 61002 || kind == 61003)
@@ -176,6 +195,8 @@ namespace GameServer
 					"Charexp", a.User.Charexp + (kind == 61003 ? amount : 0));
 			else if (kind != 0)
 				items.Add(Give(a, kind, Math.Max(1, amount)));
+			if (kind == 61001 || kind == 61002)
+				items.Add(Amount(kind, amount));
 		}
 
 		private static S_GirlInfo SGirl(World w, int id) => w.Table<S_GirlTable>().GirlInfoList.FirstOrDefault(x => x.Id == id);
@@ -1046,7 +1067,8 @@ namespace GameServer
 					break;
 				}
 				// What it does, as its static data says: a gift to a girl raises her familiarity, fuel
-				// (category 605) fills Param a use, a box gives the item group of its store item.
+				// (category 605) fills Param a use, a box gives the item group of its store item, a ticket
+				// item its tickets.
 				RewardInfo reward = null;
 				object rating = null;
 				if (g != null) {
@@ -1065,6 +1087,8 @@ namespace GameServer
 						: w.Table<S_ItemTable>().StoreItemGroupList.Where(x => x.ItemGroupId == box.ItemGroupId);
 					reward = New<RewardInfo>("ItemInfo", inside.SelectMany(x => Give(w, a, x.ItemType, x.Amount * n)).ToList(), "UserInfo", a.User);
 				}
+				else
+					Tickets(a, s, n);
 				// Used after what it gives is in, so that nothing new takes its id
 				ItemInfo asked = it;
 				it = With(it, "StackNum", Math.Max(1, it.StackNum) - n, "DeltaNum", -n);
@@ -1664,12 +1688,17 @@ namespace GameServer
 					int cycle = (season.Year * 12 + season.Month - 1) % Math.Max(1, table.Select(x => x.Season).DefaultIfEmpty(1).Max()) + 1;
 					List<CarInfo> cars = new List<CarInfo>();
 					List<ItemInfo> items = new List<ItemInfo>();
-					if (season.IsPreSeason)
+					if (season.IsPreSeason) {
 						a.SetUser("Cash", a.User.Cash + (long)VConst(w, "FreeWorldTourRewardCash"), "Coin", a.User.Coin + (long)VConst(w, "FreeWorldTourRewardCoin"));
+						items.AddRange(new[] { Amount((int)ITEM_ID_GENERATE_BASE.JEWEL, (int)VConst(w, "FreeWorldTourRewardCash")),
+							Amount((int)ITEM_ID_GENERATE_BASE.MONEY, (int)VConst(w, "FreeWorldTourRewardCoin")) }.Where(x => x.DeltaNum != 0));
+					}
 					else foreach (S_WorldTourReward x in table.Where(x => x.Season == cycle && x.Rank == a.Rest.MyWorldTourResult.RankTier)) {
 						S_Car car = w.Table<S_Cars>().CarList.FirstOrDefault(s => s.Id == x.Reward);
-						if (x.Rid == 2 || x.Rid == 3)
+						if (x.Rid == 2 || x.Rid == 3) {
 							a.SetUser("Cash", a.User.Cash + (x.Rid == 2 ? x.Amount : 0), "Coin", a.User.Coin + (x.Rid == 3 ? x.Amount : 0));
+							items.Add(Amount((int)(x.Rid == 2 ? ITEM_ID_GENERATE_BASE.JEWEL : ITEM_ID_GENERATE_BASE.MONEY), x.Amount));
+						}
 						else if (car != null)
 							cars.Add(NewCar(a, car, null));
 						else

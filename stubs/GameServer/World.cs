@@ -196,7 +196,7 @@ namespace GameServer
 		/// amounts it adds), "rule" (numbers of the game's rules) or "account.ID" (an account made with
 		/// the password Passwd once the file is read, its other values set on its user info; "account.ID.Action"
 		/// adds an action to the record of its last race, "account.ID.Field ..." sets a field of the rest of
-		/// its user data).
+		/// its user data, "account.ID.Items.ItemInfo ..." adds an item).
 		/// </summary>
 		public static World Load(string file)
 		{
@@ -246,6 +246,8 @@ namespace GameServer
 						r.Record = (RaceActionList)Msg.Apply(r.Record ?? new RaceActionList(), acc.Key.Skip(2).ToArray(), 0, acc.Value);
 					else
 						r.Rest = (MsgUserData)Msg.Apply(r.Rest, acc.Key.Skip(2).ToArray(), 0, acc.Value);
+					if (acc.Key[2] == "Items")
+						r.Items = r.Rest.Items.ItemInfoList.ToList();
 					continue;
 				}
 				Account a = w.Join(acc.Key[1], acc.Value["Passwd"], acc.Key[1]);

@@ -104,7 +104,9 @@ public class MatchTests : IClassFixture<ServerFixture>
 			player.Do("call TwoButtonCommonPopup.OnClickOk", "frames 30", "call StorePopup.OnPress3");
 			player.Until("title: Versus tickets x5");
 			player.Do("call StoreCell.ClickCell #1", "frames 5", "call MoneyUseConfirmPopup.OnClickOk");
-			player.Until("popup StoreResultPopup", "ticketCountLabel: 5", "goldLabel: 10");
+			// The result popup lists the ticket item, which goes in no inventory
+			player.Until("popup StoreResultPopup", "StoreResultCell(Clone)/title: Versus tickets x5", "StoreResultCell(Clone)/price: X 1", "ticketCountLabel: 5", "goldLabel: 10");
+			Assert.DoesNotContain(fixture.World.Accounts["erin"].Items, x => x.Itemtype == 63102);
 			player.Do("call StoreResultPopup.OnClickCancel", "call StorePopup.OnClickCancel", "frames 20", "call SSWorldRace.OnClickBattle");
 			player.Until("sub-scene MATCHING", "enemyIdLabel");
 			Assert.Equal(4, fixture.World.Accounts["erin"].User.FightTicket);

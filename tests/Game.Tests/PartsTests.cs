@@ -178,4 +178,22 @@ public class PartsTests : IClassFixture<ServerFixture>
 			Assert.Equal(1, fixture.World.Accounts["stackSeller"].Item(2).StackNum);
 		}
 	}
+
+	[Fact]
+	public void AVersusTicketUsedGivesItsFightTickets()
+	{
+		// The seed's versus ticket (63102, EVENT_BATTLE_ENTER, Param 5) with the VS race open
+		using (PlayerRun player = fixture.SignIn("ticketUser", a => {
+			a.SetUser("SystemOpenFlag", 3L, "FightTicket", 0);
+			a.Put(GameServer.Msg.New<ItemInfo>("Itemid", 99L, "Itemtype", 63102, "StackNum", 1, "Pos", 99));
+		})) {
+			player.Do("frames 20", "call SSMain.OnClickItemButton");
+			player.Until("sub-scene INVENTORY", "numLabel: X3");
+			player.Do("call InvenItem.OnClick #5", "call SSInventory.OnClickUseItem");
+			player.Until("messageLabel: Versus races added: 5");
+			GameServer.Account a = fixture.World.Accounts["ticketUser"];
+			Assert.Equal(5, a.User.FightTicket);
+			Assert.Null(a.Item(99));
+		}
+	}
 }

@@ -63,7 +63,7 @@ public class TutorialTests : IClassFixture<ServerFixture>
 			player.Until("ScriptManager/textLabel: Not bad for a first night. Come by the garage.");
 			Assert.Equal(1L | (long)UserComplete.CompleteIntroBattle, Steps("rookie"));
 			player.Do("call ScriptManager.OnClickNext", "call SSBattleMap.OnClickLeft");
-			player.Until("sub-scene BATTLE_MAP", "titleLabel: The tutorial race");
+			player.Until("sub-scene BATTLE_MAP", "titleLabel: Your next race");
 		}
 		// Started again: no prologue, the main screen's opening
 		using (PlayerRun player = fixture.Restart("rookie", true)) {
@@ -109,7 +109,7 @@ public class TutorialTests : IClassFixture<ServerFixture>
 			player.Until("titleLabel: Your reward");
 			// The reward taken: the server keeps the step; the race is pointed at again, and tapped the game sends its step
 			player.Do("call RaceCell.OnClickCell TextTutorialManager/RaceCell(Clone)");
-			player.Until("titleLabel: The tutorial race");
+			player.Until("titleLabel: Your next race");
 			Assert.Equal(Started | (long)EnumCompletion.TUTORIAL_RACESTART | (long)EnumCompletion.TUTORIAL_INFORMATIONRACE, Steps("winner"));
 			player.Do("call RaceCell.OnClickCell TextTutorialManager/RaceCell(Clone)");
 			player.Until("infoWindow/normalRaceObject/levelLabel: 1-1");
