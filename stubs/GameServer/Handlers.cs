@@ -157,6 +157,10 @@ namespace GameServer
 		/// <summary>An amount given (credit 61001, gold 61002, a ticket item's tickets) as a reward lists it: its item type, the amount as DeltaNum, no item id (it goes in no inventory).</summary>
 		private static ItemInfo Amount(int itemtype, int amount) => New<ItemInfo>("Itemtype", itemtype, "DeltaNum", amount);
 
+		/// <summary>Credit and gold given, each listed as an amount (Amount), none for a zero.</summary>
+		private static IEnumerable<ItemInfo> Money(long coin, long cash) =>
+			new[] { Amount((int)ITEM_ID_GENERATE_BASE.MONEY, (int)coin), Amount((int)ITEM_ID_GENERATE_BASE.JEWEL, (int)cash) }.Where(x => x.DeltaNum != 0);
+
 		/// <summary>Adds the money and exp of a reward (a coupon's, "coupon.CODE", or the daily quest's).</summary>
 		private static RewardInfo Grant(Account a, UserInfo add)
 		{
@@ -1196,8 +1200,7 @@ namespace GameServer
 					// The money its popup shows (VConst DQUEST_REWARD_*), also as items (no item id: nothing goes
 					// to the inventory), which the result popup lists
 					UserInfo add = New<UserInfo>("Coin", VConst(w, "DQUEST_REWARD_COIN"), "Cash", VConst(w, "DQUEST_REWARD_CASH"));
-					r = With(Grant(a, add), "ItemInfo", new[] { New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.MONEY, "DeltaNum", add.Coin),
-						New<ItemInfo>("Itemtype", (int)ITEM_ID_GENERATE_BASE.JEWEL, "DeltaNum", add.Cash) }.Where(x => x.DeltaNum != 0));
+					r = With(Grant(a, add), "ItemInfo", Money(add.Coin, add.Cash));
 				}
 				o.Add(New<MsgGetDailyQuestRewardAns>("RewardInfo", r, "PropertySet", a.Rest.PropertySet));
 				break;
@@ -1690,8 +1693,7 @@ namespace GameServer
 					List<ItemInfo> items = new List<ItemInfo>();
 					if (season.IsPreSeason) {
 						a.SetUser("Cash", a.User.Cash + (long)VConst(w, "FreeWorldTourRewardCash"), "Coin", a.User.Coin + (long)VConst(w, "FreeWorldTourRewardCoin"));
-						items.AddRange(new[] { Amount((int)ITEM_ID_GENERATE_BASE.JEWEL, (int)VConst(w, "FreeWorldTourRewardCash")),
-							Amount((int)ITEM_ID_GENERATE_BASE.MONEY, (int)VConst(w, "FreeWorldTourRewardCoin")) }.Where(x => x.DeltaNum != 0));
+						items.AddRange(Money((long)VConst(w, "FreeWorldTourRewardCoin"), (long)VConst(w, "FreeWorldTourRewardCash")));
 					}
 					else foreach (S_WorldTourReward x in table.Where(x => x.Season == cycle && x.Rank == a.Rest.MyWorldTourResult.RankTier)) {
 						S_Car car = w.Table<S_Cars>().CarList.FirstOrDefault(s => s.Id == x.Reward);
