@@ -24,6 +24,15 @@ public class GarageTests : IClassFixture<ServerFixture>
 
 	private GameServer.Account Account(string id) => fixture.World.Accounts[id];
 
+	/// <summary>From the garage to the showroom and a tap on its car (the 3D showroom): the screen once it shows the performance.</summary>
+	private static string ShowroomCar(PlayerRun player, int performance)
+	{
+		player.Do("call SSMyGarage.OnClickShowroom");
+		player.Until("sub-scene SHOWROOM", "SHOWROOM(Clone)/girlNameLabel: Ara");
+		player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
+		return player.Until("infoCarPerformance/performanceLabel: " + performance);
+	}
+
 	[Fact]
 	public void ListsTheCarsAndRidesAnother()
 	{
@@ -195,11 +204,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Do("call GarageCell.OnClickExhibit 1");
 			player.Until(Cells + "1/exhibitLabel: exhibited");
 			Assert.True(Account("exhibitor").Car(1).IsExhibited);
-			player.Do("call SSMyGarage.OnClickShowroom");
-			player.Until("sub-scene SHOWROOM", "SHOWROOM(Clone)/girlNameLabel: Ara");
-			// A tap on the car in the 3D showroom
-			player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
-			string screen = player.Until("infoCarPerformance/performanceLabel: 460");
+			string screen = ShowroomCar(player, 460);
 			Assert.Contains("infoCarPerformance/masteryPerformanceLabel: 410 (+20)", screen);
 			Assert.Contains("infoCarPerformance/masteryLabel: 30/60", screen);
 		}
@@ -214,10 +219,7 @@ public class GarageTests : IClassFixture<ServerFixture>
 			player.Until(Cells + "1/exhibitLabel: exhibited");
 			player.Do("call SSMyGarage.OnClickUpgrade", "call GarageCell.OnClickCell 2", "call SSMyGarage.OnClickStart", "call MoneyUseConfirmPopup.OnClickOk");
 			player.Until(Cells + "1/levelLabel: Lv.2");
-			player.Do("call SSMyGarage.OnClickShowroom");
-			player.Until("sub-scene SHOWROOM", "SHOWROOM(Clone)/girlNameLabel: Ara");
-			player.Do("frames 20", "call SSShowroom.OnClickCar coupe_MAIN(Clone)");
-			string screen = player.Until("infoCarPerformance/performanceLabel: 464");
+			string screen = ShowroomCar(player, 464);
 			Assert.Contains("SHOWROOM(Clone)/infoLevelLabel: Lv.2", screen);
 		}
 	}
