@@ -34,7 +34,7 @@ public class AddTimeButton : MonoBehaviour
     
     public void ButtonEnable()
     {
-        if (gameObject.activeSelf == false)
+        if (gameObject.activeSelf == false || isEnableAnimating)
         {
             isEnableAnimating = true;
 
