@@ -210,6 +210,14 @@ namespace AlterWWW
 							while (lCurContentLength < lContentLength) {
 								Timer.Start ();
 								
+								if (client.Poll (0, SelectMode.SelectRead) && !networkStream.DataAvailable) {
+									isDone = true;
+									error = "ConnectionClosedError";
+									bytesBufferRead = null;
+									Timer.Stop();
+									yield break;
+								}
+								
 								if (networkStream.DataAvailable) {
 									int iRead = 0; 
 									int iToRead = (int)Math.Min ((long)bytesBufferRead.Length, lContentLength - lCurContentLength);
@@ -474,6 +482,10 @@ namespace AlterWWW
 								byte[] bytesBufferRead = new Byte[1024];
 								
 								while (lCurContentLength < lContentLength) {
+									if (client.Poll (0, SelectMode.SelectRead) && !networkStream.DataAvailable) {
+										error = "ConnectionClosedError";
+										return;
+									}
 									if (networkStream.DataAvailable) {
 										int iToRead = (int)Math.Min ((long)bytesBufferRead.Length, lContentLength - lCurContentLength);
 										int iRead = networkStream.Read (bytesBufferRead, 0, iToRead);
