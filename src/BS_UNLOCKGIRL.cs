@@ -332,7 +332,7 @@ public class BS_UNLOCKGIRL : SubScene
 		
 		int thema = (int)EnumThemaType.CITY;
 		// The CITY theme is used when the track, or its theme, is missing.
-		if (battleInfo.HasTrack && battleInfo.Track.HasThema)
+		if (battleInfo != null && battleInfo.HasTrack && battleInfo.Track.HasThema)
 		{
 			thema = battleInfo.Track.Thema;
 		}
