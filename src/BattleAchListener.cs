@@ -325,6 +325,7 @@ public class AchievementManager : MonoBehaviour
     private UIController uiController = new UIController(true);
     private Queue<int> achQueue = new Queue<int>();
     private Queue<int> tempQueue = new Queue<int>();
+    private bool bShowing = false;
 
     private UISprite backSprite;
     private UISprite iconSprite;
@@ -413,7 +414,8 @@ public class AchievementManager : MonoBehaviour
 
     public void Execute()
     {
-        StartCoroutine(IExecuteAchievementQ());
+        if (!bShowing)
+            StartCoroutine(IExecuteAchievementQ());
     }
 
     /// <summary>
@@ -431,7 +433,8 @@ public class AchievementManager : MonoBehaviour
         }
 
         tempQueue.Clear();
-        StartCoroutine(IExecuteAchievementQ());
+        if (!bShowing)
+            StartCoroutine(IExecuteAchievementQ());
     }
 
     /// <summary>
@@ -439,6 +442,7 @@ public class AchievementManager : MonoBehaviour
     /// </summary>
     private IEnumerator IExecuteAchievementQ()
     {
+        bShowing = true;
         while (achQueue.Count > 0)
         {
             int id = achQueue.Dequeue();
@@ -448,6 +452,7 @@ public class AchievementManager : MonoBehaviour
             yield return StartCoroutine(ShowAch());
         }
         achQueue.Clear();
+        bShowing = false;
     }
 
     private void SetUIData(int id)
@@ -514,6 +519,12 @@ public class AchievementManager : MonoBehaviour
         }
 
         panelObject.SetActive(false);
+    }
+
+    private void OnDisable()
+    {
+        // Coroutines stop when the object is disabled, so the next Execute may start a new run.
+        bShowing = false;
     }
 
     private void OnDestroy()
