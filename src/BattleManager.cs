@@ -2380,11 +2380,11 @@ public class BattleManager : MonoBehaviour
 			}
 			else if (absolutDistance < BattleManager.goodDistance)
 			{
-				driftGrade = GRADE_TYPE.GREAT;
+				driftGrade = GRADE_TYPE.GOOD;
 			}
 			else
 			{
-				driftGrade = GRADE_TYPE.GREAT;
+				driftGrade = GRADE_TYPE.BAD;
 			}
 					
 			if (autoDrift)
