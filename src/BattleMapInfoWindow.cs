@@ -689,7 +689,7 @@ public class BattleMapInfoWindow : MonoBehaviour
                     noticeClosedGirlObject.SetActive(true);
                     questionMarkSprite.enabled = true;
                     unlockGirlNameLabel.text = string.Empty;
-                    unlockGirl.SetSilhouette(true);
+                    if (unlockGirl) unlockGirl.SetSilhouette(true);
                     ShowCarDetailWindow(false);
                     carPerformanceObject.SetActive(false);
                     break;
