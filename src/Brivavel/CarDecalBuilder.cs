@@ -70,6 +70,7 @@ namespace Brivavel
             material.SetTexture("_MaskTex", mask);
             material.SetTextureScale("_MaskTex", new Vector2(flipMaskU ? -1f : 1f, flipMaskV ? -1f : 1f));
             Graphics.Blit(body, result, material, 1);
+            UnityEngine.Object.Destroy(material);
 
             return result;
         }
@@ -108,6 +109,7 @@ namespace Brivavel
             Graphics.Blit(render1, result);
             RenderTexture.ReleaseTemporary(render1);
             Graphics.SetRenderTarget(null);
+            UnityEngine.Object.Destroy(material);
             return result;
         }
 

@@ -208,6 +208,8 @@ namespace Brivavel
 
             RenderTexture.active = original;
 
+            UnityEngine.Object.Destroy(builderMaterial);
+
 
             return result;
         }
@@ -221,7 +223,7 @@ namespace Brivavel
 
         public Material GetMaterial()
         {
-            // A fresh material instance is made on every Build call and is not destroyed here.
+            // A fresh material instance is made on every Build call; Build destroys it when done.
             Material mat = UnityEngine.Object.Instantiate(Resources.Load("Shaders/Custom/Effect/GirlImageBuilderMaterial")) as Material;
             return mat;
         }
