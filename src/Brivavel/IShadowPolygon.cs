@@ -57,13 +57,13 @@ namespace Brivavel
                        this.Position + this.Rotation * new Vector3( -half.x, half.y, half.z),
                 };
 
-            // Vertices are lifted to at least 0.1 above plane.distance so every ray starts off the
-            // plane. Note that the Plane built from Vector3.up and groundHeight stores distance as
-            // groundHeight, so this clamp follows that same value.
+            // Vertices are lifted to at least 0.1 above the plane so every ray starts off the
+            // plane. Note that the Plane built from Vector3.up and groundHeight lies at
+            // y = -plane.distance, so this clamp follows that same height.
             for (int j = 0; j < 8; j++)
             {
                 Vector3 pp = points[j];
-                points[j] = new Vector3(pp.x, Mathf.Max(plane.distance + 0.1f, pp.y), pp.z);
+                points[j] = new Vector3(pp.x, Mathf.Max(-plane.distance + 0.1f, pp.y), pp.z);
             }
 
 
