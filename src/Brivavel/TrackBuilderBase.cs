@@ -243,17 +243,16 @@ namespace Brivavel
 		}
 		/// <summary>
 		/// Returns the named child of the root, creating it with an identity local transform if
-		/// absent. Reads the cached root field directly, so the root must already have been fetched
-		/// through TrackRoot.
+		/// absent. The root is fetched through TrackRoot.
 		/// </summary>
 		protected GameObject GetGroupObject(string name)
 		{
-			Transform child = trackRoot.transform.FindChild(name);
+			Transform child = TrackRoot.transform.FindChild(name);
 			GameObject go = (child != null) ? child.gameObject : null;
 			if (go == null)
 			{
 				go = new GameObject(name);
-				go.transform.parent = trackRoot.transform;
+				go.transform.parent = TrackRoot.transform;
 				go.transform.localPosition = Vector3.zero;
 				go.transform.localRotation = Quaternion.identity;
 				go.transform.localScale = Vector3.one;
@@ -296,7 +295,9 @@ namespace Brivavel
 				camera.backgroundColor = skyboxColor;
 				
 				CubemapRenderer rendererMono = reflectionCam.GetComponent<CubemapRenderer>();
-				rendererMono.isNight = GetSceneDirectionalLight().isNightScene;
+				TrackDirectionalLight sceneLight = GetSceneDirectionalLight();
+				if (sceneLight != null)
+					rendererMono.isNight = sceneLight.isNightScene;
 				
 				Material skyboxReflectionMat = null;
 				if(trackTheme.Variation != null && trackTheme.Variation.SkyboxReflectionMaterial != string.Empty)
