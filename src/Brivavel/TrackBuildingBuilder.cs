@@ -374,9 +374,9 @@ namespace Brivavel
 
 		private BuildingInfo GetRandomBuildingInfo()
 		{
-			// Unity's int Random.Range excludes max, so the widest building at Count - 1 is never
-			// picked here.
-			return buildingInfos[RandomInt(0, buildingInfos.Count - 1)];
+			// Unity's int Random.Range excludes max, so passing Count lets every building, the
+			// widest included, be picked here.
+			return buildingInfos[RandomInt(0, buildingInfos.Count)];
 		}
 
 		private BuildingInfo GetRandomBuildingInfo_Thinner(BuildingInfo bi)
@@ -444,7 +444,6 @@ namespace Brivavel
 
 			bf.dimension = maxPos - minPos;
 
-			bf.dimension = new Vector3(bf.dimension.x * transform.localScale.x, bf.dimension.y * transform.localScale.y, bf.dimension.z * transform.localScale.z);
 			// Dimensions are shrunk to 90% so neighbours can sit a little closer than their full
 			// mesh bounds.
 			bf.dimension *= 0.9f;
