@@ -450,7 +450,7 @@ namespace Brivavel {
 					num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 				} else {
 					num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
-					while (UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
+					while (num3 < num2 && UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
 						num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 					}
 				}
