@@ -77,7 +77,7 @@ namespace Brivavel {
 					continue;
 
 				TrackDistanceMap.Cell cell = new TrackDistanceMap.Cell();
-				cell.bound = new Bounds(PositionAtIndex(i), new Vector3(cellSize, cellSize, cellSize));
+				cell.bound = new Bounds(PositionAtIndex(i) + new Vector3(cellSize * 0.5f, 0, cellSize * 0.5f), new Vector3(cellSize, cellSize, cellSize));
 				cell.trackDistance = trackDists[i];
 				results.Add(cell);
 			}
