@@ -265,10 +265,9 @@ namespace Brivavel
 					// For example, a stretch from 1000 to 1400 has midpoint 1200, and 1200 *
 					// 0.0025 floors to bucket 3.
 					int placeID = Mathf.FloorToInt((start + end) * 0.5f * 0.0025f);
-					// The height is looked up with the raw enum value, while mesh generation
-					// subtracts one. For the same wall type, the shadow outline and the visible
-					// mesh can therefore use different table entries.
-					SLBuilder.AddWall(placeID, start, end, SidePointLeft, baseHeight, wallHeights[(int)wallType]);
+					// The height is looked up with the enum value minus one, the same table entry
+					// that mesh generation uses for this wall type.
+					SLBuilder.AddWall(placeID, start, end, SidePointLeft, baseHeight, wallHeights[(int)wallType - 1]);
 
 				}
             }
@@ -630,8 +629,8 @@ namespace Brivavel
 		public void GenerateWallType0(TrackHWWallMeshRange rd, TrackWallGeometryCollector collector)
 		{			
 			// The height table is indexed with WallType minus one, the same offset used for
-			// materials. Type0 therefore reads the second entry, 3.0. The shadow path indexes with
-			// the unshifted value.
+			// materials. Type0 therefore reads the first entry, 2.0. The shadow path uses the
+			// same offset.
 			float wallHeight = wallHeights[(int)rd.WallType - 1];
 			
 			AddSection(rd, collector, wallHeight, false);
