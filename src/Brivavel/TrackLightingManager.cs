@@ -172,9 +172,10 @@ namespace Brivavel {
 
         public void StartBuild()
         {
-            // Only the range-search list is reset; allShadowPolygons and mesh shapes keep earlier
-            // entries.
+            // All shadow lists are reset so a new build starts empty.
             shadowPolygons.Clear();
+            triMeshShadowPolygons.Clear();
+            allShadowPolygons.Clear();
         }
 
         public void EndBuild(GameObject shadowProxy, GameObject reflectionProxy, bool buildShadowPolygons)
