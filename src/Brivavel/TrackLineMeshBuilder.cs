@@ -273,6 +273,9 @@ public class TrackLineMeshBuilder : TrackMeshBuilderBase
 		
 		TrackLineMeshRange range = rangeData[index];
 
+		if (range.StartIndices == null)
+			return;
+
 		for (int j = 0, jend = range.StartIndices.Count; j < jend; j++)
 		{
 			int start = range.StartIndices[j].Key;
