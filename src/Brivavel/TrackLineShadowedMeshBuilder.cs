@@ -27,9 +27,9 @@ namespace Brivavel
 
 			TrackLineMeshRange range = rangeData[index];
 
-			// A piece with at most one dash gets no regenerated mesh here, so its mesh keeps
+			// A piece with no dash gets no regenerated mesh here, so its mesh keeps
 			// whatever it held before.
-			if (range.StartIndices == null || range.StartIndices.Count <= 1)
+			if (range.StartIndices == null || range.StartIndices.Count == 0)
 				return;
 
 			List<IShadowPolygon> shadows = sceneLighting.ShadowPolygons
