@@ -128,10 +128,10 @@ namespace Brivavel
 				{
 					TrackRange.Range sr = splitRanges.Ranges[j];
 
-					// A split is kept when either end lies inside this primary range. Because the
+					// A split is kept when both ends lie inside this primary range. Because the
 					// split boundaries come from these same ranges, each split falls inside the
 					// range it came from.
-					if(!((sr.Start >= low && sr.Start <= high) || (sr.End >= low && sr.End <= high)))
+					if(!(sr.Start >= low && sr.End <= high))
 						continue;
 
 					int start_index=0, end_index=0;
