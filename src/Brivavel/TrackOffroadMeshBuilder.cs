@@ -27,8 +27,8 @@ namespace Brivavel {
 		public TrackOffroadMeshBuilder(TrackThemeBase theme, ITrackGeometryInfo[] leftGeomInfos, ITrackGeometryInfo[] rightGeomInfos, ITrackNodeAccess na) {
 			trackTheme = theme;
 			nodeAccess = na;
-			leftGeometryInfos = rightGeomInfos;
-			rightGeometryInfos = leftGeomInfos;
+			leftGeometryInfos = leftGeomInfos;
+			rightGeometryInfos = rightGeomInfos;
 		}
 
 		protected override string GetMeshName(int index) {
