@@ -108,7 +108,7 @@ namespace Brivavel
 						rangeUpdated = true;
 						break;
 					}
-					else if (range.Start < start && end< range.End)
+					else if (range.Start <= start && end <= range.End)
 					{
 						overlapped = true;
 						break;
