@@ -140,9 +140,8 @@ namespace Brivavel
 			float wallOffset = roadWidth + extendWidth + roadblockWidth * 0.5f + offset;
 			CalculateWall(wallOffset, baseHeight, TrackHWWallOrientation.RIGHT, useNoSidewalls);
 			
-			// The left side subtracts one extra full blocker width compared with the right, so the
-			// two walls are not mirror images.
-			wallOffset = -roadWidth - extendWidth - roadblockWidth - roadblockWidth * 0.5f - offset;
+			// The left side mirrors the right about the centre line.
+			wallOffset = -roadWidth - extendWidth - roadblockWidth * 0.5f - offset;
 			CalculateWall(wallOffset, baseHeight, TrackHWWallOrientation.LEFT, useNoSidewalls);
 					
 		}
