@@ -43,6 +43,8 @@ public enum Reflection
 	/// </summary>
 	List<MeshRenderer> meshRenderers;
 
+	List<Material> rendererMaterials = new List<Material>();
+
 	bool bUseRGBM = false;
 
 	//---------------------------------------------------------------
@@ -185,6 +187,13 @@ public enum Reflection
 			DestroyImmediate(wcapMaterialHDR);
 			wcapMaterialHDR = null;
 		}
+
+		foreach (Material material in rendererMaterials)
+		{
+			if (material != null)
+				DestroyImmediate(material);
+		}
+		rendererMaterials.Clear();
 
 	}
 
@@ -464,11 +473,16 @@ public enum Reflection
 		for (int i = 0; i < meshRenderers.Count; ++i)
 		{
 			MeshRenderer renderer = meshRenderers[i];
-			if (!materials.Contains(renderer.material))
+			if (materials.Contains(renderer.sharedMaterial))
+				continue;
+			Material instance = renderer.material;
+			if (!materials.Contains(instance))
 			{
 				// renderer.material gives a per-renderer instance, so this call alone can create
 				// new material instances.
-				materials.Add(renderer.material);
+				materials.Add(instance);
+				if (!rendererMaterials.Contains(instance))
+					rendererMaterials.Add(instance);
 			}
 		}
 
@@ -692,9 +706,10 @@ public enum Reflection
 			}
 
 
-			// If this lookup returns null, ApplyProperty is still called with it and would
-			// dereference null.
+			// If this lookup returns null, the materials on screen are left as they are.
 			S_Color sColor_ = bUseRGBM == false ? GameData.Instance.GetColorTable(colorTableName, colorIndex) : GameData.Instance.GetColorTable2(colorTableName, colorIndex);
+			if (sColor_ != null)
+			{
 			if( bodyGO != null )
 			{
 				ApplyProperty(bodyGO.renderer.sharedMaterial, sColor_);
@@ -728,6 +743,7 @@ public enum Reflection
 			{
 				GameObject go = bodySharedGOs[i];
 				ApplyProperty(go.renderer.sharedMaterial, sColor_);
+			}
 			}
 		}
 
@@ -877,9 +893,8 @@ public enum Reflection
 			if (bodyMaterial != null)
 			{
 				bodyMaterial.SetVector("_CustomDirectionalLightDir", direction);
-				// The colour vector holds r, g, alpha and then intensity, so the blue channel is
-				// not passed on.
-				bodyMaterial.SetVector("_CustomDirectionalLightColor", new Vector4(color.r, color.g, color.a, intensity));
+				// The colour vector holds r, g, b and then intensity.
+				bodyMaterial.SetVector("_CustomDirectionalLightColor", new Vector4(color.r, color.g, color.b, intensity));
 			}
 		}
 		else
@@ -887,7 +902,7 @@ public enum Reflection
 			if (bodyMaterialHDR != null)
 			{
 				bodyMaterialHDR.SetVector("_CustomDirectionalLightDir", direction);
-				bodyMaterialHDR.SetVector("_CustomDirectionalLightColor", new Vector4(color.r, color.g, color.a, intensity));
+				bodyMaterialHDR.SetVector("_CustomDirectionalLightColor", new Vector4(color.r, color.g, color.b, intensity));
 			}
 		}
 	}
