@@ -53,6 +53,10 @@ public class CarEffectDetailPopup : MonoBehaviour {
 
         int setEffectCount = 0;
 
+        foreach (GameObject old in setEffectList)
+            Destroy(old);
+        setEffectList.Clear();
+
         // Each new set row goes 30 units below the last.
         int h = -30;
 
@@ -70,8 +74,7 @@ public class CarEffectDetailPopup : MonoBehaviour {
                 }
                 case 4:
                 {
-                    // New rows are added on every call and old ones are never removed, so repeated
-                    // calls pile up rows.
+                    // New rows are added on every call; rows from the previous call are removed first.
                     GameObject o = Instantiate(ResourceManager.Instance.Load(resourcePath)) as GameObject;
                     o.transform.parent = contentObject;
                     o.transform.localScale = Vector3.one;
