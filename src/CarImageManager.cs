@@ -328,9 +328,10 @@ public class CarImageManager : MonoBehaviour
 		}
 		
 		// new entry
-		if (carModelLoaded.Count == 0)
+		if (carModelLoaded.Count == 0 || Time.realtimeSinceStartup - carLoadStartTime >= 5f)
 		{
 			carLoadStartTime = Time.realtimeSinceStartup;
+			carModelLoaded.Clear();
 		}
 		
 		if (carModelLoaded.IndexOf(carType.ModelHigh) == -1)
@@ -339,7 +340,7 @@ public class CarImageManager : MonoBehaviour
 		}
 		
 		// Unloads assets once 5 distinct models load within 5 seconds of the first one in a batch.
-		// The clock starts when the list is empty.
+		// The clock starts when the list is empty or the 5 seconds have passed.
 		if( Time.realtimeSinceStartup - carLoadStartTime < 5f && carModelLoaded.Count >= 5)
 		{
 			// unload + clear
@@ -368,13 +369,14 @@ public class CarImageManager : MonoBehaviour
 			S_Car carType = GameData.Instance.GetCarType (entry.CarType);
 			
 			// carType must be non-null here, or the path build throws.
+			UnityEngine.Object loadedObject = null;
 			yield return ResourceManager.Instance.StartCoroutine( ResourceManager.Instance.ILoadAsync( "Car/Prefab/" + carType.ModelHigh + "/" + carType.ModelHigh + "_MAIN",
-                                                                   (UnityEngine.Object obj, object param) => { loadedCarObject = obj; },
+                                                                   (UnityEngine.Object obj, object param) => { loadedObject = obj; },
                                                                    false, null, null ));
 
-			if (loadedCarObject != null)
+			if (loadedObject != null)
 			{	
-				carGO = GameObject.Instantiate(loadedCarObject) as GameObject;
+				carGO = GameObject.Instantiate(loadedObject) as GameObject;
 				// Camera colour and rect are restored only if the render reaches that point; any
 				// exception is swallowed. The car object is always destroyed in finally.
 				try {
