@@ -303,6 +303,10 @@ public class CarInGarage : MonoBehaviour
                     }
 
                     GameObject carGameObject = carObjects[ i ];
+                    if (carGameObject == null)
+                    {
+                        continue;
+                    }
 
                     // UICar 에 data 추가
                     carGameObject.GetComponent<UICar>( ).SetData( newData );
