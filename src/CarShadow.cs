@@ -220,12 +220,14 @@ public class CarShadow : MonoBehaviour {
             return;
         }
         // Reuses an existing "ShadowPlane" child. In that case the cached renderer, filter and
-        // transform are never set, and Update's null check on shadowPlaneGO alone does not cover
-        // them.
+        // transform are taken from that child.
         Transform tf = targetGO.FindChild("ShadowPlane");
         if (tf != null)
         {
             shadowPlaneGO = tf.gameObject;
+            shadowPlaneGOMeshFilter = tf.GetComponent<MeshFilter>();
+            shadowPlaneGORenderer = tf.GetComponent<MeshRenderer>();
+            shadowPlaneGOTransform = tf;
             return;
         }
 
@@ -470,7 +472,7 @@ public class CarShadowBlur
             BlurMaterial.SetVector("CanvasSize", new Vector4(imgWidth, imgHeight, 0, 0));
         }
 
-        Graphics.Blit(null/*Texture*/, temp2, BlurMaterial, 0/*passNum*/);
+        Graphics.Blit(null/*Texture*/, temp2, BlurMaterial, bUse16BitRT ? 2 : 1/*passNum*/);
 
         GL.PopMatrix();
 
