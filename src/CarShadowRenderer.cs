@@ -84,6 +84,19 @@ public class CarShadowRenderer : MonoBehaviour {
 			mrenderer.sharedMaterial.SetTexture("_MainTex", ShadowTextures[textureIndex]);
 		}
 	}
+	void OnDestroy(){
+		if(ShadowTextures == null){
+			return ;
+		}
+		for (int i = 0; i < ShadowTextures.Length; i++)
+		{
+			if (ShadowTextures[i] != null)
+			{
+				GameObject.Destroy(ShadowTextures[i]);
+				ShadowTextures[i] = null;
+			}
+		}
+	}
 	bool Validate(){
         if (Car == null || Camera == null || Plane == null )
         {
