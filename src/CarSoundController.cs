@@ -281,19 +281,24 @@ public class CarSoundController : MonoBehaviour
 
 
     /// <summary>
-    /// gearUpAS may be null if its clip failed to load or sound is skipped, and there is no null
-    /// check here.
+    /// gearUpAS may be null if its clip failed to load or sound is skipped; then nothing plays.
     /// </summary>
     public void OnGearUp()
     {
-        gearUpAS.volume = SoundManager.Instance.GetEffectVolume() * 1.5f;
-        gearUpAS.Play();
+        if (gearUpAS)
+        {
+            gearUpAS.volume = SoundManager.Instance.GetEffectVolume() * 1.5f;
+            gearUpAS.Play();
+        }
     }
 
     public void OnGearDown()
     {
-        gearDownAS.volume = SoundManager.Instance.GetEffectVolume() * 10.5f;
-        gearDownAS.Play();
+        if (gearDownAS)
+        {
+            gearDownAS.volume = SoundManager.Instance.GetEffectVolume() * 10.5f;
+            gearDownAS.Play();
+        }
     }
 
     public void OnGo()
@@ -328,8 +333,11 @@ public class CarSoundController : MonoBehaviour
     /// </summary>
     public void OnNitroSound(float gain)
     {
-        nitroAS.volume = SoundManager.Instance.GetEffectVolume() * gain;
-        nitroAS.Play();
+        if (nitroAS)
+        {
+            nitroAS.volume = SoundManager.Instance.GetEffectVolume() * gain;
+            nitroAS.Play();
+        }
     }
 
     /// <summary>
