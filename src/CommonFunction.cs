@@ -308,10 +308,9 @@ public class CommonFunction
 	
 	public static CarAttributes SumAttributes(CarAttributes attr1, CarAttributes attr2)
 	{
-		// The AttribCommon sum goes to SetAttribStability and is then overwritten by the last
-		// call, so the result carries no AttribCommon value.
+		// Each attribute is summed field by field.
 		CarAttributes newAttr = CarAttributes.CreateBuilder()
-			.SetAttribStability(attr1.AttribCommon + attr2.AttribCommon)
+			.SetAttribCommon(attr1.AttribCommon + attr2.AttribCommon)
 			.SetAttribAcc(attr1.AttribAcc + attr2.AttribAcc)
 			.SetAttribDrift(attr1.AttribDrift + attr2.AttribDrift)
 			.SetAttribMaxSpd(attr1.AttribMaxSpd + attr2.AttribMaxSpd)
@@ -322,10 +321,9 @@ public class CommonFunction
 	
 	public static CarAttributes SubtractAttributes(CarAttributes attr1, CarAttributes attr2)
 	{
-		// Same builder order as SumAttributes: the common difference is overwritten by the
-		// stability difference.
+		// Same builder order as SumAttributes, subtracting field by field.
 		CarAttributes newAttr = CarAttributes.CreateBuilder()
-			.SetAttribStability(attr1.AttribCommon - attr2.AttribCommon)
+			.SetAttribCommon(attr1.AttribCommon - attr2.AttribCommon)
 			.SetAttribAcc(attr1.AttribAcc - attr2.AttribAcc)
 			.SetAttribDrift(attr1.AttribDrift - attr2.AttribDrift)
 			.SetAttribMaxSpd(attr1.AttribMaxSpd - attr2.AttribMaxSpd)
@@ -338,7 +336,7 @@ public class CommonFunction
 	{
 		// Each product is truncated toward zero. Example: 0.5 * 7 gives 3, and -0.5 * 7 gives -3.
 		CarAttributes newAttr = CarAttributes.CreateBuilder()
-			.SetAttribStability((int)(scalar * attr.AttribCommon))
+			.SetAttribCommon((int)(scalar * attr.AttribCommon))
 			.SetAttribAcc((int)(scalar * attr.AttribAcc))
 			.SetAttribDrift((int)(scalar * attr.AttribDrift))
 			.SetAttribMaxSpd((int)(scalar * attr.AttribMaxSpd))
