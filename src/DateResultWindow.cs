@@ -388,7 +388,7 @@ public class DateResultWindow : MonoBehaviour
 		this.firstStempSprite.SetActive(false);
 		this.firstLabelSprite.SetActive(false);
 		this.firstStempSprite.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f); // 다음 대화 때문에 원래 크기로 셋팅해준다
-		this.firstLabelSprite.transform.position = new Vector3(735f, 2f, 0f); // 다음 대화 때문에 원래 위치로 셋팅해준다
+		this.firstLabelSprite.transform.localPosition = new Vector3(735f, 2f, 0f); // 다음 대화 때문에 원래 위치로 셋팅해준다
 		this.ClearEffect();
 	}
 }
