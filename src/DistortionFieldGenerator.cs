@@ -84,7 +84,7 @@ public class DistortionFieldGenerator
 		int total = 0, pick = 0;
 		// Seeds are popped last-pushed first. A seed whose pixel was already claimed fills
 		// nothing, and the loop stops once every opaque pixel is filled.
-		while (total < totalPixels - markedPixels)
+		while (total < totalPixels - markedPixels && seeds.Count > 0)
 		{
 			IntVector2 seed = seeds.Pop();
 			int filled = Fill(seed, seed);
@@ -104,37 +104,48 @@ public class DistortionFieldGenerator
 		if (marks[pointIndex] != 0)
 			return 0;
 
-		bool bIsSeedPoint = (point.x == seed.x && point.y == seed.y);
 		int populated = 0;
+		var pending = new Stack<IntVector2>();
+		pending.Push(point);
 
-		if (bIsSeedPoint)
+		while (pending.Count > 0)
 		{
-			Color32 seedPixel = GetAt(point);
-			// A seed pixel stores a zero offset.
-			target[pointIndex] = new Color32(0, 0, 0, seedPixel.a);
-		}
-		else
-		{
-			target[pointIndex] = CalculateDistortion(point, seed);
-		}
-
-		marks[pointIndex] = 1;
-		populated++;
-
-		// Spreads to all eight neighbours, so diagonal contact joins regions.
-		for (int i = 0, n = AdjVectorOffsets.Length; i < n; ++i)
-		{
-			var offset = AdjVectorOffsets[i];
-			var adjPoint = new IntVector2(point.x + offset.x, point.y + offset.y);
-
-			// Check bounds
-			if (adjPoint.x < 0 || adjPoint.x >= width || adjPoint.y < 0 || adjPoint.y >= height)
+			point = pending.Pop();
+			pointIndex = ArrayIndexAt(point);
+			if (marks[pointIndex] != 0)
 				continue;
 
-			if (marks[ArrayIndexAt(adjPoint)] != 0)
-				continue;
+			bool bIsSeedPoint = (point.x == seed.x && point.y == seed.y);
 
-			populated += Fill(adjPoint, seed);
+			if (bIsSeedPoint)
+			{
+				Color32 seedPixel = GetAt(point);
+				// A seed pixel stores a zero offset.
+				target[pointIndex] = new Color32(0, 0, 0, seedPixel.a);
+			}
+			else
+			{
+				target[pointIndex] = CalculateDistortion(point, seed);
+			}
+
+			marks[pointIndex] = 1;
+			populated++;
+
+			// Spreads to all eight neighbours, so diagonal contact joins regions.
+			for (int i = 0, n = AdjVectorOffsets.Length; i < n; ++i)
+			{
+				var offset = AdjVectorOffsets[i];
+				var adjPoint = new IntVector2(point.x + offset.x, point.y + offset.y);
+
+				// Check bounds
+				if (adjPoint.x < 0 || adjPoint.x >= width || adjPoint.y < 0 || adjPoint.y >= height)
+					continue;
+
+				if (marks[ArrayIndexAt(adjPoint)] != 0)
+					continue;
+
+				pending.Push(adjPoint);
+			}
 		}
 
 		return populated;
