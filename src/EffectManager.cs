@@ -388,5 +388,9 @@ public class EffectManager : MonoBehaviour {
 	// 에리어 클리어 이펙트
 	public void CompletedAreaclearEffect() {
 		RestoreMainSceneBGType();
+
+		if (LoadingDialog.Instance != null) {
+			LoadingDialog.Instance.SetSwallowTouch (false);
+		}
 	}
 }
