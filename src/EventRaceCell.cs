@@ -71,6 +71,7 @@ public class EventRaceCell : MonoBehaviour
     private int MAX_CLEAR_COUNT = 5;
     private Color warningTimerColor = new Color(255/255.0f, 82/255.0f, 64/255.0f, 255/255.0f);
     private bool bShakeTimer;
+    private Dictionary<UIWidget, Color> timerDefaultColorDict;
 
     public void SetEventRace(SSEventRace _eventRace)
     {
@@ -445,6 +446,8 @@ public class EventRaceCell : MonoBehaviour
     {
         timerObject.SetActive(true);
 
+        bShakeTimer = false;
+        RestoreTimerColor();
         StartCoroutine(IShakeTimer());
         if(!SSEventRace.IsExpiredEventRace(raceZoneInfo.ZoneId))
         {
@@ -509,6 +512,24 @@ public class EventRaceCell : MonoBehaviour
         }
 
         timerIconSprite.transform.localPosition = localPos;
+    }
+
+    private void RestoreTimerColor()
+    {
+        UIWidget[] widgetList = timerObject.GetComponentsInChildren<UIWidget>(true);
+        if(timerDefaultColorDict == null)
+        {
+            timerDefaultColorDict = new Dictionary<UIWidget, Color>();
+            foreach(UIWidget widget in widgetList)
+                timerDefaultColorDict[widget] = widget.color;
+            return;
+        }
+        foreach(UIWidget widget in widgetList)
+        {
+            Color color;
+            if(timerDefaultColorDict.TryGetValue(widget, out color))
+                widget.color = color;
+        }
     }
 
     private void SetTimerWarningColor()
