@@ -307,9 +307,12 @@ public class EventRaceZoneCell : MonoBehaviour {
 		{
 			RaceInfo raceInfo = deltaRaceZoneInfo.GetDelRace(i);
 			
-			// Each deleted race replays the backed-up race, not the one in the delta.
+			// The cells were rebuilt without the deleted races, so only the deleted race that is
+			// the backed-up rewarded race is replayed from the backup; other deleted races are skipped.
 			if (battleMap.rewardRaceInfoBackup == null)
 				break;
+			if (battleMap.rewardRaceInfoBackup.RaceId != raceInfo.RaceId)
+				continue;
 			
 			Vector3 posLocal = PosArray[battleMap.rewardRaceInfoBackup.PosId];
 			RaceCell cell = RaceCell.MakeRaceCell(this, this.transform, posLocal, this.gameObject, "OnClickRaceCell",
