@@ -44,7 +44,7 @@ public class FPSDisplay : MonoBehaviour {
 	/// </summary>
 	public void InitReport(string track)
 	{
-		timeA = Time.timeSinceLevelLoad;
+		timeA = Time.time;
 		fps = 0;
 		lastFPS = 0;
 		minFPS = -1;
@@ -56,18 +56,18 @@ public class FPSDisplay : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		timeA = Time.timeSinceLevelLoad;
+		timeA = Time.time;
 		GameObject.DontDestroyOnLoad(this);
 	}
 
 	// Update is called once per frame
 	void Update () {
 		
-		if( Time.timeSinceLevelLoad - timeA > 1.0f) {
+		if( Time.time - timeA > 1.0f) {
 			// The +1 counts the frame that crossed the boundary. Example: 29 counted frames plus
 			// this one gives 30.
 			lastFPS = fps + 1;
-			timeA = Time.timeSinceLevelLoad;
+			timeA = Time.time;
 			fps = 0;
 			totFPS += lastFPS;
 			sampleCnt++;
