@@ -402,10 +402,10 @@ public class FollowCamera : MonoBehaviour
 						float driftTriggerDist = 0f;
 
 						if (BattleManager.Instance.driftActionPoints != null &&
-						    BattleManager.Instance.driftActionPoints.Count > 0)
+						    battleCar.currentDriftActionTriggerIndex < BattleManager.Instance.driftActionPoints.Count)
 						{
-							// This assumes currentDriftActionTriggerIndex is within the
-							// driftActionPoints list whenever that list is non-empty.
+							// The distance is measured only while currentDriftActionTriggerIndex
+							// is within the driftActionPoints list.
 							driftTriggerDist = Vector3.Distance(target.position,
 							                                    BattleManager.Instance.driftActionPoints[
 								                                    battleCar.currentDriftActionTriggerIndex]);
