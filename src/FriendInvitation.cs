@@ -106,7 +106,7 @@ public class FriendInvitation : MonoBehaviour
 	private void SetCell(int count)
 	{
 		int num = 0;
-		// Counts of 30 or more leave num at 0, so no cell is marked.
+		// Counts of 30 or more mark every reward cell.
 		if (count < 1)
 		{
 			// nothing
@@ -130,6 +130,10 @@ public class FriendInvitation : MonoBehaviour
 		else if (count < 30)
 		{
 			num = 5;
+		}
+		else
+		{
+			num = GameData.Instance.user.RecommendRewardSet.RecommendRewardInfoCount;
 		}
 		for (int i = 0; i < num; i++)
 		{
