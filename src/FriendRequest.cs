@@ -224,10 +224,10 @@ public class FriendRequest : MonoBehaviour {
 		
 		switch(this.sortType) {
 			case SortType.Connect :
-				// Connect sorting orders by level ascending and Level sorting, with swapped
-				// parameters, by level descending; neither looks at connection time.
+				// Connect sorting puts the latest login first and Level sorting, with swapped
+				// parameters, orders by level descending.
 				this.cellList.Sort(delegate(FriendRequestCell a, FriendRequestCell b) {
-					int abc		= a.finfo.Charlevel.CompareTo(b.finfo.Charlevel);
+					int abc		= b.finfo.LastLoginTime.CompareTo(a.finfo.LastLoginTime);
 					return abc;
 				});
 				break;
