@@ -282,7 +282,7 @@ public class FriendSearch : MonoBehaviour {
 		{
 		case SortType.Connect:
 			cellList.Sort(delegate(FriendSearchCell a, FriendSearchCell b) {
-				int result = a.finfo.Charlevel.CompareTo(b.finfo.Charlevel);
+				int result = b.finfo.LastLoginTime.CompareTo(a.finfo.LastLoginTime);
 				return result;
 			});
 			break;
