@@ -653,7 +653,7 @@ public partial class GameData : MetaData {
 	
 	public void SaveGiftKey()
 	{
-		if (newGiftKeyDic.IsNullOrEmpty())return;
+		if (newGiftKeyDic.IsNullOrEmpty()) { PlayerPrefs.DeleteKey( newGiftArrayKey ); return; }
 		
 		string saveString = null;
 		PlayerPrefs.SetString( newGiftArrayKey, saveString );
@@ -723,10 +723,10 @@ public partial class GameData : MetaData {
 		
 		foreach (int value in itemArray)
 		{
-			if (giftID == value) return false;
+			if (giftID == value) return true;
 		}
 		
-		return true;
+		return false;
 	}
 	
 	public void AddItemToNewItemArray(ItemInfo itemInfo )	
