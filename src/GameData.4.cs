@@ -150,7 +150,7 @@ public partial class GameData : MetaData {
         }
 
 
-        if(ItemTypeList.IsNullOrEmpty()) return 0;
+        if(ItemTypeList.IsNullOrEmpty()) return MaxCount;
 
         foreach(var Itemdata in ItemTypeList)
         {
@@ -556,7 +556,7 @@ public partial class GameData : MetaData {
 
             var myWRank = GetMyWRank(wRaceID);
 
-            if(myWRank.HasTimeRecord)
+            if(myWRank != null && myWRank.HasTimeRecord)
                 currentRoundCount++;
 
         }else {
@@ -566,7 +566,7 @@ public partial class GameData : MetaData {
                 int id = (int)wRaceID * 10 + Round + 1;
 
                 var myWRank = GetMyWRank((WRace.Types.EnumWRaceType)id);
-                if(myWRank.HasTimeRecord) {
+                if(myWRank != null && myWRank.HasTimeRecord) {
                     ++currentRoundCount;
                 }
             }
