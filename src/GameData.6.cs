@@ -57,16 +57,16 @@ public partial class GameData : MetaData
 		SortMyAchievement();
 		RehashItemInfo();
 		MakeGirlItemInfoDictionary();
+		for (int i = 0; i < user.Collections.CollectionCount; i++)
+		{
+			collectionMap[user.Collections.GetCollection(i)] = true;
+		}
 		GameEvent.Instance.onUserdataChange();
 		if (msg.HasScript)
 		{
 			eventInMainSubsceneScriptSet = msg.Script;
 		}
 		Session.Instance.OnLogined();
-		for (int i = 0; i < user.Collections.CollectionCount; i++)
-		{
-			collectionMap[user.Collections.GetCollection(i)] = true;
-		}
 		if (msg.HasStoreSet)
 		{
 			ApplyStoreSet(msg.StoreSet);
@@ -463,7 +463,7 @@ public partial class GameData : MetaData
 				}
 			}
 		}
-		string serverAddress = Instance.serviceProperties.GetServerAddress((HSPServiceProperties.HSPServerName)10);
+		string serverAddress = (Instance.serviceProperties != null) ? Instance.serviceProperties.GetServerAddress((HSPServiceProperties.HSPServerName)10) : null;
 		MATSDK.MATBinding.SetUserId(HSPCore.GetInstance().GetMemberNo().ToString());
 	}
 
