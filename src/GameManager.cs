@@ -72,11 +72,11 @@ public class GameManager : MonoBehaviour
         // change the screen.
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            if (Screen.orientation != Input.deviceOrientation)
+            if (Screen.orientation != (ScreenOrientation)Input.deviceOrientation)
             {
                 if (Input.deviceOrientation == DeviceOrientation.LandscapeLeft
                     || Input.deviceOrientation == DeviceOrientation.LandscapeRight)
-                    Screen.orientation = Input.deviceOrientation;
+                    Screen.orientation = (ScreenOrientation)Input.deviceOrientation;
             }
         }
 	}

@@ -9,8 +9,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 160f;
 		public static bool fullScreen { get; set; }
-		// Kept as the device's orientation, which the game copies into it
-		public static DeviceOrientation orientation { get; set; } = DeviceOrientation.LandscapeLeft;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
@@ -20,6 +19,8 @@ namespace UnityEngine
 			fullScreen = fullscreen;
 		}
 	}
+
+	public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
 	public static class SystemInfo
 	{
