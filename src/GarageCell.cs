@@ -175,6 +175,9 @@ public class GarageCell : MonoBehaviour {
 		if (cellType == CELLTYPE.NORMAL) {
 			slotExpandLabel.enabled = false; 
 			carTexture.enabled = true;
+			flagSprite.enabled = true;
+			carGradeBar.gameObject.SetActive(true);
+			performanceLabel.gameObject.SetActive(true);
 		} else {
 			carTexture.enabled = false;
 			inUseLabel.enabled = false;
@@ -386,6 +389,10 @@ public class GarageCell : MonoBehaviour {
 		int viewFromSettingScene = PlayerPrefs.GetInt("from_setting_subscene", -1);
 		if (viewFromSettingScene != -1)
 		{
+			if (cellType != CELLTYPE.NORMAL || carInfo == null)
+			{
+				return;
+			}
 			int giftGirlId = PlayerPrefs.GetInt("change_setting_girl_id", -1);
 
 			S_GirlInfo girlInfo = GameData.Instance.GetBasicSGirlInfo(giftGirlId);
