@@ -95,6 +95,7 @@ public class GiftTab : MonoBehaviour
 
 		// Both grids are built before either is shown, so switching tabs later needs no rebuild.
 		InitAllScroll();
+		fType = FocusType.CLOTHES;
 		FocusClothes();
 
 		stuffCountLabel.text = "[f5bb41](" + stuffCount + "/" + stuffList.Count + ")";
@@ -282,7 +283,7 @@ public class GiftTab : MonoBehaviour
 
 		foreach(MemoryGiftCell giftCell in giftCellList)
 		{
-			Destroy(giftCell);
+			Destroy(giftCell.gameObject);
 		}
 		giftCellList.Clear();
 	}
