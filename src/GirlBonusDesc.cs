@@ -109,10 +109,10 @@ public class GirlBonusDesc : MonoBehaviour {
 				calculatedBonusValue = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, 2, 1));
 			}
 			else {
-				// The shown total joins the passenger bonus for the current car with the item
+				// The shown total joins the passenger bonus for the given car with the item
 				// bonus. The "+#;-#;+0" format prints 5 as "+5", -3 as "-3" and 0 as "+0".
 				int currentBonus = 
-					CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, GameData.Instance.user.UserInfo.Currentcar))
+					CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, carID))
 																		+ CommonFunction.CalculatePerformance(GameData.Instance.GetItemBonus(girlID));
 
 				normalBonusLabel.text = currentBonus.ToString("+#;-#;+0");
@@ -196,8 +196,8 @@ public class GirlBonusDesc : MonoBehaviour {
 				specialBonusDescLabel.color = Color.white;
 			}
 			
-			// The vehicle effect always checks the user's current car, not the carID passed in.
-			CarInfo myCarInfo = GameData.Instance.GetCarInfo(GameData.Instance.user.UserInfo.Currentcar);
+			// The vehicle effect checks the carID passed in.
+			CarInfo myCarInfo = GameData.Instance.GetCarInfo(carID);
 			S_Car sCarInfo = GameData.Instance.GetCarType(myCarInfo.Cartype);
 			
 			if(sGirlInfo.HasAssignedVehicle) {
@@ -240,16 +240,15 @@ public class GirlBonusDesc : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The returned value does not depend on val, so every flag reads the same car_flag text.
+	/// Returns the bit position of the flag, so each flag reads its own car_flag text.
 	/// </summary>
 	private int GetMultiplier(int val) {
 		int i = 0;
 		
 		while(val > 1) {
 			val = val >> 1;
+			i++;
 		}
-		
-		i++;
 		
 		return i;
 	}
