@@ -29,9 +29,9 @@ public class GirlExpansionResultPopup : Popup
 		afterGirlRarityBar.SetNumStar(afterRarity);
 		afterGirlRarityBar.SetStarColor(basicGirlInfo.Rarity);
 
-		// The before value reads passenger bonus level 4 while the after value reads level 1, so
-		// the two labels do not compare the same level.
+		// Both values read familiarity level 4, the level an expansion needs, so the two labels
+		// compare the same level.
 		beforePerformanceLabel.text = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, 4, 1, beforeRarity)).ToString();
-		afterPerformanceLabel.text = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, 1, 1, afterRarity)).ToString();
+		afterPerformanceLabel.text = CommonFunction.CalculatePerformance(GameData.Instance.GetPassengerBonus(girlID, 4, 1, afterRarity)).ToString();
 	}
 }
