@@ -79,9 +79,8 @@ public class GirlImageManager : MonoBehaviour
 	}
 	public IEnumerator GetGirlImage(MyGirlInfo myGirlInfo, IMAGE_TYPE imageType, System.Action<Texture2D, bool> callback)
 	{
-		// Started but not awaited: the check runs only up to its first yield here, so on a first
-		// run girlImageCompose can still be Undetermined and the procedural path is taken.
-		StartCoroutine(ICheckGirlImageComposeCap());
+		// Awaited so that girlImageCompose is determined before the path is chosen.
+		yield return StartCoroutine(ICheckGirlImageComposeCap());
 
 		if (girlImageCompose == GirlImageComposeType.Static)
 		{
@@ -146,8 +145,8 @@ public class GirlImageManager : MonoBehaviour
 
 	public IEnumerator ReloadAllImage(bool skipIfImageExist, System.Action<float> callback=null)
 	{
-		// Same unawaited probe as in GetGirlImage; Static devices skip rendering entirely.
-		StartCoroutine(ICheckGirlImageComposeCap());
+		// Same awaited probe as in GetGirlImage; Static devices skip rendering entirely.
+		yield return StartCoroutine(ICheckGirlImageComposeCap());
 		if (girlImageCompose == GirlImageComposeType.Static) yield break;
 		if (GameData.Instance.user != null)
 		{
@@ -301,6 +300,7 @@ public class GirlImageManager : MonoBehaviour
 			catch(System.Exception e)
 			{
 			}
+			if (tex != null && tex != outputTexture) GameObject.DestroyImmediate(tex);
 
 			try
 			{
@@ -313,6 +313,7 @@ public class GirlImageManager : MonoBehaviour
 			catch (System.Exception e)
 			{
 			}
+			if (tex != null && tex != outputTexture) GameObject.DestroyImmediate(tex);
 
 			GameObject.Destroy(uiGirl.gameObject);
 		}
