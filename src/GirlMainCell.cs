@@ -253,6 +253,10 @@ public class GirlMainCell : MonoBehaviour {
 					}
 				}
 			}
+			else if (rewardObject.activeSelf)
+			{
+				rewardObject.SetActive(false);
+			}
 		}
 	}
 	
