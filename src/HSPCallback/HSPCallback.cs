@@ -298,8 +298,8 @@ namespace HSPCallback {
 	}
 
 	/// <summary>
-	/// The callback is invoked only on success; on failure nothing is called, so the caller's
-	/// continuation never runs.
+	/// The callback is invoked only on success; on failure the sign-in failure popup is shown
+	/// instead and the caller's continuation does not run.
 	/// </summary>
 	public class QueryIdpIdsCallback : HSPSocial.HSPQueryIdpIdsCB {
 		Action<Dictionary<long, string>> callback;
@@ -313,6 +313,8 @@ namespace HSPCallback {
 			if(result.IsSuccess()){
 				callback(oauthIDMap);
 			}else{
+				PopupManager.GetInstance().AddOneButtonCommonSPopup(OneButtonCommonPopup.TITLE_TYPE.NONE, string.Empty, GameData.Instance.GetGameText("login_fail_message"), GameData.Instance.GetGameText("popup_common_ok"), () => {
+				});
 			}
 		}
 	}
