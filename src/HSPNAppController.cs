@@ -155,9 +155,8 @@ public class LoginCallback : HSPLoginCB {
 					GameData.Instance.RunNewLoginProcess();
 				}));
 
-			}else{
-				// Retries with the logged-out provider, and keeps retrying for as long as that
-				// login fails.
+			}else if(loginType != HSPNAppController.GetInstance().logoutType){
+				// Retries once with the logged-out provider; if that login fails too, it stops.
 				Login(HSPNAppController.GetInstance().logoutType);
 			}
 		}
