@@ -159,7 +159,7 @@ public class InvenItem : UIDragDropItem
 	public void OnClick() {
 		// While the checker is shown, a click also flips the multi-select check before the
 		// callback runs.
-		if ( checkerObject.activeSelf ) {
+		if ( checkerObject != null && checkerObject.activeSelf ) {
 			ClickChecker();
 		}
 		// The first click clears the new mark both here and in the stored new-item list.
