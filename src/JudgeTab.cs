@@ -24,16 +24,15 @@ public class JudgeTab : BSResultTab {
 		tabGO.SetActive(true);
 		
 		UILabel uiMyNitroUseCountLabel = uiController.GetUI<UILabel>("MyUsedNitroLabel");
-		// The integer nitro count is formatted with "X0", which is hexadecimal, so counts from 10
-		// upwards are not shown in decimal.
-		uiMyNitroUseCountLabel.text = resultData.myNitroUseCount.ToString("X0");
+		// The integer nitro count is shown in decimal.
+		uiMyNitroUseCountLabel.text = resultData.myNitroUseCount.ToString();
 		
 		UILabel uiMyNitroEffLabel = uiController.GetUI<UILabel>("MyNitroEffLabel");
 		uiMyNitroEffLabel.text = resultData.myNitroEff.ToString("F2");
 		
 		UILabel uiOppNitroUseCountLabel = uiController.GetUI<UILabel>("OppUsedNitroLabel");
 		// A negative opponent nitro count or efficiency means no data and shows "-".
-		uiOppNitroUseCountLabel.text = resultData.oppNitroUseCount >= 0 ? resultData.oppNitroUseCount.ToString("X0") : "-";
+		uiOppNitroUseCountLabel.text = resultData.oppNitroUseCount >= 0 ? resultData.oppNitroUseCount.ToString() : "-";
 		
 		UILabel uiOppNitroEffLabel = uiController.GetUI<UILabel>("OppNitroEffLabel");
 		uiOppNitroEffLabel.text = resultData.oppNitroEff >= 0f ? resultData.oppNitroEff.ToString("F2") : "-";
