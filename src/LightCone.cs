@@ -67,8 +67,8 @@ public class LightCone : MonoBehaviour
 		
 		// Local z scale 2 gives k = 0.1.
 		float k = transform.localScale.z * 0.01f * 5.0f; // Compensate for the local scale of the object
-		// 1.0f / k * k evaluates as (1/k)*k, which is 1 for any nonzero k.
-		material.SetVector("_ConeParameters", new Vector4(k, k * k, 1.0f / k * k, 0.0f));
+		// The third term is the reciprocal of k squared.
+		material.SetVector("_ConeParameters", new Vector4(k, k * k, 1.0f / (k * k), 0.0f));
 		material.SetVector("_SpotFalloff", GetFalloffBiasScaleAndHotSpotMultiplier());
 	}
 }
