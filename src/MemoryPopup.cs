@@ -163,6 +163,9 @@ public class MemoryPopup : Popup {
     		achieveButton.SetFocus(true);
     		eventTab.SetActive(false);
     		achieveTab.SetActive(true);
+    		giftButton.SetFocus(false);
+    		giftTab.SetActive(false);
+			giftTabScript.CloseDesc();
 			if (newSpriteEvent.gameObject.activeSelf)
 				newSpriteEvent.transform.localPosition = new Vector3(-34, 90, 0);
 			if (giftSpritEvent.gameObject.activeSelf)
