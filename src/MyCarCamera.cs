@@ -168,9 +168,9 @@ public class MyCarCamera : MonoBehaviour {
 		if (duration >= 0.01f)
 		{
 			var distance = Vector3.Distance(transform.position, parentCarObj.transform.position);
-			// Stops earlier tweens on this transform so two preset changes don't slerp against
+			// Stops earlier tweens on this component so two preset changes don't slerp against
 			// each other.
-			HOTween.Kill(transform);
+			HOTween.Kill(this);
 			var startRotation = transform.rotation;
 			tweenProgress = 0.0f;
 			HOTween.To(this, duration, new TweenParms().Prop("tweenProgress", 1.0f).OnUpdate(() => {
@@ -266,9 +266,14 @@ public class MyCarCamera : MonoBehaviour {
 		myCarCameraCallback = _myCarCameraCallback;
 	}
 
+	private Coroutine fovCoroutine;
 	private void SetFov(float fov, float duration)
 	{
-		StartCoroutine(ISetFov(fov, duration));
+		if (fovCoroutine != null)
+		{
+			StopCoroutine(fovCoroutine);
+		}
+		fovCoroutine = StartCoroutine(ISetFov(fov, duration));
 	}
 
 	/// <summary>

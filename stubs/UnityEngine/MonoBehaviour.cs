@@ -58,6 +58,7 @@ namespace UnityEngine
 		// Stops the coroutines started by this method name
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, co => co.m_methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { if (routine != null) Engine.StopCoroutines(this, co => co.m_root == routine); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutines(this, co => co == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0f); }
