@@ -247,10 +247,11 @@ public class NoticePopup : Popup
                 yield break;
             }
 
-            noticeImageTexture.mainTexture = www.textureNonReadable;
+            Texture2D loadedTexture = www.textureNonReadable;
+            noticeImageTexture.mainTexture = loadedTexture;
             // The widget is resized to the image's own pixel size.
-            noticeImageTexture.width = www.textureNonReadable.width;
-            noticeImageTexture.height = www.textureNonReadable.height;
+            noticeImageTexture.width = loadedTexture.width;
+            noticeImageTexture.height = loadedTexture.height;
 
             yield break;
         }
