@@ -64,11 +64,13 @@ public class OpponentCarWindow : MonoBehaviour
 
                 CarColor carColorGO = opponentCar.GetComponent<CarColor>();
                 if (carColorGO != null)
+                {
                     carColorGO.SetColor(carInfo);
 
-                // These two calls run even when the car has no CarColor.
-                carColorGO.SetNumPlateText(GameData.Instance.GetCarPlateName(carInfo));
-                carColorGO.SetDecal(carInfo);
+                    // These two calls run only when the car has a CarColor.
+                    carColorGO.SetNumPlateText(GameData.Instance.GetCarPlateName(carInfo));
+                    carColorGO.SetDecal(carInfo);
+                }
                 
                 // The camera's background colour and rect are changed only for this render and
                 // restored right after.
