@@ -270,8 +270,8 @@ public class OptionPopup : Popup {
 	private bool isFinishPushToggle = true;
 	private void SetPushToggle(bool toggleOn)
 	{
-		// The PlayerPrefs branch below never sets this flag back to true, so only the platform
-		// callback path reopens the gate.
+		// The PlayerPrefs branch below sets this flag back to true right away; the platform path
+		// reopens the gate from its callback.
 		if (isFinishPushToggle)
 			isFinishPushToggle = false;
 		else
@@ -281,14 +281,26 @@ public class OptionPopup : Popup {
 		// to the server as bit 0x0002 of the option flags.
 		if (PlayerPrefs.HasKey("PushFlag"))
 		{
-			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK);
-			
 			long optionFlag = GameData.Instance.user.UserInfo.OptionFlag;
 
 			if (PlayerPrefs.GetString("PushFlag").Equals("true"))
 				optionFlag |= 0x0002;
 			else
 				optionFlag &= ~0x0002;
+
+			bool pushOn = (optionFlag & 0x0002) != 0;
+			pushOnObject.SetActive(pushOn);
+			pushOffObject.SetActive(!pushOn);
+			isFinishPushToggle = true;
+
+			// The server already holds this choice, so the key is done with, as after the answer.
+			if (optionFlag == GameData.Instance.user.UserInfo.OptionFlag)
+			{
+				PlayerPrefs.DeleteKey("PushFlag");
+				return;
+			}
+
+			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK);
 
 			UserInfo changeUserInfo = UserInfo.CreateBuilder().SetOptionFlag(optionFlag).Build();
 			Session.Instance._.Send(MsgSetOptionReq.CreateBuilder().SetUserInfo(changeUserInfo).Build());
