@@ -87,21 +87,21 @@ public class Particle2D : MonoBehaviour
 			return;
 		}
 
-		// Phases are judged on remaining life, which counts down: below middleStartTime is the
-		// last stretch, and at or above endStartTime is the first.
+		// Phase times count from spawn while currentLife counts down, so phases are judged on the
+		// time lived: before middleStartTime is the first stretch, from endStartTime on the last.
 		if (middleStartTime > 0 && endStartTime > 0)
 		{
+			float elapsed = lifeTime - currentLife;
 			// start ~ middle
-			if (currentLife < middleStartTime)
+			if (elapsed < middleStartTime)
 			{
-				// t falls from 1 to 0 as life runs out, so this moves from middleColor toward
-				// startColor.
-				float t = currentLife / middleStartTime;
+				// t rises from 0 to 1, so this moves from startColor toward middleColor.
+				float t = elapsed / middleStartTime;
 				particleSprite.color = Lerp(startColor, middleColor, t);
 				transform.localScale = Lerp(startScale, middleScale, t);
 			}
 			// middle ~= end
-			else if (currentLife < endStartTime)
+			else if (elapsed < endStartTime)
 			{
 				particleSprite.color = middleColor;
 				transform.localScale = middleScale;
@@ -109,7 +109,7 @@ public class Particle2D : MonoBehaviour
 			// end start ~
 			else
 			{
-				float t = (currentLife - middleStartTime) / (endStartTime - middleStartTime);
+				float t = (elapsed - endStartTime) / (lifeTime - endStartTime);
 				particleSprite.color = Lerp(middleColor, endColor, t);
 				transform.localScale = Lerp(middleScale, endScale, t);
 			}
