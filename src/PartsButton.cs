@@ -61,9 +61,9 @@ public class PartsButton : MonoBehaviour
 		
 		// Slots below SlotNum are open, from SlotNum up to the car type's Slot count are locked,
 		// and beyond that the button is hidden. Example: Slot 5, SlotNum 3 gives indices 0-2 open,
-		// 3-4 locked, 5+ hidden. carInfo must not be null here.
-		int carSlotCount = GameData.Instance.GetCarType(carInfo.Cartype).Slot;
-		int usedSlot = carInfo.SlotNum;
+		// 3-4 locked, 5+ hidden. A null carInfo hides the button.
+		int carSlotCount = carInfo != null ? GameData.Instance.GetCarType(carInfo.Cartype).Slot : 0;
+		int usedSlot = carInfo != null ? carInfo.SlotNum : 0;
 
 		//If within the car's slot range
 		if (slotIndex < carSlotCount)
