@@ -76,6 +76,9 @@ public class Popup : MonoBehaviour {
 						aTween.onFinished.Add(new EventDelegate(FadeOutAnimationFinished));
 					}
 				}
+				if (isFinished) {
+					FadeOutAnimationFinished();
+				}
 			}
 			else {
 				FadeOutAnimationFinished();
