@@ -323,7 +323,7 @@ public class PopupManager : MonoBehaviour {
         {
             if (depth == -1)
             {
-                depthPanel.depth = GetNewPopupDepth();
+                depthPanel.depth = GetNewNoticeDepth();
             }
             else
             {
@@ -372,6 +372,7 @@ public class PopupManager : MonoBehaviour {
     /// </summary>
     public void RemovePopup(Popup popup) {
         popupList.Remove(popup);
+        noticeList.Remove(popup);
         GameObject.Destroy(popup.gameObject);
 
         if (!isOpened && blurTexture != null) {
