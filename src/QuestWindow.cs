@@ -41,7 +41,7 @@ public class QuestWindow : MonoBehaviour {
 		progressCurrentLabel.text = questInfo.Cur.ToString();
 		progressMaxLabel.text = "/" + questInfo.Max.ToString();
 
-		girlPortraitObject.SetActive(true);
+		girlPortraitObject.SetActive(useGirlPortrait);
 
 		List<UISprite> spriteList = new List<UISprite>();
 		List<UILabel> labelList = new List<UILabel>();
