@@ -819,10 +819,10 @@ public class RaceCell : MonoBehaviour
 			if (isNewRaceCell) {
 				normalRaceIndexLabel.text = zoneID.ToString() + "-" + (raceInfo.RaceIndex - 10).ToString();
 			} else {
-				// In old cells the first RaceIndex of the five background sprites are lit, so
-				// RaceIndex 3 lights three. backgroundSprite needs at least five entries.
+				// In old cells the first RaceIndex minus 10 of the five background sprites are lit,
+				// so RaceIndex 13 lights three. backgroundSprite needs at least five entries.
 				for (int i = 0; i < 5; i++) {
-					backgroundSprite[i].enabled = i < raceInfo.RaceIndex;
+					backgroundSprite[i].enabled = i < raceInfo.RaceIndex - 10;
 				}
 			}
 			if (raceInfo.HasClearRec && raceInfo.ClearRec.HasFlag) {
