@@ -516,9 +516,9 @@ public class SpeedModifier : MonoBehaviour
         }
         if (!isDead)
         {
-            // Before deadTime the factor runs from 1 down to 0, so realAmount starts at amount and
-            // falls rather than ramping up.
-            realAmount = Mathf.Lerp(0f, amount, (deadTime - Time.fixedTime) / duration);
+            // Before deadTime the factor runs from 0 up to 1, so realAmount ramps up to amount and
+            // then falls from there after deadTime.
+            realAmount = Mathf.Lerp(0f, amount, 1f - (deadTime - Time.fixedTime) / duration);
         }
         else
         {
