@@ -276,7 +276,17 @@ public class ResourceManager : MonoBehaviour
 								manualBundleList.AddFirst (entry);
 								entry = null;
 						} else {
-								byte[] bytes = System.IO.File.ReadAllBytes (dataPath + "/" + bundleName.Replace ("/", "_"));
+								byte[] bytes = null;
+								try {
+										bytes = System.IO.File.ReadAllBytes (dataPath + "/" + bundleName.Replace ("/", "_"));
+								} catch (Exception) {
+										bytes = null;
+								}
+								if (bytes == null) {
+										manualBundleLoadingList.Remove (bundleName);
+										callback (null, param);
+										yield break;
+								}
 								AssetBundleCreateRequest acr = AssetBundle.CreateFromMemory (bytes);
 								yield return acr;
 
@@ -319,6 +329,8 @@ public class ResourceManager : MonoBehaviour
 						{
 							manualBundleLoadingList.Remove(bundleName);
 						}
+				} else {
+						callback (null, param);
 				}
 		}
 		
