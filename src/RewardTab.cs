@@ -204,12 +204,11 @@ public class RewardTab : BSResultTab {
 					uiSponsorBonusLabel.text = resultData.deltaInfo.SponsorBonus.ToString("N0");
 				}
 				
-				// When the tag label is missing the else branch still writes to it, so this check
-				// only selects the win text when the label exists.
+				// When the tag label is missing neither branch writes to it.
 				if (resultData.isPlayerWin && uiSponsorBonusTagLabel != null) {
 					uiSponsorBonusTagLabel.text = GameData.Instance.GetGameText("battle_result_sponsor_win", null);
 					uiSponsorBonusTagLabel.color = new Color(170f / 255f, 220f / 255f, 0f);
-				} else {
+				} else if (uiSponsorBonusTagLabel != null) {
 					uiSponsorBonusTagLabel.text = GameData.Instance.GetGameText("battle_result_sponsor_false", null);
 					uiSponsorBonusTagLabel.color = new Color(234f / 255f, 96f / 255f, 96f / 255f);
 				}
