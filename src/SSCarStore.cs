@@ -307,7 +307,8 @@ public class SSCarStore : SubScene
 		
 		// This reads the project folder on disk at run time. Only files named like "decal_N.png"
 		// add an index, and a non-numeric N makes int.Parse throw.
-		string[] fileList = Directory.GetFiles( UnityEngine.Application.dataPath + "/Resource/Image/DecalUI" );
+		string decalDir = UnityEngine.Application.dataPath + "/Resource/Image/DecalUI";
+		string[] fileList = Directory.Exists( decalDir ) ? Directory.GetFiles( decalDir ) : new string[0];
 		
 		foreach( string fileName in fileList )
 		{
