@@ -305,6 +305,8 @@ public class SSEventRace : SubScene
     public static int GetEventRaceScriptFlag(int zoneId, int difficulty)
     {
         RaceZoneInfo zoneInfo = GetEventRaceZoneInfo(zoneId);
+        if(zoneInfo == null)
+            return 0;
         if(difficulty == 1)
             return zoneInfo.ScriptFlag1;
         if(difficulty == 2)
@@ -355,6 +357,8 @@ public class SSEventRace : SubScene
             }
         }
 
+        if(raceZoneInfo == null)
+            return maxClearRaceId;
         zoneID = raceZoneInfo.ZoneId;
 
         foreach(RaceInfo info in raceZoneInfo.RaceList)
@@ -408,6 +412,8 @@ public class SSEventRace : SubScene
         if(S_BattleArea.Types.EnumBattleType.EVENT.Equals(battleType))
         {
             RaceZoneInfo zoneInfo = GetEventRaceZoneInfo(zoneId);
+            if(zoneInfo == null)
+                return false;
             if(zoneInfo.HasExpireTime == false)
                 return false;
             if(zoneInfo.ExpireTime == 0)
@@ -430,6 +436,8 @@ public class SSEventRace : SubScene
         if(S_BattleArea.Types.EnumBattleType.EVENT.Equals(battleType))
         {
             RaceZoneInfo zoneInfo = GetEventRaceZoneInfo(zoneId);
+            if(zoneInfo == null)
+                return false;
             if(zoneInfo.HasExpireTime == false)
                 return true;
             if(zoneInfo.ExpireTime == 0 && zoneInfo.HasExpireTime == true)
