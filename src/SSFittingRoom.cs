@@ -757,7 +757,7 @@ public class SSFittingRoom : SubScene
             string pathString = "Prefabs/Background/GirlsRoomBG/";
             string bgNameString = "GIrlRoom_" + girlID.ToString();
 
-            if (backgroundObject == null || backgroundObject.name.Contains(bgNameString) == false)
+            if (backgroundObject == null || backgroundObject.name != bgNameString)
             {
                 UnityEngine.Object obj = null;
                 yield return ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.ILoadAsync(pathString + bgNameString, delegate(UnityEngine.Object _obj, object param)
@@ -778,6 +778,7 @@ public class SSFittingRoom : SubScene
                     backgroundTexture.enabled = false;
 
                     backgroundObject = Instantiate(obj) as GameObject;
+                    backgroundObject.name = bgNameString;
                     backgroundObject.transform.parent = uiObject.transform;
                     backgroundObject.transform.localPosition = Vector3.zero;
                     backgroundObject.transform.localScale = Vector3.one;
