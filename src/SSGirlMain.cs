@@ -951,9 +951,10 @@ public class SSGirlMain : SubScene
 					bonus = GameData.Instance.GetPassengerBonus(girlID, GameData.Instance.user.UserInfo.Currentcar);
 				}
 				perfViewer.SetData(bonus);
-				// The format "+#;0;" puts a plus sign before positive totals, keeps the minus sign
-				// on negative ones, and shows zero as an empty string.
-				totalPerfLabel.text = CommonFunction.CalculatePerformance(bonus).ToString("+#;0;");
+				// The format "+#;-#;" puts a plus sign before positive totals and keeps the minus
+				// sign on negative ones; the empty zero section falls back to the first, so zero
+				// shows as "+".
+				totalPerfLabel.text = CommonFunction.CalculatePerformance(bonus).ToString("+#;-#;");
 			}
 		}
 		else
