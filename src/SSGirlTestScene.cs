@@ -137,6 +137,7 @@ public class SSGirlTestScene : SubScene
 			transform, 
 			false, false, 
 			(UIGirl _uiGirl) => {
+				if(girl != null && girl != _uiGirl) Destroy(girl.gameObject);
 				girl = _uiGirl;
 				// The callback may hand back null; girl then stays null and the null-guarded
 				// handlers do nothing.
