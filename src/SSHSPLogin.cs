@@ -318,7 +318,7 @@ public class SSHSPLogin : SubScene {
 		UXAudio.OnStartSound ();
 	}
 	/// <summary>
-	/// Only loads the clip and sets volume; nothing here plays it.
+	/// Loads the clip, sets volume and plays it.
 	/// </summary>
 	float PlayDefaultDriftGirls()
 	{
@@ -330,6 +330,7 @@ public class SSHSPLogin : SubScene {
 		if (audioDriftGrils && AudioClips) {
 			audioDriftGrils.clip = AudioClips;
 			audioDriftGrils.volume = VolumeManager.volVoice;			
+			audioDriftGrils.Play ();
 			return AudioClips.length;
 		}
 		return 2.0f;
