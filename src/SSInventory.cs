@@ -140,10 +140,10 @@ public class SSInventory : SubScene, InvenItemCallback, InvenSlotCallback
 					// up. The reply is handled through OnUserdataChange.
 					newPopup.Close(true);
 
-					MsgExpandSlotReq.Builder msg = MsgExpandSlotReq.CreateBuilder();
-					msg.SetSlotType(0);
+					MsgExpandSlotReq.Builder reqMsg = MsgExpandSlotReq.CreateBuilder();
+					reqMsg.SetSlotType(0);
 
-					Session.Instance._.Send(msg.Build());
+					Session.Instance._.Send(reqMsg.Build());
 					// If no reply comes within 10 seconds, the network timeout handler runs.
 					LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f,
 													() => {
