@@ -12,6 +12,7 @@ public class SSJoinIn : SubScene {
 	public UIInput Password1;
 	public UIInput Password2;
 	public UIInput UserName;
+	Coroutine joinInCoroutine;
 
 
 
@@ -68,7 +69,9 @@ public class SSJoinIn : SubScene {
 			Session.Instance.Disconnect();
 		});
 		Session.Instance.StartNetwork();
-		StartCoroutine(JoinInProc(userid, username, pass1, pass2));
+		if (joinInCoroutine != null)
+			StopCoroutine(joinInCoroutine);
+		joinInCoroutine = StartCoroutine(JoinInProc(userid, username, pass1, pass2));
 	}
 
 	/// <summary>

@@ -16,6 +16,7 @@ public class SSMemberLogin : SubScene {
 	public UILabel stableInfoLabel;
 
 	public AudioSource audio;
+	Coroutine authCoroutine;
 
 	void Awake()
 	{
@@ -106,6 +107,8 @@ public class SSMemberLogin : SubScene {
 			});
 
 		Session.Instance.StartNetwork();
-		StartCoroutine(AuthProc());
+		if (authCoroutine != null)
+			StopCoroutine(authCoroutine);
+		authCoroutine = StartCoroutine(AuthProc());
 	}
 }
