@@ -296,8 +296,11 @@ public class SSMatching : SubScene
 		// label while searching again.
 		CancelInvoke("CountDown");
 		countDownLabel.text = string.Empty;
+		bReceiveBattleMatchResult = false;
 
-		StartCoroutine(BonusBarAnimation((float)duration));
+		// The bar of an earlier search would check the flag of this one, so it is stopped.
+		StopCoroutine("BonusBarAnimation");
+		StartCoroutine("BonusBarAnimation", (float)duration);
 
 		bonusLabel.text = "-";
 		pointWinLabel.text = "-";
