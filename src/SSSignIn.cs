@@ -8,6 +8,8 @@ public class SSSignIn : SubScene {
 	public UIInput UserId;
 	public UIInput Password;
 
+	private int signInSeq;
+
 	public override IEnumerator InitSubScene()
 	{
 		SignInBtnLabel.text = GameData.Instance.GetGameText("entry_button_title_04", "Login");
@@ -16,6 +18,7 @@ public class SSSignIn : SubScene {
 
 	IEnumerator SignInProc(string accountid, string pass)
 	{
+		int seq = signInSeq;
 		GameData.Instance.DeleteAllNewMarkInfo();
 
 		// OnClickSignIn has already started the network, so this start only happens if the session
@@ -25,7 +28,11 @@ public class SSSignIn : SubScene {
 		}
 
 		while(Session.Instance.curState!=Session.SN_State.AuthProcessing)
+		{
+			if (seq != signInSeq)
+				yield break;
 			yield return null;
+		}
 
 		string clientId = Session.Instance.GetClientId();
 		Session.Instance._pre.Send(MsgSignInReq.CreateBuilder()
@@ -48,10 +55,12 @@ public class SSSignIn : SubScene {
 		}
 
 		LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10.0f, delegate (){
+				signInSeq++;
 				Session.Instance.Disconnect();
 			});
 
 		Session.Instance.StartNetwork();
+		signInSeq++;
 		StartCoroutine(SignInProc(userid, pass));
 	}
 
