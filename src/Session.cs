@@ -509,9 +509,12 @@ public class Session : MonoBehaviour
                 curState = SN_State.DownloadedPatch;
 
             while (curState == SN_State.DownloadingPatch) yield return null;
-            if (IsClosed(curState))
+            // 패치 중 끊기면 완료 콜백이 DownloadedPatch로 덮어써도 pbConn은 null로 남는다
+            if (IsClosed(curState) || pbConn == null)
             {
-                while (curState != SN_State.DownloadedPatch)
+                // 월드컵이 탭을 기다리는 동안은 그 탭이 DownloadedPatch를 설정할 때까지 기다린다
+                SSCheckUpdate checkUpdate = EntrySceneUIManager.GetInstance() != null ? EntrySceneUIManager.GetInstance().CurrentScene as SSCheckUpdate : null;
+                while (curState != SN_State.DownloadedPatch && checkUpdate != null && checkUpdate.heroineWorldcup != null && checkUpdate.heroineWorldcup.gameObject.activeSelf)
                     yield return null;
                 goto cleanup;
             }
