@@ -243,6 +243,16 @@ public class Skidmark
                     // From 242 vertices on, only the newest 242 go into the mesh, with the fixed
                     // index and color caches. Every vertex is white there, so the fade colors no
                     // longer show.
+                    if (b == false)
+                    {
+                        uvs.AddFirst(new Vector2(1, 0));
+                        uvs.AddFirst(new Vector2(0, 0));
+                    }
+                    else
+                    {
+                        uvs.AddFirst(new Vector2(0, 1));
+                        uvs.AddFirst(new Vector2(1, 1));
+                    }
                     int num4 = fragMaxVerts;
                     int num5 = 0;
                     LinkedListNode<Vector3> first = this.verts.First;
