@@ -73,11 +73,12 @@ public class SkidmarkEmitter : MonoBehaviour
 
     IEnumerator IEndTrail()
     {
-        if (trails.Last != null && trails.Last.Value != null)
-            trails.Last.Value.PrepareFinish();
+        Skidmark trail = trails.Last != null ? trails.Last.Value : null;
+        if (trail != null)
+            trail.PrepareFinish();
         // Keeps sampling fading pairs for 0.4 seconds before the trail stops growing.
         yield return new WaitForSeconds(0.4f);
-        if (trails.Last != null && trails.Last.Value != null)
-            trails.Last.Value.Finish();
+        if (trail != null)
+            trail.Finish();
     }
 }
