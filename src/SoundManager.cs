@@ -81,7 +81,7 @@ public class SoundManager : MonoBehaviour
 	private static int cBattleLosing = 6;
 	private static int cBattleNitro = 7;
 	private static int cBattleWinning = 9;
-	private static int cConsolationPeevish = 23;
+	private static int cConsolationPeevish = 24;
 	
 	public static int playedIndex_BattleDriftA = 0;
 	public static int playedIndex_BattleDriftB = 0;
