@@ -461,9 +461,9 @@ public class StoreCell : MonoBehaviour {
 				col2Name = desc[indexCount++];
 			}
 			
-			// Stops while indexCount + 2 < Length, so a final pair right at the end is left out: 5
-			// parts give one pair, not two.
-			for(; indexCount + 2 < desc.Length; indexCount += 2) {
+			// Reads pairs while indexCount + 1 < Length, so a final pair right at the end is kept: 5
+			// parts give one pair.
+			for(; indexCount + 1 < desc.Length; indexCount += 2) {
 				itemNameList.Add(desc[indexCount]);
 				itemValueList.Add(desc[indexCount + 1]);
 			}
