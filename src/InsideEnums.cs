@@ -1,6 +1,7 @@
 /// <summary>
 /// Numbers the girl and store screens share: a girl's passenger attribute type, the mood that
-/// counts as good, the highest passenger bonus level, and the store tabs of cash and coin items.
+/// counts as good, the highest passenger bonus level, and the item types of the store's coin packs
+/// (the credit item, which GameData.GetStoreMapCashCount also reads) and cash packs (also the cash tab).
 /// </summary>
 public static class InsideEnums
 {
@@ -22,7 +23,7 @@ public static class InsideEnums
 
 	public enum ITEM_CATEGORY
 	{
-		COIN = 5,
+		COIN = 61001,
 		CASH = 6,
 	}
 }

@@ -210,9 +210,9 @@ public class StorePopup : Popup
 			}
 		}
 		scrollView.ResetPosition();
-		if (storeType == StoreType.CASH)
+		if (storeType == StoreType.GOLD)
 		{
-			// Scrolls past the cash entries so the CASH tab opens on its own items. Example: 3
+			// Scrolls past the cash entries so the GOLD tab opens on its own items. Example: 3
 			// cash entries scroll by -1020.
 			scrollView.MoveRelative(new Vector3((float)(-(GameData.Instance.GetStoreMapCashCount() * 340)), 0f, 0f));
 		}
