@@ -469,14 +469,15 @@ public class AchievementCell : MonoBehaviour
 	
 	/// <summary>
 	/// Static so listeners are added and Init called once per app run and shared by every cell;
-	/// those listeners capture the first cell that ran them, so a later post success reports that
-	/// cell's achievement.
+	/// those listeners act on twitterCell, the cell that last started a share.
 	/// </summary>
 	static bool bTwitterInit = false;
 	static bool bTwitterAuthenticate = false;
 	static System.Action twitterCompleteAction;
+	static AchievementCell twitterCell;
 	private IEnumerator IOnClickShareTwitter()
 	{
+		twitterCell = this;
 		if (!bTwitterInit)
 		{
 		
@@ -496,17 +497,17 @@ public class AchievementCell : MonoBehaviour
 				// twitter連携できませんでした
 				PopupManager.GetInstance().AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE.ICON, null, GameData.Instance.GetGameText("twitter_feed_failed"), GameData.Instance.GetGameText("popup_common_ok"), null, Vector3.zero);
 				bTwitterAuthenticate = false;
-				StopCoroutine("IOnClickShareTwitter");
+				twitterCell.StopCoroutine("IOnClickShareTwitter");
 			});
 		
 			SPTwitter.instance.addEventListener("post_succeeded", delegate() {
-				if (achState != null && achState.State == (int)E_MemoryState.DisplayShareButton)
+				if (twitterCell.achState != null && twitterCell.achState.State == (int)E_MemoryState.DisplayShareButton)
 				{
 					// sucess_dialog表示
 					PopupManager.GetInstance().AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE.ICON, null, GameData.Instance.GetGameText("twitter_feed_succeeded"), GameData.Instance.GetGameText("popup_common_ok"), null, Vector3.zero);
 					//サーバに報酬をもらった通知を行う
 					Session.Instance._.Send(MsgGetMemoryRewardReq.CreateBuilder()
-				   	     	.SetMyMemorySet(MyMemorySet.CreateBuilder().AddMemory(MyMemoryState.CreateBuilder().SetId(achState.Id).Build()).Build())
+				   	     	.SetMyMemorySet(MyMemorySet.CreateBuilder().AddMemory(MyMemoryState.CreateBuilder().SetId(twitterCell.achState.Id).Build()).Build())
 					        .SetNtype((int)E_ShareType.TWITTER)
 				            .Build());
 					LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10.0f, delegate() {

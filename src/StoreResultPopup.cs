@@ -281,8 +281,8 @@ public class StoreResultPopup : Popup
     {
         if (sAch != null && achState != null)
         {
-            StopCoroutine(IOnClickShareFB());
-            StartCoroutine(IOnClickShareFB());
+            StopCoroutine("IOnClickShareFB");
+            StartCoroutine("IOnClickShareFB");
         }
     }
 
@@ -290,8 +290,8 @@ public class StoreResultPopup : Popup
     {
         if (sAch != null && achState != null)
         {
-            StopCoroutine(IOnClickShareTW());
-            StartCoroutine(IOnClickShareTW());
+            StopCoroutine("IOnClickShareTW");
+            StartCoroutine("IOnClickShareTW");
         }
     }
 
@@ -333,7 +333,7 @@ public class StoreResultPopup : Popup
                                                                     , null	/*아이콘 타이틀*/
                                                                     , GameData.Instance.GetGameText("facebook_feed_failed")
                                                                     , GameData.Instance.GetGameText("popup_common_ok"));
-                        StopCoroutine("IOnClickShareFacebook");
+                        StopCoroutine("IOnClickShareFB");
                     }
                 });
 
@@ -396,6 +396,7 @@ public class StoreResultPopup : Popup
     {
         if(sAch != null && achState != null)
         {
+            twitterPopup = this;
             if (bTwitterInit == false)
             {
                 SPTwitter.instance.addEventListener("twitter_inited", delegate()
@@ -419,21 +420,21 @@ public class StoreResultPopup : Popup
                                                                 , GameData.Instance.GetGameText("twitter_feed_failed")
                                                                 , GameData.Instance.GetGameText("popup_common_ok"));
                     bTwitterAuthenticate = false;
-                    StopCoroutine("IOnClickShareTwitter");
+                    twitterPopup.StopCoroutine("IOnClickShareTW");
                 });
 
                 SPTwitter.instance.addEventListener("post_succeeded", delegate()
                 {
                     // Same rule as the Facebook path: reward only while CONFIRMED, tagged as
                     // TWITTER.
-                    if (achState != null && achState.State == AssetFramework.MemoryStateType.MEMORY_STATE_CONFIRMED)
+                    if (twitterPopup.achState != null && twitterPopup.achState.State == AssetFramework.MemoryStateType.MEMORY_STATE_CONFIRMED)
                     {
                         PopupManager.GetInstance().AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE.ICON
                                                                     , null	/*아이콘 타이틀*/
                                                                     , GameData.Instance.GetGameText("twitter_feed_succeeded")
                                                                     , GameData.Instance.GetGameText("popup_common_ok"));
 
-                        Session.Instance._.Send(MsgGetMemoryRewardReq.CreateBuilder().SetMyMemorySet(MyMemorySet.CreateBuilder().AddMemory(MyMemoryState.CreateBuilder().SetId(achState.Id).Build()).Build()).SetNtype((int)GameData.GameMessageType.TWITTER).Build());
+                        Session.Instance._.Send(MsgGetMemoryRewardReq.CreateBuilder().SetMyMemorySet(MyMemorySet.CreateBuilder().AddMemory(MyMemoryState.CreateBuilder().SetId(twitterPopup.achState.Id).Build()).Build()).SetNtype((int)GameData.GameMessageType.TWITTER).Build());
 
                         LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10.0f, () => { GameData.Instance.NetworkTimeout(); });
                     }
@@ -473,7 +474,7 @@ public class StoreResultPopup : Popup
                                         , 5.0f
                                         , delegate()
                                         {
-                                            StopCoroutine("IOnClickShareTwitter");
+                                            StopCoroutine("IOnClickShareTW");
                                             PopupManager.GetInstance().AddOneButtonBasisPopup(OneButtonCommonPopup.TITLE_TYPE.ICON
                                                                                             , null	/*아이콘 타이틀*/
                                                                                             , GameData.Instance.GetGameText("twitter_feed_failed")
@@ -532,4 +533,5 @@ public class StoreResultPopup : Popup
     /// </summary>
     static bool bTwitterInit = false;
     static bool bTwitterAuthenticate = false;
+    static StoreResultPopup twitterPopup = null;
 }
