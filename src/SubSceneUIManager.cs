@@ -222,9 +222,11 @@ public abstract class SubSceneUIManager : MonoBehaviour
 			{
 				twAlpha.enabled = false;
 			}
+			fadeTexture.gameObject.SetActive(false);
 		}
 
 		StopAllCoroutines();
+		isDuringChange = false;
 	}
 
 	protected IEnumerator StartScene(SubScene sceneToStart, SCENE_TRANSITION_TYPE transitionType)
