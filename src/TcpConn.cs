@@ -109,6 +109,7 @@ public class TcpConn
 	
 	public virtual void OnConnected(TcpClient cli) {
 		lock(_lock) {
+			lastRecvTime = Time.time;
 			if(onConnected != null) {
 				onConnected(cli);
 			}
@@ -141,7 +142,14 @@ public class TcpConn
 	{
 		lock(_lock) {
 	        //第三步：域名解析完毕后的操作：
-	        IPHostEntry he = Dns.EndGetHostEntry(ar);//获取解析后的IP列表，里边包含多个IP,还有该域名的其它信息
+	        IPHostEntry he;
+	        try {
+	            he = Dns.EndGetHostEntry(ar);//获取解析后的IP列表，里边包含多个IP,还有该域名的其它信息
+	        } catch(Exception) {
+	            ++nConnectFail;
+	            bConnecting = false;
+	            return;
+	        }
 	        ConnCtx ctx = ar.AsyncState as ConnCtx;
 	        //第四步：这里取IP列表中的第一个IP来进行测试(一般第一个IP都是有效的)：
 	        if (he.AddressList.Length == 0) {
@@ -220,17 +228,17 @@ public class TcpConn
 				tcpCli = null;
 			}
 			
+			if(tcpCli != null && tcpCli.Connected && Time.time - lastRecvTime > 600) {
+				// 10分钟都没数据 可能已断线
+				++nDisconnected;
+				return;
+			}
 			if(nRecv > 0) {
 				lastRecvTime = Time.time;
 				offset = OnRecv(rbuff, offset, nRecv);
 				nRecv = 0;
 				if(rbuff.Length - offset == 0) {
 					// 缓冲区溢出 应该断线
-					++nDisconnected;
-					return;
-				}
-				if(Time.time - lastRecvTime > 600) {
-					// 10分钟都没数据 可能已断线
 					++nDisconnected;
 					return;
 				}
