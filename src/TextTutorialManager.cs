@@ -92,6 +92,8 @@ public class TextTutorialManager : MonoBehaviour {
 	private GameObject touchObject;
 	
 	private System.Action onCompleteTutorialScript;
+	private bool isCheckingScript = false;
+	private bool checkingFocusedGirlNull = false;
 	
 	private static TextTutorialManager _instance = null;
 	
@@ -213,7 +215,7 @@ public class TextTutorialManager : MonoBehaviour {
 	
 	public void PlayTutorial(float time = 1f) {
 		// Stops an earlier run so two step sequences cannot overlap.
-		StopAllCoroutines();
+		StopTutorialCoroutines();
 		StartCoroutine(PlayTutorialCoroutine(time));
 	}
 	public IEnumerator PlayTutorialCoroutine(float time) {	
@@ -246,7 +248,7 @@ public class TextTutorialManager : MonoBehaviour {
 	
 	public void ReleaseTutorial() {
 		// Stops pending focus starts before their objects are destroyed.
-		StopAllCoroutines();
+		StopTutorialCoroutines();
 		SetActivMainBar(false);
 		ReleaseButton();
 		
@@ -320,15 +322,27 @@ public class TextTutorialManager : MonoBehaviour {
 	/// </summary>
 	private IEnumerator CheckProcessing(bool needToSetFocusedGirlNull = false)
 	{
+		isCheckingScript = true;
+		checkingFocusedGirlNull = needToSetFocusedGirlNull;
 		while(ScriptManager.Instance.IsProcessing)
 		{
 			yield return null;
 		}
+		isCheckingScript = false;
 		ScriptManager.Instance.SetSwallowTouch(false);
 		if (needToSetFocusedGirlNull)
 		{
 			ScriptManager.Instance.SetFocusedGirl(null);
 		}
 		onCompleteTutorialScript();
+	}
+
+	private void StopTutorialCoroutines()
+	{
+		StopAllCoroutines();
+		if (isCheckingScript)
+		{
+			StartCoroutine(CheckProcessing(checkingFocusedGirlNull));
+		}
 	}
 }
