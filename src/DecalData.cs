@@ -5,7 +5,7 @@ public class DecalData {
 	public string textureName;
 	public Vector3 position;
 	/// <summary>
-	/// TextureMaker copies x, y and z straight into a quaternion's x, y and z.
+	/// Euler angles in degrees; TextureMaker turns them into the decal's rotation.
 	/// </summary>
 	public Vector3 rotation;
 	public Vector3 scale;

@@ -69,7 +69,7 @@ public class TextureMaker : MonoBehaviour {
 		GameObject decalObject = null;
 		decalObject = Instantiate(prefab) as GameObject;
 		decalObject.transform.localPosition = decal.position;
-		decalObject.transform.localRotation = new Quaternion(decal.rotation.x, decal.rotation.y, decal.rotation.z, 0.0f);
+		decalObject.transform.localRotation = Quaternion.Euler(decal.rotation.x, decal.rotation.y, decal.rotation.z);
 		decalObject.transform.localScale = decal.scale;
 		// The pose is set while the object is still at root, so it acts as world values, and
 		// parenting afterwards keeps that world pose.
@@ -99,7 +99,7 @@ public class TextureMaker : MonoBehaviour {
 
 		decalList[index] = decal;
 		decalObjectList[index].transform.localPosition = decal.position;
-		decalObjectList[index].transform.localRotation = new Quaternion(decal.rotation.x, decal.rotation.y, decal.rotation.z, 0.0f);
+		decalObjectList[index].transform.localRotation = Quaternion.Euler(decal.rotation.x, decal.rotation.y, decal.rotation.z);
 		decalObjectList[index].transform.localScale = decal.scale;
 		if (decal.textureName != null && !decal.textureName.Equals(string.Empty))
 		{
