@@ -206,8 +206,15 @@ namespace Toast.LogNCrash.Implementation
 			// Device info is filled once per process, on the first report, not in Init.
 			if ( isPlugin_Init == false ) 
 			{
-				FillDeviceInfo ();
 				isPlugin_Init = true;
+				try
+				{
+					FillDeviceInfo ();
+				}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.Log ("LogNCrash device info unavailable: " + e.Message);
+				}
 			}
 			string networkType = "Unknown";
 			// Offline, the message is queued and nothing is sent.
@@ -271,8 +278,8 @@ namespace Toast.LogNCrash.Implementation
 				Dictionary<string, string> header = new Dictionary<string, string>();
 				header.Add ("Content-Type", "application/json");
 				
-				string http=LogNCrashSettings.GetterUri.Substring(0, 7);
-				if ( http != "http://")
+				string http;
+				if ( !LogNCrashSettings.GetterUri.StartsWith("http://", StringComparison.Ordinal) && !LogNCrashSettings.GetterUri.StartsWith("https://", StringComparison.Ordinal))
 				{
 					http="http://";
 				}else
