@@ -120,6 +120,7 @@ public class TrackData : ScriptableObject
         length = prev.length;
         maxStraightLineLength = prev.maxStraightLineLength;
         looped = prev.looped;
+        closedTrack = prev.closedTrack;
 
         generateCurveMesh = prev.generateCurveMesh;
         roadWidth = prev.roadWidth;
@@ -187,6 +188,9 @@ public class TrackData : ScriptableObject
             segment.Tangent0.Position = ScalePosition(segment.Tangent0.Position, scaleRate);
             segment.Tangent1.Position = ScalePosition(segment.Tangent1.Position, scaleRate);
         }
+
+        length = ScaleLength(length, scaleRate);
+        endDistance = ScaleLength(endDistance, scaleRate);
 
         // drift regions
         for (int i = 0; i < driftRegions.Count; i++)
@@ -268,6 +272,8 @@ public class TrackData : ScriptableObject
             DRIFT_TYPE driftType = TrackAnalyzer.CalculateDriftType(this, start, end);  // 회전 방향으로 드리프트 타입을 결정
             driftRegions.Add(new DriftArea { Start = start, End = end, Type = driftType });
         }
+        // Run again so the longest straight is taken from the new drift regions.
+        UpdateInternalData();
     }
 
     public float[] GetTrackArguments()
@@ -599,7 +605,7 @@ public class TrackData : ScriptableObject
         }
 
         Vector2 center = (min + max) * 0.5f;
-        Vector2 size = (max - min) * 0.5f;
+        Vector2 size = (max - min);
 
         CanvasBounds = new Bounds(new Vector3(center.x, 0.0f, center.y), new Vector3(size.x, 1.0f, size.y));
         WorldBounds = new Bounds(CanvasToWorld(center), new Vector3(size.x, 1.0f, size.y));
@@ -639,7 +645,7 @@ public class TrackData : ScriptableObject
         }
 
         BezierSegment segment = segments[(i == 0) ? 0 : (i - 1)];
-        float n = (distance - prevLength) / (curLength - prevLength);
+        float n = (curLength > prevLength) ? (distance - prevLength) / (curLength - prevLength) : 0.0f;
 
         return segment.InterpolateSecondDerivate(n);
     }
@@ -665,7 +671,7 @@ public class TrackData : ScriptableObject
 
         // 목표 거리를 세그먼트내 비율로 주고 방향을 구함
         BezierSegment segment = segments[(i == 0) ? 0 : (i - 1)];
-        float n = (distance - prevLength) / (curLength - prevLength);
+        float n = (curLength > prevLength) ? (distance - prevLength) / (curLength - prevLength) : 0.0f;
 
         return segment.InterpolateTangent(n);
     }
