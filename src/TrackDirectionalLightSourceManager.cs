@@ -42,9 +42,9 @@ public class TrackDirectionalLightSourceManager : MonoBehaviour, TrackLightRegio
             return src1.Distance.CompareTo(src2.Distance);
         });
 
-        // Initialize clears the region list to null, so RegisterLightRegion and IsLightRegion need
-        // it built again first.
-        this.lightRegions = null;
+        // Initialize starts the region list afresh, so RegisterLightRegion and IsLightRegion work
+        // on an empty list.
+        this.lightRegions = new List<TrackDirectionalLightSource.CircleLightRegion>();
     }
 
     public void RegisterLightRegion(GameObject GO) {
