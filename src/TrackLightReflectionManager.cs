@@ -14,7 +14,7 @@ public class TrackLightReflectionManager : MonoBehaviour {
 
     public Camera mainCamera;
     /// <summary>
-    /// At most 256 sources can be visible in one frame; more overflow this array.
+    /// Starts with room for 256 visible sources and grows when more are visible in one frame.
     /// </summary>
     private int[] visibleSourceIndices = new int[256];
 
@@ -126,6 +126,9 @@ public class TrackLightReflectionManager : MonoBehaviour {
                 continue;
             }
 
+            if (visibleSources == visibleSourceIndices.Length) {
+                System.Array.Resize(ref visibleSourceIndices, visibleSourceIndices.Length * 2);
+            }
             visibleSourceIndices[visibleSources++] = i;
         }
 
