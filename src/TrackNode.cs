@@ -37,6 +37,9 @@ public class TrackNode : MonoBehaviour
 		}
 
 		renderers = temp.ToArray();
+
+		foreach (var r in renderers)
+			r.enabled = isEnabled;
 	}
 
 	void BuildImplementation()
@@ -60,8 +63,8 @@ public class TrackNode : MonoBehaviour
 
 	public void SetEnabled(bool enabled)
 	{
-		// Repeating the current state is skipped; the flag still updates before Build runs, so the
-		// first call only takes effect once renderers exist.
+		// Repeating the current state is skipped; the flag still updates before Build runs, and
+		// Build applies it once renderers exist.
 		if (enabled == isEnabled)
 			return;
 
