@@ -34,11 +34,11 @@ public class TutorialPositionRecordData
 		realSpeed = (float)car.realSpeed;
 		currentWaypointIndex = car.CurrentWaypointIndex;
 
-		// These arrays are stored by reference, so later changes to the car's arrays also show up
+		// These arrays are copied, so later changes to the car's arrays do not show up
 		// in this record.
-		driftInfoSetted = car.driftInfoSetted;
-		driftActionEntered = car.driftActionEntered;
-		driftDecelelationCheck = car.driftDecelelationCheck;
+		driftInfoSetted = (bool[])car.driftInfoSetted?.Clone();
+		driftActionEntered = (bool[])car.driftActionEntered?.Clone();
+		driftDecelelationCheck = (bool[])car.driftDecelelationCheck?.Clone();
         currentDriftActionTriggerIndex = (int)car.currentDriftActionTriggerIndex;
 		accumPassedWaypointDistance = car.accumPassedWaypointDistance;
 
@@ -72,9 +72,9 @@ public class TutorialPositionRecordData
         myCar.accumPassedWaypointDistance = accumPassedWaypointDistance;
 
 		if (!bDrift) {
-			myCar.driftInfoSetted = driftInfoSetted;
-			myCar.driftActionEntered = driftActionEntered;
-			myCar.driftDecelelationCheck = driftDecelelationCheck;
+			myCar.driftInfoSetted = (bool[])driftInfoSetted?.Clone();
+			myCar.driftActionEntered = (bool[])driftActionEntered?.Clone();
+			myCar.driftDecelelationCheck = (bool[])driftDecelelationCheck?.Clone();
 			myCar.realPassedRoadDistance = realPassedDistance;
 		}
 
