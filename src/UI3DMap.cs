@@ -44,14 +44,14 @@ public class UI3DMap : MonoBehaviour
             {
                 if (focusIndex > 0)
                 {
-                    mapPlane[focusIndex - 1].SetActive(true);
+                    mapPlane[focusIndex - 1].SetActive(false);
                 }
 
-                mapPlane[focusIndex].SetActive(true);
+                mapPlane[focusIndex].SetActive(false);
 
                 if (focusIndex < mapPlane.Length - 1)
                 {
-                    mapPlane[focusIndex + 1].SetActive(true);
+                    mapPlane[focusIndex + 1].SetActive(false);
                 }
 
                 focusIndex = focusIndex_A;
