@@ -924,10 +924,9 @@ public class UIGirl : MonoBehaviour
             }
             else if (familiarityLevel == (int)S_TouchActionSet.Types.GradeID.G3)
             {
-                // Both G3 and G4 size the pool with TouchFLCount but pick from the FH list, so the
-                // two lists need at least matching lengths. An empty pool makes Range(0, 0) return
-                // 0.
-                int sum = basicSGirlInfo.GirlTouchAction.SurpriseCount + basicSGirlInfo.GirlTouchAction.TouchFLCount;
+                // Both G3 and G4 size the pool with TouchFHCount and pick from the FH list. An
+                // empty pool makes Range(0, 0) return 0.
+                int sum = basicSGirlInfo.GirlTouchAction.SurpriseCount + basicSGirlInfo.GirlTouchAction.TouchFHCount;
                 int randomIndex = UnityEngine.Random.Range(0, sum);
                 if (randomIndex < basicSGirlInfo.GirlTouchAction.SurpriseCount)
                 {
@@ -940,7 +939,7 @@ public class UIGirl : MonoBehaviour
             }
             else if (familiarityLevel == (int)S_TouchActionSet.Types.GradeID.G4)
             {
-                int sum = basicSGirlInfo.GirlTouchAction.SurpriseCount + basicSGirlInfo.GirlTouchAction.TouchFLCount;
+                int sum = basicSGirlInfo.GirlTouchAction.SurpriseCount + basicSGirlInfo.GirlTouchAction.TouchFHCount;
                 int randomIndex = UnityEngine.Random.Range(0, sum);
                 if (randomIndex < basicSGirlInfo.GirlTouchAction.SurpriseCount)
                 {

@@ -15,6 +15,7 @@ public sealed class GirlTouchAction : PBMessage<GirlTouchAction, GirlTouchAction
 	public int SurpriseCount => SurpriseList.Count;
 	public S_TouchAction GetSurprise(int i) => SurpriseList[i];
 	[PBField(5)] public IList<S_TouchAction> TouchFHList => Get<IList<S_TouchAction>>();
+	public int TouchFHCount => TouchFHList.Count;
 	public S_TouchAction GetTouchFH(int i) => TouchFHList[i];
 
 	public sealed class Builder : PBBuilder<GirlTouchAction, Builder>
