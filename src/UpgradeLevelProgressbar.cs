@@ -38,11 +38,11 @@ public class UpgradeLevelProgressbar : MonoBehaviour
     { return accumExpTable[level]; }
     int GetLevel(int exp)
     {
-		// Experience at or beyond the last threshold falls back to 1, not to the maximum level.
+		// Experience at or beyond the last threshold is reported as the maximum level.
 		int maxUpgradeLevel = (int)GameData.Instance.GetVConst("maxUpgradeLevel", 0, 0.0);
         for(int i = 1; i <= maxUpgradeLevel; ++i)
         { if( exp < accumExpTable[i] ) return i; }
-        return 1;
+        return maxUpgradeLevel;
     }
 
 	public void InitCarInfo()
