@@ -95,7 +95,13 @@ public class WWWWrapper : IDisposable
 		{
 			if(null != www)
 			{
-				return www.bytes.Length;
+				string len;
+				long total;
+				if(null != www.responseHeaders && www.responseHeaders.TryGetValue("CONTENT-LENGTH", out len) && long.TryParse(len, out total))
+				{
+					return total;
+				}
+				return www.isDone ? www.bytes.Length : 0;
 			}
 			else if(null != wget)
 			{

@@ -25,6 +25,8 @@ namespace UnityEngine
 		public Texture2D texture { get { var t = new Texture2D(2, 2); if (isDone && m_bytes != null) t.LoadImage(m_bytes); return t; } }
 		public Texture2D textureNonReadable { get { return texture; } }
 		public AssetBundle assetBundle { get { return isDone && m_bytes != null ? AssetBundle.Open(m_bytes, m_url) : null; } }
+		// The response's headers once they have come, names in capitals as Unity gives them
+		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
@@ -63,6 +65,10 @@ namespace UnityEngine
 				using (var response = await s_http.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
 				{
 					m_length = response.Content.Headers.ContentLength ?? -1;
+					var received = new Dictionary<string, string>();
+					foreach (var h in System.Linq.Enumerable.Concat(response.Headers, response.Content.Headers))
+						received[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					responseHeaders = received;
 					var data = new MemoryStream();
 					using (Stream body = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
 					{
