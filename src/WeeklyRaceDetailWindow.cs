@@ -523,8 +523,11 @@ public class WeeklyRaceDetailWindow : MonoBehaviour
 
 
             CarInfo cinfo = GameData.Instance.GetCarInfo(carID);
-            // Needs a valid carID, since GetCarInfo's result is dereferenced without a null check.
-            CarAttributes bonus = GameData.Instance.GetCarTotalAttribute(cinfo.Carid, (int)info.Girlid, false, false, true, true, false);
+            // The attribute lookup is skipped when no car info is found for carID.
+            if(cinfo != null)
+            {
+                CarAttributes bonus = GameData.Instance.GetCarTotalAttribute(cinfo.Carid, (int)info.Girlid, false, false, true, true, false);
+            }
 
             girlGradeLabel.text = info.Rarity.ToString();
 
