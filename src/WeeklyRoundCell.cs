@@ -41,7 +41,7 @@ public class WeeklyRoundCell : MonoBehaviour
 
     public void SetRoundData(WRace wRace, int roundID)
 	{
-        wRaceType = wRace.WRaceId;
+        wRaceType = wRace != null ? wRace.WRaceId : wRaceType;
         wRaceRoundID = roundID;
 
         int newWRaceType = -1;
