@@ -252,6 +252,7 @@ public class WeeklyRoundInfo : MonoBehaviour
         }
 
         roundInfoTable.Clear();
+        this.focusingList = new List<WeeklyRoundCell>();
 
         foreach (GameObject mapBg in mapBgList)
         {
@@ -333,15 +334,15 @@ public class WeeklyRoundInfo : MonoBehaviour
     {
         int numMap = 3;
 
-        // If loading yields fewer than 3 backgrounds, the indexing below goes out of range.
+        // Loading may yield fewer than 3 backgrounds, so only the loaded ones are used below.
         if (mapBgList.Count < numMap)
         {
             yield return GameData.Instance.StartCoroutine(ILoadBG());
         }
 
-        int theme = Random.Range(0, numMap);
+        int theme = Random.Range(0, Mathf.Min(numMap, mapBgList.Count));
 
-        for (int i = 0; i < numMap; i++)
+        for (int i = 0; i < mapBgList.Count; i++)
         {
             mapBgList[i].SetActive(i == theme ? true : false);
         }
