@@ -27,6 +27,16 @@ public class RaceTests : IClassFixture<ServerFixture>
 		"frames 265", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",
 	};
 
+	/// <summary>
+	/// The good race's taps with the drift pressed 5 frames late (2.4 m past the bend's start) and
+	/// released 7 frames late (4.9 m past its end).
+	/// </summary>
+	internal static readonly string[] Late = {
+		"frames 40", "call HUD.OnButtonEvent PressStart", "frames 74", "call HUD.OnButtonEvent ReleaseStart",
+		"frames 624", "call BoosterButton.OnPress true", "frames 14", "call BattleManager.OnDriftButton true false",
+		"frames 267", "call BattleManager.OnDriftButton false false", "frames 2", "call BoosterButton.OnPress true",
+	};
+
 	public RaceTests(ServerFixture fixture)
 	{
 		this.fixture = fixture;
@@ -41,16 +51,17 @@ public class RaceTests : IClassFixture<ServerFixture>
 		player.Do(PastTheCamera);
 	}
 
-	private string Race(string id, bool well)
+	/// <summary>Race 1-5 run with the taps (none: idle), its result's TOTAL tab and what follows it.</summary>
+	private string Race(string id, string[] taps)
 	{
 		using (PlayerRun player = fixture.SignIn(id)) {
 			ToTheStart(player);
 			Assert.Contains("countLabel: 3", player.Do("frames 10"));
-			if (well)
-				player.Do(Well);
+			if (taps != null)
+				player.Do(taps);
 			player.Until("sub-scene BS_RESULT", "resultTab/playerNameLabel");
 			string result = player.Do("call ResultTab.ClickTab TOTAL", "frames 5");
-			if (well) {
+			if (taps != null) {
 				// The bonus, the girl won, back to the map: the level reached, the credit paid
 				player.Do("call BS_RESULT.OnClickGetBonus", "frames 50", "call StoreResultPopup.OnClickCancel");
 				result += player.Until("sub-scene BS_UNLOCKGIRL", "nameLabel: Eun");
@@ -67,8 +78,8 @@ public class RaceTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void RacedWellTheRaceIsWonRacedIdleItIsLost()
 	{
-		Task<string> well = Task.Run(() => Race("ace", true));
-		string idle = Race("idler", false);
+		Task<string> well = Task.Run(() => Race("ace", Well)), late = Task.Run(() => Race("laggard", Late));
+		string idle = Race("idler", null);
 		string won = well.Result;
 
 		// The records: two great drifts against two missed ones, the faster time winning
@@ -76,6 +87,9 @@ public class RaceTests : IClassFixture<ServerFixture>
 		Assert.Contains("MissLabel: 0", won);
 		Assert.Contains("MissLabel: 2", idle);
 		Assert.Contains("GreatLabel: 0", idle);
+		// Drifts off the point: within 4.25 m good, within 6 m bad
+		Assert.Contains("GoodLabel: 1", late.Result);
+		Assert.Contains("BadLabel: 1", late.Result);
 		// The rewards: the race's credit and win points, none for a loss
 		Assert.Contains("tabs[0]/RewardObject/CoinLabel: 400", won);
 		Assert.Contains("ExpLabel: +100", won);
