@@ -129,4 +129,21 @@ public class WeeklyRaceTests : IClassFixture<ServerFixture>
 			Assert.Equal(0, fixture.World.Accounts["ticketless"].Rest.MyWRaceRec.MyRankCount);
 		}
 	}
+
+	[Fact]
+	public void TheGarageOpenedToChangeTheCarPicksOnlyACar()
+	{
+		using (PlayerRun player = Open("picker")) {
+			ToTheSetting(player);
+			player.Do("call WeeklyRaceDetailWindow.OnClickChangeCar");
+			player.Until("sub-scene MYGARAGE", "cellRoot/SlotExpand");
+			// The slot-expand cell holds no car: its tap picks nothing and offers no expansion
+			string screen = player.Do("call GarageCell.OnClickCell SlotExpand", "frames 10");
+			Assert.Contains("sub-scene MYGARAGE", screen);
+			Assert.DoesNotContain("popup MoneyUseConfirmPopup", screen);
+			// A car's tap picks it and goes back
+			player.Do("call GarageCell.OnClickCell 3");
+			player.Until("sub-scene WEEKLY_RACE");
+		}
+	}
 }
