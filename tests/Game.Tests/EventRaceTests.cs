@@ -141,10 +141,11 @@ public class EventRaceTests : IClassFixture<ServerFixture>
 			ToTheMap(player, "EventRaceCell_01");
 			string screen = player.Do("call RaceCell.OnClickCell #0", "frames 20", "call EventRaceBattleMapInfoWindow.OnClickStart", "frames 20");
 			Assert.Contains("messageLabel: Not enough tickets", screen);
-			// The tries gone on the server since the map was shown
+			// The tries gone on the server since the map was shown: a second notice, once the first has closed
 			a.SetUser("EventRaceTicket", 1);
 			a.Put(GameServer.Msg.With(a.Zone(3), "LeftTryCount", 0));
-			screen = player.Do("frames 40", "call EventRaceBattleMapInfoWindow.OnClickStart", "frames 20");
+			Assert.DoesNotContain("Not enough tickets", player.Do("frames 100"));
+			screen = player.Do("call EventRaceBattleMapInfoWindow.OnClickStart", "frames 20");
 			Assert.Contains("messageLabel: No races left today: come back tomorrow", screen);
 			Assert.Equal(1, a.User.EventRaceTicket);
 			Assert.Equal(0.0, a.User.Fueltime);

@@ -199,13 +199,15 @@ public class GarageTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ShowsAnExhibitedCarInTheShowroom()
 	{
-		using (PlayerRun player = fixture.SignIn("exhibitor")) {
+		// Its mastery with a common figure besides acceleration
+		using (PlayerRun player = fixture.SignIn("exhibitor", a => a.Put(GameServer.Msg.With(a.Car(1), "MasteryAttr",
+			GameServer.Msg.New<CarAttributes>("AttribAcc", 20, "AttribCommon", 5))))) {
 			Garage(player);
 			player.Do("call GarageCell.OnClickExhibit 1");
 			player.Until(Cells + "1/exhibitLabel: exhibited");
 			Assert.True(Account("exhibitor").Car(1).IsExhibited);
 			string screen = ShowroomCar(player, 460);
-			Assert.Contains("infoCarPerformance/masteryPerformanceLabel: 410 (+20)", screen);
+			Assert.Contains("infoCarPerformance/masteryPerformanceLabel: 415 (+25)", screen);
 			Assert.Contains("infoCarPerformance/masteryLabel: 30/60", screen);
 		}
 	}

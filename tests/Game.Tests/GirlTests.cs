@@ -175,6 +175,10 @@ public class GirlTests : IClassFixture<ServerFixture>
 			screen = player.Do("call MemoryGiftCell.OnClickIcon #0", "frames 10");
 			Assert.Contains("popup GiftItemDescPopup", screen);
 			Assert.Contains("GiftItemDescPopup(Clone)/PanelChild/ContentsObject/name: Party dress", screen);
+			// The achievement tab takes the gift tab and its description away.
+			screen = player.Do("call MemoryPopup.OnClickAchieve", "frames 10");
+			Assert.DoesNotContain("giftTabScript/", screen);
+			Assert.DoesNotContain("GiftItemDescPopup", screen);
 		}
 	}
 
