@@ -419,15 +419,15 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// checkbox is ticked. The count is taken from all items, not only the visible ones.
 		if (sellType == SELLTYPE.MULTI)
 		{
-			int num = 0;
-			foreach (InvenItem item2 in itemList)
+			int checkedCount = 0;
+			foreach (InvenItem invenItem in itemList)
 			{
-				if (item2.IsMultiSellCheckedSlot())
+				if (invenItem.IsMultiSellCheckedSlot())
 				{
-					num++;
+					checkedCount++;
 				}
 			}
-			if (num > 0)
+			if (checkedCount > 0)
 			{
 				sellBackSprite.spriteName = "btn4_blue";
 				sellInfoLabel.text = GameData.Instance.GetGameText("popup_itemsell_sellbtn");
@@ -451,42 +451,42 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 3)
 		{
 			GameData.Instance.tutorialState = 4;
-			GameObject gameObject = currentItemList[1].gameObject.transform.parent.gameObject;
+			GameObject secondMaterialSlot = currentItemList[1].gameObject.transform.parent.gameObject;
 			TextTutorialManager.GetInstance().ReleaseTutorial();
 			TextTutorialManager.GetInstance().SetActivMainBar(true);
-			TextTutorialManager.GetInstance().SetButton(gameObject);
+			TextTutorialManager.GetInstance().SetButton(secondMaterialSlot);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_3"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_3"), new Vector3(-320f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), secondMaterialSlot.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
 		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 4)
 		{
 			GameData.Instance.tutorialState = 5;
-			GameObject gameObject2 = currentItemList[2].gameObject.transform.parent.gameObject;
+			GameObject thirdMaterialSlot = currentItemList[2].gameObject.transform.parent.gameObject;
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetButton(gameObject2);
+			TextTutorialManager.GetInstance().SetButton(thirdMaterialSlot);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_4"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_4"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_4"), new Vector3(-320f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject2.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), thirdMaterialSlot.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
 		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 5)
 		{
 			GameData.Instance.tutorialState = 6;
-			GameObject gameObject3 = GameObject.Find("UpgradeStartButton");
+			GameObject upgradeStartButtonObject = GameObject.Find("UpgradeStartButton");
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetButton(gameObject3);
+			TextTutorialManager.GetInstance().SetButton(upgradeStartButtonObject);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_5"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_5"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_5"), new Vector3(320f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject3.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), upgradeStartButtonObject.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
-		bool flag = !GetPartsCombineCheck(item);
-		if (flag)
+		bool isNewPick = !GetPartsCombineCheck(item);
+		if (isNewPick)
 		{
-			bool flag2 = false;
-			InvenItem item3 = GetItem(targetItemID);
-			if (item3 != null)
+			bool atMaxLevel = false;
+			InvenItem targetItem = GetItem(targetItemID);
+			if (targetItem != null)
 			{
-				ItemInfo itemInfo = item3.GetItemInfo();
+				ItemInfo itemInfo = targetItem.GetItemInfo();
 				if (itemInfo != null)
 				{
 					S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
@@ -494,23 +494,23 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 					// level. Deselecting an item further down is always allowed.
 					if (parts != null && targetPartExpectedLevel >= parts.LevelMax)
 					{
-						flag2 = true;
+						atMaxLevel = true;
 					}
 				}
 			}
-			if (flag2)
+			if (atMaxLevel)
 			{
 				PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("parts_upgrade_fail_maxlevel"), 1f);
 			}
 			else
 			{
-				SetPartsCombineCheck(item, flag);
+				SetPartsCombineCheck(item, isNewPick);
 				CheckUpgradeInfo();
 			}
 		}
 		else
 		{
-			SetPartsCombineCheck(item, flag);
+			SetPartsCombineCheck(item, isNewPick);
 			CheckUpgradeInfo();
 		}
 		// Picks are numbered 1..n in the order they were selected. Removing one renumbers the
@@ -524,10 +524,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	public void OnDragStartItem(InvenItem item)
 	{
-		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(item.GetItemInfo());
-		if (partsWithItemInfo != null)
+		S_Part parts = GameData.Instance.GetPartsWithItemInfo(item.GetItemInfo());
+		if (parts != null)
 		{
-			SetCarSlotSettableCheck(partsWithItemInfo);
+			SetCarSlotSettableCheck(parts);
 		}
 	}
 
@@ -546,14 +546,14 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
 				TextTutorialManager.GetInstance().SetActivMainBar(true);
-				int indexOfSlot = GetIndexOfSlot(endSlot);
-				IList<ItemInfo> list = new List<ItemInfo>();
+				int slotIndex = GetIndexOfSlot(endSlot);
+				IList<ItemInfo> changedItems = new List<ItemInfo>();
 				// Equip indexes are 1-based on the wire, so slot i is sent as i + 1. The value 0
 				// means not equipped.
-				list.Add(item.GetItemInfo().ToBuilder().SetEquipindex(indexOfSlot + 1)
+				changedItems.Add(item.GetItemInfo().ToBuilder().SetEquipindex(slotIndex + 1)
 					.SetEquipcarid(GameData.Instance.carIDInPartsSubScene)
 					.Build());
-				GameData.Instance.ApplyItemInfo(list);
+				GameData.Instance.ApplyItemInfo(changedItems);
 				GameData.Instance.RehashItemInfo();
 				GameEvent.Instance.onUserdataChange();
 				TextTutorialManager.GetInstance().TutorialScriptPlay("Parts_Upgrade_Tutorial_05", 1, delegate
@@ -589,12 +589,12 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			}
 			else if (startSlot != null && startSlot.GetType() == InvenSlot.TYPE.PARTS_INVEN_SLOT && endSlot != null && endSlot.GetType() == InvenSlot.TYPE.CAR_SLOT && endSlot.GetSettable())
 			{
-				int indexOfSlot2 = GetIndexOfSlot(endSlot);
+				int slotIndex = GetIndexOfSlot(endSlot);
 				// The change flag is set only when both ends hold an item.
 				// startSlot.GetCurrentItem() is the dragged item itself, so in practice this tests
 				// whether the target car slot is occupied.
-				bool bChange2 = startSlot.GetCurrentItem() && endSlot.GetCurrentItem();
-				StartCoroutine(UnequipParts(currentCarID, indexOfSlot2 + 1, GameData.Instance.carIDInPartsSubScene, item, endSlot.GetCurrentItem(), bChange2));
+				bool bChange = startSlot.GetCurrentItem() && endSlot.GetCurrentItem();
+				StartCoroutine(UnequipParts(currentCarID, slotIndex + 1, GameData.Instance.carIDInPartsSubScene, item, endSlot.GetCurrentItem(), bChange));
 			}
 			UnsetCarSlotSettableCheck();
 		}
@@ -608,9 +608,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case InvenSlot.TYPE.ADD_SLOT:
 		{
 			int inventorySlotExpandCash = (int)GameData.Instance.GetVConst("partsSlotExpandCash");
-			int num = (int)GameData.Instance.GetVConst("stepPartsSlot");
-			string text = string.Format(GameData.Instance.GetGameText("popup_slot_expand_text"), num.ToString());
-			newPopup = PopupManager.GetInstance().AddMoneyUseConfirmPopup(text, EnumCost.CASH, inventorySlotExpandCash, delegate(bool bRet)
+			int slotsPerExpand = (int)GameData.Instance.GetVConst("stepPartsSlot");
+			string message = string.Format(GameData.Instance.GetGameText("popup_slot_expand_text"), slotsPerExpand.ToString());
+			newPopup = PopupManager.GetInstance().AddMoneyUseConfirmPopup(message, EnumCost.CASH, inventorySlotExpandCash, delegate(bool bRet)
 			{
 				if (bRet)
 				{
@@ -645,10 +645,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case InvenSlot.TYPE.LOCK_SLOT:
 		{
 			CarInfo carInfo = GameData.Instance.GetCarInfo(GameData.Instance.carIDInPartsSubScene);
-			int num2 = carInfo.SlotNum;
 			// Asks the server for the price of the next slot, SlotNum + 1. The reply is handled
 			// outside this class.
-			Session.Instance._.Send(MsgCarSlotCostReq.CreateBuilder().SetCarInfo(CarInfo.CreateBuilder().SetCarid(carInfo.Carid).SetSlotNum(num2 + 1)).Build());
+			Session.Instance._.Send(MsgCarSlotCostReq.CreateBuilder().SetCarInfo(CarInfo.CreateBuilder().SetCarid(carInfo.Carid).SetSlotNum(carInfo.SlotNum + 1)).Build());
 			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, delegate
 			{
 				GameData.Instance.NetworkTimeout();
@@ -670,33 +669,33 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			return;
 		}
 		UXAudio.OnItemSelect();
-		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
-		if (partsWithItemInfo != null)
+		S_Part parts = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+		if (parts != null)
 		{
 			// A part whose grade is above the car's grade is ignored without any message.
-			if (currentCarGrade < partsWithItemInfo.Grade)
+			if (currentCarGrade < parts.Grade)
 			{
 				return;
 			}
 			bool bChange = false;
 			// An occupied slot of the same category is replaced first, so a car never holds two
 			// parts of one category this way. Otherwise the first empty active car slot is used.
-			int equipSlotWithSamePartsCategory = GetEquipSlotWithSamePartsCategory(partsWithItemInfo.Category);
-			if (equipSlotWithSamePartsCategory < 0)
+			int slotIndex = GetEquipSlotWithSamePartsCategory(parts.Category);
+			if (slotIndex < 0)
 			{
-				equipSlotWithSamePartsCategory = -1;
+				slotIndex = -1;
 				for (int i = 0; i < slotArray.Length; i++)
 				{
 					if (slotArray[i].gameObject.activeSelf && slotArray[i].GetType() == InvenSlot.TYPE.CAR_SLOT && !slotArray[i].GetCurrentItem())
 					{
-						equipSlotWithSamePartsCategory = i;
+						slotIndex = i;
 						break;
 					}
 				}
 				// When every slot is full and none shares the category, slot 0 is replaced.
-				if (equipSlotWithSamePartsCategory < 0)
+				if (slotIndex < 0)
 				{
-					equipSlotWithSamePartsCategory = 0;
+					slotIndex = 0;
 					bChange = true;
 				}
 			}
@@ -704,7 +703,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				bChange = true;
 			}
-			StartCoroutine(UnequipParts(currentCarID, equipSlotWithSamePartsCategory + 1, GameData.Instance.carIDInPartsSubScene, currentItem, slotArray[equipSlotWithSamePartsCategory].GetCurrentItem(), bChange));
+			StartCoroutine(UnequipParts(currentCarID, slotIndex + 1, GameData.Instance.carIDInPartsSubScene, currentItem, slotArray[slotIndex].GetCurrentItem(), bChange));
 		}
 	}
 
@@ -727,8 +726,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			return;
 		}
 		UXAudio.OnItemSelect();
-		S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
-		if (partsWithItemInfo != null)
+		S_Part parts = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+		if (parts != null)
 		{
 			// Index 0 and car 0 mean unequip. The part is passed as the target too, so its unequip
 			// price is fetched and confirmed.
