@@ -795,10 +795,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		GameObject singletoneAudioGO = GameObject.Find("InstanceOf_SingletonAudio");
 		if (null != singletoneAudioGO)
 		{
-			BGMMain componentInChildren = singletoneAudioGO.GetComponentInChildren<BGMMain>();
-			if (null != componentInChildren)
+			BGMMain bgmMain = singletoneAudioGO.GetComponentInChildren<BGMMain>();
+			if (null != bgmMain)
 			{
-				componentInChildren.EnterModal(value: true);
+				bgmMain.EnterModal(value: true);
 			}
 		}
 		// Reset on each entry, so the upgrade script plays once per visit.
@@ -817,9 +817,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
 				GameData.Instance.tutorialState = 2;
-				GameObject gameObject = GameObject.Find("InvenSlot2");
-				TextTutorialManager.GetInstance().SetButton(gameObject);
-				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+				GameObject slotObject = GameObject.Find("InvenSlot2");
+				TextTutorialManager.GetInstance().SetButton(slotObject);
+				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), slotObject.transform.localPosition);
 				TextTutorialManager.GetInstance().PlayTutorial(0f);
 				ScriptManager.Instance.Reset();
 			});
@@ -828,10 +828,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			scrollView.enabled = false;
 			GameData.Instance.tutorialState = 2;
-			GameObject gameObject2 = GameObject.Find("PartsInfoWindow/UpgradeButton");
-			TextTutorialManager.GetInstance().SetButton(gameObject2);
+			GameObject upgradeButtonObject = GameObject.Find("PartsInfoWindow/UpgradeButton");
+			TextTutorialManager.GetInstance().SetButton(upgradeButtonObject);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_1"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_1"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_1"), new Vector3(0f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject2.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), upgradeButtonObject.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
 		else
@@ -845,13 +845,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	public override void Exit()
 	{
 		GameData.Instance.SaveSortType("PARTS_SORT_TYPE", (int)sortType);
-		GameObject gameObject = GameObject.Find("InstanceOf_SingletonAudio");
-		if (null != gameObject)
+		GameObject audioObject = GameObject.Find("InstanceOf_SingletonAudio");
+		if (null != audioObject)
 		{
-			BGMMain componentInChildren = gameObject.GetComponentInChildren<BGMMain>();
-			if (null != componentInChildren)
+			BGMMain bgmMain = audioObject.GetComponentInChildren<BGMMain>();
+			if (null != bgmMain)
 			{
-				componentInChildren.EnterModal(value: false);
+				bgmMain.EnterModal(value: false);
 			}
 		}
 		// Unsubscribes here to mirror the subscription in Enter. Otherwise a later data change
@@ -869,26 +869,26 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void SetLabels()
 	{
-		string gameText = GameData.Instance.GetGameText("attribMaxSpd");
-		string gameText2 = GameData.Instance.GetGameText("attribAcc");
-		string gameText3 = GameData.Instance.GetGameText("attribStability");
-		string gameText4 = GameData.Instance.GetGameText("attribDrift");
-		partsInfoAccelerationTagLabel.text = gameText2;
-		partsInfoDriftTagLabel.text = gameText4;
-		partsInfoMaxSpeedTagLabel.text = gameText;
-		partsInfoStabilityTagLabel.text = gameText3;
-		carInfoAccelerationTagLabel.text = gameText2;
-		carInfoDriftTagLabel.text = gameText4;
-		carInfoMaxSpeedTagLabel.text = gameText;
-		carInfoStabilityTagLabel.text = gameText3;
-		targetAccelerationTagLabel.text = gameText2;
-		targetDriftTagLabel.text = gameText4;
-		targetMaxSpeedTagLabel.text = gameText;
-		targetStabilityTagLabel.text = gameText3;
-		sourceAccelerationTagLabel.text = gameText2;
-		sourceDriftTagLabel.text = gameText4;
-		sourceMaxSpeedTagLabel.text = gameText;
-		sourceStabilityTagLabel.text = gameText3;
+		string maxSpeedText = GameData.Instance.GetGameText("attribMaxSpd");
+		string accelerationText = GameData.Instance.GetGameText("attribAcc");
+		string stabilityText = GameData.Instance.GetGameText("attribStability");
+		string driftText = GameData.Instance.GetGameText("attribDrift");
+		partsInfoAccelerationTagLabel.text = accelerationText;
+		partsInfoDriftTagLabel.text = driftText;
+		partsInfoMaxSpeedTagLabel.text = maxSpeedText;
+		partsInfoStabilityTagLabel.text = stabilityText;
+		carInfoAccelerationTagLabel.text = accelerationText;
+		carInfoDriftTagLabel.text = driftText;
+		carInfoMaxSpeedTagLabel.text = maxSpeedText;
+		carInfoStabilityTagLabel.text = stabilityText;
+		targetAccelerationTagLabel.text = accelerationText;
+		targetDriftTagLabel.text = driftText;
+		targetMaxSpeedTagLabel.text = maxSpeedText;
+		targetStabilityTagLabel.text = stabilityText;
+		sourceAccelerationTagLabel.text = accelerationText;
+		sourceDriftTagLabel.text = driftText;
+		sourceMaxSpeedTagLabel.text = maxSpeedText;
+		sourceStabilityTagLabel.text = stabilityText;
 	}
 
 	private void Start()
@@ -932,14 +932,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void DestroyCarSlotItem()
 	{
-		InvenSlot[] array = slotArray;
-		foreach (InvenSlot invenSlot in array)
+		foreach (InvenSlot carSlot in slotArray)
 		{
-			InvenItem currentItem = invenSlot.GetCurrentItem();
+			InvenItem currentItem = carSlot.GetCurrentItem();
 			if (currentItem != null)
 			{
 				Object.Destroy(currentItem.gameObject);
-				invenSlot.SetItem(null);
+				carSlot.SetItem(null);
 			}
 		}
 	}
@@ -971,17 +970,17 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	{
 		DestoryOnDragItem();
 		SetCarInfoWindow(GameData.Instance.carIDInPartsSubScene);
-		int num = GameData.Instance.user.UserInfo.PartsSlotNum;
+		int slotCount = GameData.Instance.user.UserInfo.PartsSlotNum;
 		int overPartsCount = GetOverPartsCount();
-		int num2 = (int)GameData.Instance.GetVConst("partsSlotMax");
+		int partsSlotMax = (int)GameData.Instance.GetVConst("partsSlotMax");
 		// One extra slot is counted for the add-slot while the inventory is below partsSlotMax.
 		// This has to match the layout in SetSlotList, or else the count compared below would
 		// differ on every refresh and the slots would be rebuilt each time.
-		if (num < num2)
+		if (slotCount < partsSlotMax)
 		{
-			num++;
+			slotCount++;
 		}
-		int num3 = num + overPartsCount;
+		int totalSlotCount = slotCount + overPartsCount;
 		sellType = SELLTYPE.ONLYONE;
 		sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
 		sellBackSprite.spriteName = "btn5_orange_dark";
@@ -992,7 +991,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// The slot objects are rebuilt only when their number changes, for example after an
 		// expansion or when the over-capacity count changes. Otherwise only the items are rebuilt.
 		// The selection is cleared first so that it does not point at a destroyed slot.
-		if (slotList.Count != num3)
+		if (slotList.Count != totalSlotCount)
 		{
 			SetSlotSelect(-1L);
 			SetSlotList();
@@ -1010,39 +1009,39 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	private void SetSlotList()
 	{
 		DestroySlot();
-		int num = GameData.Instance.user.UserInfo.PartsSlotNum;
+		int partsSlotNum = GameData.Instance.user.UserInfo.PartsSlotNum;
 		int overPartsCount = GetOverPartsCount();
-		int num2 = (int)GameData.Instance.GetVConst("partsSlotMax");
-		for (int i = 0; i < num; i++)
+		int partsSlotMax = (int)GameData.Instance.GetVConst("partsSlotMax");
+		for (int i = 0; i < partsSlotNum; i++)
 		{
-			GameObject gameObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
-			gameObject.transform.parent = scrollView.transform;
-			gameObject.transform.localScale = Vector3.one;
-			InvenSlot component = gameObject.GetComponent<InvenSlot>();
-			component.SetSize(128, 128);
-			component.SetData(this, InvenSlot.TYPE.PARTS_INVEN_SLOT);
-			slotList.Add(component);
+			GameObject slotObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			slotObject.transform.parent = scrollView.transform;
+			slotObject.transform.localScale = Vector3.one;
+			InvenSlot slot = slotObject.GetComponent<InvenSlot>();
+			slot.SetSize(128, 128);
+			slot.SetData(this, InvenSlot.TYPE.PARTS_INVEN_SLOT);
+			slotList.Add(slot);
 		}
-		if (num < num2)
+		if (partsSlotNum < partsSlotMax)
 		{
-			GameObject gameObject2 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
-			gameObject2.transform.parent = scrollView.transform;
-			gameObject2.transform.localScale = Vector3.one;
-			InvenSlot component2 = gameObject2.GetComponent<InvenSlot>();
-			component2.SetSize(128, 128);
-			component2.SetData(this, InvenSlot.TYPE.ADD_SLOT);
-			slotList.Add(component2);
+			GameObject slotObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			slotObject.transform.parent = scrollView.transform;
+			slotObject.transform.localScale = Vector3.one;
+			InvenSlot slot = slotObject.GetComponent<InvenSlot>();
+			slot.SetSize(128, 128);
+			slot.SetData(this, InvenSlot.TYPE.ADD_SLOT);
+			slotList.Add(slot);
 		}
 		for (int j = 0; j < overPartsCount; j++)
 		{
-			GameObject gameObject3 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
-			gameObject3.transform.parent = scrollView.transform;
-			gameObject3.transform.localScale = Vector3.one;
-			gameObject3.name = "OverSlot_" + j;
-			InvenSlot component3 = gameObject3.GetComponent<InvenSlot>();
-			component3.SetSize(128, 128);
-			component3.SetData(this, InvenSlot.TYPE.OVER_SLOT);
-			slotList.Add(component3);
+			GameObject slotObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenSlot")) as GameObject;
+			slotObject.transform.parent = scrollView.transform;
+			slotObject.transform.localScale = Vector3.one;
+			slotObject.name = "OverSlot_" + j;
+			InvenSlot slot = slotObject.GetComponent<InvenSlot>();
+			slot.SetSize(128, 128);
+			slot.SetData(this, InvenSlot.TYPE.OVER_SLOT);
+			slotList.Add(slot);
 		}
 	}
 
@@ -1055,24 +1054,24 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			return;
 		}
 		S_Car carType = GameData.Instance.GetCarType(carInfo.Cartype);
-		Color color = new Color(0.75686276f, 0.36862746f, 0.36862746f, 1f);
-		foreach (KeyValuePair<int, ItemInfo> item in GameData.Instance.itemArray)
+		Color overGradeColor = new Color(0.75686276f, 0.36862746f, 0.36862746f, 1f);
+		foreach (KeyValuePair<int, ItemInfo> entry in GameData.Instance.itemArray)
 		{
-			ItemInfo value = item.Value;
-			S_Part parts = GameData.Instance.GetParts(value.Itemtype);
+			ItemInfo itemInfo = entry.Value;
+			S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
 			// Only part items that are not equipped (Equipindex of 0 or less) go into the
 			// inventory grid. Equipped parts appear in the car slots instead.
-			if (GameData.Instance.GetParts(value.Itemtype) != null && value.Equipindex <= 0)
+			if (GameData.Instance.GetParts(itemInfo.Itemtype) != null && itemInfo.Equipindex <= 0)
 			{
-				GameObject gameObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
-				InvenItem component = gameObject.GetComponent<InvenItem>();
-				component.SetData(this, value);
-				component.SetSize(128, 128);
-				component.SetDragEnable(enable: true);
+				GameObject itemObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
+				InvenItem invenItem = itemObject.GetComponent<InvenItem>();
+				invenItem.SetData(this, itemInfo);
+				invenItem.SetSize(128, 128);
+				invenItem.SetDragEnable(enable: true);
 				// Parts whose grade is above the car's grade are tinted red. RearrangeItemPosition
 				// later reads this colour to decide whether equipping is allowed.
-				component.SetItemTextureColor((carType.Grade >= parts.Grade) ? Color.white : color);
-				itemList.Add(component);
+				invenItem.SetItemTextureColor((carType.Grade >= parts.Grade) ? Color.white : overGradeColor);
+				itemList.Add(invenItem);
 			}
 		}
 	}
@@ -1142,21 +1141,21 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				if (itemInfo != null)
 				{
 					S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-					foreach (InvenItem item2 in itemList)
+					foreach (InvenItem item in itemList)
 					{
-						S_Part parts2 = GameData.Instance.GetParts(item2.GetItemInfo().Itemtype);
+						S_Part materialParts = GameData.Instance.GetParts(item.GetItemInfo().Itemtype);
 						// In UPGRADE stage only parts of the target's category are shown as
 						// materials, and the target itself is excluded. Every other item is
 						// hidden.
-						if (targetItemID != item2.GetItemInfo().Itemid && parts2.Category == parts.Category)
+						if (targetItemID != item.GetItemInfo().Itemid && materialParts.Category == parts.Category)
 						{
-							item2.gameObject.SetActive(value: true);
-							currentItemList.Add(item2);
+							item.gameObject.SetActive(value: true);
+							currentItemList.Add(item);
 							result++;
 						}
 						else
 						{
-							item2.gameObject.SetActive(value: false);
+							item.gameObject.SetActive(value: false);
 						}
 					}
 				}
@@ -1168,7 +1167,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void SetStage(STAGE _stage)
 	{
-		STAGE sTAGE = stage;
+		STAGE prevStage = stage;
 		stage = _stage;
 		InvenItem invenItem = null;
 		switch (stage)
@@ -1183,11 +1182,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			SetCurrentSlotList(numSlot);
 			// When returning to EQUIP, the merge target is selected again so that the info window
 			// stays on the same part.
-			if (sTAGE == STAGE.EQUIP)
+			if (prevStage == STAGE.EQUIP)
 			{
 				invenItem = GetItem(selectedItemID);
 			}
-			else if (sTAGE == STAGE.UPGRADE)
+			else if (prevStage == STAGE.UPGRADE)
 			{
 				invenItem = GetItem(targetItemID);
 			}
@@ -1201,13 +1200,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			overNotice.SetActive(value: false);
 			// Entering UPGRADE from EQUIP turns the current selection into the merge target and
 			// clears the selection, which then refers to the material being inspected.
-			if (sTAGE == STAGE.EQUIP)
+			if (prevStage == STAGE.EQUIP)
 			{
 				targetItemID = selectedItemID;
 				selectedItemID = -1L;
 			}
-			int numSlot2 = SetCurrentItemList();
-			SetCurrentSlotList(numSlot2);
+			int numSlot = SetCurrentItemList();
+			SetCurrentSlotList(numSlot);
 			SetTargetWindow(GetItem(targetItemID));
 			CheckUpgradeInfo();
 			break;
@@ -2154,16 +2153,16 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private int GetNotEquippedPartsCount()
 	{
-		int num = 0;
-		foreach (KeyValuePair<int, ItemInfo> item in GameData.Instance.itemArray)
+		int count = 0;
+		foreach (KeyValuePair<int, ItemInfo> entry in GameData.Instance.itemArray)
 		{
-			ItemInfo value = item.Value;
-			if (GameData.Instance.GetParts(value.Itemtype) != null && value.Equipindex <= 0)
+			ItemInfo itemInfo = entry.Value;
+			if (GameData.Instance.GetParts(itemInfo.Itemtype) != null && itemInfo.Equipindex <= 0)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	private int GetOverPartsCount()
