@@ -1247,50 +1247,49 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void RearrangeSlotPosition()
 	{
-		bool flag = false;
-		float num2 = 0f;
-		int num3 = 0;
+		bool overNoticePlaced = false;
+		float posY = 0f;
+		int rowPadding = 0;
 		for (int i = 0; i < currentSlotList.Count; i++)
 		{
 			// Slots are laid out four per row, 153 units apart horizontally and 145 units apart
 			// vertically, starting at y = 200. Index 5 goes to column 1, row 1, at (-73, 55).
-			int num4 = (i + num3) % 4;
-			int num5 = (i + num3) / 4;
-			num2 = (float)num5 * -145f + 200f;
+			int column = (i + rowPadding) % 4;
+			int row = (i + rowPadding) / 4;
+			posY = (float)row * -145f + 200f;
 			if (currentSlotList[i].GetType() == InvenSlot.TYPE.OVER_SLOT)
 			{
-				if (!flag)
+				if (!overNoticePlaced)
 				{
-					flag = true;
+					overNoticePlaced = true;
 					overNotice.SetActive(value: true);
-					// The first over-capacity slot always starts a new row. num3 pads the running
-					// index up to the next multiple of 4. If six normal slots come first, num3
+					// The first over-capacity slot always starts a new row. rowPadding pads the running
+					// index up to the next multiple of 4. If six normal slots come first, rowPadding
 					// becomes 2, and the over slot lands at index 8, which is the start of row 2.
-					if (num4 > 0)
+					if (column > 0)
 					{
-						num3 = 4 - num4;
+						rowPadding = 4 - column;
 					}
-					num4 = (i + num3) % 4;
-					num5 = (i + num3) / 4;
-					num2 = (float)num5 * -145f + 200f;
-					overNotice.transform.localPosition = new Vector3(0f, num2, 0f);
+					column = (i + rowPadding) % 4;
+					row = (i + rowPadding) / 4;
+					posY = (float)row * -145f + 200f;
+					overNotice.transform.localPosition = new Vector3(0f, posY, 0f);
 				}
 				// Over-capacity slots are shifted a further 150 units down. This leaves room for
 				// the notice placed above them.
-				num2 -= 150f;
+				posY -= 150f;
 			}
-			currentSlotList[i].gameObject.transform.localPosition = new Vector3((float)num4 * 153f - 226f, num2, 1f);
+			currentSlotList[i].gameObject.transform.localPosition = new Vector3((float)column * 153f - 226f, posY, 1f);
 		}
 		// The upgrade notice is placed 135 units below whichever row was laid out last. An empty
-		// slot list leaves num2 at 0, so the notice sits at y = -135.
-		upgradeNotice.transform.localPosition = new Vector3(0f, num2 - 135f, 0f);
+		// slot list leaves posY at 0, so the notice sits at y = -135.
+		upgradeNotice.transform.localPosition = new Vector3(0f, posY - 135f, 0f);
 		scrollView.ResetPosition();
 	}
 
 	private void RearrangeItemPosition()
 	{
-		bool flag = true;
-		int num = 0;
+		int itemIndex = 0;
 		for (int i = 0; i < currentSlotList.Count; i++)
 		{
 			// Items fill the slots in list order and skip the add-slot. Slots beyond the item
@@ -1298,19 +1297,19 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// old items.
 			if (currentSlotList[i].GetType() != InvenSlot.TYPE.ADD_SLOT)
 			{
-				if (num < currentItemList.Count)
+				if (itemIndex < currentItemList.Count)
 				{
-					currentSlotList[i].SetItem(currentItemList[num]);
+					currentSlotList[i].SetItem(currentItemList[itemIndex]);
 					// Equipping is enabled only for items drawn in white. SetItemList tints a part
 					// red when its grade is above the car's grade, so this comparison of colours
 					// stands in for the grade check.
-					currentSlotList[i].SetPartsEquipEnable(currentItemList[num].GetItemTextureColor().Equals(Color.white) == flag);
+					currentSlotList[i].SetPartsEquipEnable(currentItemList[itemIndex].GetItemTextureColor().Equals(Color.white));
 				}
 				else
 				{
 					currentSlotList[i].SetItem(null);
 				}
-				num++;
+				itemIndex++;
 			}
 		}
 	}
@@ -1323,22 +1322,22 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case SORTTYPE.PERFORMANCE:
 			list.Sort(delegate(InvenItem a, InvenItem b)
 			{
-				ItemInfo itemInfo = a.GetItemInfo();
-				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-				ItemInfo itemInfo2 = b.GetItemInfo();
-				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
-				result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+				ItemInfo infoA = a.GetItemInfo();
+				S_Part partsA = GameData.Instance.GetParts(infoA.Itemtype);
+				ItemInfo infoB = b.GetItemInfo();
+				S_Part partsB = GameData.Instance.GetParts(infoB.Itemtype);
+				result = CommonFunction.CalculatePerformance(infoB.Attributes).CompareTo(CommonFunction.CalculatePerformance(infoA.Attributes));
 				if (result == 0)
 				{
-					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+					result = infoB.ItemLevel.CompareTo(infoA.ItemLevel);
 				}
 				if (result == 0)
 				{
-					result = parts2.Grade.CompareTo(parts.Grade);
+					result = partsB.Grade.CompareTo(partsA.Grade);
 				}
 				if (result == 0)
 				{
-					result = parts2.Category.CompareTo(parts.Category);
+					result = partsB.Category.CompareTo(partsA.Category);
 				}
 				return result;
 			});
@@ -1346,22 +1345,22 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case SORTTYPE.GRADE:
 			list.Sort(delegate(InvenItem a, InvenItem b)
 			{
-				ItemInfo itemInfo = a.GetItemInfo();
-				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-				ItemInfo itemInfo2 = b.GetItemInfo();
-				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
-				result = parts2.Grade.CompareTo(parts.Grade);
+				ItemInfo infoA = a.GetItemInfo();
+				S_Part partsA = GameData.Instance.GetParts(infoA.Itemtype);
+				ItemInfo infoB = b.GetItemInfo();
+				S_Part partsB = GameData.Instance.GetParts(infoB.Itemtype);
+				result = partsB.Grade.CompareTo(partsA.Grade);
 				if (result == 0)
 				{
-					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+					result = infoB.ItemLevel.CompareTo(infoA.ItemLevel);
 				}
 				if (result == 0)
 				{
-					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+					result = CommonFunction.CalculatePerformance(infoB.Attributes).CompareTo(CommonFunction.CalculatePerformance(infoA.Attributes));
 				}
 				if (result == 0)
 				{
-					result = parts2.Category.CompareTo(parts.Category);
+					result = partsB.Category.CompareTo(partsA.Category);
 				}
 				return result;
 			});
@@ -1369,22 +1368,22 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case SORTTYPE.LEVEL:
 			list.Sort(delegate(InvenItem a, InvenItem b)
 			{
-				ItemInfo itemInfo = a.GetItemInfo();
-				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-				ItemInfo itemInfo2 = b.GetItemInfo();
-				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
-				result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+				ItemInfo infoA = a.GetItemInfo();
+				S_Part partsA = GameData.Instance.GetParts(infoA.Itemtype);
+				ItemInfo infoB = b.GetItemInfo();
+				S_Part partsB = GameData.Instance.GetParts(infoB.Itemtype);
+				result = infoB.ItemLevel.CompareTo(infoA.ItemLevel);
 				if (result == 0)
 				{
-					result = parts2.Grade.CompareTo(parts.Grade);
+					result = partsB.Grade.CompareTo(partsA.Grade);
 				}
 				if (result == 0)
 				{
-					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+					result = CommonFunction.CalculatePerformance(infoB.Attributes).CompareTo(CommonFunction.CalculatePerformance(infoA.Attributes));
 				}
 				if (result == 0)
 				{
-					result = parts2.Category.CompareTo(parts.Category);
+					result = partsB.Category.CompareTo(partsA.Category);
 				}
 				return result;
 			});
@@ -1392,22 +1391,22 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		case SORTTYPE.CATEGORY:
 			list.Sort(delegate(InvenItem a, InvenItem b)
 			{
-				ItemInfo itemInfo = a.GetItemInfo();
-				S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-				ItemInfo itemInfo2 = b.GetItemInfo();
-				S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
-				result = parts2.Category.CompareTo(parts.Category);
+				ItemInfo infoA = a.GetItemInfo();
+				S_Part partsA = GameData.Instance.GetParts(infoA.Itemtype);
+				ItemInfo infoB = b.GetItemInfo();
+				S_Part partsB = GameData.Instance.GetParts(infoB.Itemtype);
+				result = partsB.Category.CompareTo(partsA.Category);
 				if (result == 0)
 				{
-					result = itemInfo2.ItemLevel.CompareTo(itemInfo.ItemLevel);
+					result = infoB.ItemLevel.CompareTo(infoA.ItemLevel);
 				}
 				if (result == 0)
 				{
-					result = parts2.Grade.CompareTo(parts.Grade);
+					result = partsB.Grade.CompareTo(partsA.Grade);
 				}
 				if (result == 0)
 				{
-					result = CommonFunction.CalculatePerformance(itemInfo2.Attributes).CompareTo(CommonFunction.CalculatePerformance(itemInfo.Attributes));
+					result = CommonFunction.CalculatePerformance(infoB.Attributes).CompareTo(CommonFunction.CalculatePerformance(infoA.Attributes));
 				}
 				return result;
 			});
