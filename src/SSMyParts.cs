@@ -1426,37 +1426,37 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// Three totals are built: the car without parts, the parts alone with no girl and no
 			// other bonuses, and the full total. The parts row shows signed deltas, and zero is
 			// drawn as +0.
-			CarAttributes carTotalAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, false, true, true, true, true);
-			CarAttributes carTotalAttribute2 = GameData.Instance.GetCarTotalAttribute(currentCarID, -1, false, true, false, false, false, false);
-			CarAttributes carTotalAttribute3 = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, true, true, true, true, true);
+			CarAttributes carAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, false, true, true, true, true);
+			CarAttributes partsAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, -1, false, true, false, false, false, false);
+			CarAttributes totalAttribute = GameData.Instance.GetCarTotalAttribute(currentCarID, GameData.Instance.user.UserInfo.PassengerGirl, true, true, true, true, true, true);
 			carGradeBar.SetNumStar(currentCarGrade);
 			carGradeBarInfo.SetNumStar(currentCarGrade);
-			carInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();
-			carInfoCarPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute).ToString();
-			carInfoCarMaxSpeedLabel.text = carTotalAttribute.AttribMaxSpd.ToString();
-			carInfoCarAccelerationLabel.text = carTotalAttribute.AttribAcc.ToString();
-			carInfoCarStabilityLabel.text = carTotalAttribute.AttribStability.ToString();
-			carInfoCarDriftLabel.text = carTotalAttribute.AttribDrift.ToString();
+			carInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(totalAttribute).ToString();
+			carInfoCarPerformanceLabel.text = CommonFunction.CalculatePerformance(carAttribute).ToString();
+			carInfoCarMaxSpeedLabel.text = carAttribute.AttribMaxSpd.ToString();
+			carInfoCarAccelerationLabel.text = carAttribute.AttribAcc.ToString();
+			carInfoCarStabilityLabel.text = carAttribute.AttribStability.ToString();
+			carInfoCarDriftLabel.text = carAttribute.AttribDrift.ToString();
 			carInfoLevelLabel.text = $"LV{carInfo.UpgradeLevel}";
 			GameData.Instance.GetCarNameWithPostfix(carInfo, carInfoNameLabel);
-			carInfoPartsPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute2).ToString("+#;-#;+0");
-			carInfoPartsMaxSpeedLabel.text = carTotalAttribute2.AttribMaxSpd.ToString("+#;-#;+0");
-			carInfoPartsAccelerationLabel.text = carTotalAttribute2.AttribAcc.ToString("+#;-#;+0");
-			carInfoPartsStabilityLabel.text = carTotalAttribute2.AttribStability.ToString("+#;-#;+0");
-			carInfoPartsDriftLabel.text = carTotalAttribute2.AttribDrift.ToString("+#;-#;+0");
+			carInfoPartsPerformanceLabel.text = CommonFunction.CalculatePerformance(partsAttribute).ToString("+#;-#;+0");
+			carInfoPartsMaxSpeedLabel.text = partsAttribute.AttribMaxSpd.ToString("+#;-#;+0");
+			carInfoPartsAccelerationLabel.text = partsAttribute.AttribAcc.ToString("+#;-#;+0");
+			carInfoPartsStabilityLabel.text = partsAttribute.AttribStability.ToString("+#;-#;+0");
+			carInfoPartsDriftLabel.text = partsAttribute.AttribDrift.ToString("+#;-#;+0");
 			CommonFunction.SetLabelColorByValue(carInfoPartsPerformanceLabel, true);
 			CommonFunction.SetLabelColorByValue(carInfoPartsMaxSpeedLabel, true);
 			CommonFunction.SetLabelColorByValue(carInfoPartsAccelerationLabel, true);
 			CommonFunction.SetLabelColorByValue(carInfoPartsStabilityLabel, true);
 			CommonFunction.SetLabelColorByValue(carInfoPartsDriftLabel, true);
-			carInfoTotalPerformanceLabel.text = CommonFunction.CalculatePerformance(carTotalAttribute3).ToString();
-			carInfoTotalMaxSpeedLabel.text = carTotalAttribute3.AttribMaxSpd.ToString();
-			carInfoTotalAccelerationLabel.text = carTotalAttribute3.AttribAcc.ToString();
-			carInfoTotalStabilityLabel.text = carTotalAttribute3.AttribStability.ToString();
-			carInfoTotalDriftLabel.text = carTotalAttribute3.AttribDrift.ToString();
+			carInfoTotalPerformanceLabel.text = CommonFunction.CalculatePerformance(totalAttribute).ToString();
+			carInfoTotalMaxSpeedLabel.text = totalAttribute.AttribMaxSpd.ToString();
+			carInfoTotalAccelerationLabel.text = totalAttribute.AttribAcc.ToString();
+			carInfoTotalStabilityLabel.text = totalAttribute.AttribStability.ToString();
+			carInfoTotalDriftLabel.text = totalAttribute.AttribDrift.ToString();
 			inUseLabel.enabled = (GameData.Instance.user.UserInfo.Currentcar == currentCarID);
 			exhibitLabel.enabled = carInfo.IsExhibited;
-			int num2 = carType.Slot;
+			int typeSlotCount = carType.Slot;
 			int slotNum = carInfo.SlotNum;
 			DestroyCarSlotItem();
 			// The car UI always has four slots. Slots at or past the car type's Slot count are
@@ -1464,7 +1464,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// are usable CAR_SLOTs.
 			for (int i = 0; i < 4; i++)
 			{
-				if (i >= num2)
+				if (i >= typeSlotCount)
 				{
 					slotArray[i].SetData(this, InvenSlot.TYPE.CLOSED_SLOT);
 					slotArray[i].gameObject.SetActive(value: true);
@@ -1478,14 +1478,14 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				}
 				slotArray[i].SetData(this, InvenSlot.TYPE.CAR_SLOT);
 				// partOfCar is keyed by car id and then by the 1-based equip index.
-				if (GameData.Instance.partOfCar.TryGetValue(carID, out var value) && value.TryGetValue(i + 1, out var value2))
+				if (GameData.Instance.partOfCar.TryGetValue(carID, out var partsByIndex) && partsByIndex.TryGetValue(i + 1, out var equippedInfo))
 				{
-					GameObject obj = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
-					InvenItem component = obj.GetComponent<InvenItem>();
-					component.SetData(this, value2);
-					component.SetSize(128, 128);
-					component.restriction = UIDragDropItem.Restriction.None;
-					slotArray[i].SetItem(component);
+					GameObject itemObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/InvenItem")) as GameObject;
+					InvenItem invenItem = itemObject.GetComponent<InvenItem>();
+					invenItem.SetData(this, equippedInfo);
+					invenItem.SetSize(128, 128);
+					invenItem.restriction = UIDragDropItem.Restriction.None;
+					slotArray[i].SetItem(invenItem);
 				}
 			}
 			return;
@@ -1534,11 +1534,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
 		// The exp fraction is the exp within the current level divided by that level's
 		// requirement. 30 of 120 shows as 25%.
-		float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+		float expRatio = (float)itemInfo.ItemExp / (float)partLevel.Exp;
 		partsInfoLevelLabel.text = "LV" + itemInfo.ItemLevel;
 		partsInfoMaxLevelLabel.text = "LV" + parts.LevelMax;
-		partsInfoExpPercentLabel.text = ((int)(num * 100f)).ToString() + "%";
-		partsInfoExpGaugeSprite.fillAmount = num;
+		partsInfoExpPercentLabel.text = ((int)(expRatio * 100f)).ToString() + "%";
+		partsInfoExpGaugeSprite.fillAmount = expRatio;
 		partsInfoPerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
 		partsInfoAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
 		partsInfoDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
@@ -1573,8 +1573,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		{
 			setEffectButton.SetActive(value: true);
 			setEffectViewer.SetActive(value: true);
-			SetEffectViewer component = setEffectViewer.GetComponent<SetEffectViewer>();
-			component.SetData(currentCarID, sPart.Setid, 3);
+			setEffectViewer.GetComponent<SetEffectViewer>().SetData(currentCarID, sPart.Setid, 3);
 		}
 		else
 		{
@@ -1605,11 +1604,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			targetNameLabel.text = GameData.Instance.GetContentText(parts.Name);
 			targetGradeBar.SetNumStar(parts.Grade);
 			S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
-			float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+			float expRatio = (float)itemInfo.ItemExp / (float)partLevel.Exp;
 			targetBeforeLevelLabel.text = "Lv." + itemInfo.ItemLevel;
 			targetLevelMaxLabel.text = "(" + GameData.Instance.GetGameText("max") + "Lv." + parts.LevelMax + ")";
-			targetGauge1Sprite.fillAmount = num;
-			targetGauge2Sprite.fillAmount = num;
+			targetGauge1Sprite.fillAmount = expRatio;
+			targetGauge2Sprite.fillAmount = expRatio;
 			currentTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts, itemInfo.ItemLevel, itemInfo.ItemExp);
 			targetPerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
 			targetAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
@@ -1675,11 +1674,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		sourceNameLabel.text = GameData.Instance.GetContentText(parts.Name);
 		sourceGradeBar.SetNumStar(parts.Grade);
 		S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
-		float num = (float)itemInfo.ItemExp / (float)partLevel.Exp;
+		float expRatio = (float)itemInfo.ItemExp / (float)partLevel.Exp;
 		sourceLevelLabel.text = "Lv." + itemInfo.ItemLevel;
 		sourceMaxLevelLabel.text = "(" + GameData.Instance.GetGameText("max") + "Lv." + parts.LevelMax + ")";
-		sourceExpPercentLabel.text = ((int)(num * 100f)).ToString() + "%";
-		sourceExpGaugeSprite.fillAmount = num;
+		sourceExpPercentLabel.text = ((int)(expRatio * 100f)).ToString() + "%";
+		sourceExpGaugeSprite.fillAmount = expRatio;
 		sourcePerformanceLabel.text = CommonFunction.CalculatePerformance(attributes).ToString();
 		sourceAccelerationLabel.text = attributes.AttribAcc.ToString("+#;-#;+0");
 		sourceDriftLabel.text = attributes.AttribDrift.ToString("+#;-#;+0");
@@ -1719,8 +1718,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// This is -1 when the item is not in the current list, for example when it is an equipped
 		// part or is hidden in UPGRADE stage.
 		selectedItemListIndex = currentItemList.IndexOf(GetItem(selectedItemID));
-		InvenSlot invenSlot = null;
-		bool flag = false;
+		InvenSlot selectedSlot = null;
+		bool inventorySlotSelected = false;
 		bool checkSelectMultiSell = sellType == SELLTYPE.MULTI;
 		foreach (InvenSlot slot in slotList)
 		{
@@ -1730,8 +1729,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				if (currentItem.GetItemInfo().Itemid == itemID)
 				{
 					slot.SetSelect(true, checkSelectMultiSell);
-					invenSlot = slot;
-					flag = true;
+					selectedSlot = slot;
+					inventorySlotSelected = true;
 				}
 				else
 				{
@@ -1743,36 +1742,34 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				slot.SetSelect(false, checkSelectMultiSell);
 			}
 		}
-		InvenSlot[] array = slotArray;
-		foreach (InvenSlot invenSlot2 in array)
+		foreach (InvenSlot carSlot in slotArray)
 		{
-			InvenItem currentItem2 = invenSlot2.GetCurrentItem();
-			if (currentItem2 != null)
+			InvenItem carSlotItem = carSlot.GetCurrentItem();
+			if (carSlotItem != null)
 			{
-				if (currentItem2.GetItemInfo().Itemid == itemID)
+				if (carSlotItem.GetItemInfo().Itemid == itemID)
 				{
-					invenSlot2.SetSelect(true);
-					invenSlot = invenSlot2;
+					carSlot.SetSelect(true);
+					selectedSlot = carSlot;
 				}
 				else
 				{
-					invenSlot2.SetSelect(false);
+					carSlot.SetSelect(false);
 				}
 			}
 		}
 		// The scroll view only scrolls to inventory slots. A selected car slot updates the info
 		// window but does not scroll anything.
-		if (flag)
+		if (inventorySlotSelected)
 		{
-			StartCoroutine(SetSlotSelectCoroutine(invenSlot));
+			StartCoroutine(SetSlotSelectCoroutine(selectedSlot));
 		}
 		switch (stage)
 		{
 		case STAGE.EQUIP:
-			if (invenSlot != null)
+			if (selectedSlot != null)
 			{
-				InvenItem currentItem3 = invenSlot.GetCurrentItem();
-				SetPartsInfoWindow(currentItem3);
+				SetPartsInfoWindow(selectedSlot.GetCurrentItem());
 			}
 			else
 			{
@@ -1780,10 +1777,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			}
 			break;
 		case STAGE.UPGRADE:
-			if (invenSlot != null)
+			if (selectedSlot != null)
 			{
-				InvenItem currentItem4 = invenSlot.GetCurrentItem();
-				SetSourceWindow(currentItem4);
+				SetSourceWindow(selectedSlot.GetCurrentItem());
 			}
 			else
 			{
@@ -1824,10 +1820,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		}
 		// Equipped parts are searched after the inventory, so the same id resolves to the
 		// inventory copy first.
-		InvenSlot[] array = slotArray;
-		foreach (InvenSlot invenSlot in array)
+		foreach (InvenSlot carSlot in slotArray)
 		{
-			InvenItem currentItem = invenSlot.GetCurrentItem();
+			InvenItem currentItem = carSlot.GetCurrentItem();
 			if (currentItem != null && currentItem.GetItemInfo().Itemid == itemID)
 			{
 				return currentItem;
@@ -1845,8 +1840,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				InvenItem currentItem = slotArray[i].GetCurrentItem();
 				if (currentItem != null)
 				{
-					S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
-					if (partsWithItemInfo.Category == category)
+					S_Part parts = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+					if (parts.Category == category)
 					{
 						return i;
 					}
@@ -1875,10 +1870,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			return;
 		}
 		int category = sPart.Category;
-		int equipSlotWithSamePartsCategory = GetEquipSlotWithSamePartsCategory(category);
+		int sameCategorySlot = GetEquipSlotWithSamePartsCategory(category);
 		// If a part of the same category is already equipped, only that slot accepts the drop.
 		// Otherwise every usable car slot accepts.
-		if (equipSlotWithSamePartsCategory >= 0)
+		if (sameCategorySlot >= 0)
 		{
 			for (int j = 0; j < slotArray.Length; j++)
 			{
@@ -1887,8 +1882,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 					InvenItem currentItem = slotArray[j].GetCurrentItem();
 					if (currentItem != null)
 					{
-						S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
-						if (partsWithItemInfo.Category == category)
+						S_Part parts = GameData.Instance.GetPartsWithItemInfo(currentItem.GetItemInfo());
+						if (parts.Category == category)
 						{
 							slotArray[j].SetSettable(true);
 						}
@@ -2548,14 +2543,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void OnClickCarDesc()
 	{
-		GameObject gameObject = Utility.FindChildObjectByName(base.gameObject, "CarObject", Utility.FIND_CHILD_OBJECT_OPTION.CONTAIN);
-		gameObject.SetActive(!gameObject.activeSelf);
+		GameObject carObject = Utility.FindChildObjectByName(base.gameObject, "CarObject", Utility.FIND_CHILD_OBJECT_OPTION.CONTAIN);
+		carObject.SetActive(!carObject.activeSelf);
 	}
 
 	private void OnClickSetView()
 	{
-		bool activeSelf = carEffectDescObject.gameObject.activeSelf;
-		if (activeSelf)
+		if (carEffectDescObject.gameObject.activeSelf)
 		{
 			return;
 		}
