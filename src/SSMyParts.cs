@@ -1962,10 +1962,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// Duration grows with whole levels crossed plus the change in the gauge fraction, halved.
 		// It is then clamped to 0.2..2 seconds, so even a very long jump finishes in two seconds.
 		// Going from level 1 at 0.5 to level 4 at 0.25 gives (3 + 0.25) * 0.5 = 1.625 s.
-		float num = Mathf.Abs(endLevel - startLevel) + Mathf.Abs(endExpPercent - startExpPercent);
-		num *= 0.5f;
-		num = Mathf.Clamp(num, 0.2f, 2f);
-		return num;
+		float duration = Mathf.Abs(endLevel - startLevel) + Mathf.Abs(endExpPercent - startExpPercent);
+		duration *= 0.5f;
+		duration = Mathf.Clamp(duration, 0.2f, 2f);
+		return duration;
 	}
 
 	private IEnumerator ExpBarAnimation()
@@ -2019,13 +2019,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// constantPartsValue2), then floored. With the defaults 0.13 and 0.172, a grade-2 part
 		// with base 100 at level 3 gives 100 + 100 * 0.13 * 2 * 0.828 = 121.5, so the shown value
 		// is 121. At level 1 the base is returned unchanged.
-		float num = (float)parts.Attributes.AttribMaxSpd + (float)parts.Attributes.AttribMaxSpd * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float num2 = (float)parts.Attributes.AttribAcc + (float)parts.Attributes.AttribAcc * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float num3 = (float)parts.Attributes.AttribStability + (float)parts.Attributes.AttribStability * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float num4 = (float)parts.Attributes.AttribDrift + (float)parts.Attributes.AttribDrift * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		return CarAttributes.CreateBuilder().SetAttribMaxSpd(Mathf.FloorToInt(num)).SetAttribAcc(Mathf.FloorToInt(num2))
-			.SetAttribStability(Mathf.FloorToInt(num3))
-			.SetAttribDrift(Mathf.FloorToInt(num4))
+		float maxSpeed = (float)parts.Attributes.AttribMaxSpd + (float)parts.Attributes.AttribMaxSpd * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float acceleration = (float)parts.Attributes.AttribAcc + (float)parts.Attributes.AttribAcc * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float stability = (float)parts.Attributes.AttribStability + (float)parts.Attributes.AttribStability * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float drift = (float)parts.Attributes.AttribDrift + (float)parts.Attributes.AttribDrift * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		return CarAttributes.CreateBuilder().SetAttribMaxSpd(Mathf.FloorToInt(maxSpeed)).SetAttribAcc(Mathf.FloorToInt(acceleration))
+			.SetAttribStability(Mathf.FloorToInt(stability))
+			.SetAttribDrift(Mathf.FloorToInt(drift))
 			.Build();
 	}
 
@@ -2069,21 +2069,21 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	private void CheckUpgradeInfo()
 	{
-		int num = 0;
-		int num2 = 0;
+		int materialCount = 0;
+		int totalMixExp = 0;
 		upgradeCost = 0;
 		foreach (InvenItem combineSelect in combineSelectList)
 		{
-			num++;
+			materialCount++;
 			ItemInfo itemInfo = combineSelect.GetItemInfo();
 			S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
 			S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
-			num2 += partLevel.MixExp;
+			totalMixExp += partLevel.MixExp;
 			// Each material adds twice its MixExp to the coin cost. This uses the raw MixExp, so
 			// the girl skill bonus applied later to exp does not raise the cost.
 			upgradeCost += partLevel.MixExp * 2;
 		}
-		int num3 = 0;
+		int bestSkillFactor = 0;
 		for (int i = 0; i < GameData.Instance.user.MyGirls.MyGirlInfoCount; i++)
 		{
 			MyGirlInfo myGirlInfo = GameData.Instance.user.MyGirls.GetMyGirlInfo(i);
@@ -2095,36 +2095,36 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// Only girls with State 7, a special dress slot above zero and skill 21 count toward
 			// the bonus. The strict greater-than keeps the first of any equal factors, and since
 			// only the maximum is kept the result is the same either way.
-			if (sGirlInfo != null && myGirlInfo.State == 7 && myGirlInfo.HasSpecialDressSlot && myGirlInfo.SpecialDressSlot > 0 && sGirlInfo.Skills == 21 && sGirlInfo.SkillFactor > num3)
+			if (sGirlInfo != null && myGirlInfo.State == 7 && myGirlInfo.HasSpecialDressSlot && myGirlInfo.SpecialDressSlot > 0 && sGirlInfo.Skills == 21 && sGirlInfo.SkillFactor > bestSkillFactor)
 			{
-				num3 = sGirlInfo.SkillFactor;
+				bestSkillFactor = sGirlInfo.SkillFactor;
 			}
 		}
-		if (num3 > 0)
+		if (bestSkillFactor > 0)
 		{
 			// Applies the largest qualifying skill bonus as a percentage, rounding up. 250 exp
 			// with a factor of 20 becomes ceil(250 * 1.2) = 300. Bonuses from several girls do not
 			// stack; only the highest one counts.
-			num2 = (int)Mathf.Ceil(num2 * (1f + (float)num3 / 100f));
+			totalMixExp = (int)Mathf.Ceil(totalMixExp * (1f + (float)bestSkillFactor / 100f));
 		}
-		InvenItem item = GetItem(targetItemID);
-		if (item != null)
+		InvenItem targetItem = GetItem(targetItemID);
+		if (targetItem != null)
 		{
-			ItemInfo itemInfo2 = item.GetItemInfo();
-			S_Part parts2 = GameData.Instance.GetParts(itemInfo2.Itemtype);
-			if (itemInfo2 != null)
+			ItemInfo targetInfo = targetItem.GetItemInfo();
+			S_Part targetParts = GameData.Instance.GetParts(targetInfo.Itemtype);
+			if (targetInfo != null)
 			{
 				// endTotalExp is the target's current total exp plus the exp from all selected
 				// materials. ExpBarAnimation animates from currentTotalExp up to this value.
-				endTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts2, itemInfo2.ItemLevel, itemInfo2.ItemExp) + num2;
-				int val = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(parts2, parts2.LevelMax, 0);
+				endTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(targetParts, targetInfo.ItemLevel, targetInfo.ItemExp) + totalMixExp;
+				int maxLevelTotalExp = GameData.Instance.PartsLevelAndCurrentExpToTotalExp(targetParts, targetParts.LevelMax, 0);
 				// Caps the preview at the total exp needed to reach level 0 of LevelMax. Because
 				// of this the expected level can never pass LevelMax, and OnClickItem depends on
 				// that when it refuses to add more material.
-				endTotalExp = ((endTotalExp <= val) ? endTotalExp : val);
+				endTotalExp = ((endTotalExp <= maxLevelTotalExp) ? endTotalExp : maxLevelTotalExp);
 				int tempExp = -1;
 				float endExpPercent = -1f;
-				GameData.Instance.PartsTotalExpToLevelAndCurrentExp(parts2, endTotalExp, out targetPartExpectedLevel, out tempExp, out endExpPercent);
+				GameData.Instance.PartsTotalExpToLevelAndCurrentExp(targetParts, endTotalExp, out targetPartExpectedLevel, out tempExp, out endExpPercent);
 				// The coroutine is started by its string name so that this call can stop the
 				// previous run. Without the stop, two animations would write to the same gauge at
 				// once. Renaming the method would quietly break both calls.
@@ -2142,7 +2142,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		}
 		// The upgrade button stays disabled until at least one material is selected. The cost
 		// check happens later, in UpgradePart.
-		CommonFunction.SetButtonEnabled(upgradeStartButton, num > 0);
+		CommonFunction.SetButtonEnabled(upgradeStartButton, materialCount > 0);
 	}
 
 	private int GetNotEquippedPartsCount()
@@ -2181,13 +2181,13 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				TextTutorialManager.GetInstance().ReleaseTutorial();
 				scrollView.enabled = false;
 				GameData.Instance.tutorialState = 4;
-				GameObject gameObject = currentItemList[0].gameObject.transform.parent.gameObject;
-				GameObject gameObject2 = GameObject.Find("InvenSlot2");
-				TextTutorialManager.GetInstance().SetButton(gameObject);
-				TextTutorialManager.GetInstance().SetButton(gameObject2);
+				GameObject firstItemSlot = currentItemList[0].gameObject.transform.parent.gameObject;
+				GameObject targetSlotObject = GameObject.Find("InvenSlot2");
+				TextTutorialManager.GetInstance().SetButton(firstItemSlot);
+				TextTutorialManager.GetInstance().SetButton(targetSlotObject);
 				TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_8"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_8"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_8"), new Vector3(320f, -180f, 0f));
-				Vector3 endPoss = TextTutorialManager.GetInstance().gameObject.transform.InverseTransformPoint(gameObject2.transform.position);
-				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.MoveTo, gameObject.transform.localPosition, endPoss);
+				Vector3 endPoss = TextTutorialManager.GetInstance().gameObject.transform.InverseTransformPoint(targetSlotObject.transform.position);
+				TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.MoveTo, firstItemSlot.transform.localPosition, endPoss);
 				TextTutorialManager.GetInstance().PlayTutorial();
 			}
 		}
@@ -2220,9 +2220,9 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			sellType = SELLTYPE.ONLYONE;
 			sellBackSprite.spriteName = "btn5_orange_dark";
 			sellInfoLabel.text = GameData.Instance.GetGameText("selective_sell");
-			foreach (InvenItem item2 in itemList)
+			foreach (InvenItem item in itemList)
 			{
-				item2.ShowChecker(false);
+				item.ShowChecker(false);
 			}
 			CommonFunction.SetButtonEnabled(sellButton, enabled: true);
 			CommonFunction.SetButtonEnabled(upgradeButton, enabled: true);
@@ -2236,24 +2236,24 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			return;
 		}
 		MsgSellPartsReq.Builder builder = MsgSellPartsReq.CreateBuilder();
-		int num = 0;
-		foreach (InvenItem item2 in itemList)
+		int totalSellPrice = 0;
+		foreach (InvenItem item in itemList)
 		{
-			if (item2.IsMultiSellCheckedSlot())
+			if (item.IsMultiSellCheckedSlot())
 			{
-				ItemInfo itemInfo = item2.GetItemInfo();
-				S_Part partsWithItemInfo = GameData.Instance.GetPartsWithItemInfo(itemInfo);
-				S_PartLevel partLevel = GameData.Instance.GetPartLevel(partsWithItemInfo, itemInfo.ItemLevel);
+				ItemInfo itemInfo = item.GetItemInfo();
+				S_Part parts = GameData.Instance.GetPartsWithItemInfo(itemInfo);
+				S_PartLevel partLevel = GameData.Instance.GetPartLevel(parts, itemInfo.ItemLevel);
 				// The total shown in the confirm popup is built from each part's level sell price.
 				// The server decides the final amount.
-				num += partLevel.SellPrice;
+				totalSellPrice += partLevel.SellPrice;
 				builder.AddItemid(itemInfo.Itemid);
 			}
 		}
 		// With nothing checked no popup opens, and the request is dropped.
 		if (builder.ItemidCount > 0)
 		{
-			PopupManager.GetInstance().AddMultiSellPopup(num, GameData.Instance.GetGameText("parts_multisell_warning"), string.Empty, delegate(bool ok)
+			PopupManager.GetInstance().AddMultiSellPopup(totalSellPrice, GameData.Instance.GetGameText("parts_multisell_warning"), string.Empty, delegate(bool ok)
 			{
 				if (ok)
 				{
@@ -2270,8 +2270,8 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	private void OnSortToggle(GameObject buttonElem)
 	{
 		UXAudio.OnCheckBox();
-		SORTTYPE index = (SORTTYPE)buttonElem.GetComponent<ButtonElement>().index;
-		SetSortType(index);
+		SORTTYPE toggledSort = (SORTTYPE)buttonElem.GetComponent<ButtonElement>().index;
+		SetSortType(toggledSort);
 	}
 
 	private void OnClickSell()
@@ -2285,12 +2285,12 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			{
 				return;
 			}
-			string content = CommonFunction.MakeNGUIColorString(GameData.Instance.GetContentText(parts.Name), Color.yellow);
+			string coloredName = CommonFunction.MakeNGUIColorString(GameData.Instance.GetContentText(parts.Name), Color.yellow);
 			// Picks between two text variants depending on how the part name ends, as the sell
 			// message grammar requires.
-			string text = CommonFunction.HasLastCharacter(GameData.Instance.GetContentText(parts.Name)) ? GameData.Instance.GetGameText("internal_text_1") : GameData.Instance.GetGameText("internal_text_2");
-			string content2 = string.Format(GameData.Instance.GetGameText("popup_itemsell_text"), content, text + " ");
-			PopupManager.GetInstance().AddCommonPopup(null, CommonPopup.ICONTYPE.NONE, content2, GameData.Instance.GetGameText("popup_itemsell_sellbtn"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool bRet)
+			string nameSuffix = CommonFunction.HasLastCharacter(GameData.Instance.GetContentText(parts.Name)) ? GameData.Instance.GetGameText("internal_text_1") : GameData.Instance.GetGameText("internal_text_2");
+			string message = string.Format(GameData.Instance.GetGameText("popup_itemsell_text"), coloredName, nameSuffix + " ");
+			PopupManager.GetInstance().AddCommonPopup(null, CommonPopup.ICONTYPE.NONE, message, GameData.Instance.GetGameText("popup_itemsell_sellbtn"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool bRet)
 			{
 				if (bRet)
 				{
@@ -2307,7 +2307,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	private void OnClickUpgrade()
 	{
 		UXAudio.OnTouchSelect();
-		bool flag = false;
+		bool atMaxLevel = false;
 		InvenItem item = GetItem(selectedItemID);
 		if (item != null)
 		{
@@ -2319,7 +2319,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				// skips this check.
 				if (parts != null && itemInfo.ItemLevel >= parts.LevelMax)
 				{
-					flag = true;
+					atMaxLevel = true;
 				}
 			}
 		}
@@ -2329,7 +2329,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			TextTutorialManager.GetInstance().SetActivMainBar(true);
 			SetStage(STAGE.UPGRADE);
 		}
-		else if (flag)
+		else if (atMaxLevel)
 		{
 			PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("parts_upgrade_fail_maxlevel"), 1f);
 		}
@@ -2358,11 +2358,11 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		if ((int)GameData.Instance.tutorialStep == 262144)
 		{
 			GameData.Instance.tutorialState = 3;
-			GameObject gameObject = currentItemList[0].gameObject.transform.parent.gameObject;
+			GameObject firstItemSlot = currentItemList[0].gameObject.transform.parent.gameObject;
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetButton(gameObject);
+			TextTutorialManager.GetInstance().SetButton(firstItemSlot);
 			TextTutorialManager.GetInstance().SetText(GameData.Instance.GetContentText("Tutorial_ReinforceParts_Title_2"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Context_2"), GameData.Instance.GetContentText("Tutorial_ReinforceParts_Action_2"), new Vector3(-320f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), firstItemSlot.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
 	}
@@ -2372,17 +2372,17 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		UXAudio.OnTouchSelect();
 		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
 		S_Part parts = GameData.Instance.GetParts(itemInfo.Itemtype);
-		int num = 0;
+		int maxMaterialGrade = 0;
 		foreach (InvenItem combineSelect in combineSelectList)
 		{
-			S_Part parts2 = GameData.Instance.GetParts(combineSelect.GetItemInfo().Itemtype);
-			if (parts2 != null && num < parts2.Grade)
+			S_Part materialParts = GameData.Instance.GetParts(combineSelect.GetItemInfo().Itemtype);
+			if (materialParts != null && maxMaterialGrade < materialParts.Grade)
 			{
-				num = parts2.Grade;
+				maxMaterialGrade = materialParts.Grade;
 			}
 		}
 		// Using a material of higher grade than the target needs an extra confirmation.
-		if (parts != null && parts.Grade < num)
+		if (parts != null && parts.Grade < maxMaterialGrade)
 		{
 			ScriptManagerPlay(20503, "Parts_Upgrade_Alert");
 			PopupManager.GetInstance().AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE.ICON, "ico_alert", GameData.Instance.GetGameText("reinforce_parts"), GameData.Instance.GetGameText("reinforce_button"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool b)
