@@ -1256,7 +1256,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// vertically, starting at y = 200. Index 5 goes to column 1, row 1, at (-73, 55).
 			int column = (i + rowPadding) % 4;
 			int row = (i + rowPadding) / 4;
-			posY = (float)row * -145f + 200f;
+			posY = row * -145f + 200f;
 			if (currentSlotList[i].GetType() == InvenSlot.TYPE.OVER_SLOT)
 			{
 				if (!overNoticePlaced)
@@ -1272,14 +1272,14 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 					}
 					column = (i + rowPadding) % 4;
 					row = (i + rowPadding) / 4;
-					posY = (float)row * -145f + 200f;
+					posY = row * -145f + 200f;
 					overNotice.transform.localPosition = new Vector3(0f, posY, 0f);
 				}
 				// Over-capacity slots are shifted a further 150 units down. This leaves room for
 				// the notice placed above them.
 				posY -= 150f;
 			}
-			currentSlotList[i].gameObject.transform.localPosition = new Vector3((float)column * 153f - 226f, posY, 1f);
+			currentSlotList[i].gameObject.transform.localPosition = new Vector3(column * 153f - 226f, posY, 1f);
 		}
 		// The upgrade notice is placed 135 units below whichever row was laid out last. An empty
 		// slot list leaves posY at 0, so the notice sits at y = -135.
@@ -2019,10 +2019,10 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// constantPartsValue2), then floored. With the defaults 0.13 and 0.172, a grade-2 part
 		// with base 100 at level 3 gives 100 + 100 * 0.13 * 2 * 0.828 = 121.5, so the shown value
 		// is 121. At level 1 the base is returned unchanged.
-		float maxSpeed = (float)parts.Attributes.AttribMaxSpd + (float)parts.Attributes.AttribMaxSpd * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float acceleration = (float)parts.Attributes.AttribAcc + (float)parts.Attributes.AttribAcc * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float stability = (float)parts.Attributes.AttribStability + (float)parts.Attributes.AttribStability * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
-		float drift = (float)parts.Attributes.AttribDrift + (float)parts.Attributes.AttribDrift * constantPartsValue1 * (float)(level - 1) * (1f - (float)(parts.Grade - 1) * constantPartsValue2);
+		float maxSpeed = parts.Attributes.AttribMaxSpd + parts.Attributes.AttribMaxSpd * constantPartsValue1 * (level - 1) * (1f - (parts.Grade - 1) * constantPartsValue2);
+		float acceleration = parts.Attributes.AttribAcc + parts.Attributes.AttribAcc * constantPartsValue1 * (level - 1) * (1f - (parts.Grade - 1) * constantPartsValue2);
+		float stability = parts.Attributes.AttribStability + parts.Attributes.AttribStability * constantPartsValue1 * (level - 1) * (1f - (parts.Grade - 1) * constantPartsValue2);
+		float drift = parts.Attributes.AttribDrift + parts.Attributes.AttribDrift * constantPartsValue1 * (level - 1) * (1f - (parts.Grade - 1) * constantPartsValue2);
 		return CarAttributes.CreateBuilder().SetAttribMaxSpd(Mathf.FloorToInt(maxSpeed)).SetAttribAcc(Mathf.FloorToInt(acceleration))
 			.SetAttribStability(Mathf.FloorToInt(stability))
 			.SetAttribDrift(Mathf.FloorToInt(drift))
@@ -2105,7 +2105,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			// Applies the largest qualifying skill bonus as a percentage, rounding up. 250 exp
 			// with a factor of 20 becomes ceil(250 * 1.2) = 300. Bonuses from several girls do not
 			// stack; only the highest one counts.
-			totalMixExp = (int)Mathf.Ceil(totalMixExp * (1f + (float)bestSkillFactor / 100f));
+			totalMixExp = (int)Mathf.Ceil(totalMixExp * (1f + bestSkillFactor / 100f));
 		}
 		InvenItem targetItem = GetItem(targetItemID);
 		if (targetItem != null)
@@ -2134,7 +2134,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		}
 		// Rounds the cost up to the next multiple of 10. Three parts with MixExp 12 each give 72,
 		// which is shown as 80. A total that is already a multiple of 10 stays the same.
-		upgradeCost = (int)(Mathf.Ceil((float)upgradeCost / 10f) * 10f);
+		upgradeCost = (int)(Mathf.Ceil(upgradeCost / 10f) * 10f);
 		upgradeCostLabel.text = upgradeCost.ToString("N0");
 		if ((int)GameData.Instance.tutorialStep == 262144)
 		{
@@ -2471,7 +2471,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 	{
 		foreach (InvenItem combineSelect in combineSelectList)
 		{
-			if ((bool)combineSelect)
+			if (combineSelect)
 			{
 				combineSelect.ShowPartsSelectObject(false);
 			}
