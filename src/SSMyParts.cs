@@ -448,7 +448,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// Tutorial step 262144 moves through states 3, 4 and 5 as the player taps materials. It
 		// uses fixed items at indexes 1 and 2, so the tutorial inventory must hold at least three
 		// materials.
-		if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 3)
+		if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS && GameData.Instance.tutorialState == 3)
 		{
 			GameData.Instance.tutorialState = 4;
 			GameObject secondMaterialSlot = currentItemList[1].gameObject.transform.parent.gameObject;
@@ -459,7 +459,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), secondMaterialSlot.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
-		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 4)
+		else if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS && GameData.Instance.tutorialState == 4)
 		{
 			GameData.Instance.tutorialState = 5;
 			GameObject thirdMaterialSlot = currentItemList[2].gameObject.transform.parent.gameObject;
@@ -469,7 +469,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.Finger, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), thirdMaterialSlot.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
-		else if ((int)GameData.Instance.tutorialStep == 262144 && GameData.Instance.tutorialState == 5)
+		else if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS && GameData.Instance.tutorialState == 5)
 		{
 			GameData.Instance.tutorialState = 6;
 			GameObject upgradeStartButtonObject = GameObject.Find("UpgradeStartButton");
@@ -808,7 +808,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 
 	public override IEnumerator OnFinishSceneTransition()
 	{
-		if ((int)GameData.Instance.tutorialStep == 131072)
+		if (GameData.Instance.tutorialStep == EnumCompletion.INTRCSUBSCENEPARTSINVEN)
 		{
 			TextTutorialManager.GetInstance().ReleaseTutorial();
 			scrollView.enabled = false;
@@ -824,7 +824,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				ScriptManager.Instance.Reset();
 			});
 		}
-		else if ((int)GameData.Instance.tutorialStep == 262144)
+		else if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			scrollView.enabled = false;
 			GameData.Instance.tutorialState = 2;
@@ -2136,7 +2136,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// which is shown as 80. A total that is already a multiple of 10 stays the same.
 		upgradeCost = (int)(Mathf.Ceil(upgradeCost / 10f) * 10f);
 		upgradeCostLabel.text = upgradeCost.ToString("N0");
-		if ((int)GameData.Instance.tutorialStep == 262144)
+		if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			upgradeCostLabel.text = "0";
 		}
@@ -2323,7 +2323,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				}
 			}
 		}
-		if ((int)GameData.Instance.tutorialStep == 262144)
+		if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			TextTutorialManager.GetInstance().ReleaseTutorial();
 			TextTutorialManager.GetInstance().SetActivMainBar(true);
@@ -2355,7 +2355,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		// Waits for the UPGRADE layout to settle before pointing the tutorial at the first
 		// material.
 		yield return new WaitForSeconds(0.5f);
-		if ((int)GameData.Instance.tutorialStep == 262144)
+		if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			GameData.Instance.tutorialState = 3;
 			GameObject firstItemSlot = currentItemList[0].gameObject.transform.parent.gameObject;
@@ -2396,7 +2396,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		}
 		else
 		{
-			if ((int)GameData.Instance.tutorialStep == 262144)
+			if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 			{
 				TextTutorialManager.GetInstance().ReleaseTutorial();
 				TextTutorialManager.GetInstance().SetActivMainBar(true);
@@ -2484,7 +2484,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 		ItemInfo itemInfo = GetItem(targetItemID).GetItemInfo();
 		// The tutorial upgrade is free and is simulated locally with fixed item type 32101 going
 		// from level 1 to 2. No request is sent.
-		if ((int)GameData.Instance.tutorialStep == 262144)
+		if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			upgradeCost = 0;
 		}
@@ -2508,7 +2508,7 @@ public class SSMyParts : SubScene, InvenItemCallback, InvenSlotCallback
 				}
 			});
 		}
-		else if ((int)GameData.Instance.tutorialStep == 262144)
+		else if (GameData.Instance.tutorialStep == EnumCompletion.COMBINEPARTSSUCCESS)
 		{
 			beforeUpgradeAttr = GameData.Instance.GetParts(32101).Attributes;
 			ItemInfo changedIteminfo = GameData.Instance.PushTutorialItemSetting2(itemInfo.Itemid);
