@@ -362,14 +362,14 @@ public partial class GameData : MetaData
 	{
 		// States are bit flags, so a race matches when any bit of the given type is set. An
 		// unknown zone or race reads as NotPlayed.
-		if ( (GetRaceState((Int32)zoneID, (Int32)raceIndex) & (Int32)type) == 0 )
+		if ( (GetRaceState(zoneID, raceIndex) & (Int32)type) == 0 )
 			return false;
 		return true;
 	}
 
 	public bool CheckBossRaceState(Int32 zoneID, RaceInfo.Types.EnumRaceState type)
 	{
-		if ( (GetRaceState((Int32)zoneID, (Int32)BattleMap.RaceIndex.Boss) & (Int32)type) == 0 )
+		if ( (GetRaceState(zoneID, (Int32)BattleMap.RaceIndex.Boss) & (Int32)type) == 0 )
 			return false;
 		return true;
 	}
@@ -543,7 +543,7 @@ public partial class GameData : MetaData
 			for ( int i = 0; i < msg.GgraphPatch.GnodeCount; ++i )
 			{
 				GNode gnode = msg.GgraphPatch.GetGnode(i);
-				UpdateGraphNode((int)gnode.GirlInfo.Girlid, gnode.State);
+				UpdateGraphNode(gnode.GirlInfo.Girlid, gnode.State);
 				SetMyGirlInfo(gnode.GirlInfo);
 			}
 		}
@@ -637,7 +637,7 @@ public partial class GameData : MetaData
 
 	public void ApplyItemInfo(IList<ItemInfo> itemList)
 	{
-		Items.Builder storeItem = Instance.user.Items.ToBuilder();
+		Items.Builder items = Instance.user.Items.ToBuilder();
 		foreach( ItemInfo currentItemInfo in itemList ) {
 			if ( !currentItemInfo.HasItemid ) continue;
 			
@@ -645,15 +645,15 @@ public partial class GameData : MetaData
 			// at zero.
 			bool shouldRemoveItem = currentItemInfo.HasStackNum && currentItemInfo.StackNum == 0 && GetIsDecalItem(currentItemInfo) == false;
 			bool existItemInfoInBuilder = false;
-			for ( int i = 0; i < storeItem.ItemInfoCount; i++ ) {
+			for ( int i = 0; i < items.ItemInfoCount; i++ ) {
 				// Only the first entry with the same item id is merged or removed. An unknown id
 				// with zero stack is dropped and never added.
-				if ( storeItem.GetItemInfo(i).Itemid.CompareTo(currentItemInfo.Itemid) == 0 ) {
+				if ( items.GetItemInfo(i).Itemid.CompareTo(currentItemInfo.Itemid) == 0 ) {
 					if ( shouldRemoveItem ) {
-						storeItem.ItemInfoList.Remove(storeItem.GetItemInfo(i));					
+						items.ItemInfoList.Remove(items.GetItemInfo(i));					
 					}
 					else {
-						storeItem.SetItemInfo(i, storeItem.GetItemInfo(i).ToBuilder().MergeFrom(currentItemInfo).Build());
+						items.SetItemInfo(i, items.GetItemInfo(i).ToBuilder().MergeFrom(currentItemInfo).Build());
 					}
 					existItemInfoInBuilder = true;
 					break;
@@ -662,12 +662,12 @@ public partial class GameData : MetaData
 			
 			if ( !existItemInfoInBuilder && !shouldRemoveItem ) {
 				// Only items not seen before are marked as new.
-				storeItem.AddItemInfo(currentItemInfo);
+				items.AddItemInfo(currentItemInfo);
 				AddItemToNewItemArray( currentItemInfo );
 			}
 		}
 		
-		Instance.user = Instance.user.ToBuilder().SetItems(storeItem.Build()).Build();
+		Instance.user = Instance.user.ToBuilder().SetItems(items.Build()).Build();
 	}
 
 	public void ApplyCarInfo(IList<CarInfo> carList)
@@ -724,25 +724,25 @@ public partial class GameData : MetaData
 
 	public void ApplyMailBox(MailBox mailBox, MailBox socialBox)
 	{
-		MsgUserData.Builder user = Instance.user.ToBuilder();
+		MsgUserData.Builder userBuilder = Instance.user.ToBuilder();
 		// A null box leaves the stored box as it is. A box that is not null replaces it as a
 		// whole.
 		if (mailBox != null) {
-			user.SetMailBox(mailBox);	
+			userBuilder.SetMailBox(mailBox);	
 		}
 		if (socialBox != null) {
-			user.SetSocialBox(socialBox);
+			userBuilder.SetSocialBox(socialBox);
 		}
-		Instance.user = user.Build();
+		Instance.user = userBuilder.Build();
 	}
 
 	public void ApplyProperty(CharPropertySet propertySet)
 	{
-		MsgUserData.Builder user = Instance.user.ToBuilder();
+		MsgUserData.Builder userBuilder = Instance.user.ToBuilder();
 		if (propertySet != null) {
-			user.SetPropertySet(propertySet);
+			userBuilder.SetPropertySet(propertySet);
 		}
-		Instance.user = user.Build();
+		Instance.user = userBuilder.Build();
 	}
 
 	public void ApplyRacePresetSet(RacePresetSet racePresetSet)
