@@ -43,7 +43,7 @@ public partial class GameData : MetaData {
 		if (!girlMemoryMap.ContainsKey(girlid))
 			return null;
 
-		if (!(girlMemoryMap[girlid] as Dictionary<int, MemoryState>).ContainsKey(memid))
+		if (!girlMemoryMap[girlid].ContainsKey(memid))
 			return null;
 		
 		return girlMemoryMap[girlid][memid];
@@ -456,10 +456,10 @@ public partial class GameData : MetaData {
 		
 		// Only unequipped parts (Equipindex of 0 or less) use inventory slots. The result goes
 		// negative when the count exceeds PartsSlotNum.
-		foreach (KeyValuePair< int, ItemInfo > itemInfo in (Instance.itemArray as SortedDictionary< int, ItemInfo> )) 
+		foreach (KeyValuePair< int, ItemInfo > entry in Instance.itemArray) 
 		{
-			ItemInfo Item = itemInfo.Value;
-			if (Instance.GetIsPartsItem(Item) && Item.Equipindex <= 0) 
+			ItemInfo itemInfo = entry.Value;
+			if (Instance.GetIsPartsItem(itemInfo) && itemInfo.Equipindex <= 0) 
 			{
 				partsItemNum ++;
 			}
@@ -473,11 +473,11 @@ public partial class GameData : MetaData {
 		int itemInventoryMaxNum = Instance.user.UserInfo.ItemSlotNum;
 		int itemInventoryNum = 0;
 
-		foreach (KeyValuePair< int, ItemInfo > itemInfo in (Instance.itemArray as SortedDictionary< int, ItemInfo> )) 
+		foreach (KeyValuePair< int, ItemInfo > entry in Instance.itemArray) 
 		{
-			ItemInfo Item = itemInfo.Value;
+			ItemInfo itemInfo = entry.Value;
 			// Parts and decals are excluded; every other item takes an item slot, equipped or not.
-			if (!Instance.GetIsPartsItem (Item) && !Instance.GetIsDecalItem(Item))
+			if (!Instance.GetIsPartsItem (itemInfo) && !Instance.GetIsDecalItem(itemInfo))
 			{
 				itemInventoryNum ++;
 			}
@@ -562,11 +562,11 @@ public partial class GameData : MetaData {
 
 	bool CheckNewItemInItemArray(int val)
 	{
-		foreach (KeyValuePair< int, ItemInfo > itemInfo in (Instance.itemArray as SortedDictionary< int, ItemInfo> )) 
+		foreach (KeyValuePair< int, ItemInfo > entry in Instance.itemArray) 
 		{
-			ItemInfo Item = itemInfo.Value;
+			ItemInfo itemInfo = entry.Value;
 			// Parts and decals are skipped, matching the set counted as item inventory.
-			if (!Instance.GetIsPartsItem(Item) && !Instance.GetIsDecalItem(Item) && val == Item.Itemid)
+			if (!Instance.GetIsPartsItem(itemInfo) && !Instance.GetIsDecalItem(itemInfo) && val == itemInfo.Itemid)
 				return true;
 		}
 		
@@ -585,9 +585,9 @@ public partial class GameData : MetaData {
 	
 	bool CheckNewParts(int val)
 	{
-		foreach (KeyValuePair< int, ItemInfo > itemInfo in (Instance.itemArray as SortedDictionary< int, ItemInfo> )) 
+		foreach (KeyValuePair< int, ItemInfo > entry in Instance.itemArray) 
 		{
-			ItemInfo item = itemInfo.Value;
+			ItemInfo item = entry.Value;
 			if (Instance.GetIsPartsItem(item) && val == item.Itemid)
 				return true;
 		}
@@ -600,24 +600,24 @@ public partial class GameData : MetaData {
 			 return;		
 		
 		string arrayString = PlayerPrefs.GetString( newGiftArrayKey );
-		string token1 = "/";
-		string token2 = " ";
+		string girlSeparator = "/";
+		string idSeparator = " ";
 		
 		// Stored format: each girl is "girlId giftId giftId /". For example, "5 11 12 /" loads as
 		// girl 5 with gifts 11 and 12. An empty segment or token ends parsing.
-		string [] strArray1 = arrayString.Split ( token1.ToCharArray() );
-		foreach ( string value1 in strArray1 ) {
-			if ( value1 == string.Empty ) break;
+		string [] girlEntries = arrayString.Split ( girlSeparator.ToCharArray() );
+		foreach ( string girlEntry in girlEntries ) {
+			if ( girlEntry == string.Empty ) break;
 			
-			string [] strArray2 = value1.Split ( token2.ToCharArray() );
+			string [] idStrings = girlEntry.Split ( idSeparator.ToCharArray() );
 			
 			List<int> itemList = new List<int> ();
 			int key = -1;
-			foreach ( string value2 in strArray2 ) {
-				if ( value2 == string.Empty ) break;
+			foreach ( string idString in idStrings ) {
+				if ( idString == string.Empty ) break;
 				
-				if ( key == -1 ) key = int.Parse( value2 );
-				else itemList.Add ( int.Parse(value2) );
+				if ( key == -1 ) key = int.Parse( idString );
+				else itemList.Add ( int.Parse(idString) );
 			}
 			
 			// Entries already in memory win over stored ones with the same girl id.
