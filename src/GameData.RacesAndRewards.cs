@@ -64,14 +64,14 @@ public partial class GameData : MetaData
 	
 	public List<CarInfo> GetExhibitedCars()
 	{
-		List<CarInfo> list = new List<CarInfo>();
+		List<CarInfo> exhibitedCars = new List<CarInfo>();
 		for (int i = 0; i < user.Cars.CarInfoCount; i++) {
 			CarInfo c = user.Cars.GetCarInfo(i);
 			if (c.IsExhibited) {
-				list.Add(c);
+				exhibitedCars.Add(c);
 			}
 		}
-		return list;
+		return exhibitedCars;
 	}
 	
 	/// <summary>
@@ -458,7 +458,7 @@ public partial class GameData : MetaData
 	public int GetCurrentFuel()
 	{
 		double time_fuel = user.UserInfo.Fueltime - Session.Instance.GetServerTime();
-		int max_fuel = (int)user.UserInfo.Fuelvalue;
+		int max_fuel = user.UserInfo.Fuelvalue;
 		
 		int current_fuel = 0;
 		if(time_fuel > 0) {
@@ -466,11 +466,11 @@ public partial class GameData : MetaData
 			// Each fuel unit still refilling takes fuelFillTime seconds, rounded up; e.g. 250 s
 			// left at 100 s per unit gives 3 missing units, so a max of 10 shows 7, never below 0.
 			int minus_fuel = (int)Mathf.Ceil((float)(time_fuel / time_of_one_fuel));
-			current_fuel = (int)Mathf.Max(max_fuel - minus_fuel,0);
+			current_fuel = Mathf.Max(max_fuel - minus_fuel,0);
 		}else {
 			// The bonus is added only once refilling has finished, so while refilling the count
 			// never exceeds Fuelvalue.
-			current_fuel = (int)(max_fuel + Instance.user.UserInfo.Fuelbonus);
+			current_fuel = max_fuel + Instance.user.UserInfo.Fuelbonus;
 		}
 		return current_fuel;
 	}
@@ -479,7 +479,7 @@ public partial class GameData : MetaData
 	{
 		// Refill cost covers only the gap up to Fuelvalue; with bonus fuel the gap is negative and
 		// the clamp below turns it into 0.
-		int cost = (int)user.UserInfo.Fuelvalue - GetCurrentFuel();
+		int cost = user.UserInfo.Fuelvalue - GetCurrentFuel();
 		cost = (int)(cost * GetVConst("fuelUnitPrice", 0, 0));
 		cost = Mathf.Max(0, cost);
 		return cost;
@@ -694,7 +694,7 @@ public partial class GameData : MetaData
 		battleResult = _battleResult;
 	  	_battleResult = null;
 		
-		Trace("ApplyBattleResult:Elapsed: " + (double)stopWatch.ElapsedTicks / ticks + " sec.");
+		Trace("ApplyBattleResult:Elapsed: " + stopWatch.ElapsedTicks / ticks + " sec.");
 	}
 		
 #endregion
@@ -803,7 +803,7 @@ public partial class GameData : MetaData
 		
 		foreach (var pinfo in itemArray) {
 			ItemInfo info = pinfo.Value;
-			if (info.Itemtype == 61006) {
+			if (info.Itemtype == (int)ITEM_ID_GENERATE_BASE.CELL) {
 				numCore += info.StackNum;
 			}
 		}
@@ -960,7 +960,7 @@ public partial class GameData : MetaData
 			// 카 가챠인 경우, 다음 카 배출 처리.
 			carGachaIndex++;
 			if (carGachaIndex < carGachaReward.CarInfoCount) {
-				GachaEffectReward(NextEffectReward, true, true, (int)carGachaReward.ContainerGrade);
+				GachaEffectReward(NextEffectReward, true, true, carGachaReward.ContainerGrade);
 			}
 		}
 	}
@@ -972,7 +972,7 @@ public partial class GameData : MetaData
 		if (reward.CarInfoCount > 1) {
 			carGachaReward = reward;
 			carGachaIndex = 0;
-			GachaEffectReward(NextEffectReward, true, true, (int)carGachaReward.ContainerGrade);
+			GachaEffectReward(NextEffectReward, true, true, carGachaReward.ContainerGrade);
 		} else {
 			StoreResultCellData carCell = null;
 			for (int i = 0; i < reward.CarInfoCount; i++) {
