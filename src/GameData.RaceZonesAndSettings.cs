@@ -438,8 +438,8 @@ public partial class GameData : MetaData {
                     for(int delRaceIdx = 0; delRaceIdx < zone.DelRaceCount; delRaceIdx++) {
                         // The zone is fetched again on each pass because DeleteRace changes the
                         // builder, and race indexes shift after every removal.
-                        var race = raceZonesBuilder.GetRaceZone(zIdx);
-                        int rIdx = GetRaceIndex(race, zone.GetDelRace(delRaceIdx).RaceId);
+                        var raceZone = raceZonesBuilder.GetRaceZone(zIdx);
+                        int rIdx = GetRaceIndex(raceZone, zone.GetDelRace(delRaceIdx).RaceId);
 
                         if(rIdx < 0)
                             continue;
@@ -451,10 +451,10 @@ public partial class GameData : MetaData {
                 if(zone.NewRaceCount > 0) {
                     // The race lookup uses this zone snapshot, taken before the loop. Races added
                     // inside the loop are not seen by later lookups in the same loop.
-                    var race = raceZonesBuilder.GetRaceZone(zIdx);
+                    var raceZone = raceZonesBuilder.GetRaceZone(zIdx);
                     //ゾーンの新規レースリスト捜査
                     for(int newRaceIdx = 0; newRaceIdx < zone.NewRaceCount; newRaceIdx++) {
-                        int rIdx = GetRaceIndex(race, zone.GetNewRace(newRaceIdx).RaceId);
+                        int rIdx = GetRaceIndex(raceZone, zone.GetNewRace(newRaceIdx).RaceId);
                         if(rIdx < 0)
                             AddRace(raceZonesBuilder, zIdx, zone.GetNewRace(newRaceIdx));
                         else
@@ -462,19 +462,19 @@ public partial class GameData : MetaData {
                     }
                 }
                 if(zone.ChangeRaceCount > 0) {
-                    var race = raceZonesBuilder.GetRaceZone(zIdx);
+                    var raceZone = raceZonesBuilder.GetRaceZone(zIdx);
                     //ゾーンの変更レースリスト捜査
                     for(int changeRaceIdx = 0; changeRaceIdx < zone.ChangeRaceCount; changeRaceIdx++) {
-                        int rIdx = GetRaceIndex(race, zone.GetChangeRace(changeRaceIdx).RaceId);
+                        int rIdx = GetRaceIndex(raceZone, zone.GetChangeRace(changeRaceIdx).RaceId);
                         if(rIdx >= 0)
                             MergeRace(raceZonesBuilder, zIdx, rIdx, zone.GetChangeRace(changeRaceIdx));
                     }
                 }
                 if(zone.RaceCount > 0) {
-                    var race = raceZonesBuilder.GetRaceZone(zIdx);
+                    var raceZone = raceZonesBuilder.GetRaceZone(zIdx);
                     //ゾーンのレースリスト捜査
                     for(int raceIdx = 0; raceIdx < zone.RaceCount; raceIdx++) {
-                        int rIdx = GetRaceIndex(race, zone.GetRace(raceIdx).RaceId);
+                        int rIdx = GetRaceIndex(raceZone, zone.GetRace(raceIdx).RaceId);
                         //レースリストにない
                         if(rIdx < 0)
                             AddRace(raceZonesBuilder, zIdx, zone.GetRace(raceIdx));
@@ -603,16 +603,16 @@ public partial class GameData : MetaData {
             return "unkonwn item";
         }
         if(id < 70000) {
-            var items = Instance.GetItemType(id);
-            if(items == null) return "unknown item";
+            var itemType = Instance.GetItemType(id);
+            if(itemType == null) return "unknown item";
             
-            return Instance.GetContentText(items.Name);
+            return Instance.GetContentText(itemType.Name);
         }
         if(id < 80000) {
-            var items = Instance.GetStoreItem(id);
-            if(items == null) return "unknown storeItem";
+            var storeItem = Instance.GetStoreItem(id);
+            if(storeItem == null) return "unknown storeItem";
             
-            return Instance.GetContentText(items.Name);
+            return Instance.GetContentText(storeItem.Name);
         }
         return "unkonwn item";
     }
@@ -739,16 +739,16 @@ public partial class GameData : MetaData {
         crazySerial_b2 = new List<bool>();
         crazySerial = new List<bool>();
 
-        TextAsset txtData = Resources.Load ("GameData/CrazySerial_B2") as TextAsset;
-		TextAsset txtData2 = Resources.Load ("GameData/CrazySerial") as TextAsset;
+        TextAsset b2SerialText = Resources.Load ("GameData/CrazySerial_B2") as TextAsset;
+		TextAsset serialText = Resources.Load ("GameData/CrazySerial") as TextAsset;
 
 		// Each character becomes one entry, true only for '1'. Any other character, line breaks
 		// included, adds a false.
-		for(int i = 0; i < txtData.text.Length; i++) {
-            crazySerial_b2.Add(txtData.text[i] == '1');
+		for(int i = 0; i < b2SerialText.text.Length; i++) {
+            crazySerial_b2.Add(b2SerialText.text[i] == '1');
         }
-		for(int i = 0; i < txtData2.text.Length; i++) {
-            crazySerial.Add(txtData2.text[i] == '1');
+		for(int i = 0; i < serialText.text.Length; i++) {
+            crazySerial.Add(serialText.text[i] == '1');
         }
     }
     #endregion
@@ -858,13 +858,13 @@ public partial class GameData : MetaData {
 
 
         string resourceString = GetRaceBGString(thema);
-        UnityEngine.Object obj = null;
+        UnityEngine.Object bgPrefab = null;
 
-        // obj stays null if the load gives nothing, and the callback then receives null.
-        yield return StartCoroutine(ResourceManager.Instance.ILoadAsync("Prefabs/Background/RaceBG/" + resourceString, (_obj, param) => { obj = _obj; }));
+        // bgPrefab stays null if the load gives nothing, and the callback then receives null.
+        yield return StartCoroutine(ResourceManager.Instance.ILoadAsync("Prefabs/Background/RaceBG/" + resourceString, (loaded, param) => { bgPrefab = loaded; }));
 
-        if(obj != null) {
-            bgGameObject = ResourceManager.Instantiate(obj) as GameObject;
+        if(bgPrefab != null) {
+            bgGameObject = ResourceManager.Instantiate(bgPrefab) as GameObject;
         }
 
         if(callback != null) callback(bgGameObject);
