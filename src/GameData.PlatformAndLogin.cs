@@ -276,12 +276,12 @@ public partial class GameData : MetaData
             else
             {
                 // 캠페인 리스너를 등록한다
-                GameAnalyticsCampaignListener GACListener = new GameAnalyticsCampaignListener();
+                GameAnalyticsCampaignListener campaignListener = new GameAnalyticsCampaignListener();
 
                 // The flag is set before the listener, user id and activation calls. If one of
                 // those throws, later trace calls still go to the SDK.
                 Instance.isInitializeAnalytics = true;
-                GameAnalytics.setCampaignListener(GACListener);
+                GameAnalytics.setCampaignListener(campaignListener);
                 // The analytics user id is the platform member number, so login must have finished
                 // before this runs.
                 GameAnalytics.setUserId(HSPCore.GetInstance().GetMemberNo().ToString(), true);
@@ -409,7 +409,7 @@ public partial class GameData : MetaData
     {
         // 매니지먼트
         MATSDK.MATItem item = new MATSDK.MATItem(itemCode);
-        item.unitPrice = (double)unitCost;
+        item.unitPrice = unitCost;
         // The count is the payment divided by the unit price, rounded down. For example, 3300 /
         // 1100 gives 3, and 1000 / 1100 gives 0. PurchaseSuccess passes the same cost for both
         // values, so its purchases always report 1.
@@ -486,31 +486,31 @@ public partial class GameData : MetaData
     }
 
     // Management 의 제공 이벤트 로그
-    public void TraceMATEvent(string p1, object p2 = null)
+    public void TraceMATEvent(string eventName, object value = null)
     {
-        // Without p2 the event name is used as given.
-        if (p2 != null)
+        // Without value the event name is used as given.
+        if (value != null)
         {
-            p1 = SetSeperator(p1, p2);
+            eventName = SetSeperator(eventName, value);
         }
 
-        MATSDK.MATEvent matEvent = new MATSDK.MATEvent(p1);
+        MATSDK.MATEvent matEvent = new MATSDK.MATEvent(eventName);
 
         MATSDK.MATBinding.MeasureEvent(matEvent);
     }
 
-    public string SetSeperator(string p1, object p2)
+    public string SetSeperator(string eventName, object value)
     {
-        StringBuilder tempStr = new StringBuilder(p1);
+        StringBuilder nameBuilder = new StringBuilder(eventName);
 
         // Only names containing "TEXTTUTORIAL" get a suffix, "_<completion enum name>_<number>".
-        // p2 must be a boxed int, because unboxing any other type throws.
-        if (p1.Contains("TEXTTUTORIAL"))
+        // value must be a boxed int, because unboxing any other type throws.
+        if (eventName.Contains("TEXTTUTORIAL"))
         {
-            tempStr.AppendFormat("_{0}_{1}", ((EnumCompletion)(int)p2).ToString(), (int)p2);
+            nameBuilder.AppendFormat("_{0}_{1}", ((EnumCompletion)(int)value).ToString(), (int)value);
         }
 
-        return tempStr.ToString();
+        return nameBuilder.ToString();
     }
 
     public void RunNewLoginProcess()
@@ -1071,7 +1071,7 @@ public partial class GameData : MetaData
                     // of GetServerTime. For example, stored 1000 and current 87400 gives exactly
                     // 86400, and the notice shows again.
                     double beforeTime = double.Parse(reopenData.time);
-                    double currentTime = (double)Session.Instance.GetServerTime();
+                    double currentTime = Session.Instance.GetServerTime();
                     double compareRet = currentTime - beforeTime;
 
                     if (compareRet >= 24 * 60 * 60.0)
@@ -1084,7 +1084,7 @@ public partial class GameData : MetaData
                 else if (reopenData.type.Equals("Week"))
                 {
                     double beforeTime = double.Parse(reopenData.time);
-                    double currentTime = (double)Session.Instance.GetServerTime();
+                    double currentTime = Session.Instance.GetServerTime();
                     double compareRet = currentTime - beforeTime;
 
                     // A "Week" entry needs a gap of 7 * 86400 = 604800 units of server time before
@@ -1172,18 +1172,18 @@ public partial class GameData : MetaData
             reopenList.Add(reopenlastTimeData);
         }
 
-        string tempString = string.Empty;
+        string reopenString = string.Empty;
         foreach (NoticeReopenData reopenlastTimeData in reopenList)
         {
             // '&' goes only between records, so one record is written with no separator. An empty
             // list stores an empty string, which still counts as the key being present.
-            if( !tempString.Equals(string.Empty) )
+            if( !reopenString.Equals(string.Empty) )
             {
-                tempString += "&";
+                reopenString += "&";
             }
-            tempString += reopenlastTimeData.CreateString();
+            reopenString += reopenlastTimeData.CreateString();
         }
-        PlayerPrefs.SetString("NoticeReopen", tempString);
+        PlayerPrefs.SetString("NoticeReopen", reopenString);
     }
 
     // adX 초기화
@@ -1247,11 +1247,11 @@ public partial class GameData : MetaData
         // is used, and both wire their buttons the same way.
         if (IsSystemPopup)
         {
-            return PopupManager.GetInstance().AddBasisPopup(string.Empty, CommonPopup.ICONTYPE.NONE, Instance.GetGameText("notice_popup_network_error"), Instance.GetGameText("notice_popup_network_reconnect"), Instance.GetGameText("notice_popup_network_quit"), delegate(bool useRemapping)
+            return PopupManager.GetInstance().AddBasisPopup(string.Empty, CommonPopup.ICONTYPE.NONE, Instance.GetGameText("notice_popup_network_error"), Instance.GetGameText("notice_popup_network_reconnect"), Instance.GetGameText("notice_popup_network_quit"), delegate(bool reconnect)
             {
                 // true runs callbackA (reconnect) and false runs callbackB (quit). A null callback
                 // is skipped.
-                if (useRemapping)
+                if (reconnect)
                 {
                     // 확인
                     if (callbackA != null)
@@ -1271,9 +1271,9 @@ public partial class GameData : MetaData
         }
         else
         {
-            return PopupManager.GetInstance().AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE.ICON, Instance.GetGameText(string.Empty), Instance.GetGameText("notice_popup_network_error"), Instance.GetGameText("notice_popup_network_reconnect"), Instance.GetGameText("notice_popup_network_quit"), delegate(bool useRemapping)
+            return PopupManager.GetInstance().AddTwoButtonCommonSPopup(TwoButtonCommonPopup.TITLE_TYPE.ICON, Instance.GetGameText(string.Empty), Instance.GetGameText("notice_popup_network_error"), Instance.GetGameText("notice_popup_network_reconnect"), Instance.GetGameText("notice_popup_network_quit"), delegate(bool reconnect)
             {
-                if (useRemapping)
+                if (reconnect)
                 {
                     // 확인
                     if (callbackA != null)
@@ -1345,9 +1345,9 @@ public partial class GameData : MetaData
 
         for (int i = 0; i < itemList.Count; i++)
         {
-            S_StoreItem store = itemList[i];
+            S_StoreItem storeItem = itemList[i];
             // Items whose ids are in disabledStoreItem are not counted.
-            if (Instance.disabledStoreItem.ContainsKey(store.Id) == true)
+            if (Instance.disabledStoreItem.ContainsKey(storeItem.Id) == true)
             {
                 continue;
             }
