@@ -6,25 +6,25 @@ public partial class GameData : MetaData
 {
 	public int GetStoreMapCashCount()
 	{
-		int num = 0;
-		List<S_StoreItem> list = new List<S_StoreItem>();
-		if (Instance.storeMap.ContainsKey(5))
+		int cashCount = 0;
+		List<S_StoreItem> goldStoreItems = new List<S_StoreItem>();
+		if (Instance.storeMap.ContainsKey((int)StoreType.GOLD))
 		{
-			list = Instance.storeMap[5];
+			goldStoreItems = Instance.storeMap[(int)StoreType.GOLD];
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < goldStoreItems.Count; i++)
 		{
-			S_StoreItem s_StoreItem = list[i];
-			if (Instance.disabledStoreItem.ContainsKey(s_StoreItem.Id))
+			S_StoreItem storeItem = goldStoreItems[i];
+			if (Instance.disabledStoreItem.ContainsKey(storeItem.Id))
 			{
 				continue;
 			}
-			if (s_StoreItem.ItemType != 61001)
+			if (storeItem.ItemType != (int)InsideEnums.ITEM_CATEGORY.COIN)
 			{
-				num++;
+				cashCount++;
 			}
 		}
-		return num;
+		return cashCount;
 	}
 
 	public bool CheckBackButton()
@@ -90,14 +90,14 @@ public partial class GameData : MetaData
 				});
 				return;
 			}
-			string strA = PlayerPrefs.GetString("Prologue", string.Empty);
+			string prologueState = PlayerPrefs.GetString("Prologue", string.Empty);
 			// A low-memory device plays the prologue object only once. The "Complete" flag is
 			// stored before it starts, and later logins go straight to BeginScene.
-			if (string.Compare("Complete", strA, System.StringComparison.OrdinalIgnoreCase) != 0)
+			if (string.Compare("Complete", prologueState, System.StringComparison.OrdinalIgnoreCase) != 0)
 			{
 				PlayerPrefs.SetString("Prologue", "Complete");
-				GameObject obj = new GameObject("Prologue");
-				obj.AddComponent<LowMemoryPrologue>();
+				GameObject prologueObject = new GameObject("Prologue");
+				prologueObject.AddComponent<LowMemoryPrologue>();
 				return;
 			}
 			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.GAUGE, 0f, delegate
@@ -128,15 +128,15 @@ public partial class GameData : MetaData
 		// Rewrites the memory list in ascending Id order. The message is immutable, so user is
 		// replaced with a rebuilt copy.
 		MyMemorySet.Builder builder = user.MyMemorySet.ToBuilder();
-		List<MyMemoryState> list = new List<MyMemoryState>();
+		List<MyMemoryState> sortedMemories = new List<MyMemoryState>();
 		foreach (MyMemoryState memory in user.MyMemorySet.MemoryList)
 		{
-			list.Add(memory);
+			sortedMemories.Add(memory);
 		}
-		list.Sort((MyMemoryState v1, MyMemoryState v2) => v1.Id.CompareTo(v2.Id));
-		for (int i = 0; i < list.Count; i++)
+		sortedMemories.Sort((MyMemoryState v1, MyMemoryState v2) => v1.Id.CompareTo(v2.Id));
+		for (int i = 0; i < sortedMemories.Count; i++)
 		{
-			builder.SetMemory(i, list[i]);
+			builder.SetMemory(i, sortedMemories[i]);
 		}
 		builder.Build();
 		user = user.ToBuilder().SetMyMemorySet(builder.Build()).Build();
@@ -145,22 +145,21 @@ public partial class GameData : MetaData
 	public void ApplyMyAchievement(MyMemorySet memSet)
 	{
 		MyMemorySet.Builder builder = user.MyMemorySet.ToBuilder();
-		List<MyMemoryState> list = new List<MyMemoryState>();
 		// Merges the incoming states by Id. A matching entry is replaced in place and an unknown
 		// Id is appended, then the list is sorted again.
 		for (int i = 0; i < memSet.MemoryCount; i++)
 		{
-			bool flag = false;
+			bool found = false;
 			for (int j = 0; j < user.MyMemorySet.MemoryCount; j++)
 			{
 				if (user.MyMemorySet.MemoryList[j].Id == memSet.MemoryList[i].Id)
 				{
-					flag = true;
+					found = true;
 					builder.SetMemory(j, memSet.MemoryList[i]);
 					break;
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				builder.AddMemory(memSet.MemoryList[i]);
 			}
@@ -237,7 +236,7 @@ public partial class GameData : MetaData
 	{
 		int sIndex = 0;
 		int eIndex = 0;
-		int num = 0;
+		int completeCount = 0;
 		if (!GetAchievementByCond(condID, out sIndex, out eIndex))
 		{
 			return false;
@@ -249,10 +248,10 @@ public partial class GameData : MetaData
 			// above 1. A missing entry counts as not complete.
 			if (myAchievement != null && myAchievement.State > 1)
 			{
-				num++;
+				completeCount++;
 			}
 		}
-		return num == eIndex - sIndex + 1;
+		return completeCount == eIndex - sIndex + 1;
 	}
 
 	public bool HasCompleteAchievement()
@@ -298,7 +297,7 @@ public partial class GameData : MetaData
 		}
 		// The guest warning is shown only when no notice is left and the main sub-scene is active.
 		MainsceneUIManager instance = MainsceneUIManager.GetInstance();
-		if ((Object)instance != (Object)null && instance.GetCurrentSubSceneType() == SUB_SCENES.MAIN)
+		if (instance != null && instance.GetCurrentSubSceneType() == SUB_SCENES.MAIN)
 		{
 			FirstNoticePopupCount++;
 			IsFirstNoticePopup = false;
@@ -337,12 +336,12 @@ public partial class GameData : MetaData
 			ScriptManager.Instance.Reset();
 			ScriptManager.Instance.SetSwallowTouch(true);
 			// Thema 1 is the background when the track has no thema.
-			int num = 1;
+			int thema = 1;
 			if (battleResult.HasTrack && battleResult.Track.HasThema)
 			{
-				num = battleResult.Track.Thema;
+				thema = battleResult.Track.Thema;
 			}
-			string raceBGString = GetRaceBGString(num);
+			string raceBGString = GetRaceBGString(thema);
 			for (int i = 0; i < battleResult.CallScriptCount; i++)
 			{
 				CallScript callScript = battleResult.GetCallScript(i);
@@ -367,7 +366,7 @@ public partial class GameData : MetaData
 					{
 						yield return null;
 					}
-					if ((Object)peevishPopup != (Object)null)
+					if (peevishPopup != null)
 					{
 						peevishPopup.Close(true);
 					}
@@ -448,18 +447,18 @@ public partial class GameData : MetaData
 		{
 			// The address is expected as host:port. The values are applied only when the port
 			// parses as an integer, otherwise the current host and port stay.
-			string[] array = strValue.Split(':');
-			if (array.Length > 1)
+			string[] addressParts = strValue.Split(':');
+			if (addressParts.Length > 1)
 			{
-				string text = array[0];
-				string value = array[1];
-				int result = 0;
-				if (int.TryParse(value, out result))
+				string host = addressParts[0];
+				string portText = addressParts[1];
+				int port = 0;
+				if (int.TryParse(portText, out port))
 				{
-					ServerInfo.hostName = text;
-					ServerInfo.port = result;
-					Session.Instance.host = text;
-					Session.Instance.port = result;
+					ServerInfo.hostName = host;
+					ServerInfo.port = port;
+					Session.Instance.host = host;
+					Session.Instance.port = port;
 				}
 			}
 		}
@@ -511,23 +510,23 @@ public partial class GameData : MetaData
 				productIdList.Add(storeItem.AosProductId);
 			}
 		}
-		int num = 0;
+		int batchStart = 0;
 		// Loads product info in batches of ten and waits for bReady after each full batch. The
 		// remainder batch is sent without waiting. Example: 23 ids load 0-9, then 10-19, then
 		// 20-22. With exactly 20 ids, the loop runs once and the second batch of ten goes through
 		// the remainder branch.
-		while (num + 10 < productIdList.Count)
+		while (batchStart + 10 < productIdList.Count)
 		{
-			productInfo.LoadProductInfo(productIdList.GetRange(num, 10));
-			num += 10;
+			productInfo.LoadProductInfo(productIdList.GetRange(batchStart, 10));
+			batchStart += 10;
 			while (!productInfo.bReady)
 			{
 				yield return null;
 			}
 		}
-		if (num < productIdList.Count)
+		if (batchStart < productIdList.Count)
 		{
-			productInfo.LoadProductInfo(productIdList.GetRange(num, productIdList.Count - num));
+			productInfo.LoadProductInfo(productIdList.GetRange(batchStart, productIdList.Count - batchStart));
 		}
 	}
 
@@ -544,19 +543,19 @@ public partial class GameData : MetaData
 
 	public void PushAnnounce(Announce announce)
 	{
-		int num = 0;
+		int insertIndex = 0;
 		// Priority 0 always goes to the front of the list. Any other priority goes after every
 		// entry whose priority is equal or higher. For example, inserting priority 5 into [9,5,3]
 		// gives [9,5,5,3].
 		if (announce.Priority != 0)
 		{
-			num = 0;
-			while (num < announceList.Count && announce.Priority <= announceList[num].Priority)
+			insertIndex = 0;
+			while (insertIndex < announceList.Count && announce.Priority <= announceList[insertIndex].Priority)
 			{
-				num++;
+				insertIndex++;
 			}
 		}
-		announceList.Insert(num, announce);
+		announceList.Insert(insertIndex, announce);
 		// With the NONE filter, announcements only queue up. They are shown once SetAnnounceFilter
 		// sets a real place.
 		if (popPlaceFilter != Announce.Types.EnumPlace.NONE)
@@ -594,12 +593,12 @@ public partial class GameData : MetaData
 			yield break;
 		}
 		PopupManager popupManager = PopupManager.GetInstance();
-		if ((Object)popupManager != (Object)null)
+		if (popupManager != null)
 		{
 			for (int i = 0; i < announceList.Count; i++)
 			{
 				AnnounceNotice announceNotice = popupManager.GetPopup<AnnounceNotice>();
-				if ((Object)announceNotice != (Object)null)
+				if (announceNotice != null)
 				{
 					// Waits for any announce notice already on screen to finish, plus
 					// announceDelay, before showing the next one.
@@ -684,15 +683,15 @@ public partial class GameData : MetaData
 	private CarAttributes GetPartsAttributesOnCar(int carID)
 	{
 		CarAttributes carAttributes = CarAttributes.CreateBuilder().Build();
-		Dictionary<int, ItemInfo> value;
-		if (partOfCar.TryGetValue(carID, out value))
+		Dictionary<int, ItemInfo> partsOnCar;
+		if (partOfCar.TryGetValue(carID, out partsOnCar))
 		{
-			foreach (KeyValuePair<int, ItemInfo> item in value)
+			foreach (KeyValuePair<int, ItemInfo> part in partsOnCar)
 			{
-				ItemInfo value2 = item.Value;
-				if (value2 != null)
+				ItemInfo partInfo = part.Value;
+				if (partInfo != null)
 				{
-					carAttributes = CommonFunction.SumAttributes(carAttributes, value2.Attributes);
+					carAttributes = CommonFunction.SumAttributes(carAttributes, partInfo.Attributes);
 				}
 			}
 			return carAttributes;
@@ -706,11 +705,11 @@ public partial class GameData : MetaData
 		CarInfo carInfo = GetCarInfo(carId);
 		if (carInfo != null)
 		{
-			foreach (CarEffect item in carInfo.CarEffectList)
+			foreach (CarEffect carEffect in carInfo.CarEffectList)
 			{
-				if (item.HasEAttr)
+				if (carEffect.HasEAttr)
 				{
-					carAttributes = CommonFunction.SumAttributes(carAttributes, item.EAttr);
+					carAttributes = CommonFunction.SumAttributes(carAttributes, carEffect.EAttr);
 				}
 			}
 			return carAttributes;
@@ -722,11 +721,10 @@ public partial class GameData : MetaData
 	{
 		CarAttributes.Builder builder = CarAttributes.CreateBuilder();
 		S_SetEffectType setEffectType = GetSetEffectType(attrType);
-		float num = totalAttr;
 		// Each stat is the total multiplied by its ratio and cut toward zero. For example, 250 *
 		// 0.3 gives 75.
-		builder.SetAttribAcc((int)(num * setEffectType.AttribAcc)).SetAttribDrift((int)(num * setEffectType.AttribDrift)).SetAttribMaxSpd((int)(num * setEffectType.AttribMaxSpd))
-			.SetAttribStability((int)(num * setEffectType.AttribStability));
+		builder.SetAttribAcc((int)(totalAttr * setEffectType.AttribAcc)).SetAttribDrift((int)(totalAttr * setEffectType.AttribDrift)).SetAttribMaxSpd((int)(totalAttr * setEffectType.AttribMaxSpd))
+			.SetAttribStability((int)(totalAttr * setEffectType.AttribStability));
 		return builder.Build();
 	}
 
@@ -765,8 +763,8 @@ public partial class GameData : MetaData
 		}
 		bool passengerNormalBonusAvailable = GetPassengerNormalBonusAvailable(myGirlInfo, carInfo);
 		// The special bonus also needs bit 0x80 of ItemFlag.
-		bool flag = (myGirlInfo.ItemFlag & 0x80) != 0;
-		return passengerNormalBonusAvailable && flag;
+		bool hasSpecialItem = (myGirlInfo.ItemFlag & 0x80) != 0;
+		return passengerNormalBonusAvailable && hasSpecialItem;
 	}
 
 	public bool GetPassengerBonusIsActivated()
@@ -812,31 +810,31 @@ public partial class GameData : MetaData
 			S_GirlAttrType girlAttr = GetGirlAttr(sGirlInfo.AttrBias);
 			if (girlAttr != null)
 			{
-				float num = 0f;
+				float baseAttr = 0f;
 				// Familiarity outside 1 to 4 gives a base of 0, which makes every stat 0. Each
 				// stat is truncated after applying its bias.
 				switch (familiarityLevel)
 				{
 				case 1:
-					num = sGirlInfo.Attr0;
+					baseAttr = sGirlInfo.Attr0;
 					break;
 				case 2:
-					num = sGirlInfo.Attr1;
+					baseAttr = sGirlInfo.Attr1;
 					break;
 				case 3:
-					num = sGirlInfo.Attr2;
+					baseAttr = sGirlInfo.Attr2;
 					break;
 				case 4:
-					num = sGirlInfo.Attr3;
+					baseAttr = sGirlInfo.Attr3;
 					break;
 				}
-				builder.SetAttribAcc((int)(num * girlAttr.GetAttrBias(0))).SetAttribDrift((int)(num * girlAttr.GetAttrBias(1))).SetAttribMaxSpd((int)(num * girlAttr.GetAttrBias(2)))
-					.SetAttribStability((int)(num * girlAttr.GetAttrBias(3)));
+				builder.SetAttribAcc((int)(baseAttr * girlAttr.GetAttrBias(0))).SetAttribDrift((int)(baseAttr * girlAttr.GetAttrBias(1))).SetAttribMaxSpd((int)(baseAttr * girlAttr.GetAttrBias(2)))
+					.SetAttribStability((int)(baseAttr * girlAttr.GetAttrBias(3)));
 				// With attribute type 2, the stats are multiplied by the car upgrade level. For
 				// example, 12 acceleration at upgrade level 3 becomes 36. A car that is missing
 				// counts as level 1.
-				int num2 = (sGirlInfo.AttrType == 2) ? carUpgradeLevel : 1;
-				builder.SetAttribAcc(builder.AttribAcc * num2).SetAttribDrift(builder.AttribDrift * num2).SetAttribMaxSpd(builder.AttribMaxSpd * num2).SetAttribStability(builder.AttribStability * num2);
+				int upgradeMultiplier = (sGirlInfo.AttrType == 2) ? carUpgradeLevel : 1;
+				builder.SetAttribAcc(builder.AttribAcc * upgradeMultiplier).SetAttribDrift(builder.AttribDrift * upgradeMultiplier).SetAttribMaxSpd(builder.AttribMaxSpd * upgradeMultiplier).SetAttribStability(builder.AttribStability * upgradeMultiplier);
 			}
 		}
 		return builder.Build();
@@ -852,35 +850,35 @@ public partial class GameData : MetaData
 		if (myGirlInfo != null)
 		{
 			// A slot value of -1 means the slot is empty, so it adds no bonus.
-			GirlItemInfo girlItemInfo = (myGirlInfo.DressSlot != -1) ? Instance.GetGirlItemInfo(myGirlInfo.DressSlot) : null;
-			GirlItemInfo girlItemInfo2 = (myGirlInfo.SpecialDressSlot != -1) ? Instance.GetGirlItemInfo(myGirlInfo.SpecialDressSlot) : null;
-			GirlItemInfo girlItemInfo3 = (myGirlInfo.AccessorySlot1 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot1) : null;
-			GirlItemInfo girlItemInfo4 = (myGirlInfo.AccessorySlot2 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot2) : null;
-			GirlItemInfo girlItemInfo5 = (myGirlInfo.AccessorySlot3 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot3) : null;
-			GirlItemInfo girlItemInfo6 = (myGirlInfo.AccessorySlot4 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot4) : null;
-			if (GetIsAttrAvailable(girlItemInfo))
+			GirlItemInfo dressItem = (myGirlInfo.DressSlot != -1) ? Instance.GetGirlItemInfo(myGirlInfo.DressSlot) : null;
+			GirlItemInfo specialDressItem = (myGirlInfo.SpecialDressSlot != -1) ? Instance.GetGirlItemInfo(myGirlInfo.SpecialDressSlot) : null;
+			GirlItemInfo accessoryItem1 = (myGirlInfo.AccessorySlot1 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot1) : null;
+			GirlItemInfo accessoryItem2 = (myGirlInfo.AccessorySlot2 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot2) : null;
+			GirlItemInfo accessoryItem3 = (myGirlInfo.AccessorySlot3 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot3) : null;
+			GirlItemInfo accessoryItem4 = (myGirlInfo.AccessorySlot4 != -1) ? Instance.GetGirlItemInfo(myGirlInfo.AccessorySlot4) : null;
+			if (GetIsAttrAvailable(dressItem))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(dressItem));
 			}
-			if (GetIsAttrAvailable(girlItemInfo2))
+			if (GetIsAttrAvailable(specialDressItem))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo2));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(specialDressItem));
 			}
-			if (GetIsAttrAvailable(girlItemInfo3))
+			if (GetIsAttrAvailable(accessoryItem1))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo3));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(accessoryItem1));
 			}
-			if (GetIsAttrAvailable(girlItemInfo4))
+			if (GetIsAttrAvailable(accessoryItem2))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo4));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(accessoryItem2));
 			}
-			if (GetIsAttrAvailable(girlItemInfo5))
+			if (GetIsAttrAvailable(accessoryItem3))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo5));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(accessoryItem3));
 			}
-			if (GetIsAttrAvailable(girlItemInfo6))
+			if (GetIsAttrAvailable(accessoryItem4))
 			{
-				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(girlItemInfo6));
+				carAttributes = CommonFunction.SumAttributes(carAttributes, GetItemBonus(accessoryItem4));
 			}
 		}
 		return carAttributes;
@@ -922,8 +920,8 @@ public partial class GameData : MetaData
 		S_GirlInfo basicSGirlInfo = GetBasicSGirlInfo(girlID);
 		if (basicSGirlInfo != null)
 		{
-			int rarity2 = basicSGirlInfo.Rarity;
-			if (rarity == rarity2)
+			int basicRarity = basicSGirlInfo.Rarity;
+			if (rarity == basicRarity)
 			{
 				return basicSGirlInfo;
 			}
