@@ -67,17 +67,17 @@ public partial class GameData : MetaData
             }
             else if (familiarity >= sectionTotal2)
             {
-                barRate = (((float)(familiarity - sectionTotal2) / (float)gInfo.FamiliaritySection3) + 2) * section_rate;
+                barRate = (((float)(familiarity - sectionTotal2) / gInfo.FamiliaritySection3) + 2) * section_rate;
                 familiarityLevel = 3;
             }
             else if (familiarity >= sectionTotal1)
             {
-                barRate = (((float)(familiarity - sectionTotal1) / (float)gInfo.FamiliaritySection2) + 1) * section_rate;
+                barRate = (((float)(familiarity - sectionTotal1) / gInfo.FamiliaritySection2) + 1) * section_rate;
                 familiarityLevel = 2;
             }
             else if (gInfo.FamiliaritySection1 > 0)
             {
-                barRate = ((float)(familiarity) / (float)(gInfo.FamiliaritySection1)) * section_rate;
+                barRate = ((float)(familiarity) / gInfo.FamiliaritySection1) * section_rate;
             }
             else
             {
@@ -235,19 +235,19 @@ public partial class GameData : MetaData
         //restrictCheck - 강제 출력(탈의씬등) 3루프 처리를 위해 호감도 제한 체크를하지 않는다. 강제 출력은 반드시 기본 호감도에 대한 정보만 있어야 한다.
         if (findIndex < 0 && restrictCheck == false)
         {
-            int tempFAIndex = GetScriptMinIndex(S_Script.CreateBuilder()
+            int nameOnlyIndex = GetScriptMinIndex(S_Script.CreateBuilder()
             .SetId(girlID)
             .SetScriptName(scriptName)
             .Build(), XMLDataLoader.SCRIPT_COMPARE_TYPE.ID_NAME);
 
-            if (tempFAIndex >= 0)
+            if (nameOnlyIndex >= 0)
             {
-                S_Script tempScript = girlScript.GetScript(tempFAIndex);
-                if (tempScript != null)
+                S_Script nameOnlyScript = girlScript.GetScript(nameOnlyIndex);
+                if (nameOnlyScript != null)
                 {
-                    if (tempScript.FamiliarityLv <= 0)
+                    if (nameOnlyScript.FamiliarityLv <= 0)
                     {
-                        findIndex = tempFAIndex;
+                        findIndex = nameOnlyIndex;
                     }
                 }
             }
@@ -260,11 +260,11 @@ public partial class GameData : MetaData
 
             for (int idx = findIndex; idx < girlScript.ScriptCount; ++idx)
             {
-                S_Script ret = girlScript.GetScript(idx);
+                S_Script script = girlScript.GetScript(idx);
 
-                if (CmpScript(ret, findScriptValue, XMLDataLoader.SCRIPT_COMPARE_TYPE.ID_NAME_FAMILIARITY) == 0)
+                if (CmpScript(script, findScriptValue, XMLDataLoader.SCRIPT_COMPARE_TYPE.ID_NAME_FAMILIARITY) == 0)
                 {
-                    scriptList.Add(ret);
+                    scriptList.Add(script);
                     continue;
                 }
 
@@ -326,10 +326,10 @@ public partial class GameData : MetaData
     {
         public int girlId;
         public int linkType;
-        public GirlDep(int g, int t)
+        public GirlDep(int girlId, int linkType)
         {
-            this.girlId = g;
-            this.linkType = t;
+            this.girlId = girlId;
+            this.linkType = linkType;
         }
     }
 
