@@ -93,7 +93,7 @@ public partial class GameData : MetaData {
 		
 		int current = girlMemoryCompleteCnt[girlid];
 		
-		return (float)current/(float)total;
+		return (float)current/total;
 	}
 	
 	public S_GirlMemory GetGirlMemoryCompleteReward(int girlid) {
@@ -417,7 +417,7 @@ public partial class GameData : MetaData {
 				level++;
 			}
 			exp = totalExp;
-			expPercent = (float)exp / (float)sPartLevel.Exp;  
+			expPercent = (float)exp / sPartLevel.Exp;  
 		}
 	}
 	
