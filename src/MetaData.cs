@@ -189,10 +189,10 @@ public class MetaData : MonoBehaviour
 
 	private static void Group<T>(Dictionary<string, List<T>> map, string key, T value)
 	{
-		List<T> list;
-		if (!map.TryGetValue(key, out list))
-			map[key] = list = new List<T>();
-		list.Add(value);
+		List<T> group;
+		if (!map.TryGetValue(key, out group))
+			map[key] = group = new List<T>();
+		group.Add(value);
 	}
 
 	private void SetCars(S_Cars table)
@@ -241,10 +241,10 @@ public class MetaData : MonoBehaviour
 		foreach (S_StoreItem storeItem in table.StoreItemList)
 		{
 			storeItemMap[storeItem.Id] = storeItem;
-			List<S_StoreItem> list;
-			if (!storeMap.TryGetValue(storeItem.Store, out list))
-				storeMap[storeItem.Store] = list = new List<S_StoreItem>();
-			list.Add(storeItem);
+			List<S_StoreItem> storeItems;
+			if (!storeMap.TryGetValue(storeItem.Store, out storeItems))
+				storeMap[storeItem.Store] = storeItems = new List<S_StoreItem>();
+			storeItems.Add(storeItem);
 		}
 	}
 
@@ -276,11 +276,11 @@ public class MetaData : MonoBehaviour
 	/// <summary>The look-up is a binary search, so the scripts are kept sorted.</summary>
 	private void SetScriptTable(S_ScriptTable table)
 	{
-		List<S_Script> list = new List<S_Script>(table.ScriptList);
+		List<S_Script> scripts = new List<S_Script>(table.ScriptList);
 		// A stable sort keeps the file's order of lines within one script.
 		List<KeyValuePair<int, S_Script>> order = new List<KeyValuePair<int, S_Script>>();
-		for (int i = 0; i < list.Count; ++i)
-			order.Add(new KeyValuePair<int, S_Script>(i, list[i]));
+		for (int i = 0; i < scripts.Count; ++i)
+			order.Add(new KeyValuePair<int, S_Script>(i, scripts[i]));
 		order.Sort((a, b) =>
 		{
 			int cmp = CmpScript(a.Value, b.Value, XMLDataLoader.SCRIPT_COMPARE_TYPE.ID_NAME_FAMILIARITY);
@@ -492,10 +492,10 @@ public class MetaData : MonoBehaviour
 
 	private static S_Color GetColor(Dictionary<string, List<S_Color>> map, string table, int index)
 	{
-		List<S_Color> list;
-		if (table == null || !map.TryGetValue(table, out list))
+		List<S_Color> colors;
+		if (table == null || !map.TryGetValue(table, out colors))
 			return null;
-		foreach (S_Color color in list)
+		foreach (S_Color color in colors)
 		{
 			if (color.Index == index)
 				return color;
@@ -515,14 +515,14 @@ public class MetaData : MonoBehaviour
 
 	public int GetColorCount(string table)
 	{
-		List<S_Color> list;
-		return table != null && colorMap.TryGetValue(table, out list) ? list.Count : 0;
+		List<S_Color> colors;
+		return table != null && colorMap.TryGetValue(table, out colors) ? colors.Count : 0;
 	}
 
 	public int GetColor2Count(string table)
 	{
-		List<S_Color> list;
-		return table != null && color2Map.TryGetValue(table, out list) ? list.Count : 0;
+		List<S_Color> colors;
+		return table != null && color2Map.TryGetValue(table, out colors) ? colors.Count : 0;
 	}
 
 	public S_Decal GetSDecal(int id)
@@ -622,13 +622,13 @@ public class MetaData : MonoBehaviour
 	/// </summary>
 	public List<int> GetBasicGirlIDList()
 	{
-		List<int> list = new List<int>();
+		List<int> basicGirlIds = new List<int>();
 		foreach (S_GirlInfo girl in girlTable.GirlInfoList)
 		{
 			if (!girlMap.ContainsKey(girl.Id / 10))
-				list.Add(girl.Id);
+				basicGirlIds.Add(girl.Id);
 		}
-		return list;
+		return basicGirlIds;
 	}
 
 	public S_GirlItemInfo GetSGirlItemInfo(int id)
@@ -639,13 +639,13 @@ public class MetaData : MonoBehaviour
 
 	public List<S_GirlItemInfo> GetSGirlItemInfoList(int girlID)
 	{
-		List<S_GirlItemInfo> list = new List<S_GirlItemInfo>();
+		List<S_GirlItemInfo> girlItems = new List<S_GirlItemInfo>();
 		foreach (S_GirlItemInfo girlItem in girlTable.GirlItemInfoList)
 		{
 			if (girlItem.GirlId == girlID)
-				list.Add(girlItem);
+				girlItems.Add(girlItem);
 		}
-		return list;
+		return girlItems;
 	}
 
 	public S_GirlAttrType GetGirlAttr(int id)
@@ -656,13 +656,13 @@ public class MetaData : MonoBehaviour
 
 	public List<S_GirlUnlockCrit> GetGirlUnlockCrit(int girlID)
 	{
-		List<S_GirlUnlockCrit> list = new List<S_GirlUnlockCrit>();
+		List<S_GirlUnlockCrit> crits = new List<S_GirlUnlockCrit>();
 		foreach (S_GirlUnlockCrit crit in girlTable.GirlUnlockCritList)
 		{
 			if (crit.GirlId == girlID)
-				list.Add(crit);
+				crits.Add(crit);
 		}
-		return list;
+		return crits;
 	}
 
 	public S_DatingPlace GetDatingPlace(int id)
