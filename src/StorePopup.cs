@@ -67,19 +67,18 @@ public class StorePopup : Popup
 
 	/// <summary>
 	/// Moves every child panel by this popup's depth so they draw above it. The root's own depth is
-	/// added too, so it is set back to num afterwards.
+	/// added too, so it is set back to popupDepth afterwards.
 	/// </summary>
 	public void SetDepth()
 	{
 		// Example: root depth 10 and a child at 2 gives the child 12, while the root stays at 10.
-		int num = GetGameObject().GetComponent<UIPanel>().depth;
-		UIPanel[] componentsInChildren = transform.GetComponentsInChildren<UIPanel>();
-		UIPanel[] array = componentsInChildren;
-		foreach (UIPanel uIPanel in array)
+		int popupDepth = GetGameObject().GetComponent<UIPanel>().depth;
+		UIPanel[] panels = transform.GetComponentsInChildren<UIPanel>();
+		foreach (UIPanel panel in panels)
 		{
-			uIPanel.depth += num;
+			panel.depth += popupDepth;
 		}
-		GetComponent<UIPanel>().depth = num;
+		GetComponent<UIPanel>().depth = popupDepth;
 
 		if (GameData.Instance.tutorialStep == EnumCompletion.TUTORIAL_STEP_OPEN_STORE)
 		{
