@@ -131,80 +131,79 @@ public class StorePopup : Popup
 	private void InitScroll()
 	{
 		DestroyCellList();
-		int num = 0;
+		int cellX = 0;
 		if (storeType == StoreType.CASH || storeType == StoreType.GOLD)
 		{
 			// Key 5 may be missing, in which case an empty list is used and no cells are shown.
-			List<S_StoreItem> list = (!GameData.Instance.storeMap.ContainsKey(5)) ? new List<S_StoreItem>() : GameData.Instance.storeMap[5];
-			for (int i = 0; i < list.Count; i++)
+			List<S_StoreItem> purchaseItems = (!GameData.Instance.storeMap.ContainsKey(5)) ? new List<S_StoreItem>() : GameData.Instance.storeMap[5];
+			for (int i = 0; i < purchaseItems.Count; i++)
 			{
-				S_StoreItem sitem = list[i];
+				S_StoreItem sitem = purchaseItems[i];
 				if (!GameData.Instance.disabledStoreItem.ContainsKey(sitem.Id) && GameData.Instance.CheckShopShow(sitem))
 				{
-					GameObject gameObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/ItemPurchaseCell")) as GameObject;
-					gameObject.transform.parent = scrollView.transform;
-					gameObject.transform.localScale = Vector3.one;
-					Vector3 localPosition = new Vector3((float)num, 0f, 0f);
-					gameObject.transform.localPosition = localPosition;
+					GameObject cellObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/ItemPurchaseCell")) as GameObject;
+					cellObject.transform.parent = scrollView.transform;
+					cellObject.transform.localScale = Vector3.one;
+					cellObject.transform.localPosition = new Vector3(cellX, 0f, 0f);
 					// Example: the third visible cell sits at x = 680. Hidden or disabled items
 					// leave no gap.
-					num += 340;
-					ItemPurchaseCell component = gameObject.GetComponent<ItemPurchaseCell>();
-					component.SetItemInfo(this, sitem);
-					itemPurchaseCellList.Add(component);
+					cellX += 340;
+					ItemPurchaseCell purchaseCell = cellObject.GetComponent<ItemPurchaseCell>();
+					purchaseCell.SetItemInfo(this, sitem);
+					itemPurchaseCellList.Add(purchaseCell);
 				}
 			}
 		}
 		else
 		{
-			List<S_StoreItem> list2 = new List<S_StoreItem>();
+			List<S_StoreItem> storeItems = new List<S_StoreItem>();
 			if (storeType == StoreType.OWNED && GameData.Instance.storeMap.ContainsKey(1))
 			{
-				list2 = GameData.Instance.storeMap[1];
+				storeItems = GameData.Instance.storeMap[1];
 			}
 			else if (storeType == StoreType.OWNED_DECAL && GameData.Instance.storeMap.ContainsKey(2))
 			{
-				list2 = GameData.Instance.storeMap[2];
+				storeItems = GameData.Instance.storeMap[2];
 			}
 			else if (storeType == StoreType.OWNED_NUMBER && GameData.Instance.storeMap.ContainsKey(3))
 			{
-				list2 = GameData.Instance.storeMap[3];
+				storeItems = GameData.Instance.storeMap[3];
 			}
 			else if (storeType == StoreType.BANNER && GameData.Instance.storeMap.ContainsKey(4))
 			{
-				list2 = GameData.Instance.storeMap[4];
+				storeItems = GameData.Instance.storeMap[4];
 			}
 			// The monthly package cell takes the first slot and shifts every store item right by
 			// 340. A missing switch value counts as on.
 			if (storeType == StoreType.OWNED && GameData.Instance.GetVConstNumber("MonthlyPackageSwitch", 1.0) == 1.0)
 			{
-				GameObject gameObject2 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/StoreCell")) as GameObject;
-				gameObject2.transform.parent = scrollView.transform;
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.transform.localPosition = new Vector3((float)num, 0f, 0f);
-				num += 340;
-				StoreCell component2 = gameObject2.GetComponent<StoreCell>();
-				component2.SetData(null, string.Empty, null, StoreCell.CellType.SPONSER);
-				component2.storePopup = this;
-				cellList.Add(component2);
+				GameObject packageCellObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/StoreCell")) as GameObject;
+				packageCellObject.transform.parent = scrollView.transform;
+				packageCellObject.transform.localScale = Vector3.one;
+				packageCellObject.transform.localPosition = new Vector3(cellX, 0f, 0f);
+				cellX += 340;
+				StoreCell packageCell = packageCellObject.GetComponent<StoreCell>();
+				packageCell.SetData(null, string.Empty, null, StoreCell.CellType.SPONSER);
+				packageCell.storePopup = this;
+				cellList.Add(packageCell);
 			}
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < storeItems.Count; j++)
 			{
-				S_StoreItem sitem2 = list2[j];
-				if (!GameData.Instance.disabledStoreItem.ContainsKey(sitem2.Id) && GameData.Instance.CheckShopShow(sitem2))
+				S_StoreItem sitem = storeItems[j];
+				if (!GameData.Instance.disabledStoreItem.ContainsKey(sitem.Id) && GameData.Instance.CheckShopShow(sitem))
 				{
-					GameObject gameObject3 = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/StoreCell")) as GameObject;
-					gameObject3.transform.parent = scrollView.transform;
-					gameObject3.transform.localScale = Vector3.one;
-					gameObject3.transform.localPosition = new Vector3((float)num, 0f, 0f);
-					num += 340;
-					StoreCell component3 = gameObject3.GetComponent<StoreCell>();
+					GameObject cellObject = Object.Instantiate(ResourceManager.Instance.Load("Prefabs/Popup/StoreCell")) as GameObject;
+					cellObject.transform.parent = scrollView.transform;
+					cellObject.transform.localScale = Vector3.one;
+					cellObject.transform.localPosition = new Vector3(cellX, 0f, 0f);
+					cellX += 340;
+					StoreCell storeCell = cellObject.GetComponent<StoreCell>();
 					// The index j is passed as a string and parsed back into an int in SelectCell.
 					// It is the position in the unfiltered list, so skipped items leave gaps in
 					// the numbers.
-					component3.SetData(sitem2, string.Empty + j, SelectCell, StoreCell.CellType.STORE);
-					component3.storePopup = this;
-					cellList.Add(component3);
+					storeCell.SetData(sitem, string.Empty + j, SelectCell, StoreCell.CellType.STORE);
+					storeCell.storePopup = this;
+					cellList.Add(storeCell);
 				}
 			}
 		}
@@ -213,7 +212,7 @@ public class StorePopup : Popup
 		{
 			// Scrolls past the cash entries so the GOLD tab opens on its own items. Example: 3
 			// cash entries scroll by -1020.
-			scrollView.MoveRelative(new Vector3((float)(-(GameData.Instance.GetStoreMapCashCount() * 340)), 0f, 0f));
+			scrollView.MoveRelative(new Vector3(-(GameData.Instance.GetStoreMapCashCount() * 340), 0f, 0f));
 		}
 
 		// Tutorial stage 2. State 2 is what Update waits for before it points at the first cell's
