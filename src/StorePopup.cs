@@ -316,8 +316,7 @@ public class StorePopup : Popup
 	/// </summary>
 	public void SetTapFocus(int focusIndex, float delay = 0f)
 	{
-		int _tmp = focusIndex;
-		StartCoroutine(ISetTapFocus(_tmp, delay));
+		StartCoroutine(ISetTapFocus(focusIndex, delay));
 	}
 
 	private IEnumerator ISetTapFocus(int focusIndex, float delay = 0f)
@@ -424,30 +423,30 @@ public class StorePopup : Popup
 
 	private void MsgBuyItemAns(S_StoreItem sitem, int item_code)
 	{
-		string text = GameData.Instance.GetContentText(sitem.Name);
+		string confirmText = GameData.Instance.GetContentText(sitem.Name);
 		// Coin is checked first, then cash, then social point. If none is set, the item is
 		// confirmed as a free coin cost of 0.
-		EnumCost enumCost = EnumCost.COIN;
-		long num = 0;
+		EnumCost costType = EnumCost.COIN;
+		long price = 0;
 		if (sitem.HasPriceCoin)
 		{
-			text = string.Format(GameData.Instance.GetGameText("use_coin"), text);
-			enumCost = EnumCost.COIN;
-			num = sitem.PriceCoin;
+			confirmText = string.Format(GameData.Instance.GetGameText("use_coin"), confirmText);
+			costType = EnumCost.COIN;
+			price = sitem.PriceCoin;
 		}
 		else if (sitem.HasPriceCash)
 		{
-			text = string.Format(GameData.Instance.GetGameText("use_cash"), text);
-			enumCost = EnumCost.CASH;
-			num = sitem.PriceCash;
+			confirmText = string.Format(GameData.Instance.GetGameText("use_cash"), confirmText);
+			costType = EnumCost.CASH;
+			price = sitem.PriceCash;
 		}
 		else if (sitem.HasPriceSocialPoint)
 		{
-			text = string.Format(GameData.Instance.GetGameText("use_point"), text);
-			enumCost = EnumCost.SOCIAL_POINT;
-			num = sitem.PriceSocialPoint;
+			confirmText = string.Format(GameData.Instance.GetGameText("use_point"), confirmText);
+			costType = EnumCost.SOCIAL_POINT;
+			price = sitem.PriceSocialPoint;
 		}
-		var tutorialPopup = PopupManager.GetInstance().AddMoneyUseConfirmPopup(text + buyCaution, enumCost, (double)num, 
+		var tutorialPopup = PopupManager.GetInstance().AddMoneyUseConfirmPopup(confirmText + buyCaution, costType, price, 
 			delegate(bool bRet)
 			{
 				if (bRet)
@@ -465,7 +464,7 @@ public class StorePopup : Popup
 					{
 						GameData.Instance.NetworkTimeout(false);
 					});
-					if (enumCost == EnumCost.CASH)
+					if (costType == EnumCost.CASH)
 					{
 						ConversionTracker.Instance.PurchaseSuccess();
 					}
@@ -489,8 +488,7 @@ public class StorePopup : Popup
 		// PriceRealMoney.
 		if (cell.sitem.HasPriceRealMoney || cell.sitem.HasPriceRealMoneyInt)
 		{
-			double price = 0.0;
-			price = cell.sitem.PriceRealMoney;
+			double price = cell.sitem.PriceRealMoney;
 			PopupManager.GetInstance().AddMoneyUseConfirmPopup(GameData.Instance.GetGameText("popup_0005_gold_buy_cash"), EnumCost.REAL_MONEY, price, delegate(bool bRet)
 			{
 				if (bRet)
