@@ -559,7 +559,7 @@ public class StorePopup : Popup
 	private void ButtonLockCheck()
 	{
 		// Bit 32768 of Completion unlocks the car parts tab.
-		SetButtonLockCarParts((GameData.Instance.user.UserInfo.Completion & 32768) != 0, false);
+		SetButtonLockCarParts((GameData.Instance.user.UserInfo.Completion & (long)EnumCompletion.OPEN_SHOP) != 0, false);
 	}
 
 	public void SetButtonLockCarParts(bool open, bool useAnimation)
