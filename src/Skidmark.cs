@@ -81,37 +81,37 @@ public class Skidmark
             return;
         }
         Skidmark.vertexArrayPool = new List<Vector3[]>();
-        for (int i = 0; i < 120; i++)
+        for (int i = 0; i < cacheSize; i++)
         {
             Skidmark.vertexArrayPool.Add(new Vector3[(i + 1) * 2]);
         }
         Skidmark.colorArrayPool = new List<Color[]>();
-        for (int j = 0; j < 120; j++)
+        for (int j = 0; j < cacheSize; j++)
         {
             Skidmark.colorArrayPool.Add(new Color[(j + 1) * 2]);
         }
         Skidmark.triangleArrayPool = new List<int[]>();
-        for (int k = 0; k < 120; k++)
+        for (int k = 0; k < cacheSize; k++)
         {
             Skidmark.triangleArrayPool.Add(new int[k * 6]);
         }
         Skidmark.uvArrayPool = new List<Vector2[]>();
-        for (int l = 0; l < 120; l++)
+        for (int l = 0; l < cacheSize; l++)
         {
             Skidmark.uvArrayPool.Add(new Vector2[(l + 1) * 2]);
         }
         // 242 vertices is 121 pairs. The 120 cached quads reference vertices up to 2*119+3 = 241.
         int fragMaxVerts = 242;
         Skidmark.cachedIndices = new int[720];
-        for (int m = 0; m < 120; m++)
+        for (int m = 0; m < cacheSize; m++)
         {
-            int num = m * 2;
-            Skidmark.cachedIndices[m * 6] = num;
-            Skidmark.cachedIndices[m * 6 + 1] = num + 1;
-            Skidmark.cachedIndices[m * 6 + 2] = num + 2;
-            Skidmark.cachedIndices[m * 6 + 3] = num;
-            Skidmark.cachedIndices[m * 6 + 4] = num + 2;
-            Skidmark.cachedIndices[m * 6 + 5] = num + 3;
+            int firstVertex = m * 2;
+            Skidmark.cachedIndices[m * 6] = firstVertex;
+            Skidmark.cachedIndices[m * 6 + 1] = firstVertex + 1;
+            Skidmark.cachedIndices[m * 6 + 2] = firstVertex + 2;
+            Skidmark.cachedIndices[m * 6 + 3] = firstVertex;
+            Skidmark.cachedIndices[m * 6 + 4] = firstVertex + 2;
+            Skidmark.cachedIndices[m * 6 + 5] = firstVertex + 3;
         }
         Skidmark.cachedColors = new Color[fragMaxVerts];
         for (int n = 0; n < fragMaxVerts; n++)
