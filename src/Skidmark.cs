@@ -165,16 +165,16 @@ public class Skidmark
             {
                 LastUpdatedTime = Time.fixedTime;
                 rough = maxRough;
-                // b flips with each pair (count 0 false, 2 true, 4 false). This swaps which side
+                // oddPair flips with each pair (count 0 false, 2 true, 4 false). This swaps which side
                 // each vertex lands on and alternates the V coordinate between 0 and 1.
-                bool b = !(verts.Count % 4 == 0);
+                bool oddPair = !(verts.Count % 4 == 0);
                 Vector3 parPos = (par.position);
                 // On the first sample, or whenever the parent has not moved, this is the zero
                 // vector. Both vertices then sit at the same point.
                 Vector3 dirVec = (parPos - LastParentPosition).normalized;
                 Vector3 offsetVec = Vector3.Cross(dirVec, Vector3.up).normalized;
-                verts.AddFirst(parPos + (b ? -1 : 1) * offsetVec * width * 0.5f + new Vector3(0, YBias, 0));
-                verts.AddFirst(parPos + (b ? 1 : -1) * offsetVec * width * 0.5f + new Vector3(0, YBias, 0));
+                verts.AddFirst(parPos + (oddPair ? -1 : 1) * offsetVec * width * 0.5f + new Vector3(0, YBias, 0));
+                verts.AddFirst(parPos + (oddPair ? 1 : -1) * offsetVec * width * 0.5f + new Vector3(0, YBias, 0));
                 LastParentPosition = parPos;
                 int fragMaxVerts = 242;
                 if (verts.Count < fragMaxVerts)
@@ -196,7 +196,7 @@ public class Skidmark
                         cols.AddFirst(Color.clear);
                         cols.AddFirst(Color.clear);
                     }
-                    if (b == false)
+                    if (oddPair == false)
                     {
                         uvs.AddFirst(new Vector2(1, 0));
                         uvs.AddFirst(new Vector2(0, 0));
@@ -211,31 +211,31 @@ public class Skidmark
                     // quads 0-3, 2-5 and 4-7, so every two neighbouring pairs are joined.
                     if (verts.Count >= 4)
                     {
-                        int num2 = this.verts.Count;
-                        this.tris.AddFirst(num2 - 4);
-                        this.tris.AddFirst(num2 - 3);
-                        this.tris.AddFirst(num2 - 2);
-                        this.tris.AddFirst(num2 - 4);
-                        this.tris.AddFirst(num2 - 2);
-                        this.tris.AddFirst(num2 - 1);
+                        int vertexCount = this.verts.Count;
+                        this.tris.AddFirst(vertexCount - 4);
+                        this.tris.AddFirst(vertexCount - 3);
+                        this.tris.AddFirst(vertexCount - 2);
+                        this.tris.AddFirst(vertexCount - 4);
+                        this.tris.AddFirst(vertexCount - 2);
+                        this.tris.AddFirst(vertexCount - 1);
                         // Pair count minus one selects the pool slot. For example, 10 vertices
                         // give slot 4, which holds 10 vertices and 24 indices.
-                        int num3 = num2 / 2 - 1;
-                        Vector3[] array = vertexArrayPool[num3];
-                        Vector2[] array2 = uvArrayPool[num3];
-                        int[] array3 = triangleArrayPool[num3];
-                        Color[] array4 = colorArrayPool[num3];
-                        verts.CopyTo(array, 0);
-                        uvs.CopyTo(array2, 0);
-                        tris.CopyTo(array3, 0);
-                        cols.CopyTo(array4, 0);
+                        int poolSlot = vertexCount / 2 - 1;
+                        Vector3[] vertexArray = vertexArrayPool[poolSlot];
+                        Vector2[] uvArray = uvArrayPool[poolSlot];
+                        int[] triangleArray = triangleArrayPool[poolSlot];
+                        Color[] colorArray = colorArrayPool[poolSlot];
+                        verts.CopyTo(vertexArray, 0);
+                        uvs.CopyTo(uvArray, 0);
+                        tris.CopyTo(triangleArray, 0);
+                        cols.CopyTo(colorArray, 0);
                         // Cleared first so the old triangle list is never checked against a vertex
                         // array of a different length.
                         mesh.Clear();
-                        mesh.vertices = array;
-                        mesh.triangles = array3;
-                        mesh.uv = array2;
-                        mesh.colors = array4;
+                        mesh.vertices = vertexArray;
+                        mesh.triangles = triangleArray;
+                        mesh.uv = uvArray;
+                        mesh.colors = colorArray;
                     }
                 }
                 else
@@ -243,7 +243,7 @@ public class Skidmark
                     // From 242 vertices on, only the newest 242 go into the mesh, with the fixed
                     // index and color caches. Every vertex is white there, so the fade colors no
                     // longer show.
-                    if (b == false)
+                    if (oddPair == false)
                     {
                         uvs.AddFirst(new Vector2(1, 0));
                         uvs.AddFirst(new Vector2(0, 0));
@@ -253,23 +253,22 @@ public class Skidmark
                         uvs.AddFirst(new Vector2(0, 1));
                         uvs.AddFirst(new Vector2(1, 1));
                     }
-                    int num4 = fragMaxVerts;
-                    int num5 = 0;
-                    LinkedListNode<Vector3> first = this.verts.First;
+                    int vertexIndex = 0;
+                    LinkedListNode<Vector3> vertexNode = this.verts.First;
                     do
                     {
-                        Skidmark.cachedVertices[num5++] = first.Value;
-                        first = first.Next;
+                        Skidmark.cachedVertices[vertexIndex++] = vertexNode.Value;
+                        vertexNode = vertexNode.Next;
                     }
-                    while (first != null && num5 < num4);
-                    int num6 = 0;
-                    LinkedListNode<Vector2> first2 = this.uvs.First;
+                    while (vertexNode != null && vertexIndex < fragMaxVerts);
+                    int uvIndex = 0;
+                    LinkedListNode<Vector2> uvNode = this.uvs.First;
                     do
                     {
-                        Skidmark.cachedUVs[num6++] = first2.Value;
-                        first2 = first2.Next;
+                        Skidmark.cachedUVs[uvIndex++] = uvNode.Value;
+                        uvNode = uvNode.Next;
                     }
-                    while (first2 != null && num6 < num4);
+                    while (uvNode != null && uvIndex < fragMaxVerts);
                     mesh.Clear();
                     mesh.vertices = Skidmark.cachedVertices;
                     mesh.triangles = Skidmark.cachedIndices;
