@@ -17,7 +17,7 @@ public class Skidmark
     private float width;
     private float decay;
     private Color thinColor = Color.white;
-    private Material m;
+    private Material material;
     //rough around the edge
     private int rough;
     private int maxRough;
@@ -54,14 +54,14 @@ public class Skidmark
         decay = decayTime;
         par = parent;
         width = wid;
-        m = material;
+        this.material = material;
         trail = new GameObject("Skidmark");
         trail.tag = "Skidmark";
         filter = trail.AddComponent(typeof(MeshFilter)) as MeshFilter;
         render = trail.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
         mesh = new Mesh();
         mesh.MarkDynamic();
-        render.material = m;
+        render.material = this.material;
         filter.mesh = mesh;
 
         LastUpdatedTime = Time.fixedTime;
