@@ -406,22 +406,21 @@ namespace Brivavel {
 			List<float> list = new List<float>();
 			for (int i = 0, n = ranges.Ranges.Count; i < n; i++) {
 				TrackRange.Range range = ranges.Ranges[i];
-				float num = range.Start + desc.StartDistance;
-				float num2 = range.End - desc.EndDistance;
-				float num3 = num;
+				float distance = range.Start + desc.StartDistance;
+				float endDistance = range.End - desc.EndDistance;
 				if (desc.StartRandom) {
-					num3 += this.Rand(0f, desc.IntervalLow);
+					distance += this.Rand(0f, desc.IntervalLow);
 				}
-				while (num3 < num2) {
+				while (distance < endDistance) {
 					if (desc.IntervalPossibility >= 1f) {
-						num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
+						distance += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 					} else {
-						while (num3 < num2 && UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
-							num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
+						while (distance < endDistance && UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
+							distance += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 						}
 					}
-					if (num3 > 0f && num3 < num2) {
-						list.Add(num3);
+					if (distance > 0f && distance < endDistance) {
+						list.Add(distance);
 					}
 					if (desc.Unique) {
 						break;
@@ -433,25 +432,24 @@ namespace Brivavel {
 
 		protected List<float> CalculateDistanceList(TrackDecorationDescription desc, float start, float end) {
 			List<float> list = new List<float>();
-			float num = start + desc.StartDistance;
-			float num2 = end - desc.EndDistance;
-			float num3 = num;
+			float distance = start + desc.StartDistance;
+			float endDistance = end - desc.EndDistance;
 			if (desc.StartRandom) {
-				num3 += this.Rand(0f, desc.IntervalLow);
+				distance += this.Rand(0f, desc.IntervalLow);
 			}
 			// The first position is the start, or a random point up to IntervalLow past it. Each
 			// further step adds a random interval, and when IntervalPossibility is below 1 each
 			// slot has that chance of being used.
-			while (num3 < num2) {
-				if (num3 > 0f) {
-					list.Add(num3);
+			while (distance < endDistance) {
+				if (distance > 0f) {
+					list.Add(distance);
 				}
 				if (desc.IntervalPossibility >= 1f) {
-					num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
+					distance += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 				} else {
-					num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
-					while (num3 < num2 && UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
-						num3 += this.Rand(desc.IntervalLow, desc.IntervalHigh);
+					distance += this.Rand(desc.IntervalLow, desc.IntervalHigh);
+					while (distance < endDistance && UnityEngine.Random.Range(0f, 1f) > desc.IntervalPossibility) {
+						distance += this.Rand(desc.IntervalLow, desc.IntervalHigh);
 					}
 				}
 				// A unique rule places at most one object per range.
