@@ -478,8 +478,8 @@ namespace Brivavel {
 			}
 			if (rotationType == TrackDecoRotationType.FacePlayer) {
 				// FacePlayer faces against the track direction at every positive distance.
-				float num = (d > 0f) ? -1f : 1f;
-				return Quaternion.LookRotation(num * this.trackData.CanvasToWorld(this.trackData.DirectionAtDistanceFromStart(d)));
+				float directionSign = (d > 0f) ? -1f : 1f;
+				return Quaternion.LookRotation(directionSign * this.trackData.CanvasToWorld(this.trackData.DirectionAtDistanceFromStart(d)));
 			}
 			// Faces the road: dir is the side sign, so the two sides face opposite ways.
 			return Quaternion.LookRotation(-1f * dir * this.trackData.CanvasToWorld(this.trackData.DirectionAtDistanceFromStart(d)));
