@@ -242,7 +242,6 @@ namespace Brivavel {
 		/// </summary>
 		public void Build() {
 			this.prefabCaches = new Dictionary<string, UnityEngine.Object>();
-			TrackData trackData = this.trackData;
 			Vector3 roadMidPos = new Vector3(0f, trackData.OffRoadHeight, 0f);
 			foreach (TrackDecorationDescription elem in trackTheme.Rules) {
 				// Rule index -1 applies to every variation; any other index applies only when it
@@ -280,22 +279,20 @@ namespace Brivavel {
 					}
 
 					if (elem.OffsetType == TrackDecoOffsetType.BothSides || elem.OffsetType == TrackDecoOffsetType.InnerSideOnly) {
-						foreach (float currentDistance2 in this.CalculateDistanceList(elem, range.Start, range.End)) {
-							float scale2 = UnityEngine.Random.Range(elem.ScaleRangeLow, elem.ScaleRangeHigh);
-							float sidePointDirection = sidePointDirectionO;
-							GameObject parentNode = nodeAccess.GetNode(currentDistance2);
-							Vector3 pos = this.SidePoint(currentDistance2, sidePointDirection * this.Offset(elem)) + roadMidPos + vOffset;
-							this.InstantiateObject(elem, currentDistance2, pos, this.Rotation(elem.RotationType, currentDistance2, sidePointDirection), scale2, objectIndex++, parentNode.transform);
+						foreach (float currentDistance in this.CalculateDistanceList(elem, range.Start, range.End)) {
+							float scale = UnityEngine.Random.Range(elem.ScaleRangeLow, elem.ScaleRangeHigh);
+							GameObject parentNode = nodeAccess.GetNode(currentDistance);
+							Vector3 pos = this.SidePoint(currentDistance, sidePointDirectionO * this.Offset(elem)) + roadMidPos + vOffset;
+							this.InstantiateObject(elem, currentDistance, pos, this.Rotation(elem.RotationType, currentDistance, sidePointDirectionO), scale, objectIndex++, parentNode.transform);
 						}
 					}
 
 					if (elem.OffsetType == TrackDecoOffsetType.BothSides || elem.OffsetType == TrackDecoOffsetType.OuterSideOnly) {
-						foreach (float currentDistance3 in this.CalculateDistanceList(elem, range.Start, range.End)) {
-							float scale3 = UnityEngine.Random.Range(elem.ScaleRangeLow, elem.ScaleRangeHigh);
-							float sidePointDirection2 = sidePointDirectioni;
-							GameObject parentNode = nodeAccess.GetNode(currentDistance3);
-							Vector3 pos2 = this.SidePoint(currentDistance3, sidePointDirection2 * this.Offset(elem)) + roadMidPos + vOffset;
-							this.InstantiateObject(elem, currentDistance3, pos2, this.Rotation(elem.RotationType, currentDistance3, sidePointDirection2), scale3, objectIndex++, parentNode.transform);
+						foreach (float currentDistance in this.CalculateDistanceList(elem, range.Start, range.End)) {
+							float scale = UnityEngine.Random.Range(elem.ScaleRangeLow, elem.ScaleRangeHigh);
+							GameObject parentNode = nodeAccess.GetNode(currentDistance);
+							Vector3 pos = this.SidePoint(currentDistance, sidePointDirectioni * this.Offset(elem)) + roadMidPos + vOffset;
+							this.InstantiateObject(elem, currentDistance, pos, this.Rotation(elem.RotationType, currentDistance, sidePointDirectioni), scale, objectIndex++, parentNode.transform);
 						}
 					}
 				}
