@@ -64,18 +64,18 @@ namespace Brivavel {
 				return;
 			}
 			Material[] materials = GO.renderer.sharedMaterials;
-			bool doityet = false;
+			bool anyReplaced = false;
 			for (int i = 0, n = materials.Length; i < n; ++i) {
 				Material material = materials[i];
 				if (material != null) {
 					if (material.shader.name == "DEngine Car2/ReflectiveBuilding" ||
 						material.shader.name == "DEngine Car2/ReflectiveBuilding HW") {
 						materials[i] = buildingMaterial;
-						doityet = true;
+						anyReplaced = true;
 					}
 				}
 			}
-			if (doityet) {
+			if (anyReplaced) {
 				GO.renderer.sharedMaterials = materials;
 			}
 		}
