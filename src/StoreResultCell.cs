@@ -150,8 +150,8 @@ public class StoreResultCell : MonoBehaviour
 			S_Car sCar = GameData.Instance.GetCarType(data.carInfo.Cartype);
 			GameData.Instance.GetCarNameWithPostfix(data.carInfo, title);
 			// Falls back to the car type's base attributes when the instance has none.
-			int num = CommonFunction.CalculatePerformance((!data.carInfo.HasAttributes) ? sCar.Attributes : data.carInfo.Attributes);
-			SetPrice(num.ToString());
+			int performance = CommonFunction.CalculatePerformance((!data.carInfo.HasAttributes) ? sCar.Attributes : data.carInfo.Attributes);
+			SetPrice(performance.ToString());
 			SetGrade(sCar.Grade);
 			bg.width = 298;
 			spriteBG.width = 272;
@@ -294,12 +294,12 @@ public class StoreResultCell : MonoBehaviour
 	/// </summary>
 	public void SetGrade(int grade)
 	{
-		int num = 15 * (grade - 1);
+		int starShift = 15 * (grade - 1);
 		for (int i = 0; i < grade; i++)
 		{
 			star[i].SetActive(true);
 			Vector3 localPosition = star[i].transform.localPosition;
-			localPosition.x -= num;
+			localPosition.x -= starShift;
 			star[i].transform.localPosition = localPosition;
 		}
 	}
