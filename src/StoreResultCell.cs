@@ -219,7 +219,7 @@ public class StoreResultCell : MonoBehaviour
 
 	private void SetRewardType(RewardTypeInfo rewardInfo)
 	{
-		System.Action action = delegate
+		System.Action showRewardLabel = delegate
 		{
 			rewardTypeLabel.enabled = true;
 			title.transform.localPosition = new Vector3(0f, 114f, 0f);
@@ -233,31 +233,31 @@ public class StoreResultCell : MonoBehaviour
 		}
 		// Types 1 to 3 are grades S, A and B on bg3, 4 is a container and 6 is additional on bg2.
 		// Types 5, 7 and 8 leave the tile unchanged.
-		switch ((int)rewardInfo.RewardType)
+		switch (rewardInfo.RewardType)
 		{
 		case 3:
 			bg.spriteName = "bg3";
-			action();
+			showRewardLabel();
 			rewardTypeLabel.text = string.Format(GameData.Instance.GetGameText("reward_grade"), "B");
 			break;
 		case 2:
 			bg.spriteName = "bg3";
-			action();
+			showRewardLabel();
 			rewardTypeLabel.text = string.Format(GameData.Instance.GetGameText("reward_grade"), "A");
 			break;
 		case 1:
 			bg.spriteName = "bg3";
-			action();
+			showRewardLabel();
 			rewardTypeLabel.text = string.Format(GameData.Instance.GetGameText("reward_grade"), "S");
 			break;
 		case 4:
-			action();
+			showRewardLabel();
 			rewardTypeLabel.text = GameData.Instance.GetGameText("reward_container");
 			break;
 		case 5:
 			break;
 		case 6:
-			action();
+			showRewardLabel();
 			bg.spriteName = "bg2";
 			rewardTypeLabel.text = GameData.Instance.GetGameText("reward_additional");
 			break;
