@@ -10,7 +10,7 @@ using Facebook;
 /// </summary>
 public class StoreResultPopup : Popup
 {
-    private int s_sItemID = -1;
+    private int storeItemId = -1;
 
     [SerializeField] UIScrollView scrollView;
     List<StoreResultCell> cellList = new List<StoreResultCell>();
@@ -163,19 +163,19 @@ public class StoreResultPopup : Popup
     /// and keeps the item id for OnClickRePurchase. isFull picks the text saying the purchase went
     /// to mail.
     /// </summary>
-    public void ThisisAbleToPurchaseAgain(int s_sItemID, bool isFull = false)
+    public void ThisisAbleToPurchaseAgain(int storeItemId, bool isFull = false)
     {       
-        S_StoreItem item = GameData.Instance.GetStoreItem(s_sItemID);
+        S_StoreItem item = GameData.Instance.GetStoreItem(storeItemId);
 
         if (GameData.Instance.user.UserInfo.Cash >= item.PriceCash)
         {
             buttonObject.SetActive(true);
-            this.s_sItemID = s_sItemID;
+            this.storeItemId = storeItemId;
         }
 
         buttonObject.SetActive(true);
         buttonObject.GetComponentInChildren<UILabel>().text = item.SalePrice.ToString();
-        this.s_sItemID = s_sItemID;
+        this.storeItemId = storeItemId;
 
        GetComponentInChildren<UILabel>().text = isFull ? GameData.Instance.GetGameText("no_slot_so_mail") : GameData.Instance.GetGameText("StoreResultPopup_Context");
     }
@@ -241,7 +241,7 @@ public class StoreResultPopup : Popup
     /// </summary>
     void OnClickRePurchase()
     {
-        S_StoreItem item = GameData.Instance.GetStoreItem(s_sItemID);
+        S_StoreItem item = GameData.Instance.GetStoreItem(storeItemId);
 
         if (item.HasPriceCash)
         {
