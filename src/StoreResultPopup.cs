@@ -508,14 +508,14 @@ public class StoreResultPopup : Popup
     string BuildFeedDescription(S_Achievement sAch)
     {
         string template = GameData.Instance.GetContentText(sAch.SnsDesc);
-        int idx = 0;
-        idx += (template.Contains("{0:s}")) ? 1 : 0;
-        idx += (template.Contains("{1:s}")) ? 1 : 0;
-        if(idx == 2)
+        int placeholderCount = 0;
+        placeholderCount += (template.Contains("{0:s}")) ? 1 : 0;
+        placeholderCount += (template.Contains("{1:s}")) ? 1 : 0;
+        if(placeholderCount == 2)
         {
             return string.Format(template,sAch.Value1.ToString(),sAch.Value2.ToString());
         }
-        else if(idx == 1)
+        else if(placeholderCount == 1)
         {
             if (sAch.HasValue1)
             {
