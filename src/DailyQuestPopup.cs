@@ -73,11 +73,10 @@ public class DailyQuestPopup : Popup
 	public void SetDepth()
 	{
 		int depth = GetGameObject().GetComponent<UIPanel>().depth;
-		UIPanel[] componentsInChildren = transform.GetComponentsInChildren<UIPanel>();
-		UIPanel[] array = componentsInChildren;
-		foreach (UIPanel uIPanel in array)
+		UIPanel[] childPanels = transform.GetComponentsInChildren<UIPanel>();
+		foreach (UIPanel childPanel in childPanels)
 		{
-			uIPanel.depth += depth;
+			childPanel.depth += depth;
 		}
 		GetComponent<UIPanel>().depth = depth;
 	}
@@ -91,32 +90,32 @@ public class DailyQuestPopup : Popup
 		quest3NameLabel.text = GameData.Instance.GetGameText("daily_quest_03");
 		questRewardTitleLabel.text = GameData.Instance.GetGameText("quest_reward");
 		getRewardLabel.text = GameData.Instance.GetGameText("world_tour_reward_get");
-		double propertyTime = GameData.Instance.GetPropertyTime("DQUEST");
+		double resetTime = GameData.Instance.GetPropertyTime("DQUEST");
 		// Seconds left until the server's DQUEST reset time, split into hours and minutes. 5430
 		// seconds gives 1 hour 30 minutes.
-		double value = propertyTime - Session.Instance.GetServerTime();
-		int num = (int)(value / 60.0 / 60.0);
-		int num2 = (int)((value - (double)(num * 3600)) / 60.0);
-		timeLabel.text = string.Format(GameData.Instance.GetGameText("daily_quest_time"), num, num2);
+		double secondsLeft = resetTime - Session.Instance.GetServerTime();
+		int hoursLeft = (int)(secondsLeft / 60.0 / 60.0);
+		int minutesLeft = (int)((secondsLeft - hoursLeft * 3600) / 60.0);
+		timeLabel.text = string.Format(GameData.Instance.GetGameText("daily_quest_time"), hoursLeft, minutesLeft);
 		// The defaults 4 and 1000 are used when the server constant is missing.
 		questRewardCashLabel.text = "X" + (int)GameData.Instance.GetVConstNumber("DQUEST_REWARD_CASH", 4.0);
 		questRewardCoinLabel.text = "X" + (int)GameData.Instance.GetVConstNumber("DQUEST_REWARD_COIN", 1000.0);
-		int propertyInt = GameData.Instance.GetPropertyInt("DQUEST_RACE");
-		int propertyInt2 = GameData.Instance.GetPropertyInt("DQUEST_DATE");
-		int propertyInt3 = GameData.Instance.GetPropertyInt("DQUEST_PARTSUP");
-		int vConstNumber = (int)GameData.Instance.GetVConstNumber("DQUEST_RACE_MAX", 3.0);
-		int vConstNumber2 = (int)GameData.Instance.GetVConstNumber("DQUEST_DATE_MAX", 3.0);
-		int vConstNumber3 = (int)GameData.Instance.GetVConstNumber("DQUEST_PARTSUP_MAX", 1.0);
+		int raceCount = GameData.Instance.GetPropertyInt("DQUEST_RACE");
+		int dateCount = GameData.Instance.GetPropertyInt("DQUEST_DATE");
+		int partsUpCount = GameData.Instance.GetPropertyInt("DQUEST_PARTSUP");
+		int raceMax = (int)GameData.Instance.GetVConstNumber("DQUEST_RACE_MAX", 3.0);
+		int dateMax = (int)GameData.Instance.GetVConstNumber("DQUEST_DATE_MAX", 3.0);
+		int partsUpMax = (int)GameData.Instance.GetVConstNumber("DQUEST_PARTSUP_MAX", 1.0);
 		// Progress is capped at the maximum, so the label never shows more than it, such as 3/3.
-		int num3 = Mathf.Min(propertyInt, vConstNumber);
-		int num4 = Mathf.Min(propertyInt2, vConstNumber2);
-		int num5 = Mathf.Min(propertyInt3, vConstNumber3);
-		quest1Cleared = num3 >= vConstNumber;
-		quest2Cleared = num4 >= vConstNumber2;
-		quest3Cleared = num5 >= vConstNumber3;
-		quest1CountLabel.text = num3 + "/" + vConstNumber;
-		quest2CountLabel.text = num4 + "/" + vConstNumber2;
-		quest3CountLabel.text = num5 + "/" + vConstNumber3;
+		int raceProgress = Mathf.Min(raceCount, raceMax);
+		int dateProgress = Mathf.Min(dateCount, dateMax);
+		int partsUpProgress = Mathf.Min(partsUpCount, partsUpMax);
+		quest1Cleared = raceProgress >= raceMax;
+		quest2Cleared = dateProgress >= dateMax;
+		quest3Cleared = partsUpProgress >= partsUpMax;
+		quest1CountLabel.text = raceProgress + "/" + raceMax;
+		quest2CountLabel.text = dateProgress + "/" + dateMax;
+		quest3CountLabel.text = partsUpProgress + "/" + partsUpMax;
 		// Cleared rows turn orange, show the check, and switch the background to sliced. A row
 		// that isn't cleared keeps its old color and sprite name.
 		if (quest1Cleared)
