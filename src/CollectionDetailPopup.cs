@@ -57,11 +57,10 @@ public class CollectionDetailPopup : Popup
 	{
 		int depth = GetGameObject().GetComponent<UIPanel>().depth;
 		// Inactive panels are included too, so hidden parts of the popup get the same offset.
-		UIPanel[] componentsInChildren = transform.GetComponentsInChildren<UIPanel>(includeInactive: true);
-		UIPanel[] array = componentsInChildren;
-		foreach (UIPanel uIPanel in array)
+		UIPanel[] childPanels = transform.GetComponentsInChildren<UIPanel>(includeInactive: true);
+		foreach (UIPanel childPanel in childPanels)
 		{
-			uIPanel.depth += depth;
+			childPanel.depth += depth;
 		}
 		// Undoes the doubling the loop gave this root panel.
 		GetComponent<UIPanel>().depth = depth;
@@ -94,17 +93,17 @@ public class CollectionDetailPopup : Popup
 		}
 		// Each stat adds 9 times the upgrade factor, truncated to an int. With base 50 and factor
 		// 1.5 the value is 63.
-		int num = (int)((double)sCar.Attributes.AttribAcc + sCar.UpgradeFactor * 9.0);
-		int num2 = (int)((double)sCar.Attributes.AttribDrift + sCar.UpgradeFactor * 9.0);
-		int num3 = (int)((double)sCar.Attributes.AttribMaxSpd + sCar.UpgradeFactor * 9.0);
-		int num4 = (int)((double)sCar.Attributes.AttribStability + sCar.UpgradeFactor * 9.0);
+		int acceleration = (int)(sCar.Attributes.AttribAcc + sCar.UpgradeFactor * 9.0);
+		int drift = (int)(sCar.Attributes.AttribDrift + sCar.UpgradeFactor * 9.0);
+		int maxSpeed = (int)(sCar.Attributes.AttribMaxSpd + sCar.UpgradeFactor * 9.0);
+		int stability = (int)(sCar.Attributes.AttribStability + sCar.UpgradeFactor * 9.0);
 		// The total is the four stats plus mastery capacity. The detail labels use a different
 		// order: max speed, acceleration, stability, drift.
-		performanceLabel.text = (num + num2 + num3 + num4 + GameData.Instance.GetMasteryCapacity(sCar)).ToString();
-		performanceDetailLabel[0].text = num3.ToString();
-		performanceDetailLabel[1].text = num.ToString();
-		performanceDetailLabel[2].text = num4.ToString();
-		performanceDetailLabel[3].text = num2.ToString();
+		performanceLabel.text = (acceleration + drift + maxSpeed + stability + GameData.Instance.GetMasteryCapacity(sCar)).ToString();
+		performanceDetailLabel[0].text = maxSpeed.ToString();
+		performanceDetailLabel[1].text = acceleration.ToString();
+		performanceDetailLabel[2].text = stability.ToString();
+		performanceDetailLabel[3].text = drift.ToString();
 		masteryDetailLabel.text = GameData.Instance.GetMasteryCapacity(sCar).ToString();
 		flagSprite.spriteName = "flag_" + GetFlagName();
 		// Only the first Slot sprites are changed, so Slot must not exceed the array length.
