@@ -29,14 +29,14 @@ public class DateCooltimePopup : Popup
 		itemTexture.mainTexture = GameData.Instance.GetItemTexture(ItemInfo.CreateBuilder().SetItemtype(60001).Build());
 		S_GirlInfo sGirlInfo = GameData.Instance.GetSGirlInfo(girlID);
 		MyGirlInfo myGirlInfo = GameData.Instance.GetMyGirlInfo(girlID);
-		double num = myGirlInfo.DateCoolTime - Session.Instance.GetServerTime();
+		double coolTimeLeft = myGirlInfo.DateCoolTime - Session.Instance.GetServerTime();
 		// The cost is charged per started 15-minute block of the remaining cooldown. 1000 seconds
 		// left is 2 blocks, so the reset cost is doubled.
-		int num2 = myGirlInfo.DateCoolTimeResetCost * Mathf.CeilToInt((float)num / 900f);
-		cashLabel.text = num2.ToString("N0");
+		int resetCost = myGirlInfo.DateCoolTimeResetCost * Mathf.CeilToInt((float)coolTimeLeft / 900f);
+		cashLabel.text = resetCost.ToString("N0");
 		// One item is always enough to skip the wait.
-		int num3 = 1;
-		itemNeedNumLabel.text = "/" + num3;
+		int itemNeedNum = 1;
+		itemNeedNumLabel.text = "/" + itemNeedNum;
 		itemInfo = GameData.Instance.GetItemInfoByType(60001);
 		// With no item of this type the count stays 0 and the item button is disabled.
 		if (itemInfo != null)
@@ -44,7 +44,7 @@ public class DateCooltimePopup : Popup
 			itemTotalNum = itemInfo.StackNum;
 		}
 		itemHaveNumLabel.text = itemTotalNum.ToString();
-		CommonFunction.SetButtonEnabled(itemButton, itemTotalNum >= num3);
+		CommonFunction.SetButtonEnabled(itemButton, itemTotalNum >= itemNeedNum);
 	}
 
 	private void OnClickClose()
@@ -57,10 +57,10 @@ public class DateCooltimePopup : Popup
 		// The cost is worked out again from the current server time, so the price can differ from
 		// the one shown when the popup opened.
 		MyGirlInfo myGirlInfo = GameData.Instance.GetMyGirlInfo(girlID);
-		double num = myGirlInfo.DateCoolTime - Session.Instance.GetServerTime();
-		int num2 = myGirlInfo.DateCoolTimeResetCost * Mathf.CeilToInt((float)num / 900f);
+		double coolTimeLeft = myGirlInfo.DateCoolTime - Session.Instance.GetServerTime();
+		int resetCost = myGirlInfo.DateCoolTimeResetCost * Mathf.CeilToInt((float)coolTimeLeft / 900f);
 		// When cash is short, a prompt offers to open the store, and no date starts.
-		if (GameData.Instance.user.UserInfo.Cash < num2)
+		if (GameData.Instance.user.UserInfo.Cash < resetCost)
 		{
 			PopupManager.GetInstance().AddCommonPopup(string.Empty, CommonPopup.ICONTYPE.NONE, GameData.Instance.GetGameText("buy_cash"), GameData.Instance.GetGameText("popup_common_move"), GameData.Instance.GetGameText("popup_common_cancel"), delegate(bool bMoveToStore)
 			{
@@ -74,7 +74,7 @@ public class DateCooltimePopup : Popup
 		UXAudio.OnCashDown();
 		GameData.Instance.dateGirlID = girlID;
 		// The date request is only stored here. It is sent after the switch to the date map scene.
-		GameData.Instance.dateProposeReq = MsgDateProposeReq.CreateBuilder().SetGirlInfo(GameData.Instance.GetMyGirlInfo(girlID)).SetCost(Cost.CreateBuilder().SetCash(num2))
+		GameData.Instance.dateProposeReq = MsgDateProposeReq.CreateBuilder().SetGirlInfo(GameData.Instance.GetMyGirlInfo(girlID)).SetCost(Cost.CreateBuilder().SetCash(resetCost))
 			.Build();
 		MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.DATE_MAP, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
 		Close();
