@@ -55,8 +55,8 @@ public class FriendList : MonoBehaviour
 		// Today's remaining gifts are the configured maxGiveCount minus the gifts already given,
 		// for example 30 - 12 = 18.
 		int maxGiveCount = (int)GameData.Instance.GetVConst("maxGiveCount", 0, 0.0);
-		int num = maxGiveCount - GameData.Instance.user.UserInfo.GiveCount;
-		this.todayLable.text = string.Format(GameData.Instance.GetGameText("friend_today"), num.ToString());
+		int remainGiveCount = maxGiveCount - GameData.Instance.user.UserInfo.GiveCount;
+		this.todayLable.text = string.Format(GameData.Instance.GetGameText("friend_today"), remainGiveCount.ToString());
 		if (GameData.Instance.friendList != null)
 		{
 			this.FriendListCallback(GameData.Instance.friendList);
@@ -76,31 +76,31 @@ public class FriendList : MonoBehaviour
 		GameData.Instance.TraceFriendCount(msg.FriendsCount);
 		if (this.cellList.Count > 0)
 		{
-			foreach (FriendListCell current in this.cellList)
+			foreach (FriendListCell cell in this.cellList)
 			{
-				if (current.gameObject != null)
+				if (cell.gameObject != null)
 				{
-					UnityEngine.Object.Destroy(current.gameObject);
+					UnityEngine.Object.Destroy(cell.gameObject);
 				}
 			}
 			this.cellList.Clear();
 		}
 		for (int i = 0; i < msg.FriendsCount; i++)
 		{
-			GameObject gameObject = ResourceManager.Instance.Load("Prefabs/Popup/FriendListCell") as GameObject;
-			gameObject = (GameObject)GameObjectBrivavel.Instantiate(gameObject);
-			if (!(gameObject == null))
+			GameObject cellObject = ResourceManager.Instance.Load("Prefabs/Popup/FriendListCell") as GameObject;
+			cellObject = (GameObject)GameObjectBrivavel.Instantiate(cellObject);
+			if (!(cellObject == null))
 			{
-				gameObject.transform.parent = this.scrollView.transform;
-				gameObject.transform.localScale = Vector3.one;
+				cellObject.transform.parent = this.scrollView.transform;
+				cellObject.transform.localScale = Vector3.one;
 				// Cells are stacked 128 units apart, starting at y = 160. For example, index 2
 				// sits at y = -96.
-				gameObject.transform.localPosition = new Vector3(0f, (float)(160 - 128 * i), 0f);
-				FriendListCell component = gameObject.GetComponent<FriendListCell>();
-				if (!(component == null))
+				cellObject.transform.localPosition = new Vector3(0f, 160 - 128 * i, 0f);
+				FriendListCell cell = cellObject.GetComponent<FriendListCell>();
+				if (!(cell == null))
 				{
-					component.SetFriendInfo(msg.GetFriends(i));
-					this.cellList.Add(component);
+					cell.SetFriendInfo(msg.GetFriends(i));
+					this.cellList.Add(cell);
 				}
 			}
 		}
@@ -136,13 +136,13 @@ public class FriendList : MonoBehaviour
 			{
 				while (enumerator.MoveNext())
 				{
-					FriendListCell current = enumerator.Current;
-					if (this.UserIdEqual(current.finfo.UserId, userId))
+					FriendListCell cell = enumerator.Current;
+					if (this.UserIdEqual(cell.finfo.UserId, userId))
 					{
 						// The loop breaks right after the Remove, because continuing to use the
 						// enumerator after changing the list would throw.
-						this.cellList.Remove(current);
-						UnityEngine.Object.Destroy(current.gameObject);
+						this.cellList.Remove(cell);
+						UnityEngine.Object.Destroy(cell.gameObject);
 						this.CellListSort();
 						break;
 					}
@@ -170,32 +170,32 @@ public class FriendList : MonoBehaviour
 			base.StopAllCoroutines();
 		}
 		int maxGiveCount = (int)GameData.Instance.GetVConst("maxGiveCount", 0, 0.0);
-		int num = maxGiveCount - GameData.Instance.user.UserInfo.GiveCount;
-		this.todayLable.text = string.Format(GameData.Instance.GetGameText("friend_today"), num.ToString());
+		int remainGiveCount = maxGiveCount - GameData.Instance.user.UserInfo.GiveCount;
+		this.todayLable.text = string.Format(GameData.Instance.GetGameText("friend_today"), remainGiveCount.ToString());
 		if (this.cellList != null && this.cellList.Count > 0)
 		{
-			foreach (FriendListCell current in this.cellList)
+			foreach (FriendListCell cell in this.cellList)
 			{
-				if (this.UserIdEqual(current.finfo.UserId, fInfo.UserId))
+				if (this.UserIdEqual(cell.finfo.UserId, fInfo.UserId))
 				{
 					// The incoming FriendInfo is merged into the cell's stored copy, so only the
 					// fields it carries are updated.
-					current.finfo = current.finfo.ToBuilder().MergeFrom(fInfo).Build();
+					cell.finfo = cell.finfo.ToBuilder().MergeFrom(fInfo).Build();
 					// GiftCoolTime is an absolute server time, so a positive remainder means the
 					// point gift is still cooling down.
-					double remainExpireSec = current.finfo.GiftCoolTime - Session.Instance.GetServerTime();
+					double remainExpireSec = cell.finfo.GiftCoolTime - Session.Instance.GetServerTime();
 					if (remainExpireSec > 0.0)
 					{
-						current.InvokeRepeatingPoint();
-						current.pointObject.enabled = false;
-						current.pointButton.SetActive(false);
-						current.pointButtonOff.SetActive(true);
+						cell.InvokeRepeatingPoint();
+						cell.pointObject.enabled = false;
+						cell.pointButton.SetActive(false);
+						cell.pointButtonOff.SetActive(true);
 					}
 					else
 					{
-						current.pointObject.enabled = true;
-						current.pointButton.SetActive(true);
-						current.pointButtonOff.SetActive(false);
+						cell.pointObject.enabled = true;
+						cell.pointButton.SetActive(true);
+						cell.pointButtonOff.SetActive(false);
 					}
 				}
 			}
@@ -213,16 +213,16 @@ public class FriendList : MonoBehaviour
 		{
 			base.StopAllCoroutines();
 		}
-		GameObject gameObject = ResourceManager.Instance.Load("Prefabs/Popup/FriendListCell") as GameObject;
-		gameObject = (GameObject)GameObjectBrivavel.Instantiate(gameObject);
+		GameObject cellObject = ResourceManager.Instance.Load("Prefabs/Popup/FriendListCell") as GameObject;
+		cellObject = (GameObject)GameObjectBrivavel.Instantiate(cellObject);
 		// A new cell is appended at the bottom without re-sorting, so it may sit out of order
 		// until the next sort.
-		gameObject.transform.parent = this.scrollView.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = new Vector3(0f, (float)(160 - 128 * this.cellList.Count), 0f);
-		FriendListCell component = gameObject.GetComponent<FriendListCell>();
-		component.SetFriendInfo(fInfo);
-		this.cellList.Add(component);
+		cellObject.transform.parent = this.scrollView.transform;
+		cellObject.transform.localScale = Vector3.one;
+		cellObject.transform.localPosition = new Vector3(0f, 160 - 128 * this.cellList.Count, 0f);
+		FriendListCell cell = cellObject.GetComponent<FriendListCell>();
+		cell.SetFriendInfo(fInfo);
+		this.cellList.Add(cell);
 		PopupManager.GetInstance().AddOneButtonCommonSPopup(OneButtonCommonPopup.TITLE_TYPE.NONE, string.Empty, string.Format(GameData.Instance.GetGameText("friend_popup_request_secuss_context"), fInfo.Charname), GameData.Instance.GetGameText("popup_common_ok"), delegate
 		{
 		}, Vector3.zero);
@@ -347,7 +347,7 @@ public class FriendList : MonoBehaviour
 				{
 					cell.carIcon.mainTexture = tex;
 				}
-			}, (int)cell.carIcon.width, (int)cell.carIcon.height, 22f / 255f, 122f / 255f));
+			}, cell.carIcon.width, cell.carIcon.height, 22f / 255f, 122f / 255f));
 		}
 		yield return null;
 	}
@@ -365,25 +365,23 @@ public class FriendList : MonoBehaviour
 			{
 				// Comparing b to a sorts in descending order, so the most recent login or the
 				// highest level comes first.
-				int num = b.finfo.LastLoginTime.CompareTo(a.finfo.LastLoginTime);
-				return num;
+				return b.finfo.LastLoginTime.CompareTo(a.finfo.LastLoginTime);
 			});
 			break;
 		case FriendList.SortType.Level:
 			this.cellList.Sort(delegate(FriendListCell a, FriendListCell b)
 			{
-				int num = b.finfo.Charlevel.CompareTo(a.finfo.Charlevel);
-				return num;
+				return b.finfo.Charlevel.CompareTo(a.finfo.Charlevel);
 			});
 			break;
 		}
 		// After sorting, each cell is given its position again using the same 160 - 128 * index
 		// layout.
-		int num2 = 0;
-		foreach (FriendListCell current in this.cellList)
+		int index = 0;
+		foreach (FriendListCell cell in this.cellList)
 		{
-			current.transform.localPosition = new Vector3(0f, (float)(160 - 128 * num2), 0f);
-			num2++;
+			cell.transform.localPosition = new Vector3(0f, 160 - 128 * index, 0f);
+			index++;
 		}
 		this.scrollView.ResetPosition();
 		this.countLable.text = string.Concat(new object[]
@@ -426,9 +424,9 @@ public class FriendList : MonoBehaviour
 	{
 		if (this.cellList != null)
 		{
-			foreach (FriendListCell current in this.cellList)
+			foreach (FriendListCell cell in this.cellList)
 			{
-				UnityEngine.Object.Destroy(current.gameObject);
+				UnityEngine.Object.Destroy(cell.gameObject);
 			}
 			this.cellList.Clear();
 		}
@@ -445,22 +443,22 @@ public class FriendList : MonoBehaviour
 		{
 			return;
 		}
-		float y = this.scrollView.transform.localPosition.y;
-		foreach (FriendListCell current in this.cellList)
+		float scrollY = this.scrollView.transform.localPosition.y;
+		foreach (FriendListCell cell in this.cellList)
 		{
-			float y2 = current.gameObject.transform.localPosition.y;
+			float cellY = cell.gameObject.transform.localPosition.y;
 			// Only cells within -700 to 600 of the scrolled position are kept active, which limits
 			// how many off-screen cells stay active.
-			if (y2 + y > -700f && y2 + y < 600f)
+			if (cellY + scrollY > -700f && cellY + scrollY < 600f)
 			{
-				if (!current.gameObject.activeSelf)
+				if (!cell.gameObject.activeSelf)
 				{
-					current.gameObject.SetActive(true);
+					cell.gameObject.SetActive(true);
 				}
 			}
-			else if (current.gameObject.activeSelf)
+			else if (cell.gameObject.activeSelf)
 			{
-				current.gameObject.SetActive(false);
+				cell.gameObject.SetActive(false);
 			}
 		}
 	}
