@@ -105,7 +105,7 @@ public class FriendInvitation : MonoBehaviour
 	// 셀 세팅
 	private void SetCell(int count)
 	{
-		int num = 0;
+		int completeCount = 0;
 		// Counts of 30 or more mark every reward cell.
 		if (count < 1)
 		{
@@ -113,29 +113,29 @@ public class FriendInvitation : MonoBehaviour
 		}
 		else if (count < 5)
 		{
-			num = 1;
+			completeCount = 1;
 		}
 		else if (count < 10)
 		{
-			num = 2;
+			completeCount = 2;
 		}
 		else if (count < 15)
 		{
-			num = 3;
+			completeCount = 3;
 		}
 		else if (count < 20)
 		{
-			num = 4;
+			completeCount = 4;
 		}
 		else if (count < 30)
 		{
-			num = 5;
+			completeCount = 5;
 		}
 		else
 		{
-			num = GameData.Instance.user.RecommendRewardSet.RecommendRewardInfoCount;
+			completeCount = GameData.Instance.user.RecommendRewardSet.RecommendRewardInfoCount;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < completeCount; i++)
 		{
 			if (this.cellDimmedSprite[i] != null && !this.cellDimmedSprite[i].activeSelf)
 			{
@@ -162,8 +162,7 @@ public class FriendInvitation : MonoBehaviour
 		}
 		else
 		{
-			MsgRecommendFriendReq msgRecommendFriendReq = MsgRecommendFriendReq.CreateBuilder().SetCharname(this.nicknameLable.text).Build();
-			Session.Instance._.Send(msgRecommendFriendReq);
+			Session.Instance._.Send(MsgRecommendFriendReq.CreateBuilder().SetCharname(this.nicknameLable.text).Build());
 			// If no reply comes within 10 seconds, the loading dialog reports a network timeout.
 			LoadingDialog.Instance.StartLoad(LoadingDialog.LOADINGTYPE.NETWORK, 10f, new Action(delegate
 			{
