@@ -27,19 +27,19 @@ public class TipPopup : Popup
         GameData.Instance.isLoseBattle = false;
         foreach (GameObject go in tipObjects)
         {
-            int num = 0;
-            // Names must be at least three characters long. A failed parse leaves num at 0, which
+            int tipNumber = 0;
+            // Names must be at least three characters long. A failed parse leaves tipNumber at 0, which
             // matches only tipType -1.
-            bool isChange = int.TryParse(go.name.Substring(3),out num);
-            go.SetActive(num - 1 == tipType);
+            bool isParsed = int.TryParse(go.name.Substring(3),out tipNumber);
+            go.SetActive(tipNumber - 1 == tipType);
         }
     }
 
     public void OnClickButton(GameObject tip)
     {
         int number = 1;
-        bool isChange = int.TryParse(tip.name.Substring(3), out number);
-        if (isChange == false)
+        bool isParsed = int.TryParse(tip.name.Substring(3), out number);
+        if (isParsed == false)
         {
             return;
         }
