@@ -39,23 +39,23 @@ public class NewBadge {
 		{
 			newBadge = new List<NewBadgeData>();
 
-			string str = PlayerPrefs.GetString(prefKey);
+			string savedString = PlayerPrefs.GetString(prefKey);
 			// The stored format is "cell#flag|" repeated, for example "3#2|5#1|". The trailing '|'
 			// leaves an empty last piece, which is skipped.
-			string[] str2 = str.Split("|".ToCharArray());
+			string[] entries = savedString.Split("|".ToCharArray());
 
-			if (str2 != null && str2.Length > 0)
+			if (entries != null && entries.Length > 0)
 			{
-				for (int i = 0; i < str2.Length; i++)
+				for (int i = 0; i < entries.Length; i++)
 				{
-					if (str2[i].Equals(string.Empty) == false)
+					if (entries[i].Equals(string.Empty) == false)
 					{
-						string[] str3 = str2[i].Split("#".ToCharArray());
-						if (str3 != null && str3.Length > 0)
+						string[] entryParts = entries[i].Split("#".ToCharArray());
+						if (entryParts != null && entryParts.Length > 0)
 						{
 							// Int32.Parse throws on a malformed piece, and an entry without '#'
-							// makes str3[1] throw an index error.
-							newBadge.Add(new NewBadgeData(Int32.Parse(str3[0]), Int32.Parse(str3[1])));
+							// makes entryParts[1] throw an index error.
+							newBadge.Add(new NewBadgeData(Int32.Parse(entryParts[0]), Int32.Parse(entryParts[1])));
 						}
 					}
 				}
@@ -66,15 +66,15 @@ public class NewBadge {
 
 	public string CreateNewBadgeString()
 	{
-		string str = string.Empty;
+		string badgeString = string.Empty;
 
 		if (newBadgeDataList != null && newBadgeDataList.Count > 0)
 		{
 			foreach (NewBadgeData newBadgeData in newBadgeDataList)
 			{
-				str += newBadgeData.cellIndex + "#" + newBadgeData.fmFlag + "|";
+				badgeString += newBadgeData.cellIndex + "#" + newBadgeData.fmFlag + "|";
 			}
-			return str;
+			return badgeString;
 		}
 		// An empty list gives null, so SaveNewBadgeString then keeps the old stored value rather
 		// than clearing it.
