@@ -36,8 +36,8 @@ public class GirlMainPageCell : MonoBehaviour {
 		
 		// Only the first ten IDs get a cell, one per fixed position; extra IDs are dropped without
 		// error.
-		int num = Mathf.Min( girlIDArray.Length, posArray.Length );
-		for (int i = 0; i < num; ++i) {
+		int cellCount = Mathf.Min( girlIDArray.Length, posArray.Length );
+		for (int i = 0; i < cellCount; ++i) {
 			// Existing cells are reused in place, so a page refresh does not re-instantiate
 			// prefabs.
 			if (cellList.Count > i && cellList[i] != null) {
@@ -51,7 +51,7 @@ public class GirlMainPageCell : MonoBehaviour {
 		
 		// Walk backwards so RemoveAt does not shift entries still to be visited; this trims cells
 		// left over from a longer earlier page.
-		for ( int i = cellList.Count - 1; i >= num; --i ) {
+		for ( int i = cellList.Count - 1; i >= cellCount; --i ) {
 			if ( cellList[i] != null )
 				Destroy( cellList[i].gameObject );
 			cellList.RemoveAt( i );
@@ -106,8 +106,8 @@ public class GirlMainPageCell : MonoBehaviour {
 			girlMain.OnClickGirlMainCell( cell );
 		}
 		
-		foreach (GirlMainCell cell2 in cellList) {
-			cell2.SelectCell( ( cell2.gameObject == cell.gameObject ) );
+		foreach (GirlMainCell pageCell in cellList) {
+			pageCell.SelectCell( ( pageCell.gameObject == cell.gameObject ) );
 		}
 	}
 	
