@@ -139,13 +139,13 @@ public class GirlBonusDesc : MonoBehaviour {
 				// With the peevish comment turned on, Emotion 1 replaces the type-1 description
 				// with a zero-bonus note.
 				if(myGirlInfo.Emotion == 1 && usePeevishComment) {
-					string bonusLabel2 = GameData.Instance.GetGameText("car_performance2");
-					string description2 = " 0(" + GameData.Instance.GetGameText("peevish_condition") + ")";
+					string bonusText = GameData.Instance.GetGameText("car_performance2");
+					string peevishText = " 0(" + GameData.Instance.GetGameText("peevish_condition") + ")";
 					
-					bonusLabel2 = CommonFunction.MakeNGUIColorString(bonusLabel2, normalColor);
-					description2 = CommonFunction.MakeNGUIColorString(description2, new Color(255.0f / 255.0f, 103.0f / 255.0f, 255.0f / 255.0f));
+					bonusText = CommonFunction.MakeNGUIColorString(bonusText, normalColor);
+					peevishText = CommonFunction.MakeNGUIColorString(peevishText, new Color(255.0f / 255.0f, 103.0f / 255.0f, 255.0f / 255.0f));
 					
-					normalBonusDescLabel.text = bonusLabel2 + description2;
+					normalBonusDescLabel.text = bonusText + peevishText;
 				}
 				else {
 					string text = string.Format(GameData.Instance.GetGameText("battlemap_passenger_attr_type1"), normalColorString);
@@ -201,8 +201,8 @@ public class GirlBonusDesc : MonoBehaviour {
 			S_Car sCarInfo = GameData.Instance.GetCarType(myCarInfo.Cartype);
 			
 			if(sGirlInfo.HasAssignedVehicle) {
-				int multipliedCarFlag = GetMultiplier(sCarInfo.CarFlag);
-				string assignedCarText = GameData.Instance.GetContentText("car_flag_"+multipliedCarFlag);
+				int carFlagBitIndex = GetFlagBitIndex(sCarInfo.CarFlag);
+				string assignedCarText = GameData.Instance.GetContentText("car_flag_"+carFlagBitIndex);
 				string assignedDescriptionText = string.Format(GameData.Instance.GetContentText("assigned_car"), assignedCarText);
 				
 				detailObject.GetComponent<CarEffectViewer>().SetData(assignedDescriptionText);
@@ -215,7 +215,7 @@ public class GirlBonusDesc : MonoBehaviour {
 					carEffectLockButton.SetActive(false);
 					
 					string coloredAssignedEffectValue = sGirlInfo.AssignedEffect.ToString();
-					coloredAssignedEffectValue = CommonFunction.MakeNGUIColorString(coloredAssignedEffectValue.ToString(), new Color(255.0f / 255.0f, 103.0f / 255.0f, 255.0f / 255.0f));
+					coloredAssignedEffectValue = CommonFunction.MakeNGUIColorString(coloredAssignedEffectValue, new Color(255.0f / 255.0f, 103.0f / 255.0f, 255.0f / 255.0f));
 					
 					carEffectDescLabel.color = Color.white;
 					carEffectDescLabel.text = string.Format(GameData.Instance.GetGameText("battlemap_passenger_attr_type1"), coloredAssignedEffectValue);
@@ -242,7 +242,7 @@ public class GirlBonusDesc : MonoBehaviour {
 	/// <summary>
 	/// Returns the bit position of the flag, so each flag reads its own car_flag text.
 	/// </summary>
-	private int GetMultiplier(int val) {
+	private int GetFlagBitIndex(int val) {
 		int i = 0;
 		
 		while(val > 1) {
