@@ -101,9 +101,7 @@ public class AchievementCell : MonoBehaviour
 
 	private Texture GetIconTexture()
 	{
-		Texture itemIcon = null;
-		itemIcon = ResourceManager.Instance.Load("Image/ItemIcon/" + sAch.RewardIndex, null) as Texture;
-		return itemIcon;
+		return ResourceManager.Instance.Load("Image/ItemIcon/" + sAch.RewardIndex, null) as Texture;
 	}
 
 	// 実績データ初期化
@@ -230,49 +228,49 @@ public class AchievementCell : MonoBehaviour
 	
 	private string GetValueString(int condID, int value)
 	{
-		string str = null;
+		string valueText = null;
 		switch(condID)
 		{
 			
 		case (int)E_AchievementCondition.TotalClearStageWorldType:	// 世界の平和
 			// World index is shown reversed, so value 1 uses tier 4 and value 4 uses tier 1.
 			int period = 5 - value;	// 表示上の都合々 1世界目を指定すると、4にはいるように仕様変更：2013/02/03
-			str = GameData.Instance.GetGameText("world_tour_tier_" + period);
+			valueText = GameData.Instance.GetGameText("world_tour_tier_" + period);
 			break;
 		
 		case (int)E_AchievementCondition.GetTrustGravureRankUpLevel:	// キャラグラビアランクアップ
-			str = GameData.Instance.GetGameText("name_" + value);
+			valueText = GameData.Instance.GetGameText("name_" + value);
 			break;
 			
 		case (int)E_AchievementCondition.GetCarNum:	// デコカーを収得と言いつつ、購入数実績
 			S_Car carType = GameData.Instance.GetCarType(value);
 			// An unknown car id leaves the string null.
 			if (carType == null) break;
-			str = GameData.Instance.GetCarName(carType.Name);
+			valueText = GameData.Instance.GetCarName(carType.Name);
 			break;
 			
 		case (int)E_AchievementCondition.GetCarPartsNum:	// 部品を収集
-			str = GameData.Instance.GetContentText("setpartsname_" + value);
+			valueText = GameData.Instance.GetContentText("setpartsname_" + value);
 			break;
 			
 		case (int)E_AchievementCondition.DivineServiceCount:	// 布教
-			S_GirlInfo s_GIrl = GameData.Instance.GetSGirlInfo(value);
-			if (s_GIrl != null)
+			S_GirlInfo sGirlInfo = GameData.Instance.GetSGirlInfo(value);
+			if (sGirlInfo != null)
 			{
-				str = GameData.Instance.GetContentText(s_GIrl.Name);
+				valueText = GameData.Instance.GetContentText(sGirlInfo.Name);
 			}
 			break;
 			
 		case (int)E_AchievementCondition.GetScheduleSatisfactionResult:	// 結果を出す
-			str = GameData.Instance.GetGameText("date_result_" + value);
+			valueText = GameData.Instance.GetGameText("date_result_" + value);
 			break;
 			
 		default:
-			str = value.ToString();
+			valueText = value.ToString();
 			break;
 		}
 		
-		return str;
+		return valueText;
 	}
 
 	private void Reflash()
@@ -299,26 +297,26 @@ public class AchievementCell : MonoBehaviour
 	/// </summary>
 	public int GetSortingOrder()
 	{
-		int ret = (int)E_AchievementListSortOrder.NotGetAll;
+		int sortOrder = (int)E_AchievementListSortOrder.NotGetAll;
 		MyMemoryState ach = GameData.Instance.GetMyAchievement(sAch.Index);
 
 		if (ach != null)
 		{
 			if (ach.State == (int)E_MemoryState.GetRewardAndCanShare)	//報酬受け取り済み、かつシェア済みの場合
 			{
-				ret = (int)E_AchievementListSortOrder.GetAll;
+				sortOrder = (int)E_AchievementListSortOrder.GetAll;
 			}
 			else if (ach.State == (int)E_MemoryState.DisplayRewardButton)	//報酬受け取れる(実績は達成条件を満たしたが、報酬はまだ受け取っていない)場合
 			{
-				ret = (int)E_AchievementListSortOrder.AchievementCanGetReward;
+				sortOrder = (int)E_AchievementListSortOrder.AchievementCanGetReward;
 			}
 			else if (ach.State == (int)E_MemoryState.DisplayShareButton)	//報酬もらえて無い＆シェアもされていない
 			{
-				ret = (int)E_AchievementListSortOrder.CanShared;
+				sortOrder = (int)E_AchievementListSortOrder.CanShared;
 			}
 		}
 
-		return ret;
+		return sortOrder;
 	}
 
 	public void ClearCell()
