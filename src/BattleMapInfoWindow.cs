@@ -1067,7 +1067,7 @@ public class BattleMapInfoWindow : MonoBehaviour
                         // For example, fillAmount 0.5 on a 200-wide gauge gives width 100.
                         // Suitable 150 against player 100 asks for 150, and min(130, 150) yields
                         // 130.
-                        warningGauges[i].width = Mathf.Min(230 - (int)width, (int)((float)width * suitable[i] / player[i]));
+                        warningGauges[i].width = Mathf.Min(230 - (int)width, (int)(width * suitable[i] / player[i]));
 
                         if (i == 0) builder.AppendFormat("{0}, ", GameData.Instance.GetGameText("AttribMaxSpd"));
                         else if (i == 1) builder.AppendFormat("{0}, ", GameData.Instance.GetGameText("AttribAcc"));
@@ -1438,10 +1438,10 @@ public class BattleMapInfoWindow : MonoBehaviour
                 foreach (KeyValuePair<int, ItemInfo> pair in GameData.Instance.itemArray)
                 {
                     ItemInfo item = pair.Value;
-                    S_Item s_Item = GameData.Instance.GetItemType(item.Itemtype);
-                    if (s_Item != null)
+                    S_Item itemType = GameData.Instance.GetItemType(item.Itemtype);
+                    if (itemType != null)
                     {
-                        if (s_Item.Category == 605)
+                        if (itemType.Category == 605)
                         {
                             hasRefill = true;
                             break;
@@ -1509,7 +1509,7 @@ public class BattleMapInfoWindow : MonoBehaviour
                     }
                     else
                     {
-                        if (TutorialData.GetIsTutorialCondition(EnumCompletion.GIRL_SELECT_TUTORIAL, (int)raceInfo.RaceIndex))
+                        if (TutorialData.GetIsTutorialCondition(EnumCompletion.GIRL_SELECT_TUTORIAL, raceInfo.RaceIndex))
                         {
                             ScriptManager.Instance.LoadScript(20101, "OpeningSeq", -1);
                             ScriptManager.Instance.SetSwallowTouch(true);
@@ -1639,14 +1639,14 @@ public class BattleMapInfoWindow : MonoBehaviour
         }
         else
         {
-            if (TutorialData.GetIsTutorialCondition(EnumCompletion.GIRL_SELECT_TUTORIAL, (int)raceInfo.RaceIndex))
+            if (TutorialData.GetIsTutorialCondition(EnumCompletion.GIRL_SELECT_TUTORIAL, raceInfo.RaceIndex))
             {
                 // The coroutine is hosted on GameData because this window is being closed. A
                 // coroutine on an inactive object would stop.
                 GameData.Instance.StartCoroutine(IGirlSelectTutorial());
                 return;
             }
-            else if (TutorialData.GetIsTutorialCondition(EnumCompletion.CHECK_PASSANGER, (int)raceInfo.RaceIndex))
+            else if (TutorialData.GetIsTutorialCondition(EnumCompletion.CHECK_PASSANGER, raceInfo.RaceIndex))
             {
                 {
                     GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.CHECK_PASSANGER);
