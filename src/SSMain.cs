@@ -399,11 +399,11 @@ public class SSMain : SubScene
 		if( eventBuffIconArrayRoot == null )
 		{
 			GameObject eventBuffIconArrayRootRes = ResourceManager.Instance.Load("Prefabs/UI/Main/EventBuffIconArrayRoot", null) as GameObject;
-			GameObject gameObject = GameObject.Instantiate( eventBuffIconArrayRootRes ) as GameObject;
-			gameObject.transform.parent = transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			eventBuffIconArrayRoot = gameObject.GetComponent<EventBuffIconArrayRoot>();
+			GameObject iconRootObject = GameObject.Instantiate( eventBuffIconArrayRootRes ) as GameObject;
+			iconRootObject.transform.parent = transform;
+			iconRootObject.transform.localScale = Vector3.one;
+			iconRootObject.transform.localPosition = Vector3.zero;
+			eventBuffIconArrayRoot = iconRootObject.GetComponent<EventBuffIconArrayRoot>();
 		}
 		
 		eventBuffIconArrayRoot.Open();
@@ -1491,7 +1491,7 @@ public class SSMain : SubScene
 		
 		// Limits are imposed to 99% maximum before the 100% criteria is met
 		int memoryProgressPercent = memoryProgress >= 1 ? 100 : (int)Mathf.Min(Mathf.Ceil(memoryProgress * 100f), 99);
-		string achievementString = "(" + ((int)memoryProgressPercent).ToString() + "%)";
+		string achievementString = "(" + memoryProgressPercent.ToString() + "%)";
 		achievementString = CommonFunction.MakeNGUIColorString(achievementString, new Color(230f/255f,190f/255f,230f/255f,1f));		// Set the color of the achievement
 
 		// Update the achievement %
@@ -1700,11 +1700,11 @@ public class SSMain : SubScene
 		
 		for(int i=0; i < GameData.Instance.user.QuestSet.QuestCount; i++)
 		{
-			GameObject gameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/MainGirlQuestCell", null)) as GameObject;
-			gameObject.transform.parent = scrollView.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(-14, -i*100, 0);
-			MainGirlQuestCell girlQuestCell = gameObject.GetComponent<MainGirlQuestCell>();
+			GameObject cellObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/MainGirlQuestCell", null)) as GameObject;
+			cellObject.transform.parent = scrollView.transform;
+			cellObject.transform.localScale = Vector3.one;
+			cellObject.transform.localPosition = new Vector3(-14, -i*100, 0);
+			MainGirlQuestCell girlQuestCell = cellObject.GetComponent<MainGirlQuestCell>();
 			girlQuestCell.SetData(GameData.Instance.user.QuestSet.GetQuest(i));
 			girlQuestCellList.Add(girlQuestCell);
 		}
@@ -1897,7 +1897,7 @@ public class SSMain : SubScene
 	void OnClickItemSlot()
 	{
 		UXAudio.OnGo();
-		GameData.Instance.carIDInPartsSubScene = (int)GameData.Instance.user.UserInfo.Currentcar;
+		GameData.Instance.carIDInPartsSubScene = GameData.Instance.user.UserInfo.Currentcar;
 		MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.MYPARTS, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
 	}
 
@@ -1934,7 +1934,7 @@ public class SSMain : SubScene
 		}
 		
 		UXAudio.OnGo();
-		GameData.Instance.carIDInPartsSubScene = (int)GameData.Instance.user.UserInfo.Currentcar;
+		GameData.Instance.carIDInPartsSubScene = GameData.Instance.user.UserInfo.Currentcar;
 		MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.MYPARTS, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
 	}
 
