@@ -204,7 +204,7 @@ public class CommonFunction
 			return false;
 		
 		char c = inputString[inputString.Length - 1];
-		int ivalue = (int)c;
+		int ivalue = c;
 		
 		// 2, 4, 5, 9, L, M, N, R
 		if (ivalue == 50 || ivalue == 52 || ivalue == 53 || ivalue == 57
@@ -458,14 +458,14 @@ public class CommonFunction
 	/// </summary>
 	public static int GetNumParamInString(string str, int maxParam)
 	{
-		int num = 0;
+		int paramCount = 0;
 		for (int i = 0; i <= maxParam; i++)
 		{
 			if (str.IndexOf("{" + i.ToString() + ":") > -1)
-				num++;
+				paramCount++;
 		}
 		
-		return num;
+		return paramCount;
 	}
 	
 	/// <summary>
@@ -547,9 +547,9 @@ public class CommonFunction
 					// Reuses an open store popup by switching its tab instead of opening a second
 					// one.
 					if (PopupManager.GetInstance().storePopup != null)
-						PopupManager.GetInstance().storePopup.SetTapFocus(6/*cash tap*/);
+						PopupManager.GetInstance().storePopup.SetTapFocus((int)PopupManager.STORE_TAP_TYPE.PURCHASE_CASH);
 					else
-						PopupManager.GetInstance().AddStorePopup(6/*cash tap*/, false);
+						PopupManager.GetInstance().AddStorePopup((int)PopupManager.STORE_TAP_TYPE.PURCHASE_CASH, false);
 				}
 			}, -1);
 			break;
@@ -558,9 +558,9 @@ public class CommonFunction
 				if (b)
 				{
 					if (PopupManager.GetInstance().storePopup != null)
-						PopupManager.GetInstance().storePopup.SetTapFocus(5/*coin tap*/);
+						PopupManager.GetInstance().storePopup.SetTapFocus((int)PopupManager.STORE_TAP_TYPE.PURCHASE_GOLD);
 					else
-						PopupManager.GetInstance().AddStorePopup(5/*coin tap*/, false);
+						PopupManager.GetInstance().AddStorePopup((int)PopupManager.STORE_TAP_TYPE.PURCHASE_GOLD, false);
 				}
 			}, -1);
 			break;
