@@ -109,32 +109,32 @@ public class EventRaceRewardViewSlot : MonoBehaviour
 			// anything else a plain item.
 			if (20000 <= itemId && itemId < 30000) // 소녀 카드
 			{
-				S_GirlInfo s_GirlInfo = GameData.Instance.GetSGirlInfo(itemId);
+				S_GirlInfo girlInfo = GameData.Instance.GetSGirlInfo(itemId);
 				
 				rewardIconTexture[i].mainTexture = ResourceManager.Instance.Load("Image/GirlImage/" + itemId.ToString() + "_2") as Texture;
 				rewardIconGirlBGTexture[i].enabled = true;
 				rewardNameLabel[i].enabled = true; // 소녀 카드이면 무조건
-				rewardNameLabel[i].text = GameData.Instance.GetContentText(s_GirlInfo.Name) + " " + GameData.Instance.GetGameText("Contact");
+				rewardNameLabel[i].text = GameData.Instance.GetContentText(girlInfo.Name) + " " + GameData.Instance.GetGameText("Contact");
 			}
 			else if (30000 <= itemId && itemId < 40000) // 파츠
 			{
 				ItemInfo itemInfo = ItemInfo.CreateBuilder().SetItemtype(itemId).Build();
-				S_Part s_part = GameData.Instance.GetParts(itemInfo.Itemtype);
+				S_Part part = GameData.Instance.GetParts(itemInfo.Itemtype);
 				
 				rewardIconTexture[i].mainTexture = GameData.Instance.GetItemTexture(itemInfo);
 				
 				rewardNameLabel[i].enabled = bShowName;
-				rewardNameLabel[i].text = GameData.Instance.GetContentText(s_part.Name);
+				rewardNameLabel[i].text = GameData.Instance.GetContentText(part.Name);
 			}
 			else // 그외 아이템
 			{
 				ItemInfo itemInfo = ItemInfo.CreateBuilder().SetItemtype(itemId).Build();
-				S_Item s_Item = GameData.Instance.GetItemType(itemId);
+				S_Item itemType = GameData.Instance.GetItemType(itemId);
 				
 				rewardIconTexture[i].mainTexture = GameData.Instance.GetItemTexture(itemInfo);
 				
 				rewardNameLabel[i].enabled = bShowName;
-				rewardNameLabel[i].text = GameData.Instance.GetContentText(s_Item.Name);
+				rewardNameLabel[i].text = GameData.Instance.GetContentText(itemType.Name);
 			}
 			
 			// Ids 61001 and 61002 show the bare amount in the value label; others show "x" plus
@@ -231,9 +231,9 @@ public class EventRaceZoneCell : MonoBehaviour {
 			RaceInfo race = raceZoneInfo.GetRace(i);
 			Vector3 posLocal = PosArray[race.PosId];
 			
-			RaceCell raceCell1 = RaceCell.MakeRaceCell(this, this.transform, posLocal, this.gameObject, "OnClickRaceCell", raceZoneInfo.ZoneId, race, false);
+			RaceCell raceCell = RaceCell.MakeRaceCell(this, this.transform, posLocal, this.gameObject, "OnClickRaceCell", raceZoneInfo.ZoneId, race, false);
 			
-			cellList.Add(raceCell1);
+			cellList.Add(raceCell);
 		}
 	}
 	
@@ -400,16 +400,16 @@ public class EventRaceZoneCell : MonoBehaviour {
 	/// </summary>
 	private void OnClickRaceCell(GameObject cellObject)
 	{
-		RaceCell pair = cellObject == null? null : cellObject.GetComponent<RaceCell>();
+		RaceCell clickedCell = cellObject == null? null : cellObject.GetComponent<RaceCell>();
 		
 		foreach (RaceCell cell in cellList)
 		{
-			cell.SelectCell(cell == pair);
+			cell.SelectCell(cell == clickedCell);
 		}
 		
 		if (battleMap != null)
 		{
-			battleMap.OnClickRaceCell(pair);
+			battleMap.OnClickRaceCell(clickedCell);
 		}
 	}
 	
@@ -428,11 +428,11 @@ public class EventRaceZoneCell : MonoBehaviour {
 			RaceInfo race = raceZoneInfo.GetRace(0);
 			Vector3 posLocal = PosArray[i];
 			
-			RaceCell raceCell1 = RaceCell.MakeRaceCell(this, this.transform, posLocal, this.gameObject, "OnClickRaceCell", raceZoneInfo.ZoneId, race, false);
+			RaceCell raceCell = RaceCell.MakeRaceCell(this, this.transform, posLocal, this.gameObject, "OnClickRaceCell", raceZoneInfo.ZoneId, race, false);
 			
-			cellList.Add(raceCell1);
+			cellList.Add(raceCell);
 			
-			raceCell1.gameObject.name = i.ToString();
+			raceCell.gameObject.name = i.ToString();
 		}
 	}
 }
