@@ -207,7 +207,7 @@ internal class ResultTab : MonoBehaviour
 			}
 
 			// Bonus B flag
-			if ((result.ClearRec.Flag & (1 << 8)) != 0)
+			if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.BestTime) != 0)
 			{
 				isNewRecord = true;
 				bonusBCheckSprite.enabled = true;
@@ -225,13 +225,13 @@ internal class ResultTab : MonoBehaviour
 				TweenAlpha.Begin(bonusBCheckSprite.gameObject, 0.3f, 1f);
 				yield return new WaitForSeconds(0.3f);
 			}
-			else if ((result.ClearRec.Flag & (1 << 2)) != 0)
+			else if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.TimeLimit) != 0)
 			{
 				bonusBCheckSprite.enabled = true;
 			}
 
 			// Bonus A flag
-			if ((result.ClearRec.Flag & (1 << 7)) != 0)
+			if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.BestDamage) != 0)
 			{
 				isNewRecord = true;
 				bonusACheckSprite.enabled = true;
@@ -247,13 +247,13 @@ internal class ResultTab : MonoBehaviour
 				TweenAlpha.Begin(bonusACheckSprite.gameObject, 0.3f, 1f);
 				yield return new WaitForSeconds(0.3f);
 			}
-			else if ((result.ClearRec.Flag & (1 << 1)) != 0)
+			else if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.NoDamage) != 0)
 			{
 				bonusACheckSprite.enabled = true;
 			}
 
 			// Bonus S flag
-			if ((result.ClearRec.Flag & (1 << 6)) != 0)
+			if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.BestAccident) != 0)
 			{
 				isNewRecord = true;
 				bonusSCheckSprite.enabled = true;
@@ -268,7 +268,7 @@ internal class ResultTab : MonoBehaviour
 					));
 				TweenAlpha.Begin(bonusSCheckSprite.gameObject, 0.3f, 1f);
 			}
-			else if ((result.ClearRec.Flag & (1 << 0)) != 0)
+			else if ((result.ClearRec.Flag & (int)GameDefine.RACE_CLEAR_FLAG.NoAccident) != 0)
 			{
 				bonusSCheckSprite.enabled = true;
 			}
@@ -448,13 +448,13 @@ internal class ResultTab : MonoBehaviour
 			trackData,
 			BSResultTab.resultData.myAttr,
 			BSResultTab.resultData.oppAttr,
-			(b) =>
+			(myCarFaster) =>
 			{
 				// The callback's flag selects which tab gets the warning: true points to the
 				// judgement tab, false to the performance tab. The chosen tab becomes the starting
 				// tab.
 				warningObject.SetActive(true);
-				if (b)
+				if (myCarFaster)
 				{
 					uiTab.RegisterOnOffCallback((int)BSResultTab.TabType.JUDGE, () => {
 						// The warning sprite toggles with its tab only while the warning object is
