@@ -146,10 +146,10 @@ public class EventRaceRaceLimitPopup : Popup
 
         for(int i = 0; i < validateLimitObjList.Count; ++i)
         {
-            GameObject obj = validateLimitObjList[i];
+            GameObject passedRow = validateLimitObjList[i];
 
-            obj.transform.FindChild("Checker_Sprite").gameObject.SetActive(true);
-            obj.transform.FindChild("Text_Label").GetComponent<UILabel>().color = Color.white;
+            passedRow.transform.FindChild("Checker_Sprite").gameObject.SetActive(true);
+            passedRow.transform.FindChild("Text_Label").GetComponent<UILabel>().color = Color.white;
 
             yield return new WaitForSeconds(0.2f);
         }
