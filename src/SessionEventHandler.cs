@@ -409,11 +409,11 @@ public class SessionEventHandler : MsgDispatch
             // below still runs with -1.
             var giftedGirlItemID = msg.GirlItemInfoCount > 0 ? msg.GirlItemInfoList[0].ItemId : -1;
             var giftedItemType = msg.ItemInfoCount > 0 ? msg.ItemInfoList[0].Itemtype : -1;
-            var itemInfo = GameData.Instance.GetItemType((int)giftedItemType);
+            var giftedItem = GameData.Instance.GetItemType(giftedItemType);
 
             // A rating, or a mini-message item, counts as a gift to a girl and is passed to the
             // inventory. Otherwise a single girl item opens the fitting room.
-            if (msg.HasRating || itemInfo.Category == (int)ItemCategory.MiniMessage)
+            if (msg.HasRating || giftedItem.Category == (int)ItemCategory.MiniMessage)
             {
                 // 마음 전달
                 if (mmsm != null && mmsm.GetCurrentSubSceneType() == SUB_SCENES.INVENTORY)
@@ -1738,7 +1738,7 @@ public class SessionEventHandler : MsgDispatch
             {
                 // During the Class tutorial step the slot is opened locally, with no server
                 // request. The upgrade tutorial starts once the script ends.
-                if ((int)GameData.Instance.tutorialStep == (int)EnumCompletion.Class)
+                if (GameData.Instance.tutorialStep == EnumCompletion.Class)
                 {
                     TextTutorialManager.GetInstance().ReleaseTutorial();
                     TextTutorialManager.GetInstance().SetActivMainBar(true);
@@ -1798,7 +1798,7 @@ public class SessionEventHandler : MsgDispatch
     /// </summary>
     void TutorialSlotOpenParts(Popup popup)
     {
-		if ((int)GameData.Instance.tutorialStep == (int)EnumCompletion.Class)
+		if (GameData.Instance.tutorialStep == EnumCompletion.Class)
         {
             TextTutorialManager.GetInstance().ReleaseTutorial();
             GameData.Instance.tutorialState = 3;
