@@ -576,7 +576,7 @@ public class BattleManager : MonoBehaviour
 
 	void SetPath() {
 		int _pointCount = 100;
-		float OFFSETX = (float)2;
+		float OFFSETX = 2f;
 
 		// Lanes are 2 units either side of the centre line.
 		rightPath = BattleHelper.GetTrackWayPoints(track, OFFSETX);
@@ -640,7 +640,7 @@ public class BattleManager : MonoBehaviour
 			
 		// Perfect quota is 20% of the drift points, rounded down. Example: 12 points allow 2
 		// perfects, and fewer than 5 points allow none.
-		perfectMaxNum = Mathf.FloorToInt((float)driftActionPoints.Count*0.2f);
+		perfectMaxNum = Mathf.FloorToInt(driftActionPoints.Count*0.2f);
 		
 		float totalDistance = 0f;
 		var forwardDistance = 0f;
@@ -1102,11 +1102,11 @@ public class BattleManager : MonoBehaviour
 				}
 			}
 			{
-				string carModel2 = "PORSCHE_911_GT2";
-				string colorTable2 = "r8Color";
-				int colorIndex2 = 1;
+				string enemyCarModel = "PORSCHE_911_GT2";
+				string enemyColorTable = "r8Color";
+				int enemyColorIndex = 1;
 				
-				CarInfo carInfo = CreateCarInfo(carModel2, colorTable2, colorIndex2);
+				CarInfo carInfo = CreateCarInfo(enemyCarModel, enemyColorTable, enemyColorIndex);
 				{
 					UnityEngine.Object obj = null;
 					yield return ResourceManager.Instance.StartCoroutine(ResourceManager.Instance.ILoadAsync(carInfo.BattlePrefabPath(), (_obj, param)=>obj=_obj));
@@ -2031,7 +2031,7 @@ public class BattleManager : MonoBehaviour
 			hud.UpdateEnemyDistanceProgressBar(enemyCar.isFinished? 1.0f : enemyCar.GetDistanceProgress());
 		}
 		int currentMiniute = (int)realRacingTime / 60;
-		float currentSecond = realRacingTime - (float)currentMiniute * 60f;
+		float currentSecond = realRacingTime - currentMiniute * 60f;
 		UIManager.GetInstance().hud.SetRaceTimeLabel(currentMiniute, currentSecond);
 	}
 	public UnityEngine.Vector3 GetCameraFocusWorldPoint()
