@@ -324,7 +324,7 @@ public class AchievementManager : MonoBehaviour
 
     private UIController uiController = new UIController(true);
     private Queue<int> achQueue = new Queue<int>();
-    private Queue<int> tempQueue = new Queue<int>();
+    private Queue<int> deferredQueue = new Queue<int>();
     private bool bShowing = false;
 
     private UISprite backSprite;
@@ -368,16 +368,16 @@ public class AchievementManager : MonoBehaviour
 
             if (achState.State == 2)
             {
-                bool flag = false;
-                foreach (var a in exceptionIndex)
+                bool isException = false;
+                foreach (var exceptionId in exceptionIndex)
                 {
-                    if (a == achState.Id)
+                    if (exceptionId == achState.Id)
                     {
-                        flag = true;
+                        isException = true;
                     }
                 }
 
-                if (!flag)
+                if (!isException)
                 {
                     // Entries are only added while fewer than 4 wait in the main queue; deferred
                     // entries do not count toward that limit.
@@ -392,13 +392,13 @@ public class AchievementManager : MonoBehaviour
 
     private void EnterQueue(MyMemoryState achState)
     {
-		S_Achievement temp =  GameData.Instance.GetAchievement(achState.Id);
-        if (temp != null)
+		S_Achievement achievement =  GameData.Instance.GetAchievement(achState.Id);
+        if (achievement != null)
         {
-            // Conditions 204 and 205 wait in tempQueue until DefferedExecute.
-            if (temp.Condition == 204 || temp.Condition == 205)
+            // Conditions 204 and 205 wait in deferredQueue until DefferedExecute.
+            if (achievement.Condition == 204 || achievement.Condition == 205)
             {
-                tempQueue.Enqueue(achState.Id);
+                deferredQueue.Enqueue(achState.Id);
             }
             else
             {
@@ -423,16 +423,16 @@ public class AchievementManager : MonoBehaviour
     /// </summary>
     public void DefferedExecute()
     {
-        if (tempQueue.Count > 0)
+        if (deferredQueue.Count > 0)
         {
-            while (tempQueue.Count > 0)
+            while (deferredQueue.Count > 0)
             {
-                int a = tempQueue.Dequeue();
-                achQueue.Enqueue(a);
+                int deferredId = deferredQueue.Dequeue();
+                achQueue.Enqueue(deferredId);
             }
         }
 
-        tempQueue.Clear();
+        deferredQueue.Clear();
         if (!bShowing)
             StartCoroutine(IExecuteAchievementQ());
     }
