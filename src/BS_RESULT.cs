@@ -517,8 +517,8 @@ public class BS_RESULT : SubScene
 			// Gauge fill is the current experience divided by the level's Exp value. For example,
 			// 450 / 1000 gives a ratio of 0.45 and a label of "45%"; the int cast truncates, so
 			// 0.459 still shows "45%".
-			float userChaExp = (float)GameData.Instance.user.UserInfo.Charexp;
-			float userChaNextLevelExp = (float)GameData.Instance.playerLevelTable.GetLevel(GameData.Instance.user.UserInfo.Charlevel).Exp;
+			float userChaExp = GameData.Instance.user.UserInfo.Charexp;
+			float userChaNextLevelExp = GameData.Instance.playerLevelTable.GetLevel(GameData.Instance.user.UserInfo.Charlevel).Exp;
 			float ratio = (1.0f * userChaExp) / userChaNextLevelExp;
 			int percent = (int)((ratio) * 100);
 
@@ -1494,8 +1494,8 @@ public class BS_RESULT : SubScene
 
 			trans.FindChild("PointObject/PointLabel").GetComponent<UILabel>().text = result.RewardWinPoint.ToString("N0");
 
-			float userChaExp = (float)GameData.Instance.user.UserInfo.Charexp;
-			float userChaNextLevelExp = (float)GameData.Instance.playerLevelTable.GetLevel(GameData.Instance.user.UserInfo.Charlevel).Exp;
+			float userChaExp = GameData.Instance.user.UserInfo.Charexp;
+			float userChaNextLevelExp = GameData.Instance.playerLevelTable.GetLevel(GameData.Instance.user.UserInfo.Charlevel).Exp;
 			// Same experience ratio as in SetRewardObject: 450 / 1000 gives a fill of 0.45 and
 			// "45%".
 			float ratio = (1.0f * userChaExp) / userChaNextLevelExp;
@@ -1508,9 +1508,9 @@ public class BS_RESULT : SubScene
 			CarInfo carInfo = GameData.Instance.GetCarInfo(GameData.Instance.user.UserInfo.Currentcar);
 			// Uses the current car, not the result's car, with the same zero-capacity guard and
 			// flooring as SetCarCell.
-			float percent2 = carInfo.MasteryCapacity == 0 ? 0 : (float)carInfo.Mastery / (float)carInfo.MasteryCapacity;
-			trans.FindChild("MasteryGaugeObject/MasteryGaugeSprite").GetComponent<UISprite>().fillAmount = percent2;
-			trans.FindChild("MasteryGaugeObject/MasteryPercentageLabel").GetComponent<UILabel>().text = ((int)Mathf.Floor(percent2 * 100f)).ToString() + "%";
+			float masteryRatio = carInfo.MasteryCapacity == 0 ? 0 : (float)carInfo.Mastery / (float)carInfo.MasteryCapacity;
+			trans.FindChild("MasteryGaugeObject/MasteryGaugeSprite").GetComponent<UISprite>().fillAmount = masteryRatio;
+			trans.FindChild("MasteryGaugeObject/MasteryPercentageLabel").GetComponent<UILabel>().text = ((int)Mathf.Floor(masteryRatio * 100f)).ToString() + "%";
 			trans.FindChild("MasteryGaugeObject/MasteryDeltaExpLabel").GetComponent<UILabel>().text = ((result.HasMyCarInfo && result.MyCarInfo.HasDeltaMastery) ? result.MyCarInfo.DeltaMastery.ToString("+#;-#;+0") : "0");
 			trans.FindChild("MasteryGaugeObject/MasteryDeltaExpLabel").GetComponent<UILabel>().alpha = ((result.HasMyCarInfo && result.MyCarInfo.DeltaMastery > 0) ? 0f : 1f);
 
