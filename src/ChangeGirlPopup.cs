@@ -54,11 +54,10 @@ public class ChangeGirlPopup : Popup
 		// Child panel depths are offset by the popup's own depth so the whole popup stacks above
 		// whatever it was opened over. Calling this twice offsets them twice.
 		int depth = GetGameObject().GetComponent<UIPanel>().depth;
-		UIPanel[] componentsInChildren = transform.GetComponentsInChildren<UIPanel>();
-		UIPanel[] array = componentsInChildren;
-		foreach (UIPanel uIPanel in array)
+		UIPanel[] childPanels = transform.GetComponentsInChildren<UIPanel>();
+		foreach (UIPanel panel in childPanels)
 		{
-			uIPanel.depth += depth;
+			panel.depth += depth;
 		}
 		// The loop also shifted this panel to double its depth, so it is set back to the base
 		// value.

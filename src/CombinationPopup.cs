@@ -61,11 +61,10 @@ public class CombinationPopup : Popup
 	{
 		int depth = GetGameObject().GetComponent<UIPanel>().depth;
 		// Only active child panels get the offset here.
-		UIPanel[] componentsInChildren = transform.GetComponentsInChildren<UIPanel>();
-		UIPanel[] array = componentsInChildren;
-		foreach (UIPanel uIPanel in array)
+		UIPanel[] childPanels = transform.GetComponentsInChildren<UIPanel>();
+		foreach (UIPanel panel in childPanels)
 		{
-			uIPanel.depth += depth;
+			panel.depth += depth;
 		}
 		GetComponent<UIPanel>().depth = depth;
 	}
