@@ -419,16 +419,16 @@ public class EventTab : MonoBehaviour {
 
         // These totals are summed only after all three InitScroll calls have run to their first
         // yield, which is where the counts are collected.
-        int value = 0;
-        value = greetingGiftCount + datingGiftCount + occasionGiftCount;
-        callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.Gift, value, false));
+        int giftTotal = 0;
+        giftTotal = greetingGiftCount + datingGiftCount + occasionGiftCount;
+        callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.Gift, giftTotal, false));
 
-        int value2 = 0;
-        value2 = greetingNewCount + datingNewCount + occasionNewCount;
-        callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.New, value2, false));
+        int newTotal = 0;
+        newTotal = greetingNewCount + datingNewCount + occasionNewCount;
+        callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.New, newTotal, false));
 
 
-        if (value > 0)
+        if (giftTotal > 0)
         {
             getButtonMain.SetActive(true);
             getButtonMainDimmed.SetActive(false);
@@ -836,13 +836,13 @@ public class EventTab : MonoBehaviour {
             else
                 giftSpriteOccasion.gameObject.SetActive(false);
 
-            int value2 = 0;
-            value2 = greetingGiftCount + datingGiftCount + occasionGiftCount;
-            callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.Gift, value2, false));
+            int total = 0;
+            total = greetingGiftCount + datingGiftCount + occasionGiftCount;
+            callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.Gift, total, false));
 
             // The same variable is reused for the new total after the gift total has been sent.
-            value2 = greetingNewCount + datingNewCount + occasionNewCount;
-            callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.New, value2, false));
+            total = greetingNewCount + datingNewCount + occasionNewCount;
+            callback(new CallBackClass(CallBackClass.CategoryType.EventTab, CallBackClass.ValueType.New, total, false));
         }
     }
 
