@@ -1333,10 +1333,10 @@ public class UIGirl : MonoBehaviour
 
         // Inactive children are included, so hidden faces and mouths keep the same tint when they
         // are switched on later.
-        UITexture[] array = this.girlLayer.GetComponentsInChildren<UITexture>(true);
-        foreach (UITexture u in array)
+        UITexture[] layerTextures = this.girlLayer.GetComponentsInChildren<UITexture>(true);
+        foreach (UITexture texture in layerTextures)
         {
-            u.color = girlColor;
+            texture.color = girlColor;
         }
     }
     
