@@ -205,9 +205,9 @@ public class NPUPopup : Popup
             int price = sItem.PriceCash;
 
             string name = GameData.Instance.GetContentText(sItem.Name);
-            string str1 = string.Format(GameData.Instance.GetGameText("use_cash"), name);
-            string str2 = GameData.Instance.GetGameText("buy_caption");
-            PopupManager.GetInstance().AddMoneyUseConfirmPopup(str1 + str2, EnumCost.CASH, price, delegate(bool b) 
+            string useCashText = string.Format(GameData.Instance.GetGameText("use_cash"), name);
+            string buyCaption = GameData.Instance.GetGameText("buy_caption");
+            PopupManager.GetInstance().AddMoneyUseConfirmPopup(useCashText + buyCaption, EnumCost.CASH, price, delegate(bool b) 
             {
                 if (b)
                 {
