@@ -122,8 +122,8 @@ public class BattleHelper
 	public static BATTLE_BUTTON_PLACEMENT GetBattleButtonPlacement()
 	{
 		// Defaults to 0 when nothing has been stored.
-		int num = PlayerPrefs.GetInt("BATTLE_BUTTON_PLACEMENT", 0);
-		return (BATTLE_BUTTON_PLACEMENT)num;
+		int placement = PlayerPrefs.GetInt("BATTLE_BUTTON_PLACEMENT", 0);
+		return (BATTLE_BUTTON_PLACEMENT)placement;
 	}
 
 	public static void SetBattleButtonPlacement( BATTLE_BUTTON_PLACEMENT bbp )
