@@ -29,9 +29,9 @@ public class BoosterButton : MonoBehaviour
     /// <summary>
     /// Only the label changes; the gauge sprites are untouched.
     /// </summary>
-    public void SetNitroNum(int num)
+    public void SetNitroNum(int nitroCount)
     {
-        nitroNumLabel.text = num.ToString();
+        nitroNumLabel.text = nitroCount.ToString();
     }
 
     //부스터 사용 시 연출
