@@ -620,8 +620,8 @@ public class CarPerformanceLagerWindow : MonoBehaviour {
 					int performance					= CommonFunction.CalculatePerformance(carAttributes);
 					obj.performanceLabel.text		= performance.ToString();
 					CarInfo carInfo					= GameData.Instance.GetCarInfo(carID);
-					S_Car s_Car						= GameData.Instance.GetCarType(carInfo.Cartype);
-					obj.gradeLabel.text				= s_Car.Grade.ToString();
+					S_Car sCar						= GameData.Instance.GetCarType(carInfo.Cartype);
+					obj.gradeLabel.text				= sCar.Grade.ToString();
 				}
 			}
 		}
