@@ -894,9 +894,9 @@ public class SSBattleMap : SubScene
                                                               GameData.Instance.GetGameText("gametext046"),
                                                               GameData.Instance.GetGameText("popup_0002_btn_ok"),
                                                               GameData.Instance.GetGameText("popup_common_cancel"),
-                                                              (flag) =>
+                                                              (confirmed) =>
                                                               {
-                                                                  if (flag == true)
+                                                                  if (confirmed == true)
                                                                   {
                                                                       MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.MYGARAGE, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
                                                                   }
