@@ -93,11 +93,11 @@ public class ChangeGirlPopup : Popup
 			GameData.Instance.TraceMATEvent("TRACE_TEXTTUTORIAL", EnumCompletion.TUTORIAL_pccc);
 			GameData.Instance.tutorialStep = EnumCompletion.TUTORIAL_pccc;
 			GameData.Instance.tutorialState = 1;
-			GameObject gameObject = GameObject.Find("SelectPassengerButton");
+			GameObject passengerButton = GameObject.Find("SelectPassengerButton");
 			TextTutorialManager.GetInstance().ReleaseTutorial();
-			TextTutorialManager.GetInstance().SetButton(gameObject);
+			TextTutorialManager.GetInstance().SetButton(passengerButton);
 			TextTutorialManager.GetInstance().SetText(string.Empty, string.Empty, string.Empty, new Vector3(0f, 0f, 0f));
-			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.FingerFlip, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), gameObject.transform.localPosition);
+			TextTutorialManager.GetInstance().SetFocus(TextTutorialManager.FocusType.FingerFlip, TextTutorialManager.FocusActionType.Scaling, new Vector3(0f, 0f, 0f), passengerButton.transform.localPosition);
 			TextTutorialManager.GetInstance().PlayTutorial();
 		}
 		// SaveReopen already calls Close, so Close runs twice on this path.
