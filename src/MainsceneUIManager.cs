@@ -140,19 +140,19 @@ public class MainsceneUIManager : SubSceneUIManager
     GameObject AddObject(string pathAndName, Vector3 pos, Vector3 scale)
     {
         Object obj;
-        GameObject gameObject = null;
+        GameObject newObject = null;
 
         obj = ResourceManager.Instance.Load(pathAndName);
         if (obj != null)
         {
-            gameObject = GameObjectBrivavel.Instantiate(obj) as GameObject;
-            gameObject.name = pathAndName.Substring(pathAndName.LastIndexOf("/") + 1);
-            gameObject.transform.parent = dynamicObject.transform;
-            gameObject.transform.localPosition = pos;
-            gameObject.transform.localScale = scale;
+            newObject = GameObjectBrivavel.Instantiate(obj) as GameObject;
+            newObject.name = pathAndName.Substring(pathAndName.LastIndexOf("/") + 1);
+            newObject.transform.parent = dynamicObject.transform;
+            newObject.transform.localPosition = pos;
+            newObject.transform.localScale = scale;
         }
 
-        return gameObject;
+        return newObject;
     }
 
     void OnDestroy()
