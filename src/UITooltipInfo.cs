@@ -28,15 +28,15 @@ public class UITooltipInfo : MonoBehaviour {
         {
             return;
         }
-        GameObject gameObject = uiLabel.gameObject;
-        if (null != gameObject.GetComponent<UITooltipInfo>())
+        GameObject labelObject = uiLabel.gameObject;
+        if (null != labelObject.GetComponent<UITooltipInfo>())
         {
             return;
         }
         uiLabel.autoResizeBoxCollider = true;
-        BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
-        UITooltipInfo info = gameObject.AddComponent<UITooltipInfo>();
-        UIEventTrigger trigger = gameObject.AddComponent<UIEventTrigger>();
+        BoxCollider boxCollider = labelObject.AddComponent<BoxCollider>();
+        UITooltipInfo info = labelObject.AddComponent<UITooltipInfo>();
+        UIEventTrigger trigger = labelObject.AddComponent<UIEventTrigger>();
 
         // The collider starts at the label's current size; autoResizeBoxCollider keeps it in step
         // afterwards.
