@@ -79,35 +79,34 @@ public class SSGirlTestScene : SubScene
 		DestroyGirlCell();
 
 		// basic girl list
-		var list = GameData.Instance.GetBasicGirlIDList();
+		var basicGirlIdList = GameData.Instance.GetBasicGirlIDList();
 		int yPos = 0;
-		foreach( int id in list ) {
+		foreach( int id in basicGirlIdList ) {
 			var info = GameData.Instance.GetBasicSGirlInfo(id);
 			if(info == null) continue;
 
-			// Local gameObject shadows the component's property; base.gameObject below is this
-			// scene, which receives the click messages.
-			var gameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/ScriptTestCell")) as GameObject;
-			gameObject.transform.parent = girlScrollView.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(0, yPos, 0);
+			// base.gameObject below is this scene, which receives the click messages.
+			var cellObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/ScriptTestCell")) as GameObject;
+			cellObject.transform.parent = girlScrollView.transform;
+			cellObject.transform.localScale = Vector3.one;
+			cellObject.transform.localPosition = new Vector3(0, yPos, 0);
 			// Cells stack downward 160 units apart: the third cell sits at y = -320.
 			yPos -= 160;
 
-			ScriptTestCell cell = gameObject.GetComponent<ScriptTestCell>();
+			ScriptTestCell cell = cellObject.GetComponent<ScriptTestCell>();
 			cell.SetData(info.Id, base.gameObject, "OnClickGirlCell");
 			girlCellList.Add(cell);
 		}
 
 		// boss girl list
 		for( int id = 21001; id <= 21009; ++id ) {
-			var gameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/ScriptTestCell")) as GameObject;
-			gameObject.transform.parent = girlScrollView.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(0, yPos, 0);
+			var cellObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/ScriptTestCell")) as GameObject;
+			cellObject.transform.parent = girlScrollView.transform;
+			cellObject.transform.localScale = Vector3.one;
+			cellObject.transform.localPosition = new Vector3(0, yPos, 0);
 			yPos -= 160;
 
-			ScriptTestCell cell = gameObject.GetComponent<ScriptTestCell>();
+			ScriptTestCell cell = cellObject.GetComponent<ScriptTestCell>();
 			cell.SetData(id, base.gameObject, "OnClickGirlCell");
 			girlCellList.Add(cell);
 		}
@@ -165,26 +164,26 @@ public class SSGirlTestScene : SubScene
 		foreach(S_GirlItemInfo info in infoList) {
 			// Slots 1, 2, 3, 4 and 9 go to the dress list; every other slot is an accessory.
 			if( info.Slot == 1 || info.Slot == 2 || info.Slot == 3 || info.Slot == 9 || info.Slot == 4 ) {
-				var gameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/GirlTestItemCell")) as GameObject;
-				gameObject.transform.parent = dressScrollView.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = new Vector3(0, dressYPos, 0);
+				var cellObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/GirlTestItemCell")) as GameObject;
+				cellObject.transform.parent = dressScrollView.transform;
+				cellObject.transform.localScale = Vector3.one;
+				cellObject.transform.localPosition = new Vector3(0, dressYPos, 0);
 				dressYPos -= 160;
 
-				GirlTestItemCell cell = gameObject.GetComponent<GirlTestItemCell>();
+				GirlTestItemCell cell = cellObject.GetComponent<GirlTestItemCell>();
 				cell.SetData(info, base.gameObject, "OnClickDressCell");
 				// Slot 1 cells start highlighted; the other dress cells start unselected.
 				if(info.Slot == 1) cell.SelectCell(true);
 				dressCellList.Add(cell);
 			}
 			else {
-				var gameObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/GirlTestItemCell")) as GameObject;
-				gameObject.transform.parent = accessoryScrollView.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = new Vector3(0, accessoryYPos, 0);
+				var cellObject = Instantiate(ResourceManager.Instance.Load("Prefabs/UI/Main/GirlTestItemCell")) as GameObject;
+				cellObject.transform.parent = accessoryScrollView.transform;
+				cellObject.transform.localScale = Vector3.one;
+				cellObject.transform.localPosition = new Vector3(0, accessoryYPos, 0);
 				accessoryYPos -= 160;
 
-				GirlTestItemCell cell = gameObject.GetComponent<GirlTestItemCell>();
+				GirlTestItemCell cell = cellObject.GetComponent<GirlTestItemCell>();
 				cell.SetData(info, base.gameObject, "OnClickAccessoryCell");
 				accessoryCellList.Add(cell);
 			}
