@@ -229,12 +229,12 @@ namespace Brivavel
                 }
                 Triangulator triangulator = new Triangulator(points);
                 int[] indices = triangulator.Triangulate();
-                for (int k = 0, nIndex = (int)indices.Length; k < nIndex; k++)
+                for (int k = 0, nIndex = indices.Length; k < nIndex; k++)
                 {
                     collector.triangles.Add(indices[k] + triStart);
                 }
                 int[] quadInfoIndex = new int[p.Count];
-                for (int triIndex = 0, nTri = (int)indices.Length / 3; triIndex < nTri; triIndex++)
+                for (int triIndex = 0, nTri = indices.Length / 3; triIndex < nTri; triIndex++)
                 {
                     int index0 = indices[(triIndex * 3)];
                     int index1 = indices[(triIndex * 3) + 1];
