@@ -630,7 +630,7 @@ public class SSCheckUpdate : SubScene
 		// auto-scrolling after 3 s.
 		this.girlViewIndex = this.girlCount / 2;
 		
-		object[] scrollArgs = new object[2]{new Vector2(this.girlPosList[this.girlViewIndex].x, this.girlPosList[this.girlViewIndex].x), (float)0.0f};
+		object[] scrollArgs = new object[2]{new Vector2(this.girlPosList[this.girlViewIndex].x, this.girlPosList[this.girlViewIndex].x), 0.0f};
 		this.StartCoroutine("IMoveViewPos", scrollArgs);
 		
 		yield return null;
