@@ -520,7 +520,7 @@ public class SSDateMap : SubScene
 		{
 			DateTutorial();
 		}
-		else if (GameData.Instance.tutorialStep == EnumCompletion.Tutorial_2date_1 && GameData.Instance.tutorialState == (int)3)
+		else if (GameData.Instance.tutorialStep == EnumCompletion.Tutorial_2date_1 && GameData.Instance.tutorialState == 3)
 		{
 			GameData.Instance.tutorialState = 4;
 			TextTutorialManager.GetInstance().ReleaseTutorial();
@@ -844,7 +844,7 @@ public class SSDateMap : SubScene
         // fires only once.
         int currentZoneCellPos = Mathf.Clamp( cellList.IndexOf( currentZoneCell ), 0, 4 );
 
-		if( GameData.Instance.tutorialStep == EnumCompletion.TextTutorial_5_date && GameData.Instance.tutorialState == (int)1 && currentZoneCellPos == 3)
+		if( GameData.Instance.tutorialStep == EnumCompletion.TextTutorial_5_date && GameData.Instance.tutorialState == 1 && currentZoneCellPos == 3)
 		{
 		 	SetPageArrowButtonEnable(true);
 
