@@ -971,13 +971,13 @@ public partial class GameData : MetaData {
 		this.user = this.user.ToBuilder().SetCars ( this.user.Cars.ToBuilder().AddCarInfo(ci) ).Build();
 	}
 	
-	public void ApplyCarEffect ( CarInfo fromInfo, CarInfo toInfo ) {		
-		int carEffectIndex = 0;
+	public CarInfo ApplyCarEffect ( CarInfo fromInfo, CarInfo toInfo ) {		
 	    // toInfo 에 Effect가 setting 되어 있던 것을 clear 한다.
 	    CarInfo.Builder tempCarBuilder = toInfo.ToBuilder ( ).ClearCarEffect ( );		
 	    foreach ( CarEffect carEffect in fromInfo.CarEffectList ) {
-			toInfo.ToBuilder().SetCarEffect ( carEffectIndex++, carEffect );
+			tempCarBuilder.AddCarEffect ( carEffect );
 	    }
+	    return tempCarBuilder.Build ( );
 	}
 	
 	// 실시간으로 Bonus Car Info를 갱신해주는 함수.

@@ -54,12 +54,16 @@ public class LZMAtools : MonoBehaviour
         Decompress(instream, fout);
     }
 
+    /// <summary>
+    /// The array is returned, so the decoding runs to its end here rather than as a coroutine.
+    /// </summary>
     public byte[] DecompressLZMAByteArrayToByteArray(byte[] inByteArray)
     {
         System.IO.Stream instream = new System.IO.MemoryStream(inByteArray);
         System.IO.MemoryStream ms = new System.IO.MemoryStream();
 
-        Decompress(instream, ms);
+        IEnumerator decompress = IDecompress(instream, ms);
+        while (decompress.MoveNext()) { }
         return ms.ToArray();
     }
 

@@ -232,12 +232,16 @@ namespace Brivavel
 
             c.Execute(ClipType.ctUnion, result, PolyFillType.pftPositive, PolyFillType.pftPositive);
 
-            // The union regions are joined into one flat point list, so with several regions the
-            // result is not a single simple polygon.
+            // The union regions are joined into one flat point list. Each region is closed and
+            // the list goes back to the first region's start after it, so the joining edges run
+            // both ways and cancel when the list is filled by its winding, as the positive-fill
+            // unions of the shadow cutters do.
             this.Polygon = new List<IntPoint>();
             for (int i = 0; i < result.Count; i++)
             {
                 this.Polygon.AddRange(result[i]);
+                this.Polygon.Add(result[i][0]);
+                this.Polygon.Add(result[0][0]);
             }
         }
 

@@ -52,8 +52,8 @@ namespace Brivavel
         }
 
         /// <summary>
-        /// Flattens a clipper PolyTree into plain contours and emits them. Holes are emitted as
-        /// separate filled polygons, not subtracted from their parents.
+        /// Flattens a clipper PolyTree into plain contours and emits them. Holes are joined into
+        /// their parents' contours, so they stay open.
         /// </summary>
         void AddPolygon(Context ctx, PolyTree polytree, bool bShadow)
         {
@@ -71,12 +71,12 @@ namespace Brivavel
 
         /// <summary>
         /// Walks the tree depth first. Nodes with fewer than three points, such as the contour-less
-        /// root, are skipped but their children are still visited; level only sets the indentation
-        /// of the debug log.
+        /// root, and holes, which go into their parents' contours, are skipped but their children
+        /// are still visited; level only sets the indentation of the debug log.
         /// </summary>
         void CollectPolygon(PolyNode polynode, List<List<IntPoint>> polygons, int level )
         {
-            if ( polynode.Contour.Count >= 3 )
+            if ( polynode.Contour.Count >= 3 && !polynode.IsHole )
             {
                 if ( bDebugTriangle )
                 {
@@ -90,9 +90,8 @@ namespace Brivavel
                     debuggingLogStringBuilder.Append( '\n' );
                 }
 
-                var contour = new List<IntPoint>();
-                contour.AddRange(polynode.Contour);
-                polygons.Add(contour);
+                var holes = polynode.Childs.ConvertAll( child => child.Contour ).FindAll( hole => hole.Count >= 3 );
+                polygons.Add( ClipperUtility.JoinHoles( polynode.Contour, holes ) );
             }
 
             for ( int i = 0; i < polynode.ChildCount; ++i )

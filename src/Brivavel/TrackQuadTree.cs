@@ -103,7 +103,8 @@ namespace Brivavel
 
         /// <summary>
         /// Containment of either first corner counts as a hit at once. Otherwise four edge axes are
-        /// tested, two from each shape, on the edges 0-1 and 1-2.
+        /// tested, two from each shape: the track segment's edges 0-1 (across the road) and 0-2
+        /// (along it), the shape's edges 0-1 and 1-2.
         /// </summary>
         public bool rectangles(Vector3[] track, Vector3[] rect)
         {
@@ -116,7 +117,7 @@ namespace Brivavel
             {
                 return false;
             }
-            if (!isProjectedAxisCollision( track[1], track[2], rect[0], rect[1], rect[2], rect[3] ))
+            if (!isProjectedAxisCollision( track[0], track[2], rect[0], rect[1], rect[2], rect[3] ))
             {
                 return false;
             }

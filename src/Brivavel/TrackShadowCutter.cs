@@ -166,7 +166,7 @@ namespace Brivavel
                 ctx.Add(qi);
             }
 
-            List<Polygon> result = new List<Polygon>(0);
+            PolyTree result = new PolyTree();
             Clipper clipper = new Clipper();
             clipper.AddPaths(carvedPolygons, PolyType.ptSubject, true);
             clipper.AddPaths(this.shadowPolygons, PolyType.ptClip, true);
@@ -304,12 +304,12 @@ namespace Brivavel
         }
 
         /// <summary>
-        /// Depth-first walk that flattens the tree. Holes are added as plain outlines, and contours
-        /// with fewer than 3 points are dropped while their children are still visited.
+        /// Depth-first walk that flattens the tree. Holes are joined into their parents' outlines,
+        /// and contours with fewer than 3 points are dropped while their children are still visited.
         /// </summary>
         private void CollectPolygon(PolyNode polynode, Polygons polygons, int level)
         {
-            if (polynode.Contour.Count >= 3)
+            if (polynode.Contour.Count >= 3 && !polynode.IsHole)
             {
                 if (bDebugTriangle)
                 {
@@ -318,9 +318,8 @@ namespace Brivavel
                     debuggingLogStringBuilder.AppendFormat("Contour = {0}{1}", polynode.Contour.Count, polynode.IsHole ? ", HOLE" : string.Empty);
                     debuggingLogStringBuilder.Append('\n');
                 }
-                Polygon temp = new Polygon();
-                temp.AddRange(polynode.Contour);
-                polygons.Add(temp);
+                Polygons holes = polynode.Childs.ConvertAll(child => child.Contour).FindAll(hole => hole.Count >= 3);
+                polygons.Add(ClipperUtility.JoinHoles(polynode.Contour, holes));
             }
             for (int i = 0; i < polynode.ChildCount; i++)
             {

@@ -4,9 +4,10 @@ using UnityEngine;
 namespace Brivavel
 {
 	/// <summary>
-	/// Splits a simple polygon, given as points on the ground plane (x, then world z), into
-	/// triangles by clipping ears. The triangles wind clockwise on that plane, so a mesh built
-	/// from them with the points at (x, height, z) faces up.
+	/// Splits a simple polygon (or one whose holes are joined in by cuts walked both ways), given
+	/// as points on the ground plane (x, then world z), into triangles by clipping ears. The
+	/// triangles wind clockwise on that plane, so a mesh built from them with the points at
+	/// (x, height, z) faces up.
 	/// </summary>
 	public class Triangulator
 	{
@@ -104,6 +105,11 @@ namespace Brivavel
 					continue;
 				}
 				Vector2 p = points[k];
+				// A hole's joining cut walks its ends twice; their copies do not block an ear.
+				if (p == pa || p == pb || p == pc)
+				{
+					continue;
+				}
 				if (Cross(pa, pb, p) >= 0f && Cross(pb, pc, p) >= 0f && Cross(pc, pa, p) >= 0f)
 				{
 					return false;

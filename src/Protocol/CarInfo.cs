@@ -57,6 +57,7 @@ public sealed class CarInfo : PBMessage<CarInfo, CarInfo.Builder>
 		public Builder SetCarEffect(int i, CarEffect v) => SetAt(i, v);
 		public Builder SetCarEffect(int i, CarEffect.Builder v) => SetAt(i, v.Build());
 		public Builder ClearCarEffect() => Clear();
+		public Builder AddCarEffect(CarEffect v) => Add(v);
 		public Builder AddItemInfo(ItemInfo v) => Add(v);
 		public Builder AddItemInfo(ItemInfo.Builder v) => Add(v.Build());
 		public Builder SetSlotNum(int v) => Set(v);

@@ -67,4 +67,17 @@ public class GameDataTests : IDisposable
 		Assert.Equal(2, GameData.Instance.GetCarCount());
 		Assert.Null(GameData.Instance.GetCarType(103));
 	}
+
+	[Fact]
+	public void CarTakesTheEffectsOfAnother()
+	{
+		GameData gameData = gameDataObject.AddComponent<GameData>();
+		CarInfo from = GameServer.Msg.New<CarInfo>("Carid", 1, "CarEffectList", new[] {
+			GameServer.Msg.New<CarEffect>("EId", 7), GameServer.Msg.New<CarEffect>("EId", 8) });
+		CarInfo to = GameServer.Msg.New<CarInfo>("Carid", 2, "CarEffectList", new[] { GameServer.Msg.New<CarEffect>("EId", 3) });
+
+		CarInfo applied = gameData.ApplyCarEffect(from, to);
+		Assert.Equal(2, applied.Carid);
+		Assert.Equal(new[] { 7, 8 }, System.Linq.Enumerable.Select(applied.CarEffectList, e => e.EId));
+	}
 }

@@ -85,3 +85,25 @@ public class ProtocolTests
 		Assert.Equal(0, kept);
 	}
 }
+
+[Collection("Engine")]
+public class LZMAtoolsTests
+{
+	[Fact]
+	public void ArrayCompressedThenDecompressedComesBackWhole()
+	{
+		byte[] text = System.Text.Encoding.UTF8.GetBytes(string.Concat(System.Linq.Enumerable.Repeat("race and date, ", 200)));
+		byte[] packed = LZMAtools.CompressByteArrayToLZMAByteArray(text);
+		Assert.True(packed.Length < text.Length);
+
+		GameObject tools = new GameObject("LZMAtools");
+		try
+		{
+			Assert.Equal(text, tools.AddComponent<LZMAtools>().DecompressLZMAByteArrayToByteArray(packed));
+		}
+		finally
+		{
+			UnityEngine.Object.DestroyImmediate(tools);
+		}
+	}
+}

@@ -127,3 +127,97 @@ public class TrackThemeTests
 		}
 	}
 }
+
+/// <summary>
+/// The shadows cut into the road and the offroad: what lies in a shadow is drawn shadowed
+/// (vertex alpha 0) and the rest lit, each part of the ground once.
+/// </summary>
+[Collection("Engine")]
+public class TrackShadowTests : ISceneLightingInfo
+{
+	public List<IShadowPolygon> ShadowPolygons { get; } = new List<IShadowPolygon>();
+
+	class Offroad : TrackOffroadShadowedMeshBuilder
+	{
+		public Offroad(TrackData data, ISceneLightingInfo sl) : base(new EuroTrackTheme(data, 0), null, null, null, sl)
+		{
+			this.data = data;
+		}
+
+		public ITrackGeometryCollector Build(TrackOffroadMeshRange range)
+		{
+			rangeData = new List<TrackOffroadMeshRange> { range };
+			ProcessTriangles(0);
+			return geomCollector;
+		}
+	}
+
+	// A mesh of two triangles apart from each other (2 square units each), one unit above the
+	// ground, inside the first 10 by 10 square of the ground; the light falls straight down.
+	public TrackShadowTests()
+	{
+		Mesh mesh = new Mesh();
+		mesh.vertices = new[] { new Vector3(2, 1, 2), new Vector3(3, 1, 4), new Vector3(4, 1, 2),
+			new Vector3(6, 1, 6), new Vector3(7, 1, 8), new Vector3(8, 1, 6) };
+		mesh.triangles = new[] { 0, 1, 2, 3, 4, 5 };
+		ShadowPolygonTriMesh shadow = new ShadowPolygonTriMesh { transformMatrix = Matrix4x4.identity };
+		shadow.Initialize(mesh);
+		shadow.Build(Vector3.down, 0f);
+		ShadowPolygons.Add(shadow);
+	}
+
+	// The ground area (x, z) of the lit and of the shadowed triangles.
+	static float[] Areas(ITrackGeometryCollector c)
+	{
+		float[] areas = new float[2];
+		for (int i = 0; i < c.triangles.Count; i += 3)
+		{
+			Vector3 a = c.vertices[c.triangles[i]], b = c.vertices[c.triangles[i + 1]], d = c.vertices[c.triangles[i + 2]];
+			float area = Mathf.Abs((b.x - a.x) * (d.z - a.z) - (b.z - a.z) * (d.x - a.x)) * 0.5f;
+			areas[c.colors[c.triangles[i]].a > 0.5f ? 0 : 1] += area;
+		}
+		return areas;
+	}
+
+	static Vector3 P(float x, float z) { return new Vector3(x, 0, z); }
+
+	[Fact]
+	public void RoadInTwoShadowsIsLitAroundThemAndShadowedInThem()
+	{
+		List<TrackPolygonQuad> quads = new List<TrackPolygonQuad> {
+			new TrackPolygonQuad { QuadPts = new[] { P(0, 0), P(10, 0), P(0, 10), P(10, 10) }, QuadUVMax = Vector2.one },
+			new TrackPolygonQuad { QuadPts = new[] { P(0, 10), P(10, 10), P(0, 20), P(10, 20) }, QuadUVMax = Vector2.one } };
+		TrackGeometryCollector collector = new TrackGeometryCollector();
+		new TrackShadowCutter(ShadowPolygons).Process(quads, collector);
+
+		float[] areas = Areas(collector);
+		Assert.Equal(196f, areas[0], 2);
+		Assert.Equal(4f, areas[1], 2);
+	}
+
+	[Fact]
+	public void OffroadInTwoShadowsIsLitAroundThemAndShadowedInThem()
+	{
+		TrackData data = ScriptableObject.CreateInstance<TrackData>();
+		ITrackGeometryCollector collector = new Offroad(data, this).Build(new TrackOffroadMeshRange {
+			Points = new List<Vector3> { P(0, 0), P(0, 10) },
+			UpperPoints = new List<Vector3> { P(0, 0), P(0, 10) },
+			OffRoadPoints = new List<Vector3> { P(10, 0), P(10, 10) },
+			UV = new List<float> { 0f, 1f } });
+
+		Assert.NotNull(collector);
+		float[] areas = Areas(collector);
+		Assert.Equal(96f, areas[0], 2);
+		Assert.Equal(4f, areas[1], 2);
+	}
+
+	// A road segment (left, right, next left, next right) and a square turned 45 degrees just
+	// past its end: apart, though they overlap across the road and on the segment's diagonal.
+	[Fact]
+	public void ShapePastTheEndOfARoadSegmentDoesNotMeetIt()
+	{
+		TrackQuadQTNode segment = new TrackQuadQTNode(new[] { P(0, 0), P(10, 0), P(0, 10), P(10, 10) });
+		Assert.False(segment.RectIntersect(new[] { P(5, 10.5f), P(6.5f, 12), P(5, 13.5f), P(3.5f, 12) }));
+		Assert.True(segment.RectIntersect(new[] { P(5, 9.5f), P(6.5f, 11), P(5, 12.5f), P(3.5f, 11) }));
+	}
+}
