@@ -44,15 +44,23 @@ public class ChangeVoicePopup : Popup
 
 	private System.Collections.IEnumerator IOnClickDownload()
 	{
-		// Both locale codes are set before the voice download begins, so the new voice applies
-		// even if the player leaves during the download.
+		// Both locale codes are set before the voice download begins, as it fetches the voices of
+		// the voice locale; a failed download puts the old codes back and closes as a refusal.
+		CountryCode oldTextCC = Locale.GetCountryCode(), oldVoiceCC = Locale.GetVoiceCountryCode();
 		Locale.SetBothCountryCode(textCC, voiceCC, true);
+		bool downloaded = true;
 		yield return StartCoroutine(PatchManager.Instance.PatchVoiceAll(delegate(bool success, string message, float progress)
 		{
+			downloaded = success;
 			// The size label is reused as a progress readout; a progress of 0.5 shows "50.0%".
 			sizeLabel.text = string.Format("{0:0.0}%", progress * 100f);
 		}, false));
-		// Runs after the patch coroutine ends, whatever success value it reported.
+		if (!downloaded)
+		{
+			Locale.SetBothCountryCode(oldTextCC, oldVoiceCC);
+			OnClickExit();
+			yield break;
+		}
 		myCallback(true);
 	}
 

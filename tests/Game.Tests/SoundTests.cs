@@ -17,21 +17,23 @@ public class SoundTests : IClassFixture<ServerFixture>
 	}
 
 	/// <summary>The platform's member of a new data folder: the first start fetches the patch and makes the
-	/// account, which has then played the tutorials; on the main screen of a second start.</summary>
-	private PlayerRun Member(string name)
+	/// account, which has then played the tutorials; on the main screen of a second start (the file
+	/// server web, else the fixture's).</summary>
+	private PlayerRun Member(string name, GameServer.WebServer web = null)
 	{
+		int webPort = (web ?? fixture.Web).Port;
 		// A new member races the prologue first (TutorialTests)
 		string[] members;
 		lock (fixture.World)
 			members = fixture.World.Accounts.Values.Where(a => a.MemberNo != null).Select(a => a.Id).ToArray();
-		using (PlayerRun player = fixture.Run(name)) {
+		using (PlayerRun player = new PlayerRun(fixture.Server.Port, fixture.Data(name), webPort)) {
 			player.Until("sub-scene HSPLOGIN", "popup CommonPopup");
 			player.Do("call CommonPopup.OnClickOk");
 			player.Until("scene Battle");
 		}
 		lock (fixture.World)
 			fixture.World.Accounts.Values.Single(a => a.MemberNo != null && !members.Contains(a.Id)).SetUser("Completion", -1L);
-		PlayerRun again = fixture.Run(name);
+		PlayerRun again = new PlayerRun(fixture.Server.Port, fixture.Data(name), webPort);
 		again.Until("scene BeginScene", "sub-scene MAIN", "gInfoNameLabel: Ara");
 		ServerFixture.PastTheDay(again);
 		return again;
@@ -61,7 +63,20 @@ public class SoundTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void ChangingTheVoiceLanguageDownloadsItsVoicesThenStartsAgain()
 	{
-		using (PlayerRun player = Member("korean")) {
+		// The file server gone, the download fails: the voice language stays and the game goes on
+		using (GameServer.WebServer web = new GameServer.WebServer(Path.Combine(System.AppContext.BaseDirectory, "web"), 0))
+		using (PlayerRun player = Member("korean", web)) {
+			player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20", "call OptionPopup.OnClickVoice", "call OptionPopup.OnClickVoiceKr",
+				"call OptionPopup.OnClickOk", "frames 10");
+			web.Dispose();
+			string failed = player.Do("call ChangeVoicePopup.OnClickDownload", "frames 60");
+			Assert.Contains("scene BeginScene", failed);
+			Assert.DoesNotContain("popup ChangeVoicePopup", failed);
+			Assert.Contains("voiceLanguageLabel: English", failed);
+		}
+		using (PlayerRun player = fixture.Run("korean")) {
+			player.Until("scene BeginScene", "sub-scene MAIN");
+			ServerFixture.PastTheDay(player);
 			player.Do("call FuelCreditGoldPanel.OnClickOption", "frames 20", "call OptionPopup.OnClickVoice", "call OptionPopup.OnClickVoiceKr");
 			string screen = player.Do("call OptionPopup.OnClickOk", "frames 10");
 			Assert.Contains("ChangeVoicePopup(Clone)/messageLabel: Download the Korean voices?", screen);
