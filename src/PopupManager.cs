@@ -1051,7 +1051,7 @@ public class PopupManager : MonoBehaviour {
     
     public Popup AddMailPopup()
     {
-        if (friendListPopup != null) { return friendListPopup; }
+        if (GetPopup<MailPopup>() != null) { return GetPopup<MailPopup>(); }
 
         PrepareAddingPopup();
 

@@ -92,16 +92,15 @@ public class SSShowroom : SubScene, MyCarCameraCallback
 	// MyCarCmeraCallback
 	void MyCarCameraCallback.OnClickCar( GameObject carObject )
 	{
-		// Taps are ignored outside MAIN so a tap on the focused car cannot reopen the info view.
+		// Taps are ignored outside MAIN so a tap on the focused car cannot reopen the info view;
+		// a tap on no car opens nothing.
 		if( state == STATE.MAIN )
 		{
 			if( carObject != null )
 			{
-				// A null car object keeps the previous currentCarInfo; SetCarInfoWindow would then
-				// fail if that is null too, as it is after returning to MAIN.
 				this.currentCarInfo = carObject.GetComponent<UICar>().GetCarInfo();
+				SetState( STATE.CAR_INFO );
 			}
-			SetState( STATE.CAR_INFO );
 		}
 	}
 

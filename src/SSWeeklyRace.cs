@@ -326,9 +326,7 @@ public class SSWeeklyRace : SubScene
 			weeklyRaceDetailWindow.ShowWeeklyRaceDetailWindow(false);
 		}
 		else
-			MainsceneUIManager.GetInstance().BackToPrevScene(SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
-
-		MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.VS_RACE, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
+			MainsceneUIManager.GetInstance().GoToNextScene(SUB_SCENES.VS_RACE, SubSceneUIManager.SCENE_TRANSITION_TYPE.FADE_BLACK);
 	}
     
 	void OnClickRaceStart(GameObject gameObject)
@@ -349,6 +347,17 @@ public class SSWeeklyRace : SubScene
 			raceType = WRace.Types.EnumWRaceType.WRACE5_CHALLENGE_WORLD;
 		else if (gameObject.name == "Race6Button")
 			raceType = WRace.Types.EnumWRaceType.WRACE6_CLEAR_ALL;
+
+		// A player who has cleared race zone 7 cannot use the rookie tab and is moved to tab 2
+		// with a notice, before the windows are filled with the race.
+		if (raceType == WRace.Types.EnumWRaceType.WRACE1_ROOKIE)
+		{
+			if (GameData.Instance.GetIsRaceZoneCleared(7))
+			{
+				raceType = WRace.Types.EnumWRaceType.WRACE2_INOOB;
+				PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("u_r_not_a_rookie"), 2f);
+			}
+		}
 
 		if (currentWindowType == WEEKLY_RACE_WINDOW_TYPE.RACE)
 		{
@@ -372,18 +381,6 @@ public class SSWeeklyRace : SubScene
 
 		}
 		
-		// A player who has cleared race zone 7 cannot use the rookie tab and is moved to tab 2
-		// with a notice. The detail window has already been filled with the rookie race at this
-		// point.
-		if (raceType == WRace.Types.EnumWRaceType.WRACE1_ROOKIE)
-		{
-			if (GameData.Instance.GetIsRaceZoneCleared(7))
-			{
-				raceType = WRace.Types.EnumWRaceType.WRACE2_INOOB;
-				PopupManager.GetInstance().AddSimpleNotice(GameData.Instance.GetGameText("u_r_not_a_rookie"), 2f);
-			}
-		}
-
 		// The enum values start at 1, so subtracting one gives the tab index.
 		OnClickTab((int)raceType-1);
     }

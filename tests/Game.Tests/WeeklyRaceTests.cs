@@ -131,6 +131,21 @@ public class WeeklyRaceTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void ARacerPastZoneSevenIsMovedFromTheRookieLeague()
+	{
+		using (PlayerRun player = Open("veteran", a => {
+			a.Put(Msg.New<RaceZoneInfo>("ZoneId", 6));
+			a.Put(Msg.New<RaceZoneInfo>("ZoneId", 7, "State", 3));
+		})) {
+			player.Do("call SSMain.OnClickVSRace", "frames 100", "call SSVSRace.OnClickWeeklyRace");
+			player.Until("sub-scene WEEKLY_RACE", "NameLabel: Round 1");
+			string screen = player.Do("call SSWeeklyRace.OnClickRaceStart Race1Button", "frames 20");
+			Assert.Contains("rankingTitleLabel: Novice", screen);
+			Assert.DoesNotContain("rankingTitleLabel: Rookie", screen);
+		}
+	}
+
+	[Fact]
 	public void TheGarageOpenedToChangeTheCarPicksOnlyACar()
 	{
 		using (PlayerRun player = Open("picker")) {
