@@ -53,8 +53,9 @@ namespace Brivavel
         public bool RectIntersect(Vector3 pt)
         {
             // Only a strict inside result counts; a point exactly on the edge returns -1 and so is
-            // reported as no hit.
-            return (PointInPolygon(pt, points) == 1);
+            // reported as no hit. The corners are walked as an outline: left, right, next right,
+            // next left.
+            return (PointInPolygon(pt, new[] { points[0], points[1], points[3], points[2] }) == 1);
 
         }
         /// <summary>

@@ -130,7 +130,8 @@ public class TrackThemeTests
 
 /// <summary>
 /// The shadows cut into the road and the offroad: what lies in a shadow is drawn shadowed
-/// (vertex alpha 0) and the rest lit, each part of the ground once.
+/// (vertex alpha 0) and the rest lit, each part of the ground once; and the road segments that
+/// the props are kept off.
 /// </summary>
 [Collection("Engine")]
 public class TrackShadowTests : ISceneLightingInfo
@@ -211,13 +212,16 @@ public class TrackShadowTests : ISceneLightingInfo
 		Assert.Equal(4f, areas[1], 2);
 	}
 
-	// A road segment (left, right, next left, next right) and a square turned 45 degrees just
-	// past its end: apart, though they overlap across the road and on the segment's diagonal.
+	// A road segment (left, right, next left, next right): a square turned 45 degrees just past
+	// its end is apart, though they overlap across the road and on the segment's diagonal; a
+	// point near its left edge is on it.
 	[Fact]
-	public void ShapePastTheEndOfARoadSegmentDoesNotMeetIt()
+	public void RoadSegmentMeetsOnlyWhatLiesOnIt()
 	{
 		TrackQuadQTNode segment = new TrackQuadQTNode(new[] { P(0, 0), P(10, 0), P(0, 10), P(10, 10) });
 		Assert.False(segment.RectIntersect(new[] { P(5, 10.5f), P(6.5f, 12), P(5, 13.5f), P(3.5f, 12) }));
 		Assert.True(segment.RectIntersect(new[] { P(5, 9.5f), P(6.5f, 11), P(5, 12.5f), P(3.5f, 11) }));
+		Assert.True(segment.RectIntersect(P(1, 5)));
+		Assert.False(segment.RectIntersect(P(11, 5)));
 	}
 }
