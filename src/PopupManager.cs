@@ -1051,7 +1051,8 @@ public class PopupManager : MonoBehaviour {
     
     public Popup AddMailPopup()
     {
-        if (GetPopup<MailPopup>() != null) { return GetPopup<MailPopup>(); }
+        var openMailPopup = GetPopup<MailPopup>();
+        if (openMailPopup != null) { return openMailPopup; }
 
         PrepareAddingPopup();
 
